@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using PELRIMEX.Common.Interface.Models;
+using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Entities.Search;
+
+namespace PELRIMEX.Common.Interface.DataSources.Local
+{
+    /// <summary>
+    /// Fetches each location's suggested items through its statistics services, using the base
+    /// loader's per-location offset and share.
+    /// </summary>
+    public class LocalSuggestedDataLoader : ALocalListDataLoader
+    {        
+
+        #region Construction
+        public LocalSuggestedDataLoader(IGraphicTypeFilter iGraphicTypeFilter, SearchGraphicFilter objGraphicType):base(iGraphicTypeFilter, objGraphicType)
+        {                        
+        }        
+        #endregion
+
+        protected override void DoLoadOriginalItems(ModelLocation objLocation, IList<ILIBRARY_ITEM> lstLibraryItems, int iOffset, int iPageSize)
+        {        
+            objLocation.Manager.StatisticsServices.LoadSuggestedItems(lstLibraryItems, iOffset, iPageSize);
+        }
+    }
+}

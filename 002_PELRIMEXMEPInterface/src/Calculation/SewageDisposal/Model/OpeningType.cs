@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+namespace PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model
+{
+    /// <summary>
+    /// Implicit values 0 and 1. Fixed display descriptions.
+    /// </summary>
+    public enum OpeningType
+    {
+        [Description("Circular")]
+        CIRCULAR,
+        [Description("Retangular")]
+        RECTANGULAR
+    }
+}

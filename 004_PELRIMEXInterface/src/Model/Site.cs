@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+
+namespace PELRIMEX.Interface.Model
+{
+    /// <summary>
+    /// Data Class
+    /// </summary>
+    public class Site
+    {
+        /// <summary>
+        /// Name given by the user
+        /// </summary>
+        string _sName;
+
+        /// <summary>
+        /// Description given by the user
+        /// </summary>
+        String _sDescription;
+
+        /// <summary>
+        /// List of elements Pelrimex that compound the selection
+        /// </summary>
+        IList<object> _lstElementsPelrimex;     
+
+        /// <summary>
+        /// Construtor
+        /// </summary>
+        public Site(string sName, string sDescription)
+        {
+            // The element list starts empty so ElementsPelrimexQtd never fails on a new site.
+            _sName = sName;
+            _sDescription = sDescription;
+            _lstElementsPelrimex = new List<Object>();
+        }
+
+        /// <summary>
+        /// Name given by the user
+        /// </summary>
+        public string Name
+        {
+            get
+            {
+                return _sName;
+            }
+            set
+            {
+                _sName = value;
+            }
+        }
+
+        /// <summary>
+        /// Description given by the user
+        /// </summary>
+        public string Description
+        {
+            get
+            {
+                return _sDescription;
+            }
+            set
+            {
+                _sDescription = value;
+            }
+        }
+
+        /// <summary>
+        /// List of elements Pelrimex that compound the selection
+        /// </summary>
+        public IList<object> ElementsPelrimex
+        {
+            get
+            {
+                return _lstElementsPelrimex;
+            }
+            // The setter accepts null, and ElementsPelrimexQtd would then throw.
+            set
+            {
+                _lstElementsPelrimex = value;
+            }
+        }
+
+        /// <summary>
+        /// Total of elements in this Site
+        /// </summary>
+        public int ElementsPelrimexQtd
+        {
+            get
+            {
+                // This is a live count of the current list; it is not stored separately.
+                return _lstElementsPelrimex.Count;
+            }
+        }
+
+        /// <summary>
+        /// The display text is the name, so a null name shows as empty in list controls.
+        /// </summary>
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+    
+}

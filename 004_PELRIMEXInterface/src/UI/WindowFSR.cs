@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace PELRIMEX.Interface.UI
+{
+    public partial class WindowFSR
+    {
+
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using System.Windows.Forms;
+using PELRIMEX.PlugIn.Revit.Controllers;
+using PELRIMEX.Interface.UI;
+using PELRIMEX.Core.Entities;
+using PELRIMEX.Common.Interface.Services;
+using PELRIMEX.IO.File.Data;
+using PELRIMEX.Core.Common.PluginClasses;
+using PELRIMEX.PlugIn.Revit.Classes;
+using PELRIMEX.PlugIn.Revit.Utils;
+
+namespace PELRIMEX.PlugIn.Revit.Commands
+{
+    [Transaction(TransactionMode.Manual)]
+    public class ExportPELRIMEX : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData revit, ref string message, ElementSet elements)
+        {
+            // Export is only offered to paid and trial editions; free editions get the upgrade
+            // prompt.
+            if (PELRIMEXMainApplication.IsFree())
+            {
+                WindowController.ShowUpgradeToPROMessage(PELRIMEXRevitInterfaceController.RevitHandle,
+                    PELRIMEXMainApplication.GetProductSingleName(), keyData: "CMDEXPORTIDS",
+                    objActivation: PELRIMEXActivatorSetting.ActivateTrial);
+                return Result.Cancelled;
+            }
+        
+            try
+            {
+                var objImpProj = new PELRIMEXImportExportController();
+                // The selected elements are passed on, so the controller decides what to export.
+                return objImpProj.ExportToPELRIMEXFile(revit, elements);
+            }
+            catch (Exception ex)
+            {
+                ServiceLogger.LogMessage(
+                    " *** CRITICAL ERROR: The EXPORT PELRIMEX command has encountered an unexpected error. See details below");
+                ServiceLogger.LogError(ex);
+
+                var sMessage =
+                    $"The current command has encountered an unexpected error. Please try again or contact the jaldefen support team at support@helpdesk.example if this error persists.\n\nDetails: {ex.Message}";
+
+                MessageBox.Show(sMessage, "Unexpected Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return Result.Failed;
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using PELRIMEX.Common.Interface.Services;
+using PELRIMEX.MEP.Interface;
+using PELRIMEX.MEP.Interface.Calculation.HydraulicPump;
+using PELRIMEX.PlugIn.Revit.Controllers;
+using PELRIMEX.PlugIn.Revit.Extensions;
+using PELRIMEX.PlugIn.Revit.MEP.Calculation;
+using PELRIMEX.PlugIn.Revit.MEP.Calculation.Model;
+using PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation;
+using PELRIMEX.PlugIn.Revit.Utils;
+using System;
+using System.Windows.Forms;
+
+namespace PELRIMEX.PlugIn.Revit.Commands
+{
+    [Transaction(TransactionMode.Manual)]
+    public class HydraulicPump : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData revit, ref string message, ElementSet elements)
+        {
+            try
+            {
+                if (PELRIMEXMainApplication.IsFree())
+                {
+                    PELRIMEX.Interface.UI.WindowController.ShowUpgradeToPROMessage(PELRIMEXRevitInterfaceController.RevitHandle, PELRIMEXMainApplication.GetProductSingleName(), "CMDHYDRAULICPUMP", PELRIMEXActivatorSetting.ActivateTrial);
+                    return Result.Cancelled;
+                }
+
+                // Must run before the delegate is wired so GetCurrentDocName sees the active
+                // document.
+                CalculationRevitService.InitializeValues(revit.Application.ActiveUIDocument);
+                BRAVAFENHydraulicPumpService.CurrentDocName doc = new BRAVAFENHydraulicPumpService.CurrentDocName(CalculationRevitService.GetCurrentDocName);
+                // The handler lives only while the dialog is open; an exception from the dialog
+                // skips the unsubscribe.
+                BRAVAFENHydraulicPumpService.OnCurrentDocName += doc;
+                MEPDialogController.RunMEPHydraulicPumpWindow(PELRIMEXRevitInterfaceController.RevitHandle);
+                BRAVAFENHydraulicPumpService.OnCurrentDocName -= doc;
+                // Cancelled tells Revit to record no change for this command.
+                return Result.Cancelled;
+            }
+            catch (Exception error)
+            {
+                ServiceLogger.LogMessage(string.Format(" *** CRITICAL ERROR: The HYDRAULIC PUMP command has encountered an unexpected error. See details below"));
+                ServiceLogger.LogError(error);
+
+                MessageBox.Show(String.Format("The current command has encountered an unexpected error. Please try again or contact the jaldefen support team at support@vendor.example if this error persists.{0}{0}Details: {1}", "\n", error.Message), "Unexpected Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return Result.Failed;
+            }          
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
+
+using JaldeFen.Utilities;
+
+namespace PELRIMEX.PlugIn.Revit.Factories
+{
+}

@@ -1,0 +1,14 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
+
+using JaldeFen.Utilities;
+
+namespace PELRIMEX.PlugIn.Revit.Factories
+{
+    /// <summary>
+    /// No members yet; holds a place for product creation.
+    /// </summary>
+    public class RALMETEC_ProductFactory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelnoNia.Core.Error
+{
+    public class OFCNETCountryException : OFCNETBasicException
+    {
+        public OFCNETCountryException()
+            : base(OFCNETExceptionCode.CountryNotFilled)
+        { }
+    }
+}
