@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text;
 using OblaDex.Core.Model;
 
@@ -36,6 +37,17 @@ namespace OblaDex.Core.XmlDAO
         protected override string ActivitySessionName 
         { 
             get { return CONST_S_AUTOCAD_ACTIVITY_SESSION; } 
+        }
+
+        protected override IActivitySession LoadActivitySession(
+            IDictionary<string, object> mapActivity, string sNumber, string sFileName, IList<IPeriod> lstPeriods)
+        {
+            return new AutoCADActivitySession(sNumber, sFileName, lstPeriods, new AutoCADActivityParameter());
+        }
+
+        protected override ISoftware LoadClient(string sClientName, IDictionary<string, IActivitySession> mapActivities)
+        {
+            return new AutoCADClient(sClientName, new List<IPeriod>(), mapActivities);
         }
 
         #endregion

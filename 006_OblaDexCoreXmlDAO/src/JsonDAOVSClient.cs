@@ -1,4 +1,5 @@
 using OblaDex.Core.Model;
+using System.Collections.Generic;
 using System.Text;
 
 namespace OblaDex.Core.XmlDAO
@@ -58,6 +59,19 @@ namespace OblaDex.Core.XmlDAO
         protected override string ActivitySessionName 
         { 
             get { return CONST_S_VS_ACTIVITY_SESSION; } 
+        }
+
+        protected override IActivitySession LoadActivitySession(
+            IDictionary<string, object> mapActivity, string sNumber, string sFileName, IList<IPeriod> lstPeriods)
+        {
+            var mapParam = (IDictionary<string, object>)mapActivity[CONST_S_ACTIVITY_ATTR_PARAM];
+            return new VSActivitySession(sNumber, sFileName, lstPeriods, new VSActivityParameter(
+                (string)mapParam[CONST_S_PARAM_ATTR_SOLUTION], (string)mapParam[CONST_S_PARAM_ATTR_PROJECT]));
+        }
+
+        protected override ISoftware LoadClient(string sClientName, IDictionary<string, IActivitySession> mapActivities)
+        {
+            return new VSClient(sClientName, new List<IPeriod>(), mapActivities);
         }
 
         #endregion
