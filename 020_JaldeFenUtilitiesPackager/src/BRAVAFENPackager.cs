@@ -72,7 +72,9 @@ namespace JaldeFen.Utilities.Packager
         }
         public static BRAVAFENPckgHeader GenerateHeaderFromFolder(string sFilesRootPath)
         {
-            return BRAVAFENPackager.GenerateFromFolder(sFilesRootPath).Header;
+            BRAVAFENPckg objPackage = BRAVAFENPackager.GenerateFromFolder(sFilesRootPath);
+            objPackage.Dispose();
+            return objPackage.Header;
         }
         private static void LoadDirectory(List<BRAVAFENPckgFile> lstLoadedFiles, string sFilesRootPath, string sCurrentDirectory)
         {
@@ -85,9 +87,10 @@ namespace JaldeFen.Utilities.Packager
                     BRAVAFENPckgFile objFile = new BRAVAFENPckgFile(sFilesRootPath, fStream);
                     lstLoadedFiles.Add(objFile);
                 }
-                finally
+                catch
                 {
                     fStream.Close();
+                    throw;
                 }
             }
             string[] arrInnerDirs = Directory.GetDirectories(sCurrentDirectory);

@@ -58,7 +58,7 @@ namespace JaldeFen.Utilities.Packager
             base.SetFilePath(sFileFullPath);
             try
             {
-                this._sFilePath = _sFilePath.Replace(_sRootPath.Trim(@"\".ToCharArray()), @"").TrimStart(@"\".ToCharArray());
+                this._sFilePath = _sFilePath.Replace(_sRootPath.Trim(@"\/".ToCharArray()), @"").TrimStart(@"\/".ToCharArray());
             }
             catch (ArgumentException) { }
         }

@@ -319,7 +319,7 @@ namespace JaldeFen.Utilities.Packager
         /// Key used by both maps, for example FilePath "bin" and Name "a.dll" give "bin\a.dll". The
         /// default comparer is ordinal, so keys differing only in case are distinct files.
         /// </summary>
-        private String GetKey(JaldeFen.IO.BRAVAFENFileInfo objInfo)
+        private String GetKey(PelviNex.BRAVAFENFileInfo objInfo)
         {
             return (objInfo.FilePath + @"\" + objInfo.Name);
         }

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace PELRIMEX.Tests.PelviNex
 {
+    [Collection("DeserializationRoot")]
     public class BRAVAFENFileTests : IDisposable
     {
         private class RootedFile : BRAVAFENFile
