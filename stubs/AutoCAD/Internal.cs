@@ -18,11 +18,6 @@ namespace Autodesk.AutoCAD.Internal
             _mapCommands[cmdLocalName] = func;
         }
 
-        public static bool IsCommandDefined(string cmdName)
-        {
-            return _mapCommands.ContainsKey(cmdName);
-        }
-
         internal static CommandCallback GetCommand(string cmdName)
         {
             CommandCallback func;
