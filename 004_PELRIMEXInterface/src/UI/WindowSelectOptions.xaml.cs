@@ -20,7 +20,7 @@ namespace PELRIMEX.Interface.UI {
     using PELRIMEX.Core.FinishedProduct;
     using PELRIMEX.Core.Services;
     using PELRIMEX.Core.Utils;
-    using PELRIMEX.Interface.Cache;
+    using PELRIMEX.Core.DAO.XmlDAO;
     using PELRIMEX.Core.Extensions;
     using PELRIMEX.Interface.Services;
     using PELRIMEX.Interface.UserControls;

@@ -7,7 +7,7 @@ using PELRIMEX.Core.Entities;
 using PELRIMEX.Common.Interface.Models;
 using System.Collections.Specialized;
 using PELRIMEX.Common.Interface.General.FriendlyEnumValues;
-using PELRIMEX.Interface.Cache;
+using PELRIMEX.Core.DAO.XmlDAO;
 
 namespace PELRIMEX.Interface.UserControls
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace PELRIMEX.Interface.Cache
+namespace PELRIMEX.Core.DAO.XmlDAO
 {
     /// <summary>
     /// Class that administrates the Cache, remembering the last X recent items
