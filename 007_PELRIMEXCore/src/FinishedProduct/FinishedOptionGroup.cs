@@ -7,7 +7,6 @@ using System.ComponentModel;
 
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Services;
-using PELRIMEX.Core.Entities.Decorators;
 
 namespace PELRIMEX.Core.FinishedProduct
 {

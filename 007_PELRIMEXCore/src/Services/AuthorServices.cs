@@ -91,7 +91,7 @@ namespace PELRIMEX.Core.Services
         public bool DownloadModuleFile(string sAuthorNumber, string sMajorMinorBase, int iPlatformID, string sFileName, IModuleFileDownloader objDownloader)
         {
             // Read-only locations are refused before any path is built or download begins.
-            if (this._objLocation.Access == EnumLocationAccess.ReadOnly)
+            if (this._objLocation.Access == LocationAccess.Read)
             {
                 throw new UnauthorizedAccessException("Can't download to a read only Location");
             }

@@ -1,4 +1,5 @@
 using PELRIMEX.Core.DAO;
+using PELRIMEX.Core.Entities;
 
 namespace PELRIMEX.Core.Services
 {

@@ -142,7 +142,7 @@ namespace PELRIMEX.Core.Services
         /// </summary>
         public bool DownloadLibrary(string sAuthorNumber, string sLibraryNumber, ILibraryDownloader objLibraryDownloader)
         {
-            if (_objLocation.Access == enumACCESS_LEVEL.READ_ONLY)
+            if (_objLocation.Access == LocationAccess.Read)
                 throw new UnauthorizedAccessException("Can't download to a read only Location");
 
             string sPath = ServiceManager.GetCurrentLocationLibraryCommonPath(_objLocation, sAuthorNumber, sLibraryNumber);

@@ -32,7 +32,7 @@ namespace PELRIMEX.Core.Services
         {
             // R08-8 b – user wants to get price file updates
             // R08-8 d- verify if want to make pricing update for all Licensed authors
-            if (_objLocation.Access == eLocationAccessType.ReadOnly)
+            if (_objLocation.Access == LocationAccess.Read)
                 throw new UnauthorizedAccessException("Can't download to a read only Location");
 
             List<IEDITABLE_AUTHOR> lstAllAuthors = new List<IEDITABLE_AUTHOR>();
@@ -167,7 +167,7 @@ namespace PELRIMEX.Core.Services
             ILibraryPriceMetadataDownloader objDownloader )                        
         {
             // R08-8 b – user wants to get price file updates
-            if (_objLocation.Access == eLocationAccessType.ReadOnly)
+            if (_objLocation.Access == LocationAccess.Read)
                 throw new UnauthorizedAccessException("Can't download to a read only Location");
 
             // Downloads go to the library's "prices" extended path inside the current location.

@@ -5,10 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.DAO;
-using PELRIMEX.Core.Exceptions;
-using PELRIMEX.Core.Helpers;
 using System.Linq;
-using PELRIMEX.Core.Enums;
 using PELRIMEX.Core.Utils.IOLongPaths;
 
 namespace PELRIMEX.Core.Services

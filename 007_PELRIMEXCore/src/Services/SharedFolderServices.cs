@@ -6,7 +6,6 @@ using PELRIMEX.Core.DAO;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Errors;
-using PELRIMEX.Core.Log;
 using PELRIMEX.Core.Requirements;
 using PELRIMEX.Core.Utils.IOLongPaths;
 

@@ -36,7 +36,7 @@ namespace PELRIMEX.Core.Services
         /// </summary>
         public ICollection<IAUTHOR> GetAvailableTexturesMetadaUpdates()
         {
-            if (_objLocation.Access == enumACCESS_LEVEL.READ_ONLY)
+            if (_objLocation.Access == LocationAccess.Read)
                 throw new UnauthorizedAccessException("Can't download to a read only Location");
 
             List<IEDITABLE_AUTHOR> lstAuthors = new List<IEDITABLE_AUTHOR>();
@@ -188,7 +188,7 @@ namespace PELRIMEX.Core.Services
 
         public bool DownloadTexturesMetadata(string sAuthorNumber, IAuthorTexturesDownloader objDownloader)
         {
-            if (_objLocation.Access == enumACCESS_LEVEL.READ_ONLY)
+            if (_objLocation.Access == LocationAccess.Read)
                 throw new UnauthorizedAccessException("Can't download to a read only Location");
 
             string sPath = ServiceManager.GetCurrentLocationAuthorTexturesPath(_objLocation, sAuthorNumber);

@@ -1,0 +1,6 @@
+namespace PELRIMEX.Core.Entities
+{
+    public interface IPRODUCT_RFA_CSV : IIDSEntity
+    {
+    }
+}

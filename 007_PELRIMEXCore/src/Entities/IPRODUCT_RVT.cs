@@ -1,0 +1,7 @@
+namespace PELRIMEX.Core.Entities
+{
+    public interface IPRODUCT_RVT : IPRODUCT_GRAPHIC
+    {
+        string Identifier { get; }
+    }
+}

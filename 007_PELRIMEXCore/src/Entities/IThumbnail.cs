@@ -1,0 +1,11 @@
+using System.IO;
+
+namespace PELRIMEX.Core.Entities
+{
+    public interface IThumbnail
+    {
+        Stream GetNewImageStreamInstance();
+        bool IsValid();
+        byte[] AsArray();
+    }
+}

@@ -1,0 +1,11 @@
+namespace PELRIMEX.Core.Entities
+{
+    public interface ITransparencyData
+    {
+        double Amount { get; }
+        double ImageFade { get; }
+        double Translucency { get; }
+        double Refraction { get; }
+        IImageData Image { get; }
+    }
+}

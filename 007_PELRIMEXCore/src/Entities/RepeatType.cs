@@ -1,0 +1,7 @@
+namespace PELRIMEX.Core.Entities
+{
+    // No value of it is named in the code; texture files carry it by name.
+    public enum RepeatType
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace PELRIMEX.Core.Entities.Search
+{
+    public interface IGraphicResult
+    {
+        string Filename { get; }
+        long Filesize { get; }
+    }
+}

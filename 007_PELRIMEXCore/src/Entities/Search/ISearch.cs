@@ -1,0 +1,12 @@
+using System.Collections.ObjectModel;
+
+namespace PELRIMEX.Core.Entities.Search
+{
+    public interface ISearch
+    {
+        ReadOnlyCollection<ISearchResult> Results { get; }
+        ReadOnlyCollection<SearchCondition> Conditions { get; }
+        void RefreshResults(ILOCATION objLocation);
+        ISearch Clone();
+    }
+}

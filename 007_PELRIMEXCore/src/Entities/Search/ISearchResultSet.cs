@@ -1,0 +1,7 @@
+namespace PELRIMEX.Core.Entities.Search
+{
+    public interface ISearchResultSet
+    {
+        void AddResult(ISearchResult objResult);
+    }
+}

@@ -1,0 +1,6 @@
+namespace PELRIMEX.Core.Entities.Search
+{
+    public interface ISharedSmartSearch : ISmartSearch
+    {
+    }
+}

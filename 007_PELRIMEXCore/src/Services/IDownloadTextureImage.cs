@@ -1,0 +1,9 @@
+using PELRIMEX.Core.Entities;
+
+namespace PELRIMEX.Core.Services
+{
+    public interface IDownloadTextureImage
+    {
+        bool DownloadFile(IImageData objImage, string sDestinationFile);
+    }
+}

@@ -1,0 +1,13 @@
+using System.IO;
+
+namespace PELRIMEX.Core.Utils.IOLongPaths
+{
+    public static class ZlpPathHelper
+    {
+        public static string Combine(string sPath1, string sPath2) { return Path.Combine(sPath1, sPath2); }
+
+        public static string GetDirectoryNameFromFilePath(string sPath) { return Path.GetDirectoryName(sPath); }
+
+        public static string GetFileNameFromFilePath(string sPath) { return Path.GetFileName(sPath); }
+    }
+}
