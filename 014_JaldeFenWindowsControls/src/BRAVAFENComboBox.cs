@@ -35,6 +35,7 @@ namespace JaldeFen.Windows.Controls
 			// The separator is set before any text is built, since GetItemText trims exactly this
 			// many characters.
 			_sSeparator = " - ";
+			ResetProperties();
 			Font = JaldeFenStandard.DefaultFont;
 			ForeColor = JaldeFenStandard.DefaultTextColor;
 		}

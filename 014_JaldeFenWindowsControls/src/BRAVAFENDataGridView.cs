@@ -143,7 +143,7 @@ namespace JaldeFen.Windows.Controls
 					
 					// This trims the trailing ", ", or the space after "Sorted by" when no column
 					// is sorted.
-					sb.Length -= 2;
+					sb.Length -= _objCurrentColSorted._objColumn != null ? 2 : 1;
 					
 					return sb.ToString();
 				}
