@@ -5,6 +5,7 @@ using Xunit;
 
 namespace PELRIMEX.Tests.Controls
 {
+    [Collection("WinForms")]
     public class ControlsTests
     {
         public class Item
