@@ -93,7 +93,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                             // The typical name is read from the first family instance in the
                             // group; if there is none, the stored-name lookup gets null and the
                             // group name is used when nothing comes back.
-                            foreach (ElementId mid in group.GetMemberPelrimex())
+                            foreach (ElementId mid in group.GetMemberIds())
                             {
                                 var el = revit.Application.ActiveUIDocument.Document.GetElement(mid);
                                 if (el is FamilyInstance)
@@ -185,7 +185,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                     // rebuilt group; without a flag the first member is used
                                     // instead.
                                     Element mainElement = null;
-                                    foreach (ElementId mid in group.GetMemberPelrimex())
+                                    foreach (ElementId mid in group.GetMemberIds())
                                     {
                                         var el = revit.Application.ActiveUIDocument.Document.GetElement(mid);
                                         if (el is FamilyInstance)
@@ -199,9 +199,9 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                             }
                                         }
                                     }
-                                    if (mainElement == null && group.GetMemberPelrimex().Count > 0)
+                                    if (mainElement == null && group.GetMemberIds().Count > 0)
                                     {
-                                        mainElement = revit.Application.ActiveUIDocument.Document.GetElement(group.GetMemberPelrimex().ElementAt(0));
+                                        mainElement = revit.Application.ActiveUIDocument.Document.GetElement(group.GetMemberIds().ElementAt(0));
                                     }
 
                                     if (mainElement != null)
@@ -270,7 +270,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                             // The typical name is written to each new member so a
                                             // later edit finds it in extensible storage; it is the
                                             // name read last in the first pass, not one per group.
-                                            PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(doc, objGroup.GetMemberPelrimex(), typicalName, StorageFields.OFCD_TypicalName);
+                                            PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(doc, objGroup.GetMemberIds(), typicalName, StorageFields.OFCD_TypicalName);
                                         }
                                     }
                                 }

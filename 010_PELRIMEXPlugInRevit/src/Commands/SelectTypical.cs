@@ -107,7 +107,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                         existingTypElements = new ElementSet();
 
                         // Grab the exisitng product list from the group memebers.
-                        PELRIMEXFinishesController.LoadExistingProductList(revit.Application.ActiveUIDocument.Document, selGroup.GetMemberPelrimex(), mainTypListElements, existingTypElements);
+                        PELRIMEXFinishesController.LoadExistingProductList(revit.Application.ActiveUIDocument.Document, selGroup.GetMemberIds(), mainTypListElements, existingTypElements);
 
                         // Empty group with no products. Do Nothing for this one.
                         if (existingTypElements.Size == 0) continue;
@@ -125,7 +125,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                         Element familyinstanceMember = null;
 
 
-                        foreach (var memberElementId in selGroup.GetMemberPelrimex())
+                        foreach (var memberElementId in selGroup.GetMemberIds())
                         {
                             var memberElement = revit.Application.ActiveUIDocument.Document.GetElement(memberElementId);
                             if (!(memberElement is FamilyInstance)) continue;
@@ -337,7 +337,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                 fileName = PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Name;
                                 // Apply the typical number
                                 fileName = fileName + PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Number;
-                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberPelrimex(), fileName, StorageFields.OFCD_TypicalName);
+                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberIds(), fileName, StorageFields.OFCD_TypicalName);
                             }
                             else
                             {
@@ -345,7 +345,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                            PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Number +
                                            PELRIMEXUtilities.GetGroupNameSplitter() + productItem.AuthorNumber + 
                                            PELRIMEXUtilities.GetGroupNameSplitter() + productItem.LibraryNumber;
-                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberPelrimex(), fileName, StorageFields.OFCD_TypicalName);
+                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberIds(), fileName, StorageFields.OFCD_TypicalName);
                             }
 
                             // A failed import is logged and the loop moves on to the next element

@@ -66,7 +66,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             {
                 Group objGrp = objElement as Group;
                 //Need to recall for items inside groups
-                LoadExistingProductList(curDoc, objGrp.GetMemberPelrimex(), lstProductsToLoad, lstElementsToLoad);
+                LoadExistingProductList(curDoc, objGrp.GetMemberIds(), lstProductsToLoad, lstElementsToLoad);
                 return;
             }
 

@@ -225,7 +225,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                                 objTransaction.Commit();
 
                                 // Assign to each id on this group the extensible storage
-                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(_objCurrentDoc, objGroup.GetMemberPelrimex(), sTypicalNameDesc, StorageFields.OFCD_TypicalName);
+                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(_objCurrentDoc, objGroup.GetMemberIds(), sTypicalNameDesc, StorageFields.OFCD_TypicalName);
 
                                 objTransaction.Start("Step 1 - Set Extensible Storage");
                             }
@@ -331,7 +331,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         /// </summary>
         private static void OnDocumentChanged(object sender, Autodesk.Revit.DB.Events.DocumentChangedEventArgs e)
         {
-            _lstElementPelrimexAdded.AddRange(e.GetAddedElementPelrimex());
+            _lstElementPelrimexAdded.AddRange(e.GetAddedElementIds());
         }
 
         #region Private Methods
