@@ -1,0 +1,48 @@
+// Stand-in for Revit 2015's API: the event arguments of Autodesk.Revit.DB.Events and Autodesk.Revit.UI.Events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB.Events
+{
+    public class RevitAPIEventArgs : EventArgs { }
+
+    public class ApplicationInitializedEventArgs : RevitAPIEventArgs { }
+
+    public class DocumentCreatedEventArgs : RevitAPIEventArgs
+    {
+        internal DocumentCreatedEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentOpenedEventArgs : RevitAPIEventArgs
+    {
+        internal DocumentOpenedEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class DocumentClosedEventArgs : RevitAPIEventArgs
+    {
+        internal DocumentClosedEventArgs(Document document) { DocumentId = document.GetHashCode(); }
+        public int DocumentId { get; }
+    }
+
+    public class DocumentChangedEventArgs : RevitAPIEventArgs
+    {
+        private readonly Document _doc;
+        private readonly List<ElementId> _added, _deleted;
+        internal DocumentChangedEventArgs(Document doc, List<ElementId> added, List<ElementId> deleted) { _doc = doc; _added = added; _deleted = deleted; }
+        public Document GetDocument() => _doc;
+        public ICollection<ElementId> GetAddedElementIds() => _added.ToList();
+        public ICollection<ElementId> GetDeletedElementIds() => _deleted.ToList();
+    }
+}
+
+namespace Autodesk.Revit.UI.Events
+{
+    public class IdlingEventArgs : DB.Events.RevitAPIEventArgs
+    {
+        public bool IsRaisingWithoutDelay { get; private set; }
+        public void SetRaiseWithoutDelay() { IsRaisingWithoutDelay = true; }
+    }
+}
