@@ -76,16 +76,16 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Creates a mirrored copy of the element (Revit 2015 keeps the original).</summary>
-        public static void MirrorElement(Document document, ElementId elementToMirror, Plane plane)
+        public static void MirrorElement(Document document, ElementId elementToMirror, Plane plane) { MirrorCopy(document, elementToMirror, plane); }
+
+        private static Element MirrorCopy(Document document, ElementId id, Plane plane)
         {
-            var source = Get(document, elementToMirror);
-            var copy = source.CopyElement();
+            var copy = Get(document, id).CopyElement();
             var lp = copy.Location as LocationPoint;
             if (lp != null)
             {
-                var d = new XYZ(Math.Cos(lp.Rotation), Math.Sin(lp.Rotation), 0);
-                var m = plane.Reflect(d) - plane.Reflect(XYZ.Zero);
-                copy.Location = new LocationPoint(plane.Reflect(lp.Point), Math.Atan2(m.Y, m.X));
+                var d = plane.Reflect(new XYZ(Math.Cos(lp.Rotation), Math.Sin(lp.Rotation), 0)) - plane.Reflect(XYZ.Zero);
+                copy.Location = new LocationPoint(plane.Reflect(lp.Point), Math.Atan2(d.Y, d.X));
             }
             else copy.Location?.Apply(plane.Reflect, 0);
             var fi = copy as FamilyInstance;
@@ -96,14 +96,14 @@ namespace Autodesk.Revit.DB
             {
                 var members = group.Members.ToList();
                 group.Members.Clear();
-                foreach (var id in members)
+                foreach (var m in members)
                 {
-                    MirrorElement(document, id, plane);
-                    var mirrored = document.Elements.Last();
-                    mirrored.GroupId = group.Id;
-                    group.Members.Add(mirrored.Id);
+                    var mc = MirrorCopy(document, m, plane);
+                    mc.GroupId = group.Id;
+                    group.Members.Add(mc.Id);
                 }
             }
+            return copy;
         }
 
         private static Element Get(Document document, ElementId id)

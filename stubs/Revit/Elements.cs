@@ -66,6 +66,7 @@ namespace Autodesk.Revit.DB
 
         public Entity GetEntity(Schema schema)
         {
+            if (schema == null) throw new ArgumentNullException(nameof(schema));
             Entity e;
             return _entities.TryGetValue(schema.GUID, out e) ? e.Copy() : new Entity();
         }
@@ -104,7 +105,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Half-size of the element around its location, used for its bounding box.</summary>
         internal virtual double Extent => 0;
         /// <summary>True when deleting <paramref name="other"/> deletes this element too.</summary>
-        internal virtual bool DependsOn(Element other) => false;
+        internal virtual bool DependsOn(Element other) => other is Group && other.Id == GroupId;
+        /// <summary>Gives a fresh copy its own collections.</summary>
+        internal virtual void AfterCopy() { }
 
         /// <summary>A copy of the element with its parameters, storage and location (not yet in a document).</summary>
         internal Element CopyElement()
@@ -115,6 +118,7 @@ namespace Autodesk.Revit.DB
             c.Location = Location?.Copy();
             c._parameters = _parameters.Select(p => new Parameter(c, p.Definition, p.StorageType, p.BuiltIn) { Value = p.Value }).ToList();
             c._entities = _entities.ToDictionary(kv => kv.Key, kv => kv.Value.Copy());
+            c.AfterCopy();
             return c;
         }
     }
@@ -142,7 +146,7 @@ namespace Autodesk.Revit.DB
     {
         internal FamilySymbol(Family family) { Family = family; Category = family.FamilyCategory; }
         public Family Family { get; }
-        internal override bool DependsOn(Element other) => other == Family;
+        internal override bool DependsOn(Element other) => other == Family || base.DependsOn(other);
     }
 
     public class FamilyInstance : Element
@@ -164,25 +168,28 @@ namespace Autodesk.Revit.DB
             return t;
         }
         internal override double Extent => 0.5;
-        internal override bool DependsOn(Element other) => other == Symbol || (Host != null && other == Host);
+        internal override bool DependsOn(Element other) => other == Symbol || (Host != null && other == Host) || base.DependsOn(other);
     }
 
     public class GroupType : ElementType { }
 
     public class Group : Element
     {
-        internal readonly List<ElementId> Members = new List<ElementId>();
+        internal List<ElementId> Members = new List<ElementId>();
+        internal override void AfterCopy() { Members = Members.ToList(); }
         public GroupType GroupType { get; set; }
         public IList<ElementId> GetMemberIds() => Members.ToList();
         public ICollection<ElementId> UngroupMembers()
         {
             var ids = Members.ToList();
-            foreach (var m in ids) { var e = Document.GetElement(m); if (e != null) e.GroupId = ElementId.InvalidElementId; }
+            var doc = Document;
+            foreach (var e in ids.Select(doc.GetElement).Where(x => x != null)) { var g = e.GroupId; e.GroupId = ElementId.InvalidElementId; doc.Log(() => e.GroupId = g); }
             Members.Clear();
+            doc.Log(() => Members.AddRange(ids));
             Document.Delete(Id);
             return ids;
         }
-        internal override bool DependsOn(Element other) => other == GroupType;
+        internal override bool DependsOn(Element other) => other == GroupType || base.DependsOn(other);
     }
 
     public class Level : Element
@@ -204,7 +211,8 @@ namespace Autodesk.Revit.DB
 
     public class View : Element
     {
-        private readonly Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        private Dictionary<ElementId, OverrideGraphicSettings> _overrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        internal override void AfterCopy() { _overrides = _overrides.ToDictionary(kv => kv.Key, kv => kv.Value); }
         public View(ViewType viewType, Level genLevel, string name) { ViewType = viewType; GenLevel = genLevel; Name = name; Category = Category.Of(BuiltInCategory.OST_Views); }
         public ViewType ViewType { get; }
         public Level GenLevel { get; }

@@ -131,4 +131,8 @@ namespace Autodesk.Revit.DB.Mechanical
     }
 }
 
-namespace Autodesk.Revit.DB.Analysis { }
+namespace Autodesk.Revit.DB.Analysis
+{
+    /// <summary>Revit's energy model kinds; here so that the add-in's using of this namespace resolves.</summary>
+    public enum EnergyModelType { SpatialElement, BuildingElement }
+}
