@@ -20,7 +20,6 @@ namespace Autodesk.Revit.ApplicationServices
         public Creation.Application Create { get; }
         public ProductType Product { get; }
         public string VersionName => "Autodesk Revit 2015";
-        public string VersionNumber => "2015";
         public string FamilyTemplatePath { get; set; } = string.Empty;
         public string SharedParametersFilename { get; set; } = string.Empty;
 
@@ -44,7 +43,7 @@ namespace Autodesk.Revit.ApplicationServices
         internal void RaiseDocumentChanged(Document doc)
         {
             if (doc.Added.Count + doc.Deleted.Count == 0) return;
-            var e = new DocumentChangedEventArgs(doc, doc.Added.ToList(), doc.Deleted.ToList());
+            var e = new DocumentChangedEventArgs(doc.Added.ToList());
             doc.Added.Clear(); doc.Deleted.Clear();
             DocumentChanged?.Invoke(this, e);
         }
@@ -53,10 +52,8 @@ namespace Autodesk.Revit.ApplicationServices
     /// <summary>The application as an external application sees it during start-up.</summary>
     public class ControlledApplication
     {
-        public ControlledApplication(Application application) { Application = application; }
+        internal ControlledApplication(Application application) { Application = application; }
         internal Application Application { get; }
-        public string VersionName => Application.VersionName;
-        public ProductType Product => Application.Product;
 
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
         public event EventHandler<DocumentCreatedEventArgs> DocumentCreated;

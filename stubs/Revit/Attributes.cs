@@ -19,6 +19,5 @@ namespace Autodesk.Revit.Exceptions
     public class OperationCanceledException : Exception
     {
         public OperationCanceledException() : base("The user aborted the pick operation.") { }
-        public OperationCanceledException(string message) : base(message) { }
     }
 }

@@ -24,14 +24,14 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ElementClassFilter : ElementFilter
+    internal class ElementClassFilter : ElementFilter
     {
         private readonly Type _type;
         public ElementClassFilter(Type type) { _type = type; }
         public override bool PassesFilter(Element element) => _type.IsInstanceOfType(element);
     }
 
-    public class ElementCategoryFilter : ElementFilter
+    internal class ElementCategoryFilter : ElementFilter
     {
         private readonly int _category;
         public ElementCategoryFilter(BuiltInCategory category) { _category = (int)category; }
@@ -42,18 +42,12 @@ namespace Autodesk.Revit.DB
     {
         private IEnumerable<Element> _items;
         public FilteredElementCollector(Document document) { _items = document.Elements.ToList(); }
-        public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) { _items = elementIds.Select(document.GetElement).Where(e => e != null).ToList(); }
 
         public FilteredElementCollector OfClass(Type type) => WherePasses(new ElementClassFilter(type));
         public FilteredElementCollector OfCategory(BuiltInCategory category) => WherePasses(new ElementCategoryFilter(category));
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => WherePasses(new ElementCategoryFilter((BuiltInCategory)categoryId.IntegerValue));
         public FilteredElementCollector WherePasses(ElementFilter filter) { _items = _items.Where(filter.PassesFilter).ToList(); return this; }
         public FilteredElementCollector WhereElementIsNotElementType() { _items = _items.Where(e => !(e is ElementType)).ToList(); return this; }
-        public FilteredElementCollector WhereElementIsElementType() { _items = _items.Where(e => e is ElementType).ToList(); return this; }
         public IList<Element> ToElements() => _items.ToList();
-        public ICollection<ElementId> ToElementIds() => _items.Select(e => e.Id).ToList();
-        public Element FirstElement() => _items.FirstOrDefault();
-        public int GetElementCount() => _items.Count();
         public IEnumerator<Element> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

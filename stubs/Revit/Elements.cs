@@ -8,26 +8,22 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IComparable<ElementId>
+    public class ElementId
     {
         public ElementId(int id) { IntegerValue = id; }
-        public ElementId(BuiltInCategory id) : this((int)id) { }
-        public ElementId(BuiltInParameter id) : this((int)id) { }
         public int IntegerValue { get; }
         public static ElementId InvalidElementId => new ElementId(-1);
         public static bool operator ==(ElementId a, ElementId b) => ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
         public override bool Equals(object obj) => obj is ElementId && ((ElementId)obj).IntegerValue == IntegerValue;
         public override int GetHashCode() => IntegerValue;
-        public int CompareTo(ElementId other) => IntegerValue.CompareTo(other.IntegerValue);
         public override string ToString() => IntegerValue.ToString();
     }
 
     public class Category
     {
-        private Category(BuiltInCategory bic) { Id = new ElementId(bic); Name = bic.ToString().Substring(4); }
+        private Category(BuiltInCategory bic) { Id = new ElementId((int)bic); }
         public ElementId Id { get; }
-        public string Name { get; }
         /// <summary>The category of a built-in category (host side; Revit's is Category.GetCategory(doc, bic)).</summary>
         public static Category Of(BuiltInCategory bic) => new Category(bic);
     }
@@ -51,7 +47,6 @@ namespace Autodesk.Revit.DB
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
 
         public ParameterMap ParametersMap => new ParameterMap(_parameters);
-        public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
         public Parameter get_Parameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
         public Parameter get_Parameter(BuiltInParameter parameterId) => _parameters.FirstOrDefault(p => p.Id.IntegerValue == (int)parameterId && parameterId != BuiltInParameter.INVALID);
         public Parameter LookupParameter(string name) => get_Parameter(name);
@@ -130,15 +125,12 @@ namespace Autodesk.Revit.DB
         internal FamilyManager Definition;
         public Category FamilyCategory { get; set; }
         public FamilySymbolSet Symbols => new FamilySymbolSet(Document?.Elements.OfType<FamilySymbol>().Where(s => s.Family == this) ?? Enumerable.Empty<FamilySymbol>());
-        public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Symbols.Cast<FamilySymbol>().Select(s => s.Id));
     }
 
     public class FamilySymbolSet : IEnumerable
     {
         private readonly List<FamilySymbol> _items;
         internal FamilySymbolSet(IEnumerable<FamilySymbol> items) { _items = items.ToList(); }
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -230,7 +222,6 @@ namespace Autodesk.Revit.DB
         private readonly List<View> _items = new List<View>();
         public bool Insert(View item) { if (_items.Contains(item)) return false; _items.Add(item); return true; }
         public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -293,11 +284,9 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<Element> Items = new List<Element>();
         public bool Insert(Element element) { if (Items.Contains(element)) return false; Items.Add(element); return true; }
-        public bool Erase(Element element) => Items.Remove(element);
         public bool Contains(Element element) => Items.Contains(element);
         public void Clear() { Items.Clear(); }
         public int Size => Items.Count;
-        public bool IsEmpty => Items.Count == 0;
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
@@ -305,9 +294,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Element> _items = new List<Element>();
         public void Append(Element element) { _items.Add(element); }
-        public Element get_Item(int index) => _items[index];
-        public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 

@@ -29,20 +29,13 @@ namespace Autodesk.Revit.DB.Events
 
     public class DocumentChangedEventArgs : RevitAPIEventArgs
     {
-        private readonly Document _doc;
-        private readonly List<ElementId> _added, _deleted;
-        internal DocumentChangedEventArgs(Document doc, List<ElementId> added, List<ElementId> deleted) { _doc = doc; _added = added; _deleted = deleted; }
-        public Document GetDocument() => _doc;
+        private readonly List<ElementId> _added;
+        internal DocumentChangedEventArgs(List<ElementId> added) { _added = added; }
         public ICollection<ElementId> GetAddedElementIds() => _added.ToList();
-        public ICollection<ElementId> GetDeletedElementIds() => _deleted.ToList();
     }
 }
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class IdlingEventArgs : DB.Events.RevitAPIEventArgs
-    {
-        public bool IsRaisingWithoutDelay { get; private set; }
-        public void SetRaiseWithoutDelay() { IsRaisingWithoutDelay = true; }
-    }
+    public class IdlingEventArgs : DB.Events.RevitAPIEventArgs { }
 }

@@ -33,7 +33,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Unit = unitType;
             return this;
         }
-        public FieldBuilder SetDocumentation(string documentation) => this;
     }
 
     public class Schema
@@ -43,17 +42,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         private Schema() { }
         public Guid GUID { get; private set; }
         public string SchemaName { get; private set; }
-        public AccessLevel ReadAccessLevel { get; private set; }
-        public AccessLevel WriteAccessLevel { get; private set; }
         public static Schema Lookup(Guid guid) { Schema s; return Registered.TryGetValue(guid, out s) ? s : null; }
-        public static IList<Schema> ListSchemas() => Registered.Values.ToList();
         public Field GetField(string fieldName) => _fields.FirstOrDefault(f => f.FieldName == fieldName);
-        public IList<Field> ListFields() => _fields.ToList();
 
         internal static Schema Build(SchemaBuilder b)
         {
             if (Registered.ContainsKey(b.Guid)) throw new InvalidOperationException("A schema with GUID " + b.Guid + " already exists.");
-            var s = new Schema { GUID = b.Guid, SchemaName = b.Name, ReadAccessLevel = b.Read, WriteAccessLevel = b.Write };
+            var s = new Schema { GUID = b.Guid, SchemaName = b.Name };
             foreach (var f in b.Fields) s._fields.Add(new Field(s, f.Name, f.ValueType, f.Container, f.Unit));
             Registered[b.Guid] = s;
             return s;
@@ -72,8 +67,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public SchemaBuilder SetReadAccessLevel(AccessLevel level) { Read = level; return this; }
         public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { Write = level; return this; }
         public SchemaBuilder SetSchemaName(string schemaName) { Name = schemaName; return this; }
-        public SchemaBuilder SetVendorId(string vendorId) => this;
-        public SchemaBuilder SetDocumentation(string documentation) => this;
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType) => Add(fieldName, fieldType, ContainerType.Simple);
         public FieldBuilder AddArrayField(string fieldName, Type fieldType) => Add(fieldName, fieldType, ContainerType.Array);
         public Schema Finish()
@@ -98,16 +91,13 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         public Entity() { }
         public Entity(Schema schema) { Schema = schema ?? throw new ArgumentNullException(nameof(schema)); }
-        public Entity(Guid guid) : this(Schema.Lookup(guid)) { }
         public Schema Schema { get; }
         public bool IsValid() => Schema != null;
 
         public T Get<T>(Field field) => Read<T>(field, null);
-        public T Get<T>(string fieldName) => Get<T>(Schema?.GetField(fieldName));
         public T Get<T>(Field field, DisplayUnitType unitType) => Read<T>(field, unitType);
 
         public void Set<T>(Field field, T value) => Write(field, value, null);
-        public void Set<T>(string fieldName, T value) => Set(Schema?.GetField(fieldName), value);
         public void Set<T>(Field field, T value, DisplayUnitType unitType) => Write(field, value, unitType);
 
         private void Check<T>(Field field, DisplayUnitType? unit)

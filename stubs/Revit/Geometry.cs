@@ -33,22 +33,17 @@ namespace Autodesk.Revit.DB
         public static XYZ operator +(XYZ a, XYZ b) => new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static XYZ operator *(XYZ a, double d) => new XYZ(a.X * d, a.Y * d, a.Z * d);
-        public static XYZ operator *(double d, XYZ a) => a * d;
         public override string ToString() => string.Format("({0}, {1}, {2})", X, Y, Z);
     }
 
     public class Transform
     {
-        public Transform() { }
-        public Transform(Transform source) { Origin = source.Origin; BasisX = source.BasisX; BasisY = source.BasisY; BasisZ = source.BasisZ; }
         public static Transform Identity => new Transform();
         public XYZ Origin { get; set; } = XYZ.Zero;
         public XYZ BasisX { get; set; } = XYZ.BasisX;
         public XYZ BasisY { get; set; } = XYZ.BasisY;
         public XYZ BasisZ { get; set; } = XYZ.BasisZ;
         public double Determinant => BasisX.DotProduct(BasisY.CrossProduct(BasisZ));
-        public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
-        public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
     }
 
     public class Plane

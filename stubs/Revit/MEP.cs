@@ -30,7 +30,6 @@ namespace Autodesk.Revit.DB
             if (other == this || Refs.Contains(other)) throw new InvalidOperationException("The connectors cannot be connected.");
             Refs.Add(other); other.Refs.Add(this);
         }
-        public void DisconnectFrom(Connector other) { Refs.Remove(other); other.Refs.Remove(this); }
     }
 
     public class ConnectorSet : IEnumerable
@@ -38,7 +37,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Connector> _items;
         internal ConnectorSet(IEnumerable<Connector> items) { _items = items.ToList(); }
         public int Size => _items.Count;
-        public bool IsEmpty => _items.Count == 0;
         public ConnectorSetIterator ForwardIterator() => new ConnectorSetIterator(_items);
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
@@ -60,7 +58,6 @@ namespace Autodesk.Revit.DB
         internal ConnectorManager(Element owner) { _owner = owner; }
         public ConnectorSet Connectors => new ConnectorSet(Items);
         public ConnectorSet UnusedConnectors => new ConnectorSet(Items.Where(c => !c.IsConnected));
-        public Element Owner => _owner;
 
         /// <summary>Adds a connector to a family's MEP model (host side; Revit takes them from the family).</summary>
         public Connector AddConnector(XYZ origin, ConnectorType type, PipeSystemType systemType, FlowDirectionType direction)

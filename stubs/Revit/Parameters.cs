@@ -36,10 +36,9 @@ namespace Autodesk.Revit.DB
 
     public class ExternalDefinition : Definition
     {
-        internal ExternalDefinition(string name, ParameterType type, Guid guid, bool visible, DefinitionGroup group) : base(name, type, BuiltInParameterGroup.INVALID) { GUID = guid; Visible = visible; OwnerGroup = group; }
+        internal ExternalDefinition(string name, ParameterType type, Guid guid, bool visible) : base(name, type, BuiltInParameterGroup.INVALID) { GUID = guid; Visible = visible; }
         public Guid GUID { get; }
         public bool Visible { get; }
-        public DefinitionGroup OwnerGroup { get; }
     }
 
     public class Parameter
@@ -60,8 +59,6 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
         public StorageType StorageType { get; }
         public bool IsReadOnly { get; set; }
-        public bool IsShared => Definition is ExternalDefinition;
-        public Guid GUID => (Definition as ExternalDefinition)?.GUID ?? Guid.Empty;
         public bool HasValue => Value != null;
 
         internal object Value
@@ -117,7 +114,6 @@ namespace Autodesk.Revit.DB
         internal ParameterMap(IEnumerable<Parameter> items) { _items = items.ToList(); }
         public bool Contains(string key) => _items.Any(p => p.Definition.Name == key);
         public Parameter this[string key] => _items.FirstOrDefault(p => p.Definition.Name == key);
-        public int Size => _items.Count;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -126,7 +122,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly string Path;
         internal DefinitionFile(string path) { Path = path; Groups = new DefinitionGroups(this); }
-        public string Filename => Path;
         public DefinitionGroups Groups { get; }
 
         internal static DefinitionFile Read(string path)
@@ -141,7 +136,7 @@ namespace Autodesk.Revit.DB
                 {
                     ParameterType t;
                     if (!Enum.TryParse(f[3], true, out t)) t = ParameterType.Text;
-                    groups[f[5]].Definitions.Add(new ExternalDefinition(f[2], t, new Guid(f[1]), f[6] == "1", groups[f[5]]));
+                    groups[f[5]].Definitions.Add(new ExternalDefinition(f[2], t, new Guid(f[1]), f[6] == "1"));
                 }
             }
             return file;
@@ -174,7 +169,6 @@ namespace Autodesk.Revit.DB
             return g;
         }
         public DefinitionGroup this[string name] => _items.FirstOrDefault(g => g.Name == name);
-        public int Size => _items.Count;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -195,13 +189,12 @@ namespace Autodesk.Revit.DB
         public Definition Create(string name, ParameterType type, bool visible)
         {
             if (this[name] != null) throw new ArgumentException("A definition named " + name + " already exists.");
-            var d = new ExternalDefinition(name, type, Guid.NewGuid(), visible, _group);
+            var d = new ExternalDefinition(name, type, Guid.NewGuid(), visible);
             _items.Add(d);
             _file.Save();
             return d;
         }
         public Definition this[string name] => _items.FirstOrDefault(d => d.Name == name);
-        public int Size => _items.Count;
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
@@ -217,7 +210,6 @@ namespace Autodesk.Revit.DB
         public Definition Definition { get; }
         public bool IsInstance { get; internal set; }
         public bool IsReadOnly { get; internal set; }
-        public bool IsShared => Definition is ExternalDefinition;
         public string Formula { get; internal set; }
         public bool IsDeterminedByFormula => !string.IsNullOrEmpty(Formula);
         public bool CanAssignFormula => !IsReadOnly && StorageType != StorageType.ElementId;
@@ -232,10 +224,6 @@ namespace Autodesk.Revit.DB
         public string Name { get; internal set; }
         public bool HasValue(FamilyParameter p) => Values.ContainsKey(p.Definition.Key);
         internal object Get(FamilyParameter p) { object v; return Values.TryGetValue(p.Definition.Key, out v) ? v : null; }
-        public string AsString(FamilyParameter p) => Get(p) as string;
-        public double? AsDouble(FamilyParameter p) => Get(p) as double?;
-        public int? AsInteger(FamilyParameter p) => Get(p) as int?;
-        public ElementId AsElementId(FamilyParameter p) => Get(p) as ElementId;
     }
 
     /// <summary>The parameters and types of a family document.</summary>
@@ -316,7 +304,6 @@ namespace Autodesk.Revit.DB
         public void Set(FamilyParameter familyParameter, string value) => Store(familyParameter, StorageType.String, value);
         public void Set(FamilyParameter familyParameter, double value) => Store(familyParameter, StorageType.Double, value);
         public void Set(FamilyParameter familyParameter, int value) => Store(familyParameter, StorageType.Integer, value);
-        public void Set(FamilyParameter familyParameter, ElementId value) => Store(familyParameter, StorageType.ElementId, value);
 
         public void SetValueString(FamilyParameter familyParameter, string value)
         {
@@ -361,7 +348,6 @@ namespace Autodesk.Revit.DB
     public class FamilySizeTableErrorInfo
     {
         public FamilySizeTableErrorType FamilySizeTableErrorType { get; internal set; }
-        public string FilePath { get; internal set; }
     }
 
     /// <summary>The lookup (size) tables imported into a family document.</summary>
@@ -385,11 +371,9 @@ namespace Autodesk.Revit.DB
         }
 
         public ICollection<string> GetAllSizeTableNames() => _tables.Keys.ToList();
-        public int NumberOfSizeTables => _tables.Count;
 
         public bool ImportSizeTable(Document document, string filePath, FamilySizeTableErrorInfo errorInfo)
         {
-            errorInfo.FilePath = filePath;
             if (!File.Exists(filePath)) { errorInfo.FamilySizeTableErrorType = FamilySizeTableErrorType.FileNotFound; return false; }
             if (!filePath.EndsWith(".csv", StringComparison.OrdinalIgnoreCase)) { errorInfo.FamilySizeTableErrorType = FamilySizeTableErrorType.UnsupportedFileType; return false; }
             _tables[Path.GetFileNameWithoutExtension(filePath)] = File.ReadAllLines(filePath);

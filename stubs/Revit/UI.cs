@@ -30,8 +30,6 @@ namespace Autodesk.Revit.UI
         /// <summary>The data Revit hands a command (host side).</summary>
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
-        public View View => Application.ActiveUIDocument?.Document.ActiveView;
-        public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
     }
 
     public class UIApplication
@@ -44,10 +42,9 @@ namespace Autodesk.Revit.UI
 
     public class UIDocument
     {
-        public UIDocument(Document document) { Document = document; Selection = new Selection.Selection(document); }
+        public UIDocument(Document document) { Document = document; Selection = new Selection.Selection(); }
         public Document Document { get; }
         public Selection.Selection Selection { get; }
-        public View ActiveView { get { return Document.ActiveView; } set { Document.ActiveView = value; } }
         /// <summary>Points where the user will place instances at the next placement prompt (host side).</summary>
         public Queue<XYZ> PlacementPoints { get; } = new Queue<XYZ>();
         public int RefreshCount { get; private set; }
@@ -77,7 +74,6 @@ namespace Autodesk.Revit.UI
     public class UIControlledApplication
     {
         private readonly Dictionary<string, List<RibbonPanel>> _tabs = new Dictionary<string, List<RibbonPanel>>();
-        private const string AddInsTab = "Add-Ins";
 
         /// <summary>The application handed to external applications at start-up (host side).</summary>
         public UIControlledApplication(Application application) { ControlledApplication = new ControlledApplication(application); }
@@ -93,18 +89,15 @@ namespace Autodesk.Revit.UI
             _tabs[tabName] = new List<RibbonPanel>();
         }
 
-        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel(AddInsTab, panelName, true);
-        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => CreateRibbonPanel(tabName, panelName, false);
-        private RibbonPanel CreateRibbonPanel(string tabName, string panelName, bool addIns)
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
         {
-            if (!_tabs.ContainsKey(tabName)) { if (!addIns) throw new ArgumentException("The tab " + tabName + " does not exist."); _tabs[tabName] = new List<RibbonPanel>(); }
+            if (!_tabs.ContainsKey(tabName)) throw new ArgumentException("The tab " + tabName + " does not exist.");
             if (_tabs[tabName].Any(p => p.Name == panelName)) throw new ArgumentException("The panel " + panelName + " already exists in " + tabName + ".");
             var panel = new RibbonPanel(panelName);
             _tabs[tabName].Add(panel);
             return panel;
         }
 
-        public List<RibbonPanel> GetRibbonPanels() => GetRibbonPanels(AddInsTab);
         public List<RibbonPanel> GetRibbonPanels(string tabName)
         {
             List<RibbonPanel> panels;
@@ -119,13 +112,9 @@ namespace Autodesk.Revit.UI
         private readonly List<RibbonItem> _items = new List<RibbonItem>();
         internal RibbonPanel(string name) { Name = name; }
         public string Name { get; }
-        public string Title { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
 
         public RibbonItem AddItem(RibbonItemData itemData) { var item = Make(itemData); _items.Add(item); return item; }
 
-        public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2) => Stack(item1, item2);
         public IList<RibbonItem> AddStackedItems(RibbonItemData item1, RibbonItemData item2, RibbonItemData item3) => Stack(item1, item2, item3);
         private IList<RibbonItem> Stack(params RibbonItemData[] data)
         {
@@ -134,7 +123,6 @@ namespace Autodesk.Revit.UI
             return items;
         }
 
-        public void AddSeparator() { }
         public IList<RibbonItem> GetItems() => _items.ToList();
 
         private RibbonItem Make(RibbonItemData data)
@@ -152,7 +140,6 @@ namespace Autodesk.Revit.UI
         public string Name { get; }
         public string Text { get; set; }
         public string ToolTip { get; set; }
-        public string LongDescription { get; set; }
     }
 
     public abstract class ButtonData : RibbonItemData
@@ -167,18 +154,14 @@ namespace Autodesk.Revit.UI
         public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text) { AssemblyName = assemblyName; ClassName = className; }
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
-        public string AvailabilityClassName { get; set; }
     }
 
     public abstract class RibbonItem
     {
-        protected RibbonItem(RibbonItemData data) { Name = data.Name; ItemText = data.Text; ToolTip = data.ToolTip; LongDescription = data.LongDescription; }
+        protected RibbonItem(RibbonItemData data) { Name = data.Name; ItemText = data.Text; ToolTip = data.ToolTip; }
         public string Name { get; }
         public string ItemText { get; set; }
         public string ToolTip { get; set; }
-        public string LongDescription { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
     }
 
     public abstract class RibbonButton : RibbonItem
@@ -190,10 +173,9 @@ namespace Autodesk.Revit.UI
 
     public class PushButton : RibbonButton
     {
-        internal PushButton(PushButtonData data) : base(data) { AssemblyName = data.AssemblyName; ClassName = data.ClassName; AvailabilityClassName = data.AvailabilityClassName; }
+        internal PushButton(PushButtonData data) : base(data) { AssemblyName = data.AssemblyName; ClassName = data.ClassName; }
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
-        public string AvailabilityClassName { get; set; }
     }
 
     public enum TaskDialogIcon { TaskDialogIconNone, TaskDialogIconWarning, TaskDialogIconError, TaskDialogIconInformation, TaskDialogIconShield }
@@ -232,8 +214,6 @@ namespace Autodesk.Revit.UI
             if (Replies.Count > 0) return Replies.Dequeue();
             return DefaultButton != TaskDialogResult.None ? DefaultButton : TaskDialogResult.Cancel;
         }
-
-        public static TaskDialogResult Show(string title, string mainInstruction) => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = TaskDialogCommonButtons.Close }.Show();
     }
 }
 
@@ -255,9 +235,8 @@ namespace Autodesk.Revit.UI.Selection
 
     public class Selection
     {
-        private readonly Document _doc;
         private readonly List<Element> _selected = new List<Element>();
-        internal Selection(Document doc) { _doc = doc; }
+        internal Selection() { }
 
         /// <summary>The elements the user will pick at the next prompts, in order (host side).</summary>
         public List<Element> Picks { get; } = new List<Element>();
@@ -268,10 +247,6 @@ namespace Autodesk.Revit.UI.Selection
             set { _selected.Clear(); if (value != null) _selected.AddRange(value.Items); }
         }
 
-        public ICollection<ElementId> GetElementIds() => _selected.Select(e => e.Id).ToList();
-        public void SetElementIds(ICollection<ElementId> ids) { _selected.Clear(); _selected.AddRange(ids.Select(_doc.GetElement).Where(e => e != null)); }
-
-        public Reference PickObject(ObjectType objectType, string statusPrompt) => PickObject(objectType, null, statusPrompt);
         public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
         {
             var e = Take(selectionFilter).FirstOrDefault();
@@ -280,12 +255,10 @@ namespace Autodesk.Revit.UI.Selection
             return new Reference(e);
         }
 
-        public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
             => PickAll(selectionFilter).Select(e => new Reference(e)).ToList();
 
         public IList<Element> PickElementsByRectangle(string statusPrompt) => PickAll(null);
-        public IList<Element> PickElementsByRectangle(ISelectionFilter selectionFilter, string statusPrompt) => PickAll(selectionFilter);
 
         private IEnumerable<Element> Take(ISelectionFilter filter) => Picks.Where(e => filter == null || (filter.AllowElement(e) && filter.AllowReference(new Reference(e), null))).ToList();
 
