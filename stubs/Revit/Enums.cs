@@ -1,5 +1,5 @@
 // Stand-in for Revit 2015's API: the enums of Autodesk.Revit.DB that the add-in uses. Enums the add-in casts from
-// integers (catalogue values, Category.Id.IntegerValue) keep Revit's numbering.
+// integers (catalogue values, Category.Id.IntegerValue) keep Revit's numbering; the others are only compared by name.
 namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
@@ -31,8 +31,8 @@ namespace Autodesk.Revit.DB
         CURVE_ELEM_LENGTH = -1004005,
         ELEM_PARTITION_PARAM = -1002053,
         RBS_PIPE_INNER_DIAM_PARAM = -1140212,
-        RBS_SYSTEM_TYPE_PARAM = -1140334,
-        SYMBOL_LOOKUP_TABLE = -1114236,
+        RBS_SYSTEM_TYPE_PARAM = -1140334,   // value of RBS_PIPING_SYSTEM_TYPE_PARAM in later versions
+        SYMBOL_LOOKUP_TABLE = -1114236,     // value of RBS_LOOKUP_TABLE_NAME in later versions
     }
 
     public enum BuiltInParameterGroup
@@ -258,16 +258,16 @@ namespace Autodesk.Revit.DB
 
     public enum StorageType { None = 0, Integer = 1, Double = 2, String = 3, ElementId = 4 }
 
-    public enum UnitType { UT_Undefined = -2, UT_Custom = -1, UT_Length = 0, UT_Area = 1, UT_Volume = 2, UT_Angle = 3, UT_Number = 4, UT_Currency = 87 }
+    public enum UnitType { UT_Undefined = -2, UT_Custom = -1, UT_Length = 0, UT_Area = 1, UT_Volume = 2, UT_Angle = 3, UT_Currency }
 
     public enum DisplayUnitType
     {
         DUT_UNDEFINED = -2, DUT_CUSTOM = -1, DUT_METERS = 0, DUT_CENTIMETERS = 1, DUT_MILLIMETERS = 2, DUT_DECIMAL_FEET = 3,
         DUT_FEET_FRACTIONAL_INCHES = 4, DUT_FRACTIONAL_INCHES = 5, DUT_DECIMAL_INCHES = 6,
-        DUT_DECIMAL_DEGREES = 15, DUT_DEGREES_AND_MINUTES = 49, DUT_METERS_CENTIMETERS = 62, DUT_CURRENCY = 135
+        DUT_DECIMAL_DEGREES, DUT_DEGREES_AND_MINUTES, DUT_METERS_CENTIMETERS, DUT_CURRENCY
     }
 
-    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, Section = 117 }
+    public enum ViewType { Undefined, FloorPlan, CeilingPlan, Elevation, ThreeD, Schedule, DrawingSheet, Section }
 
     public enum FamilySource { Project, Family }
 
@@ -281,7 +281,7 @@ namespace Autodesk.Revit.DB
 
     public enum WorksetKind { OtherWorkset, UserWorkset, FamilyWorkset, StandardWorkset, ViewWorkset }
 
-    public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Physical = 19, Logical = 100, Reference = 128 }
+    public enum ConnectorType { Invalid, End, Curve, Physical }
 
     public enum FlowDirectionType { Bidirectional, In, Out }
 

@@ -89,7 +89,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Plumbing
 {
-    public enum PipeSystemType { UndefinedSystemType = 0, SupplyHydronic = 7, ReturnHydronic = 8, DomesticHotWater = 17, DomesticColdWater = 18, Sanitary = 19, Vent = 20, Storm = 21, OtherPipe = 22, FireProtectWet = 23, OtherSystem = 27 }
+    public enum PipeSystemType { UndefinedSystemType, DomesticHotWater, DomesticColdWater, Sanitary, Vent, Storm, OtherPipe }
 
     public class PipingSystemType : ElementType
     {
