@@ -22,7 +22,7 @@ namespace PELRIMEX.MEP.Interface
         private string _sOrder;
 
         /// <summary>
-        /// Category and Order are not initialised here and stay null until they are set.
+        /// Every string starts empty.
         /// </summary>
         public PropertyProxy() { InitializeValues(); }
 
@@ -32,6 +32,7 @@ namespace PELRIMEX.MEP.Interface
             Name = string.Empty;
             Category = string.Empty;
             Value = string.Empty;
+            Order = string.Empty;
             Index = -1;
             Values = new List<string>();
             Masks = new List<string>();

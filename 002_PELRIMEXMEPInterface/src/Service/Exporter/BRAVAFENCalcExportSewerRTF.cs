@@ -146,7 +146,7 @@ namespace PELRIMEX.MEP.Interface.Service.Exporter
         {
             Paragraph paragraph = this.CreateBodyParagraph();
             paragraph.Inlines.Add(i + " - " + msgProxy.Description);
-            if (msgProxy.Type == PELRIMEX.MEP.MEPUI.Report.ReportMessageType.WARNING)
+            if (msgProxy.Type == (int)EnumReportMessageType.Warning)
             {
                 paragraph.Foreground = Brushes.Red;
             }

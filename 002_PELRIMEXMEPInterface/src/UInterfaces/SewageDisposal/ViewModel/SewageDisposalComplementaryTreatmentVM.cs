@@ -1,10 +1,6 @@
 using System;
 using System.Windows;
 using System.ComponentModel;
-using PELRIMEX.Common.Model;
-using PELRIMEX.Common.Controllers;
-using PELRIMEX.Common.UInterfaces.ViewModel;
-using PELRIMEX.MEP.Interface.Utility;
 using PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model;
 
 namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel

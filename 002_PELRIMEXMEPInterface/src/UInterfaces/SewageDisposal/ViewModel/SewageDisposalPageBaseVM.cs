@@ -1,12 +1,4 @@
 using System.ComponentModel;
-using PELRIMEX.Common.Model;
-using PELRIMEX.Common.Controllers;
-using PELRIMEX.Common;
-using PELRIMEX.Common.UInterfaces.ViewModel;
-using PELRIMEX.Common.Windows;
-using PELRIMEX.MEP.Interface._2Lines;
-using PELRIMEX.Common.Utilities;
-using PELRIMEX.MEP.Interface.Utility;
 
 namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
 {
