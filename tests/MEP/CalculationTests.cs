@@ -12,6 +12,7 @@ using Xunit;
 
 namespace PELRIMEX.Tests.MEP
 {
+    [Collection("MEP resources")]
     public class CalculationTests
     {
         [Fact]

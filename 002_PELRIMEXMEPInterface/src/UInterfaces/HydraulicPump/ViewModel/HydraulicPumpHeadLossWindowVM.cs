@@ -7,7 +7,6 @@ using System.Windows.Input;
 using PELRIMEX.MEP.Interface.Calculation.HydraulicPump.Model;
 using PELRIMEX.Common.Interface.General.Command;
 using System.Windows;
-using PELRIMEX.MEP.Interface.UInterfaces.HydraulickPumpHeadLoss;
 using PELRIMEX.MEP.Interface.Calculation.HydraulicPump.Model.Data;
 
 namespace PELRIMEX.MEP.Interface.UInterfaces.HydraulicPump.ViewModel

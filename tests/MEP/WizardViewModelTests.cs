@@ -1,0 +1,57 @@
+using PELRIMEX.MEP.Interface.Calculation.HydraulicPump.Model;
+using PELRIMEX.MEP.Interface.Calculation.Rainwater.Model;
+using PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model;
+using PELRIMEX.MEP.Interface.UInterfaces.HydraulicPump.ViewModel;
+using PELRIMEX.MEP.Interface.UInterfaces.RainWater.ViewModel;
+using PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel;
+using Xunit;
+
+namespace PELRIMEX.Tests.MEP
+{
+    // Shares the static Resources.Culture with CalculationTests, which switches it to pt-BR.
+    [Collection("MEP resources")]
+    public class WizardViewModelTests
+    {
+        [Fact]
+        public void HeadLossDialog_MergesAndDeletesFittings()
+        {
+            // Q = 2 L/s in Ø50 mm: v²/2g = 0.05288 m; 2 + 3 elbows 90° merge into one entry of 5: Δh'' = 5·0.9·0.05288 = 0.2380 m.
+            var loss = new BRAVAFENHeadLoss("s") { Flow = 2, Diameter = 50 };
+            var vm = new HydraulicPumpHeadLossWindowVM(loss) { FittingType = BRAVAFENFittingType.ELBOW_90, Quantity = 2 };
+            vm.Add.Execute(null);
+            vm.Quantity = 3;
+            vm.Add.Execute(null);
+            Assert.Single(loss.Fittings);
+            Assert.Equal(5, loss.Fittings[0].Quantity);
+            Assert.Equal(0.2380, vm.DeltaTwoLine, 4);
+            Assert.Equal("∆h''s", vm.DeltaSymbolTwoLine);
+            Assert.False(vm.Delete.CanExecute(null));
+            vm.SelectedFitting = vm.HeadLossFittings[0];
+            vm.Delete.Execute(null);
+            Assert.Empty(loss.Fittings);
+        }
+
+        [Fact]
+        public void Wizards_GiveAResultOnlyWhenConfirmed()
+        {
+            var sewage = new OFCSDWizardMainWindowVM(new SewageDisposalCalc());
+            int iClosed = 0;
+            sewage.RequestClose += (s, e) => iClosed++;
+            sewage.Finish.Execute(null);
+            Assert.NotNull(sewage.SewageDisposalCalc);
+            sewage.Cancel.Execute(null);
+            Assert.Null(sewage.SewageDisposalCalc);
+            Assert.Equal(2, iClosed);
+
+            var rain = new RainwaterWizardMainWindowVM(new BRAVAFENRainwaterCalc());
+            Assert.False(rain.OK.CanExecute(null));
+            rain.Name = "Calha 1";
+            rain.OK.Execute(null);
+            Assert.Equal("Calha 1", rain.RainwaterOutput.Name);
+            var edit = new RainwaterWizardMainWindowVM(rain.RainwaterOutput);
+            Assert.Equal(RainwaterRunMode.EDIT, edit.RunMode);
+            edit.Cancel.Execute(null);
+            Assert.Null(edit.RainwaterOutput);
+        }
+    }
+}
