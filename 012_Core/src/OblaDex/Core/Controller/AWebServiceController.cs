@@ -1,6 +1,7 @@
 using PELRIMEX.Common.Interface.Services;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -31,6 +32,7 @@ namespace OblaDex.Core.Controller
         private const string CONST_S_JSON_ARG_SEPARATOR = ",";
 
         private const string CONST_S_WEBSERVICE_BASE_URL = "http://cloud.vendor.example/OblaDexWCF/";
+        private const string CONST_S_WEBSERVICE_BASE_URL_SETTING = "OblaDexWebServiceBaseUrl";
         private const string CONST_S_SAVE_CLIENT_JSON_FORMAT = "{3} \"sServiceKey\" : \"{0}\", \"sSessionKey\" : \"{1}\", {2} {4}";
 
         private const string CONST_S_BASIC_JSON_PARAM_FORMAT = "{2} \"sServiceKey\" : \"{0}\", \"sSessionKey\" : \"{1}\" {3}";
@@ -405,7 +407,7 @@ namespace OblaDex.Core.Controller
 
         private string CombineServiceName(string sServiceName)
         {
-            return CONST_S_WEBSERVICE_BASE_URL + sServiceName;
+            return (ConfigurationManager.AppSettings[CONST_S_WEBSERVICE_BASE_URL_SETTING] ?? CONST_S_WEBSERVICE_BASE_URL) + sServiceName;
         }
 
         private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);

@@ -58,7 +58,7 @@ namespace OblaDex.Core.Controller
                 return string.Format("{0} {1}", CONST_S_NEWFILENAME, objRevitParam.ViewName);
             }
 
-            return sFileName;
+            return sResultName;
         }
 
         public override ISoftware Client { get { return _objClientInfo; } }

@@ -22,10 +22,7 @@ namespace OblaDex.Core.Utils
 		protected const string CONST_S_NEW_LINE_SYMBOL = "\r\n";
 		protected const string CONST_S_MESSAGE_FORMAT = "{0}: {1}";
 
-		/// <summary>
-		/// hh is a 12-hour clock with no AM/PM, so 01:00 and 13:00 look the same.
-		/// </summary>
-		protected const string CONST_S_DATE_FORMAT = "yyyy/MM/dd hh:mm:ss";
+		protected const string CONST_S_DATE_FORMAT = "yyyy/MM/dd HH:mm:ss";
 	
 		#endregion
 		
@@ -173,24 +170,25 @@ namespace OblaDex.Core.Utils
 				sbContent.AppendFormat(CONST_S_SINGLE_STEP_FORMAT, intI + 1, arrSteps[intI].ToString());
 			}
 
-			// The header is both the builder's first line and prepended here, so it shows twice.
-			Write(string.Format(CONST_S_MESSAGE_FORMAT, DateTime.Now.ToString(CONST_S_DATE_FORMAT), CONST_S_DUMP_HEADER + sbContent.ToString()));
+			Write(string.Format(CONST_S_MESSAGE_FORMAT, DateTime.Now.ToString(CONST_S_DATE_FORMAT), sbContent.ToString()));
 		} // LogDump
 
 		public Stream GetLogFile()
 		{
 			// The stream outlives this block, so the lock covers only opening; FileShare.ReadWrite
 			// lets writers append while the caller reads.
-			using (new SingleGlobalInstance(_sAppId))
+			using (SingleGlobalInstance json = new SingleGlobalInstance(_sAppId))
 			{
+				json.WaitInfinite();
 				return new FileStream(_sFile, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite);
 			}
 		}
 
 		public void CleanLogFile()
 		{
-			using (new SingleGlobalInstance(_sAppId))
+			using (SingleGlobalInstance json = new SingleGlobalInstance(_sAppId))
 			{
+				json.WaitInfinite();
 				File.Delete(_sFile);
 				// Recreating straight after deleting, while the lock is held, leaves an empty file
 				// rather than none for other processes.
@@ -200,8 +198,9 @@ namespace OblaDex.Core.Utils
 
 		public void DeleteLogFile()
 		{
-			using (new SingleGlobalInstance(_sAppId))
+			using (SingleGlobalInstance json = new SingleGlobalInstance(_sAppId))
 			{
+				json.WaitInfinite();
 				File.Delete(_sFile);
 			}
 		}
