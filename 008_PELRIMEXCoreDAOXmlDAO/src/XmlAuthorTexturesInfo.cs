@@ -1,9 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using PELRIMEX.Core.Entities;
-using PELRIMEX.Core.Entities.Interfaces;
 using PELRIMEX.Core.Utils;
-using PELRIMEX.Core.DAO.Interfaces;
 
 namespace PELRIMEX.Core.DAO.XmlDAO
 {

@@ -6,14 +6,10 @@ using System.IO;
 
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Typicals.LibraryTypicals;
-using PELRIMEX.Core.Entities.PreferencesOptions;
-using PELRIMEX.Core.Entities.Queries;
 using PELRIMEX.Core.Factories;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Core.Utils.IOLongPaths;
 
-using PELRIMEX.Core.Entities.Authors;
-using PELRIMEX.Core.Entities.Compatibility;
 using PELRIMEX.Core.Utils;
 
 

@@ -626,7 +626,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 			// Receives the total count reported by the database; this method does not use it.
 			int iUnused = 0;
 
-			List<XmlNode> lstNodes = GetManager(objLibrary).RulesDB.GetAllNodes(iLowerBound, iUpperBound, out iUnused);
+			List<XmlNode> lstNodes = GetManager(objLibrary).RulesDB.GetAllNodes(iLowerBound, iUpperBound, ref iUnused);
 			lstRules.Clear();
 
 			foreach (XmlNode objNode in lstNodes)

@@ -223,7 +223,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             sb.AppendLine();
 
             // Append description
-            sb.Append(FormatString(objTypical.Description) + " ");
+            sb.Append(FormatString(((ILIBRARY_ITEM)objTypical).Description) + " ");
             sb.AppendLine();
 
             return sb.ToString();

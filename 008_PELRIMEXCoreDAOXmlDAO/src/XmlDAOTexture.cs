@@ -4,9 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using PELRIMEX.Core.DAO.Interfaces;
 using PELRIMEX.Core.Entities;
-using PELRIMEX.Core.Entities.Interfaces;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Core.Utils;
 

@@ -7,7 +7,6 @@ using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Requirements;
 using PELRIMEX.Core.Utils;
 using PELRIMEX.Core.Utils.IOLongPaths;
-using PELRIMEX.Core.Utils.Serialization;
 
 
 namespace PELRIMEX.Core.DAO.XmlDAO
