@@ -1080,7 +1080,7 @@ namespace PELRIMEX.IO.File.Parser
 
             WriteXmlAttribute(CONST_S_ATTR_PROJECT_VIEW_NAME, objView.Name, true, objWriter, CONST_S_NODE_PROJECT_VIEW);
             WriteXmlAttribute(CONST_S_ATTR_PROJECT_VIEW_DESCRIPTION, objView.Description, false, objWriter, CONST_S_NODE_PROJECT_VIEW);
-            WriteXmlAttribute(CONST_S_ATTR_VIEW_ELEVATION, objView.Elevation.ToString(), false, objWriter, CONST_S_NODE_PROJECT_VIEW);
+            WriteXmlAttribute(CONST_S_ATTR_VIEW_ELEVATION, ToString(objView.Elevation), false, objWriter, CONST_S_NODE_PROJECT_VIEW);
 
             objWriter.WriteEndElement();
         }

@@ -1,0 +1,18 @@
+namespace PELRIMEX.IO.File.Data
+{
+    /// <summary>
+    /// A level of the project, at its elevation; Project is the project it was added to.
+    /// </summary>
+    public class PELRIMEXProjectView : PELRIMEXNamedItem
+    {
+        public PELRIMEXProjectView(string sName) : base(sName) { }
+
+        public double Elevation { get; set; }
+        public PELRIMEXProject Project { get; set; }
+
+        public static PELRIMEXProjectView Clone(PELRIMEXProjectView objView)
+        {
+            return (PELRIMEXProjectView)objView.MemberwiseClone();
+        }
+    }
+}
