@@ -7,13 +7,14 @@ using PELRIMEX.Core.Entities.Search.Fields;
 namespace PELRIMEX.Core.Services
 {
     /// <summary>
-    /// The search fields (one instance each, since searches tell fields apart by their criteria
-    /// type), conditions, graphic filters, and the searches of one location.
+    /// The search fields (one instance each per start of the core, since searches tell fields apart
+    /// by their criteria type), conditions, graphic filters, and the searches of one location.
     /// </summary>
     public class SearchServices
     {
         private static readonly object _objLocker = new object();
         private static List<ISearchField> _lstFields;
+        private static DAO.IDAOFactory _objFieldsFactory;
         private static ISearchField _objAllFields, _objAuthorField, _objLibraryField;
 
         private ILOCATION _objLocation;
@@ -27,8 +28,11 @@ namespace PELRIMEX.Core.Services
         {
             lock (_objLocker)
             {
-                if (_lstFields != null) return;
+                // The fields search through the factory the core was started with, so a new
+                // start makes new fields.
                 DAO.IDAOFactory objFactory = ServiceManager.Current.DAOFactory;
+                if (_lstFields != null && _objFieldsFactory == objFactory) return;
+                _objFieldsFactory = objFactory;
                 _objAllFields = new AllFieldsField(objFactory);
                 _objAuthorField = new AuthorField(objFactory);
                 _objLibraryField = new LibraryField(objFactory);
