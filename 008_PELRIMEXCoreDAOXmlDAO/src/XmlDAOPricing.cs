@@ -158,17 +158,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             return objNode == null ? null : DoGetOptionPrice(objLibrary, objNode, objGroup, objOption);
         }
 
-        /// <summary>
-        /// The price files are read through AXmlDB's file cache, so disabling drops what it holds.
-        /// </summary>
-        public override void DisableCaching()
-        {
-            AXmlDB.ClearAllCache();
-        }
-
-        public override void EnableCaching()
-        {
-        }
+        public override void DisableCaching() { }
+        public override void EnableCaching() { }
 
         class XmlPriceZone : IEDITABLE_PRICE_ZONE
         {

@@ -242,13 +242,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             return objNode == null ? null : DoGetFolder(objNode);
         }
 
-        public override void DisableCaching()
-        {
-            AXmlDB.ClearAllCache();
-        }
-
-        public override void EnableCaching()
-        {
-        }
+        public override void DisableCaching() { }
+        public override void EnableCaching() { }
     }
 }

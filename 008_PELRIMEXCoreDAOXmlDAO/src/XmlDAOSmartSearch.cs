@@ -46,14 +46,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             }
         }
 
-        public override void DisableCaching()
-        {
-            AXmlDB.ClearAllCache();
-        }
-
-        public override void EnableCaching()
-        {
-        }
+        public override void DisableCaching() { }
+        public override void EnableCaching() { }
     }
 
     /// <summary>

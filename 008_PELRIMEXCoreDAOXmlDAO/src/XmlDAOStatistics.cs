@@ -160,10 +160,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             string sRelated = AXmlDB.GetIdentifier(arrRelated);
             XmlNode objRelation = objNode.ChildNodes.OfType<XmlNode>().FirstOrDefault(objRel => sRelated.Equals(AXmlDB.GetIdentifier(ReadIdentifiers(objRel)), StringComparison.InvariantCultureIgnoreCase));
             if (objRelation == null)
-            {
-                objRelation = objNode.OwnerDocument.ImportNode(CreateItemNode(CONST_S_RELATED_TAG, arrRelated), true);
-                objNode.AppendChild(objRelation);
-            }
+                objRelation = objNode.AppendChild(CreateItemNode(CONST_S_RELATED_TAG, arrRelated));
             Increment(objRelation, CONST_S_ATT_COUNT);
         }
 
@@ -190,12 +187,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             _objSearchesDB.Commit();
         }
 
-        public override void DisableCaching()
-        {
-        }
-
-        public override void EnableCaching()
-        {
-        }
+        public override void DisableCaching() { }
+        public override void EnableCaching() { }
     }
 }

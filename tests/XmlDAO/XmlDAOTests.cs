@@ -5,6 +5,7 @@ using System.Linq;
 using PELRIMEX.Core.DAO.XmlDAO;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Search;
+using PELRIMEX.Core.Errors;
 using PELRIMEX.Core.Factories;
 using PELRIMEX.Core.Services;
 using PELRIMEX.IO.File.Data;
@@ -37,7 +38,7 @@ namespace PELRIMEX.Tests.XmlDAO
         public LocationFixture()
         {
             Write("locations.xml", "<locations><location number='L" + Guid.NewGuid().ToString("N") + "' name='Main' path='" + Path.Combine(Root, "loc") + "' access='rw'/></locations>");
-            Write("loc/authors.xml", "<authors><author nb='A1' nm='Acme' mcode='ACM' tex='true'><library nb='LIB1' nm='Chairs' code='CH' pricing='true'/></author></authors>");
+            Write("loc/authors.xml", "<authors><author nb='A1' nm='Acme' mcode='ACM' tex='true'><library nb='LIB1' nm='Chairs' code='CH' pricing='true' pricedate='20250101000000'/></author></authors>");
             Write("loc/Textures/A1/T1.xml", "<XmlTexture Classes='wood' Glossiness='0.5'><Image FileName='t1.png' FileSize='7'/></XmlTexture>");
 
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "appdata"));
@@ -69,6 +70,9 @@ namespace PELRIMEX.Tests.XmlDAO
                 _objFx.Write(Path.Combine(sLib, "groups", "OPTG_G1.xml"), "<groups><grp nb='G1' nm='Wood'><lnko onb='O1'/><lnko onb='O2'/></grp></groups>");
                 _objFx.Write(Path.Combine(sLib, "rules", "OPTR_R1.xml"), "<rules><rule nb='R1' desc='Chair finish'><lnkg gnb='G1'/></rule></rules>");
                 _objFx.Write(Path.Combine(sLib, "limitations", "OPTL_R1.xml"), "<limitations><lim rule='R1' limiterOrder='0' limiterNumber='O1' allowedOrder='1' allowedNumber='O2'/></limitations>");
+                _objFx.Write(Path.Combine(sLib, "prices", "zones.xml"), "<zones metadate='20240101000000'><zone nb='Z1' nm='Europe'/></zones>");
+                _objFx.Write(Path.Combine(sLib, "prices", "products.xml"), "<prices><price pn='P1' zone='Z1' v='100'/></prices>");
+                _objFx.Write(Path.Combine(sLib, "prices", "options.xml"), "<prices><price grp='G1' opt='O2' zone='Z1' v='10' pct='true'/></prices>");
                 return true;
             }
         }
@@ -250,6 +254,53 @@ namespace PELRIMEX.Tests.XmlDAO
             List<PELRIMEXFavoriteGroup> lstGroups = new List<PELRIMEXFavoriteGroup>();
             _objFx.Factory.FavoriteDAO.LoadGroups(lstGroups, false);
             Assert.Equal("Mine", lstGroups.Single().Name);
+        }
+
+        [Fact]
+        public void PricesProductsAndOptionsPerZone()
+        {
+            PricingServices objPricing = _objFx.Manager.PricingServices;
+            List<IEDITABLE_PRICE_ZONE> lstZones = new List<IEDITABLE_PRICE_ZONE>();
+            objPricing.LoadPriceZones(lstZones, _objFx.Library);
+            IPRODUCT objProduct = _objFx.Manager.ProductServices.GetProduct("P1", _objFx.Library);
+            Assert.Equal(100, objPricing.GetProductPrice(objProduct, lstZones.Single()));
+
+            IOPTION_GROUP objGroup = objProduct.Rule.Groups[0];
+            Assert.Equal(10, objPricing.GetOptionPrice(_objFx.Library, objGroup, objGroup.Options[1], lstZones[0]));
+            Assert.True(objPricing.GetIsPercentageOptionPrice(_objFx.Library, objGroup, objGroup.Options[1], lstZones[0]));
+            Assert.Null(objPricing.GetOptionPriceInfo(_objFx.Library, objGroup, objGroup.Options[0], lstZones[0]));
+            Assert.Equal("LIB1", objPricing.GetAvailablePricesMetadataUpdates().Single().Number);
+        }
+
+        [Fact]
+        public void LogsUsesAndSharesItemsInFolders()
+        {
+            ILIBRARY_ITEM objP1 = _objFx.Manager.ProductServices.GetProduct("P1", _objFx.Library);
+            ILIBRARY_ITEM objP2 = _objFx.Manager.ProductServices.GetProduct("P2", _objFx.Library);
+            StatisticsServices objStatistics = _objFx.Manager.StatisticsServices;
+            objStatistics.LogUse(new List<ILIBRARY_ITEM>(), objP2);
+            objStatistics.LogUse(new List<ILIBRARY_ITEM> { objP2 }, objP1);
+            objStatistics.LogUse(new List<ILIBRARY_ITEM> { objP2 }, objP1);
+            List<ILIBRARY_ITEM> lstItems = new List<ILIBRARY_ITEM>();
+            objStatistics.LoadTopItems(lstItems, 0, 10);
+            Assert.Equal(new[] { "P1", "P2" }, lstItems.Select(objItem => objItem.Identifier));
+            lstItems.Clear();
+            objStatistics.LoadRelatedItems(lstItems, objP2, 0, 10);
+            Assert.Equal("P1", lstItems.Single().Identifier);
+
+            SharedFolderServices objFolders = _objFx.Manager.SharedFolderServices;
+            ISharedFolder objFolder = objFolders.CreateNewSharedFolder("Team");
+            objFolders.AddItem(objFolder, objP1);
+            Assert.Throws<ItemAlreadyAddedToFolderException>(() => objFolders.AddItem(objFolder, objP1));
+            lstItems.Clear();
+            objFolders.LoadFolderItems(objFolders.GetSharedFolder(objFolder.Number), lstItems);
+            Assert.Equal("P1", lstItems.Single().Identifier);
+            Assert.Throws<FolderNotEmptyException>(() => objFolders.RemoveFolder(objFolder));
+            objFolders.RemoveItem(objFolder, objP1);
+            objFolders.RemoveFolder(objFolder);
+            List<ISharedFolder> lstRoots = new List<ISharedFolder>();
+            objFolders.LoadRootFolders(lstRoots);
+            Assert.Empty(lstRoots);
         }
 
         [Fact]
