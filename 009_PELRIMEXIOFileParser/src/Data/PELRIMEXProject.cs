@@ -35,6 +35,11 @@ namespace PELRIMEX.IO.File.Data
         public PELRIMEXLengthUnit LengthUnit { get; set; }
         public PELRIMEXAngleUnit AngleUnit { get; set; }
         public bool RespectLevelsAndElevations { get; set; }
+
+        /// <summary>
+        /// The file the project was read from or is to be written to.
+        /// </summary>
+        public string Filename { get; set; }
         public List<PELRIMEXProduct> Products { get; private set; }
 
         public bool AddLayer(PELRIMEXProjectLayer objLayer) { return AddNamed(_lstLayers, objLayer, objLayer == null ? null : objLayer.Name); }
@@ -85,6 +90,16 @@ namespace PELRIMEX.IO.File.Data
             return Products.FirstOrDefault(o => string.Equals(o.Handle, sHandle, System.StringComparison.InvariantCultureIgnoreCase));
         }
 
+        public bool HasProduct(string sHandle) { return FindByHandle(sHandle) != null; }
+
+        /// <summary>
+        /// How many times the product (same part number, library, author and finish) is placed.
+        /// </summary>
+        public int GetProductCount(PELRIMEXProduct objProduct)
+        {
+            return Products.Count(o => ProductKey(o) == ProductKey(objProduct));
+        }
+
         public PELRIMEXProjectLayer[] GetLayers() { return _lstLayers.ToArray(); }
         public PELRIMEXProjectPhase[] GetPhases() { return _lstPhases.ToArray(); }
         public PELRIMEXProjectGroup[] GetGroups() { return _lstGroups.ToArray(); }
@@ -106,7 +121,7 @@ namespace PELRIMEX.IO.File.Data
         /// </summary>
         public PELRIMEXProductGroup[] GetProductsGroup(PELRIMEXProduct[] arrProducts)
         {
-            return arrProducts.GroupBy(o => string.Join("|", o.Id, o.LibraryId, o.AuthorId, o.OptionsNumber))
+            return arrProducts.GroupBy(ProductKey)
                 .Select(g => new PELRIMEXProductGroup(g.ToArray())).ToArray();
         }
 
@@ -128,6 +143,11 @@ namespace PELRIMEX.IO.File.Data
         }
 
         public override string ToString() { return Name; }
+
+        private static string ProductKey(PELRIMEXProduct objProduct)
+        {
+            return string.Join("|", objProduct.Id, objProduct.LibraryId, objProduct.AuthorId, objProduct.OptionsNumber).ToLowerInvariant();
+        }
 
         private static bool AddNamed<T>(List<T> lstItems, T objItem, string sName) where T : PELRIMEXNamedItem
         {
