@@ -229,6 +229,7 @@ namespace PELRIMEX.Tests.XmlDAO
             List<string> lstTags = new List<string>();
             objDAO.LoadUserTags(lstTags, objProduct);
             Assert.Equal(new[] { "favourite-table" }, lstTags);
+            Assert.Equal(new[] { "P2" }, Search(Field("User Tags"), "favourite").Results.Select(objItem => objItem.Item.Identifier));
 
             objDAO.Dissociate(objProduct, "favourite-table");
             Assert.False(objDAO.IsAssociated(objProduct, "favourite-table"));
