@@ -1,5 +1,4 @@
 using System.Windows;
-using PELRIMEX.Interface.Tools;
 
 namespace PELRIMEX.Interface.UI
 {

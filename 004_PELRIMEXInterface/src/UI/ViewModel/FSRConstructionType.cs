@@ -1,5 +1,5 @@
 using PELRIMEX.Common.Interface.General.FriendlyEnumValues;
-using PELRIMEX.Common.Interface.Properties;
+using PELRIMEX.Interface.Properties;
 
 namespace PELRIMEX.Interface.UI.ViewModel
 {

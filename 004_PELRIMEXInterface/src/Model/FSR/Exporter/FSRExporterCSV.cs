@@ -53,6 +53,7 @@ namespace PELRIMEX.Interface.Model.FSR.Exporter
 		private void MontStructure(List<ParameterModel> lstParameters)
 		{
 			string sName;
+			_mapItems.Clear();
 			foreach (ParameterModel oItem in lstParameters)
 			{
 				sName = oItem.Name;
@@ -66,8 +67,6 @@ namespace PELRIMEX.Interface.Model.FSR.Exporter
 		{
 			MontStructure(lstParameters);
 			StringBuilder _stbOut = new StringBuilder();
-			// Rows persist across exports, so names from an earlier export stay in the output
-			// unless overwritten.
 			foreach (FRSExportItemCSV oItem in _mapItems.Values)
 			{
 				_stbOut.AppendLine(oItem.ToStringExport());

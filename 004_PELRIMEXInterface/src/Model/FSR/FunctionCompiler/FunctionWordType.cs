@@ -5,7 +5,7 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 {
     /// <summary>
     /// Each word type is a distinct bit, so several types can be combined into one mask of expected
-    /// next words. Adding a type needs the next free bit, 0x1000.
+    /// next words. Adding a type needs the next free bit, 0x4000.
     /// </summary>
     public enum FunctionWordType
     {
@@ -83,5 +83,17 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
         /// </summary>
         [LocalizableDescription("eFunctionWordTypeStackReference", typeof(Resources))]
         STACK_REFERENCE         = 0x00000800,
+
+        /// <summary>
+        /// V1 or PV1 as the user types it (CompilerContextManager.TranslateToContext)
+        /// </summary>
+        [LocalizableDescription("eFunctionWordTypeParameterModel", typeof(Resources))]
+        PARAMETER_MODEL         = 0x00001000,
+
+        /// <summary>
+        /// V{guid} or PV{guid} as it is stored (CompilerContextManager.TranslateFromContext)
+        /// </summary>
+        [LocalizableDescription("eFunctionWordTypeParameterModelRef", typeof(Resources))]
+        PARAMETER_MODEL_REF     = 0x00002000,
     }
 }

@@ -110,7 +110,7 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
             bool bOut = false;
 
             // is pair
-            bOut = !(this.Words.Count % 2 == 0);
+            bOut = this.Words.Count % 2 == 0;
 
             if (!bOut)
             {
