@@ -38,6 +38,7 @@ namespace PELRIMEX.Tests.FSR
         [InlineData(")", FunctionWordType.CLOSE_PARENTHESIS)]
         [InlineData("PV12", FunctionWordType.PROJECT_VALUE)]
         [InlineData("v3", FunctionWordType.VALUE)]
+        [InlineData("-PV2", FunctionWordType.PROJECT_VALUE)]
         [InlineData("33.33", FunctionWordType.DOUBLE)]
         [InlineData("-1", FunctionWordType.DOUBLE)]
         [InlineData("1E-05", FunctionWordType.DOUBLE)]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 {
@@ -149,9 +150,8 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
                     sOut = item.Token;
                 }
 
-                // String replace changes every occurrence of the token, so a token that is a
-                // prefix of a longer one, e.g. "1" inside "12", may also be rewritten.
-                oFunctionField.Function = oFunctionField.Function.Replace(item.Token, sOut);
+                // Only whole tokens are rewritten: "V1" neither inside "V12" nor inside "PV1".
+                oFunctionField.Function = Regex.Replace(oFunctionField.Function, "(?<![A-Z])" + Regex.Escape(item.Token) + "(?!\\d)", sOut, RegexOptions.IgnoreCase);
             }
         }
 
