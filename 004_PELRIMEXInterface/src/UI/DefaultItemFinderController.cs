@@ -5,17 +5,6 @@ namespace PELRIMEX.Interface.UI
     using System.Windows;
     using System.Windows.Controls;
 
-    using PELRIMEX.Common.Interface.External.ProductItems;
-    using PELRIMEX.Common.Interface.ItemFinder;
-    using PELRIMEX.Common.Interface.ProductItems;
-    using PELRIMEX.Common.Interface.Brep;
-    using PELRIMEX.Common.Interface.Services;
-    using PELRIMEX.Core.Plugins.Interfaces.ProductItems;
-    using PELRIMEX.Core.Utilities;
-
-    using PELRIMEX.Interface.Controls;
-    using PELRIMEX.Interface.Interface.Log;
-
     #endregion
 
     /// <summary>
