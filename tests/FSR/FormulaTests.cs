@@ -112,7 +112,6 @@ namespace PELRIMEX.Tests.FSR
             EnumResourceNameConverter oConverter = new EnumResourceNameConverter();
             Assert.Equal("\")\" is missing", oConverter.Convert(SyntaxErrorCode.PARENTHESIS_CLOSING_MISSING, typeof(SyntaxErrorCode), null, null));
             Assert.Equal("+", oConverter.Convert(FunctionWordType.OPERATOR_SUM, typeof(FunctionWordType), null, null));
-            Assert.Equal(FunctionWordType.OPERATOR_DIVISION, oConverter.ConvertBack("/", typeof(FunctionWordType), null, null));
         }
     }
 }

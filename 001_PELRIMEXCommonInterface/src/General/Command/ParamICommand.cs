@@ -10,7 +10,11 @@ namespace PELRIMEX.Common.Interface.General.Command
     {
         public Func<object, bool> Function { get; set; }
 
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         public bool CanExecute(object parameter)
         {

@@ -5,7 +5,7 @@ using System.Reflection;
 namespace PELRIMEX.Common.Interface.General.FriendlyEnumValues
 {
     /// <summary>
-    /// Turns an enum value into the text its LocalizableDescription names (the value's name when it has none), and back.
+    /// Turns an enum value into the text its LocalizableDescription names (the value's name when it has none).
     /// </summary>
     public class EnumResourceNameConverter
     {
@@ -18,18 +18,6 @@ namespace PELRIMEX.Common.Interface.General.FriendlyEnumValues
             FieldInfo field = value.GetType().GetField(value.ToString());
             LocalizableDescriptionAttribute attr = field == null ? null : (LocalizableDescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(LocalizableDescriptionAttribute));
             return attr == null ? value.ToString() : attr.Description;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            foreach (object item in Enum.GetValues(targetType))
-            {
-                if (Equals(Convert(item, targetType, parameter, culture), value))
-                {
-                    return item;
-                }
-            }
-            return null;
         }
     }
 }
