@@ -8,6 +8,7 @@ namespace PELRIMEX.Core.Entities
         string Name { get; }
         string Description { get; }
         string MainPartNumber { get; }
+        string MainPartNumberHandle { get; }
         string MainPartNumberLibrary { get; }
         string MainPartNumberAuthor { get; }
         IProjectItem[] GetItems();
