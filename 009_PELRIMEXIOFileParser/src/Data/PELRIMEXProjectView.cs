@@ -8,6 +8,12 @@ namespace PELRIMEX.IO.File.Data
         public PELRIMEXProjectView(string sName) : base(sName) { }
 
         public double Elevation { get; set; }
+
+        /// <summary>
+        /// Shown and edited with the levels (not kept in the file).
+        /// </summary>
+        public int Type { get; set; }
+        public string Floors { get; set; }
         public PELRIMEXProject Project { get; set; }
 
         public static PELRIMEXProjectView Clone(PELRIMEXProjectView objView)
