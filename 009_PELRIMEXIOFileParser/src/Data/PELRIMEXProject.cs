@@ -42,9 +42,9 @@ namespace PELRIMEX.IO.File.Data
         public string Filename { get; set; }
         public List<PELRIMEXProduct> Products { get; private set; }
 
-        public bool AddLayer(PELRIMEXProjectLayer objLayer) { return AddNamed(_lstLayers, objLayer, objLayer == null ? null : objLayer.Name); }
-        public bool AddPhase(PELRIMEXProjectPhase objPhase) { return AddNamed(_lstPhases, objPhase, objPhase == null ? null : objPhase.Name); }
-        public bool AddGroup(PELRIMEXProjectGroup objGroup) { return AddNamed(_lstGroups, objGroup, objGroup == null ? null : objGroup.Name); }
+        public bool AddLayer(PELRIMEXProjectLayer objLayer) { return Add(_lstLayers, objLayer); }
+        public bool AddPhase(PELRIMEXProjectPhase objPhase) { return Add(_lstPhases, objPhase); }
+        public bool AddGroup(PELRIMEXProjectGroup objGroup) { return Add(_lstGroups, objGroup); }
 
         public bool AddView(PELRIMEXProjectView objView)
         {
@@ -58,25 +58,11 @@ namespace PELRIMEX.IO.File.Data
         /// </summary>
         public bool AddViewWithOriginalProject(PELRIMEXProjectView objView)
         {
-            return AddNamed(_lstViews, objView, objView == null ? null : objView.Name);
+            return Add(_lstViews, objView);
         }
 
-        public bool AddTypical(PELRIMEXTypical objTypical)
-        {
-            if (objTypical == null || _lstTypicals.Any(o => o.TypicalID == objTypical.TypicalID)) return false;
-            _lstTypicals.Add(objTypical);
-            return true;
-        }
-
-        /// <summary>
-        /// A product is added once: another with the same handle is refused.
-        /// </summary>
-        public bool AddProduct(PELRIMEXProduct objProduct)
-        {
-            if (objProduct == null || (objProduct.Handle != null && FindByHandle(objProduct.Handle) != null)) return false;
-            Products.Add(objProduct);
-            return true;
-        }
+        public bool AddTypical(PELRIMEXTypical objTypical) { return Add(_lstTypicals, objTypical); }
+        public bool AddProduct(PELRIMEXProduct objProduct) { return Add(Products, objProduct); }
 
         public void AddProducts(IEnumerable<PELRIMEXProduct> lstProducts) { foreach (PELRIMEXProduct objProduct in lstProducts) AddProduct(objProduct); }
         public void AddTypicals(IEnumerable<PELRIMEXTypical> lstTypicals) { foreach (PELRIMEXTypical objTypical in lstTypicals) AddTypical(objTypical); }
@@ -149,9 +135,9 @@ namespace PELRIMEX.IO.File.Data
             return string.Join("|", objProduct.Id, objProduct.LibraryId, objProduct.AuthorId, objProduct.OptionsNumber).ToLowerInvariant();
         }
 
-        private static bool AddNamed<T>(List<T> lstItems, T objItem, string sName) where T : PELRIMEXNamedItem
+        private static bool Add<T>(List<T> lstItems, T objItem) where T : class
         {
-            if (objItem == null || sName == null || lstItems.Any(o => string.Equals(o.Name, sName, System.StringComparison.InvariantCultureIgnoreCase))) return false;
+            if (objItem == null) return false;
             lstItems.Add(objItem);
             return true;
         }
