@@ -23,7 +23,7 @@ namespace PELRIMEX.Core.Entities.Search
         SVGGraphicType = 2048,
         GraphicDWG2D3D = DWG2D | DWG3D,
         Drawing = GraphicDWG2D3D,
-        AllValidGraphicTypes = DWG2D | DWG3D | RFA | RVT | Typical,
-        ALL = AllValidGraphicTypes | ATXGraphicType | DIMGraphicType | EMF3DGraphicType | HPGLGraphicType | INTLGraphicType | SKETCHGraphicType | SVGGraphicType
+        AllValidGraphicTypes = ATXGraphicType | DIMGraphicType | EMF3DGraphicType | HPGLGraphicType | INTLGraphicType | SKETCHGraphicType | SVGGraphicType,
+        ALL = DWG2D | DWG3D | RFA | RVT | Typical | AllValidGraphicTypes
     }
 }
