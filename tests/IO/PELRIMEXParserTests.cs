@@ -122,6 +122,27 @@ namespace PELRIMEX.Tests.IO
         }
 
         [Fact]
+        public void ProjectManagerSavesCachesAndRereads()
+        {
+            string sPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".typ.pelrimex");
+            IProjectManager objManager = new PELRIMEXParser();
+            PELRIMEXProject objProject = new PELRIMEXProject { Name = "old" };
+            objManager.SaveProject(objProject, sPath, "7", "Pod", "two desks");
+            Assert.Same(objProject, objManager.GetProject(sPath));
+
+            objManager.Refresh();
+            IProject objRead = objManager.GetProject(sPath);
+            Assert.NotSame(objProject, objRead);
+            Assert.Equal("7", ((PELRIMEXProject)objRead).Number);
+            Assert.Equal("two desks", objRead.Description);
+
+            File.WriteAllText(sPath, "<pelrimex");
+            objManager.Refresh();
+            Assert.Null(objManager.GetProject(sPath));
+            File.Delete(sPath);
+        }
+
+        [Fact]
         public void MissingFileReadsAsNull()
         {
             Assert.Null(PELRIMEXParser.Read(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pelrimex")));
