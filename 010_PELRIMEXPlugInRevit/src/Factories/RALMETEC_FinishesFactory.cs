@@ -1,6 +1,5 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
-using PELRIMEX.PlugIn.Revit.Factories.RALMETEC;
 using JaldeFen.Utilities;
 
 namespace PELRIMEX.PlugIn.Revit.Factories
