@@ -75,7 +75,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                             // transactions and must open its own.
                             objTransSub.Commit();
 
-                            PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, objGroup.GetMemberIds(), sName, StorageFields.CYNELIA_TypicalName);
+                            PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, objGroup.GetMemberIds(), sName, StorageFields.OFCD_TypicalName);
 
                             // The transaction is started again so the later insert and the final
                             // commit have one open.

@@ -202,7 +202,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                         if (objElement.GroupId != Autodesk.Revit.DB.ElementId.InvalidElementId)
                         {
                             var strTypicalName = String.Empty;
-                            PELRIMEXExtensibleStorageController.GetField(objElement, StorageFields.OFCD_TypicalName, out strTypicalName);
+                            PELRIMEXExtensibleStorageController.GetField(objElement, StorageFields.OFCD_TypicalName, ref strTypicalName);
                             // The stored typical name is split into parts: index 1 is the base and
                             // index 2 the typical itself, with fit and grid at 3 and 4 only when
                             // there are exactly five parts. Fewer than three parts adds no
@@ -251,7 +251,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                                 if (objFamilyInstance != null)
                                 {                                    
                                     var blnIsMain = false;
-                                    PELRIMEXExtensibleStorageController.GetField(objFamilyInstance, StorageFields.OFCD_IsMain, out blnIsMain);
+                                    PELRIMEXExtensibleStorageController.GetField(objFamilyInstance, StorageFields.OFCD_IsMain, ref blnIsMain);
                                     var objPropIsMain = new PELRIMEXProductProperty("isMain");
                                     if (blnIsMain)
                                     {

@@ -1067,7 +1067,7 @@ objCommandData.Application;
                 return Autodesk.Revit.UI.Result.Failed;
             // Quick insert loads only the single requested type and skips the parameter and
             // lookup-table steps.
-            if (ServiceRegistryPELRIMEXPluginRevit.GetInsertMode(objCommandData) == PELRIMEX.PlugIn.Revit.Utils.InsertMode.QuickInsert)
+            if (ServiceRegistryPELRIMEXPluginRevit.GetInsertMode(objCommandData) == PELRIMEX.PlugIn.Revit.Utils.InsertMode.Quick)
             {
                 return QuickInsert(objCommandData, objGraphicRFA, sDocPath, structInsertPoint, ref objFamilyInstance, ref objFamiySymbol, ref iLstFamilyWrong, nMode, objLevel);
             }

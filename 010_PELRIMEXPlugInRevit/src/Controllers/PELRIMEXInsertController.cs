@@ -165,8 +165,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                                 null, 
                                 sFamilyTemplateName, 
                                 objXYZInsert, 
-                                out objFamilyInstance, 
-                                out objFamilySymbol, 
+                                ref objFamilyInstance, 
+                                ref objFamilySymbol, 
                                 PELRIMEXFamilyController.FamilyInsertMode.kInsertModeSimple);
 
                             if (objInsertResult != Autodesk.Revit.UI.Result.Succeeded)
@@ -180,7 +180,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                             // so in this case we are including the necessary parameters to build a RFA.
                             string sNativeFamilyPath = (objModelProductGraphic as ModelProductGraphicRFA).GetFullFilename();
                             int iInsertCount = 0;
-                            Autodesk.Revit.UI.Result objInsertRFAResult = objPELRIMEXFamilyController.InsertNativeFamily(objRevit, objModelProductGraphic as ModelProductGraphicRFA, sNativeFamilyPath, objXYZInsert, out objFamilyInstance, out objFamilySymbol, out iInsertCount, PELRIMEXFamilyController.FamilyInsertMode.kInsertModeSimple);
+                            Autodesk.Revit.UI.Result objInsertRFAResult = objPELRIMEXFamilyController.InsertNativeFamily(objRevit, objModelProductGraphic as ModelProductGraphicRFA, sNativeFamilyPath, objXYZInsert, ref objFamilyInstance, ref objFamilySymbol, ref iInsertCount, PELRIMEXFamilyController.FamilyInsertMode.kInsertModeSimple);
                             if (objInsertRFAResult != Autodesk.Revit.UI.Result.Succeeded)
                             {
                                 throw new Exception(string.Format("*** ERROR trying to insert the native RFA {0} as a family for the product {1}. The family file is [{2}]. The insert command will abort and return {3}.", objModelProductGraphic.FilenameDisplay, objModelProductGraphic.PartNumber, sNativeFamilyPath, objInsertRFAResult.ToString()));
@@ -197,7 +197,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                             Group objGroup = null;
 
                             // First we import the Project as Group -- we must make sure to open all required families
-                            Autodesk.Revit.UI.Result objResult = objPELRIMEXImportExportController.DoImportProject(objRevit, objTypical, true, out objGroup);  // Preload Families
+                            Autodesk.Revit.UI.Result objResult = objPELRIMEXImportExportController.DoImportProject(objRevit, objTypical, true, ref objGroup);  // Preload Families
                             if (objResult != Autodesk.Revit.UI.Result.Succeeded)
                             {
                                 throw new Exception(string.Format("*** ERROR trying to import the PELRIMEX project [{0}] as a group for the typical {1}. The insert command will abort and return {2}.", objTypical.Filename, objTypical.Name, objResult.ToString()));

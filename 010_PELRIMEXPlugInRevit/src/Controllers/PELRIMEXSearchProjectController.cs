@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -260,6 +261,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                     Plane objReflectionPlane = new Plane(XYZ.BasisX, objXYZInsert._location);
                     ElementTransformUtils.MirrorElement(_objCurrentDoc, objFamilyInstance.Id, objReflectionPlane);
                     _objCurrentDoc.Delete(objFamilyInstance.Id);
+                    // the mirrored copy is the newest instance in the document; its id is the one handed back
+                    objFamilyInstance = new FilteredElementCollector(_objCurrentDoc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().OrderBy(fi => fi.Id.IntegerValue).Last();
                     t.Commit();
                 }
                 

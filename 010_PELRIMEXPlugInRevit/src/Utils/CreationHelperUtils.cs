@@ -101,9 +101,9 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                                                                                           sNativeFamilyPath,
                                                                                           sFamilyType,
                                                                                           objXyzInsert,
-                                                                                          out objInitialInstance,
-                                                                                          out objInitialSymbol,
-                                                                                          out iSchedulableCategory, out lstParametersPelrimex);
+                                                                                          ref objInitialInstance,
+                                                                                          ref objInitialSymbol,
+                                                                                          ref iSchedulableCategory, ref lstParametersPelrimex);
 
                         if (objResultRevit != Result.Succeeded)
                         {
@@ -175,9 +175,9 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                                                                                           sNativeFamilyPath,
                                                                                           sFamilyType,
                                                                                           objXyzInsert,
-                                                                                          out objInitialInstance,
-                                                                                          out objInitialSymbol,
-                                                                                          out iSchedulableCategory, out lstParametersPelrimex);
+                                                                                          ref objInitialInstance,
+                                                                                          ref objInitialSymbol,
+                                                                                          ref iSchedulableCategory, ref lstParametersPelrimex);
 
                         if (objResultRevit != Result.Succeeded)
                         {

@@ -707,7 +707,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                     dRet = 1.0;
                     break;
                 case ScaleUnitType.Yard:
-                    dRet = 4.0;
+                    dRet = 1.0 / 3.0;
                     break;
                 case ScaleUnitType.Mile:
                     dRet = 0.0001893939393939394;
