@@ -9,7 +9,6 @@ using PELRIMEX.IO.File.Data;
 using PELRIMEX.Interface.Model;
 using PELRIMEX.PlugIn.Revit.Controllers;
 using PELRIMEX.PlugIn.Revit.MEP.Calculation;
-using PELRIMEX.PlugIn.Revit.MEP.Calculation.Model;
 using PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation;
 using PELRIMEX.PlugIn.Revit.Utils;
 using System;

@@ -2,14 +2,12 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PELRIMEX.PlugIn.Revit.Controllers;
-using PELRIMEX.PlugIn.Revit.Extensions;
 using PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards;
 using System;
 using System.Windows.Forms;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.MEP.Interface;
 using PELRIMEX.PlugIn.Revit.MEP.Calculation;
-using PELRIMEX.PlugIn.Revit.MEP.Calculation.Model;
 using PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation;
 using PELRIMEX.PlugIn.Revit.Utils;
 

@@ -6,7 +6,6 @@ using PELRIMEX.Interface.Localization;
 using PELRIMEX.Interface.Services;
 using PELRIMEX.Interface.UI;
 using PELRIMEX.PlugIn.Revit.Controllers;
-using PELRIMEX.PlugIn.Revit.Extensions;
 using PELRIMEX.PlugIn.Revit.Utils;
 using System;
 using System.Windows.Forms;

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
 using PELRIMEX.Common.Interface.Models;
-using PELRIMEX.PlugIn.Revit.Kernel.Services;
 
 namespace PELRIMEX.PlugIn.Revit.Commands
 {

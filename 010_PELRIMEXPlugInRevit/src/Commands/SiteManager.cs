@@ -8,7 +8,6 @@ using PELRIMEX.Interface.UI;
 using PELRIMEX.MEP.Interface;
 using PELRIMEX.MEP.Interface.Calculation.ColdWaterTank;
 using PELRIMEX.PlugIn.Revit.Controllers;
-using PELRIMEX.PlugIn.Revit.Extensions;
 using PELRIMEX.PlugIn.Revit.MEP.Calculation;
 using PELRIMEX.PlugIn.Revit.Utils;
 using System;

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using PELRIMEX.Interface.Model.FSR;
 using PELRIMEX.Interface.Model.FSR.FunctionCompiler;
 using PELRIMEX.Interface.FSR.Revit.API;
-using PELRIMEX.PlugIn.Revit.Launchers;
 
 namespace PELRIMEX.PlugIn.Revit.Controllers
 {

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.IO.File.Data;
-using PELRIMEX.PlugIn.Revit.Models;
 using PELRIMEX.Interface.UI;
 using PELRIMEX.Core.FinishedProduct;
 

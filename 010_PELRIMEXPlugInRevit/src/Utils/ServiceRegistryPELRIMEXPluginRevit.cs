@@ -3,7 +3,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Interface.Model.FSR.DataHelper;
-using PELRIMEX.PlugIn.Revit.Msg;
 using Microsoft.Win32;
 
 namespace PELRIMEX.PlugIn.Revit.Utils
