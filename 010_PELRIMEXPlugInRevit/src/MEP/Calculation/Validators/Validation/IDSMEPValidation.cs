@@ -11,6 +11,14 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation
     /// </summary>
     public class IDSMEPValidation
     {
+        /// <summary>
+        /// Fitting part types (Revit's PartType values) the validators compare IDSMEPConnectedObject.PartType with.
+        /// </summary>
+        public static class TypeFitting
+        {
+            public const int kTee = (int)PartType.Tee;
+        }
+
         #region Fields
 
         private ArrayList _arrValidationResult;
