@@ -68,7 +68,7 @@ namespace PELRIMEX.Common.Interface
 
             InitializeIndeterminate();
 
-            _objIndeterminate.Title = Resources.msgTitle;
+            _objIndeterminate.Title = Properties.Resources.msgTitle;
             // The shared window shows its close button, unlike windows built by the constructors,
             // which hide it.
             _objIndeterminate.ShowClose();
@@ -246,7 +246,7 @@ namespace PELRIMEX.Common.Interface
             {
                 // The resource format gets the step and the maximum as its arguments, for example
                 // 3 and 10 when dStep is 3 and dMaxStep is 10.
-                lblStep.Text = String.Format(Resources.msgProgressStep, dStep, dMaxStep);
+                lblStep.Text = String.Format(Properties.Resources.msgProgressStep, dStep, dMaxStep);
             }
             else
             {

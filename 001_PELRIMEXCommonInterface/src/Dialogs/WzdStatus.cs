@@ -3,11 +3,7 @@ namespace PELRIMEX.Common.Interface.Dialogs
     #region Using Region
 
 
-    using PELRIMEX.Common.Interface.ProductContext;
 
-    using PELRIMEX.Core.Interfaces;
-    using PELRIMEX.Core.Utilities;
-    using PELRIMEX.Common.Interface.Common;
     #endregion
 
     /// <summary>

@@ -1,0 +1,37 @@
+using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.FinishedProduct;
+
+namespace PELRIMEX.Common.Interface.Models
+{
+    // The interface's names for core's finished-product classes (same members); ModelFinishedItemFactory
+    // hands these to core so the windows bind to what core builds.
+
+    public class ModelOptionGroupPosition : FinishedOptionGroupPosition
+    {
+        public ModelOptionGroupPosition(FinishedOptionGroup objGroup) : base(objGroup) { }
+    }
+
+    public class ModelOptionGroup : FinishedOptionGroup
+    {
+        public ModelOptionGroup(ILIBRARY objLibrary, string sGroupNumber) : base(objLibrary, sGroupNumber) { }
+        public ModelOptionGroup(IOPTION_GROUP objGroup) : base(objGroup) { }
+    }
+
+    public class ModelOption : FinishedOption
+    {
+        public ModelOption(ILIBRARY objLibrary, string sOptionNumber) : base(objLibrary, sOptionNumber) { }
+        public ModelOption(ILIBRARY objLibrary, IOPTION_GROUP objGroup, string sOptionDisplayNumber) : base(objLibrary, objGroup, sOptionDisplayNumber) { }
+        public ModelOption(IOPTION objOption) : base(objOption) { }
+    }
+
+    public class ModelSelectedOption : FinishedSelectedOption
+    {
+        public ModelSelectedOption(FinishedOption objOptionModel) : base(objOptionModel) { }
+    }
+
+    public class ModelFinishedProduct : FinishedItem
+    {
+        public ModelFinishedProduct(string sHandle, IPRODUCT objProduct) : base(sHandle, objProduct) { }
+        public ModelFinishedProduct(string sHandle, IPRODUCT objProduct, string sFinishValue) : base(sHandle, objProduct, sFinishValue) { }
+    }
+}

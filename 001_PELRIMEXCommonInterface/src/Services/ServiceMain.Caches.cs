@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.Models;
+using PELRIMEX.Core.Entities.Search;
+
+namespace PELRIMEX.Common.Interface.Services
+{
+    public static partial class ServiceMain
+    {
+        static partial void InitializeCaches(DisplayGraphicType enumDisplayType, ICollection<SearchGraphicFilter> lstGraphicPriorities)
+        {
+            ServiceCache.Initialize();
+            MetroDataManager.Initialize(enumDisplayType, lstGraphicPriorities);
+        }
+    }
+}
