@@ -109,6 +109,10 @@ namespace PELRIMEX.Tests.MEP
             // Typed consumption: 3 × 100 L = 300 L/day; the filter volume never goes under 1000 L.
             calc.ContributionModel = EvictionsContributionModel.DAILY_CONSUMPTION; calc.DailyConsumption = 100; calc.Contributors = 3;
             Assert.Equal(1000, calc.FilterBedVolume, 6);
+            // Inspection opening: 0.60 m across is the least NBR 7229 accepts.
+            Assert.True(calc.IsOpeningSufficient);
+            calc.OpeningSize = 0.55;
+            Assert.False(calc.IsOpeningSufficient);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using PELRIMEX.MEP.Interface.Utility;
 
 namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal
 {

@@ -1,8 +1,5 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using PELRIMEX.Common.Model;
-using PELRIMEX.Common.Controllers;
-using PELRIMEX.Common.Windows;
 
 namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal
 {

@@ -22,6 +22,7 @@ namespace PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model
         public const double GROOVE_SPACING = 1.5;
         public const double HOLE_DIAMETER = 0.025;
         public const double HOLE_SPACING = 0.15;
+        public const double MIN_OPENING_SIZE = 0.60;
 
         public SewageDisposalCalc()
         {
@@ -38,6 +39,7 @@ namespace PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model
             SpareHeight = 0.30;
             InfiltrationRate = 40;
             DrainfieldDiameter = 1.5;
+            OpeningSize = MIN_OPENING_SIZE;
         }
 
         #region Inputs
@@ -65,6 +67,9 @@ namespace PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model
         /// <summary>Infiltration rate of the soil from the percolation test (L/m².day).</summary>
         public double InfiltrationRate { get; set; }
         public double DrainfieldDiameter { get; set; }
+        public OpeningType Opening { get; set; }
+        /// <summary>Diameter (circular) or smaller side (rectangular) of the inspection opening (m).</summary>
+        public double OpeningSize { get; set; }
         #endregion
 
         #region Septic tank (NBR 7229)
@@ -125,6 +130,12 @@ namespace PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model
         public double TankLength
         {
             get { return SepticTankVolume / 1000 / (UsefulDepth * TankWidth); }
+        }
+
+        /// <summary>NBR 7229: an inspection opening is at least 0.60 m across.</summary>
+        public bool IsOpeningSufficient
+        {
+            get { return OpeningSize >= MIN_OPENING_SIZE; }
         }
         #endregion
 
