@@ -4,6 +4,7 @@ using PELRIMEX.MEP.Interface.Calculation.ColdWaterTank.Model.SiteNatures;
 using PELRIMEX.MEP.Interface.Calculation.HydraulicPump;
 using PELRIMEX.MEP.Interface.Calculation.HydraulicPump.Model;
 using PELRIMEX.MEP.Interface.Calculation.HydraulicPump.Model.Data;
+using PELRIMEX.MEP.Interface.Calculation.Rainwater;
 using PELRIMEX.MEP.Interface.Calculation.Rainwater.Model;
 using PELRIMEX.MEP.Interface.Calculation.SewageDisposal;
 using PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model;
@@ -82,6 +83,48 @@ namespace PELRIMEX.Tests.MEP
             Assert.True(calc.IsGutterSufficient);
             calc.GutterType = BRAVAFENGutterType.RECTANGULAR; calc.GutterWidth = 200; calc.GutterHeight = 100; calc.GutterSlope = BRAVAFENGutterSlope.V_05;
             Assert.Equal(1046.9, calc.GutterCapacity, 1);
+        }
+
+        [Fact]
+        public void Rainwater_AreaFromTheSurfaceShape()
+        {
+            // NBR 10844 Figura 2 on a = 6, b = 10, c = 4, h = 2 m: slanting (6 + 1)·10 = 70 m², trapezoid 7·(10 + 4)/2 = 49,
+            // single wall 6·10/2 = 30, opposed walls of 10 and 2 m 6·8/2 = 24, adjacent walls √(36 + 100)·2/2 = 11.66; the typed area back when typed.
+            var calc = new BRAVAFENRainwaterCalc { Area = 100, SurfaceA = 6, SurfaceB = 10, SurfaceC = 4, SurfaceH = 2, Surface = BRAVAFENContributionSurface.SLANTING };
+            Assert.Equal(70, calc.Area, 6);
+            Assert.Equal(70 / 60.0 * 150, calc.Flow, 6);
+            calc.Surface = BRAVAFENContributionSurface.SLANTING_TRAPEZOID;
+            Assert.Equal(49, calc.Area, 6);
+            calc.Surface = BRAVAFENContributionSurface.FLAT_VERTICAL_SINGLE;
+            Assert.Equal(30, calc.Area, 6);
+            calc.Surface = BRAVAFENContributionSurface.OPPOSED_VERTICAL_FLAT_DOUBLE;
+            Assert.Equal(24, calc.Area, 6);
+            calc.Surface = BRAVAFENContributionSurface.VERTICAL_ADJACENT_PERPENDICULAR_FLAT;
+            Assert.Equal(11.6619, calc.Area, 4);
+            calc.Surface = BRAVAFENContributionSurface.TYPED;
+            Assert.Equal(100, calc.Area, 6);
+        }
+
+        [Fact]
+        public void Rainwater_StoresTheOutputsPerDocument()
+        {
+            string sName = "MEP test " + System.Guid.NewGuid();
+            BRAVAFENRainwaterService.OnCurrentDocName = (ref string s) => s = sName;
+            try
+            {
+                Assert.Empty(BRAVAFENRainwaterService.GetOutputs());
+                var output = new BRAVAFENRainwaterOutput { Name = "Calha 1" };
+                output.Calc.Surface = BRAVAFENContributionSurface.FLAT_HORIZONTAL; output.Calc.SurfaceA = 5; output.Calc.SurfaceB = 8;
+                BRAVAFENRainwaterService.SaveOutputs(new System.Collections.Generic.List<BRAVAFENRainwaterOutput> { output });
+                BRAVAFENRainwaterOutput read = Assert.Single(BRAVAFENRainwaterService.GetOutputs());
+                Assert.Equal("Calha 1", read.Name);
+                Assert.Equal(40, read.Calc.Area, 6);
+                File.Delete(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "PELRIMEX", "MEP", "Rainwater", sName + ".xml"));
+            }
+            finally
+            {
+                BRAVAFENRainwaterService.OnCurrentDocName = null;
+            }
         }
 
         [Fact]

@@ -1,14 +1,12 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Linq;
 using System.Windows.Markup;
+using PELRIMEX.MEP.Interface.Calculation.HydraulicPump.Model.Data;
 
 namespace PELRIMEX.MEP.Interface.UInterfaces.Auxiliar
 {
     /// <summary>
-    /// The members of an enum as value/description pairs, for a ComboBox with
-    /// SelectedValuePath="Key" and DisplayMemberPath="Value".
+    /// The pick list (RichEnum items) of an enum, for a ComboBox with SelectedValuePath="Type"
+    /// and DisplayMemberPath="Name".
     /// </summary>
     public class EnumItemsExtension : MarkupExtension
     {
@@ -21,11 +19,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.Auxiliar
 
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            return Enum.GetValues(EnumType).Cast<object>().Select(o =>
-            {
-                DescriptionAttribute oAttribute = (DescriptionAttribute)Attribute.GetCustomAttribute(EnumType.GetField(o.ToString()), typeof(DescriptionAttribute));
-                return new KeyValuePair<object, string>(o, oAttribute == null ? o.ToString() : oAttribute.Description);
-            }).ToList();
+            return typeof(BRAVAFENHydraulicPumpParser<>).MakeGenericType(EnumType).GetMethod("ParseFittings").Invoke(null, null);
         }
     }
 }

@@ -18,6 +18,8 @@ namespace PELRIMEX.MEP.Interface.Calculation.Rainwater.Model
         private static readonly double[] GUTTER_DIAMETER = { 100, 125, 150, 200 };
         private static readonly double[] CONDUCTOR_DIAMETER = { 50, 75, 100, 125, 150, 200, 250, 300 };
 
+        private double _dArea;
+
         public BRAVAFENRainwaterCalc()
         {
             Intensity = 150;
@@ -26,8 +28,36 @@ namespace PELRIMEX.MEP.Interface.Calculation.Rainwater.Model
 
         /// <summary>Design rain intensity I (mm/h).</summary>
         public double Intensity { get; set; }
-        /// <summary>Contribution area A (m²).</summary>
-        public double Area { get; set; }
+        public BRAVAFENContributionSurface Surface { get; set; }
+        /// <summary>Dimensions of the surface shape (m): a and c along the gutter or the sides, b across, h the rise.</summary>
+        public double SurfaceA { get; set; }
+        public double SurfaceB { get; set; }
+        public double SurfaceC { get; set; }
+        public double SurfaceH { get; set; }
+
+        /// <summary>
+        /// Contribution area A (m²): typed in, or by NBR 10844 Figura 2 from the surface's dimensions
+        /// (rain falling at 2 horizontal to 1 vertical, so a rise or a wall counts for half).
+        /// </summary>
+        public double Area
+        {
+            get
+            {
+                switch (Surface)
+                {
+                    case BRAVAFENContributionSurface.FLAT_HORIZONTAL: return SurfaceA * SurfaceB;
+                    case BRAVAFENContributionSurface.SLANTING: return (SurfaceA + SurfaceH / 2) * SurfaceB;
+                    case BRAVAFENContributionSurface.SLANTING_TRAPEZOID: return (SurfaceA + SurfaceH / 2) * (SurfaceB + SurfaceC) / 2;
+                    case BRAVAFENContributionSurface.SLANTING_TRIANGULAR: return (SurfaceA + SurfaceH / 2) * SurfaceB / 2;
+                    case BRAVAFENContributionSurface.FLAT_VERTICAL_SINGLE:
+                    case BRAVAFENContributionSurface.OPPOSED_VERTICAL_FLAT_SIMPLE: return SurfaceA * SurfaceB / 2;
+                    case BRAVAFENContributionSurface.OPPOSED_VERTICAL_FLAT_DOUBLE: return SurfaceA * Math.Abs(SurfaceB - SurfaceH) / 2;
+                    case BRAVAFENContributionSurface.VERTICAL_ADJACENT_PERPENDICULAR_FLAT: return Math.Sqrt(SurfaceA * SurfaceA + SurfaceB * SurfaceB) * SurfaceH / 2;
+                    default: return _dArea;
+                }
+            }
+            set { _dArea = value; }
+        }
         public BRAVAFENSurfaceType SurfaceType { get; set; }
         public BRAVAFENGutterType GutterType { get; set; }
         public BRAVAFENGutterSlope GutterSlope { get; set; }
