@@ -32,6 +32,23 @@ namespace PELRIMEX.Tests.MEP
         }
 
         [Fact]
+        public void PumpWindow_PassesFlowDiameterAndMaterialToBothLines()
+        {
+            // Q = 2 L/s, plastic Ø50, 20 m of discharge: Δhr = 0.5020 m (as in HeadLoss_HazenWilliamsPlusFittings), no suction length: Hman = 15.5020 m.
+            var vm = new HydraulicPumpMainWindowVM { Flow = 2, SuctionDiameter = 50, DischargeDiameter = 50, Material = BRAVAFENMaterialType.PLASTIC, GeometricHeight = 15 };
+            int iRaised = 0;
+            vm.PropertyChanged += (s, e) => iRaised++;
+            vm.Discharge.Length = 20;
+            vm.Refresh();
+            Assert.Equal(1, iRaised);
+            Assert.Equal(2, vm.Suction.Flow);
+            Assert.Equal(BRAVAFENMaterialType.PLASTIC, vm.Suction.Material);
+            Assert.Equal(0, vm.SuctionDelta, 6);
+            Assert.Equal(0.5020, vm.DischargeDelta, 4);
+            Assert.Equal(15.5020, vm.ManometricHead, 4);
+        }
+
+        [Fact]
         public void Wizards_GiveAResultOnlyWhenConfirmed()
         {
             var sewage = new OFCSDWizardMainWindowVM(new SewageDisposalCalc());

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace PELRIMEX.MEP.Interface.Calculation.ColdWaterTank.Model.SiteNatures
 {
     /// <summary>
@@ -5,10 +7,15 @@ namespace PELRIMEX.MEP.Interface.Calculation.ColdWaterTank.Model.SiteNatures
     /// </summary>
     public enum SiteNatureType
     {
+        [Description("Por unidade (quantidade inteira)")]
         SIMPLE_INTEGER = 0,
+        [Description("Por unidade (área ou fração)")]
         SIMPLE_DOUBLE = 1,
+        [Description("Edifício de apartamentos")]
         APARTMENT_BUILDING = 2,
+        [Description("Residência")]
         RESIDENCE = 3,
+        [Description("Matadouro")]
         SLAUGHTERHOUSE = 4
     }
 }
