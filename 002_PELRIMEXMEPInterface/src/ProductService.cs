@@ -228,9 +228,9 @@ namespace PELRIMEX.MEP.Interface
             List<StyleProxy> lStylesAux = new List<StyleProxy>();
             lStylesAux = (from n in CurrentProductView.Styles
                           where
-                              (nEntityType == (int)Entity.EntityType.ENTITY_Fitting) ? n.HasFitting :
-                              (nEntityType == (int)Entity.EntityType.ENTITY_Pipe) ? n.HasPipe :
-                              (nEntityType == (int)Entity.EntityType.ENTITY_Equipment) ? n.HasEquipment : false
+                              (nEntityType == (int)EntityType.kPipingFitting) ? n.HasFitting :
+                              (nEntityType == (int)EntityType.kPipingPipe) ? n.HasPipe :
+                              (nEntityType == (int)EntityType.kPipingEquipment) ? n.HasEquipment : false
                           select n).ToList();
             CurrentProductView.Styles.Clear();
             CurrentProductView.Styles = lStylesAux;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PELRIMEX.MEP.Interface.Service;
-using PELRIMEX.MEP.Interface.ViewModel;
 
 namespace PELRIMEX.MEP.Interface
 {
