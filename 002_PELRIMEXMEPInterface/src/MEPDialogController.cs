@@ -1,11 +1,9 @@
 using System;
 using System.Windows;
-using PELRIMEX.MEP.Interface.Data;
 
 using System.Windows.Controls;
 using System.Windows.Interop;
 
-using PELRIMEX.MEP.Interface.Reports;
 
 
 namespace PELRIMEX.MEP.Interface

@@ -149,9 +149,7 @@ namespace PELRIMEX.MEP.Interface
                 return;
 
             string sPath2 = objProduct.Location.Path + @"\" + sSupplierNumber + @"\" + sLibraryNumber + @"\Graphics\" + PartNumber + "_2D.dwg";
-            // Both paths end in "_2D.dwg", so the existence test below looks for the same file
-            // twice.
-            string sPath3 = objProduct.Location.Path + @"\" + sSupplierNumber + @"\" + sLibraryNumber + @"\Graphics\" + PartNumber + "_2D.dwg";
+            string sPath3 = objProduct.Location.Path + @"\" + sSupplierNumber + @"\" + sLibraryNumber + @"\Graphics\" + PartNumber + "_3D.dwg";
 
             // Subscribed before the existence test, but removed only on the download branch; when
             // a file already exists, the handler stays attached and each call adds another one.
