@@ -8,7 +8,7 @@ using OblaDex.Interface.Properties;
 using OblaDex.Interface.ViewModel;
 using PELRIMEX.Common.Interface.Classes;
 using PELRIMEX.Common.Interface.Services;
-using MelnoNia.Client;
+using JaldeFen.NET.Client;
 
 namespace OblaDex.Interface
 {

@@ -10,7 +10,7 @@ using PELRIMEX.Common.Interface.Services;
 using OblaDex.Interface.Services;
 using System.Windows.Interop;
 using OblaDex.Interface.Converters;
-using System.Text.RegularExpressions;
+using PELRIMEX.Common.Interface.General.FriendlyEnumValues;
 
 namespace OblaDex.Interface
 {
