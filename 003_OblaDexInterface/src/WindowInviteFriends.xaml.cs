@@ -82,7 +82,7 @@ namespace OblaDex.Interface
 				string[] arrPermissions = WindowInviteFriendsService.OnGetFacebookExtraPermissions();
 				// The login dialog takes a Windows Forms owner, so this WPF window's handle is
 				// wrapped to act as that owner.
-				IWin32Window mainWindowWrapper = new WindowWrapper(new System.Windows.Interop.WindowInteropHelper(this).Handle);
+				IWin32Window mainWindowWrapper = new PELRIMEX.Common.Interface.WindowOwner(new System.Windows.Interop.WindowInteropHelper(this).Handle);
 				System.Windows.Forms.DialogResult dlg = NETInterfaceController.LoginWithOrLinkToFacebook(mainWindowWrapper, true, arrPermissions);
 				if (dlg == System.Windows.Forms.DialogResult.OK)
 				{
