@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using System.Threading;
-using System.Windows.Forms;
 using JaldeFen.Utilities.Logger;
 using PELRIMEX.Core.Services;
 
