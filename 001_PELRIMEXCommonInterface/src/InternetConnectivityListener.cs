@@ -47,23 +47,37 @@ namespace PELRIMEX.Common.Interface
         }
 
         private static void Check(object o) {
+            ConnectionOnline = HasConnection();
+        }
+
+        /// <summary>
+        /// Looks the test address up now, without touching ConnectionOnline or raising events.
+        /// </summary>
+        public static bool HasConnection() {
             try
             {
                 IPAddress[] iPs = Dns.GetHostAddresses(CONST_S_TEST_ADDRESS);
                 
                 if (iPs[0].ToString().Length > 6)
                 {                    
-                    ConnectionOnline = true;
+                    return true;
                 }
                 else
                 {
-                    ConnectionOnline = false;
+                    return false;
                 }
             }
             catch
             {
-                ConnectionOnline = false;
+                return false;
             }
+        }
+
+        /// <summary>
+        /// Stops the periodic check; ConnectionOnline keeps its last value.
+        /// </summary>
+        public static void Stop() {
+            _objTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         public static bool ConnectionOnline {
