@@ -88,7 +88,12 @@ namespace PELRIMEX.Common.Interface.Services
             catch (Exception exc)
             {
                 ServiceLogger.LogError(exc);
-                return exc is CommunicationException || exc is TimeoutException || exc is WebException ? LiveUpdateStatus.ConnectionProblem : LiveUpdateStatus.Error;
+                for (Exception excInner = exc; excInner != null; excInner = excInner.InnerException)
+                {
+                    if (excInner is CommunicationException || excInner is TimeoutException || excInner is WebException || excInner is System.Net.Sockets.SocketException)
+                        return LiveUpdateStatus.ConnectionProblem;
+                }
+                return LiveUpdateStatus.Error;
             }
         }
     }
