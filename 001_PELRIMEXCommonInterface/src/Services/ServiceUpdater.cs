@@ -90,7 +90,7 @@ namespace PELRIMEX.Common.Interface.Services
                 ServiceLogger.LogError(exc);
                 for (Exception excInner = exc; excInner != null; excInner = excInner.InnerException)
                 {
-                    if (excInner is CommunicationException || excInner is TimeoutException || excInner is WebException || excInner is System.Net.Sockets.SocketException)
+                    if ((excInner is CommunicationException && !(excInner is FaultException)) || excInner is TimeoutException || excInner is WebException || excInner is System.Net.Sockets.SocketException)
                         return LiveUpdateStatus.ConnectionProblem;
                 }
                 return LiveUpdateStatus.Error;
