@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Services;
+
+namespace PELRIMEX.Common.Interface.Models
+{
+    /// <summary>
+    /// A catalogue location as the interface shows it, with its authors read on first use.
+    /// </summary>
+    public class ModelLocation : NotifyPropertyChangedBase
+    {
+        private ObservableCollection<ModelAuthor> _lstAuthors;
+
+        public ModelLocation(ILOCATION objLocation)
+        {
+            Location = objLocation;
+        }
+
+        public ILOCATION Location { get; private set; }
+
+        public string Number { get { return Location.Number; } }
+
+        /// <summary>
+        /// The location's name, marked when the location cannot be reached.
+        /// </summary>
+        public string Name
+        {
+            get { return IsAvailable ? Location.Name : string.Format(Properties.Resources.ModelLocation_UnavailableLocationFormat, Location.Name); }
+        }
+
+        public string Path { get { return Location.Path; } }
+
+        public bool IsAvailable { get { return Location.IsAvailable; } }
+
+        public LocationManager Manager { get { return ServiceManager.Current.GetManager(Location); } }
+
+        /// <summary>
+        /// The authors installed in the location; none while it cannot be reached.
+        /// </summary>
+        public ObservableCollection<ModelAuthor> Authors
+        {
+            get
+            {
+                if (_lstAuthors == null)
+                {
+                    var lstAuthors = new List<IAUTHOR>();
+                    if (IsAvailable)
+                        Manager.AuthorServices.LoadAuthors(lstAuthors);
+                    _lstAuthors = new ObservableCollection<ModelAuthor>(lstAuthors.Select(objAuthor => new ModelAuthor(this, objAuthor)));
+                }
+                return _lstAuthors;
+            }
+        }
+
+        public ModelAuthor GetAuthor(string sAuthorNumber)
+        {
+            return Authors.FirstOrDefault(objAuthor => objAuthor.Number.Equals(sAuthorNumber, StringComparison.InvariantCultureIgnoreCase));
+        }
+    }
+}
