@@ -9,7 +9,7 @@ namespace PELRIMEX.Common.Interface.Models
     /// <summary>
     /// An author of a location, with its libraries read on first use.
     /// </summary>
-    public class ModelAuthor : NotifyPropertyChangedBase
+    public class ModelAuthor : AModelAncestor
     {
         private ObservableCollection<ModelLibrary> _lstLibraries;
 

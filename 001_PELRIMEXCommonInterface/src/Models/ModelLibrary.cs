@@ -5,7 +5,7 @@ namespace PELRIMEX.Common.Interface.Models
     /// <summary>
     /// A library of an author in a location.
     /// </summary>
-    public class ModelLibrary : NotifyPropertyChangedBase
+    public class ModelLibrary : AModelAncestor
     {
         public ModelLibrary(ModelAuthor objAuthor, ILIBRARY objLibrary)
         {

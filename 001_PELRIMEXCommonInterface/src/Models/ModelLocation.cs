@@ -10,7 +10,7 @@ namespace PELRIMEX.Common.Interface.Models
     /// <summary>
     /// A catalogue location as the interface shows it, with its authors read on first use.
     /// </summary>
-    public class ModelLocation : NotifyPropertyChangedBase
+    public class ModelLocation : AModelAncestor
     {
         private ObservableCollection<ModelAuthor> _lstAuthors;
 
