@@ -7,7 +7,8 @@ namespace OblaDex.Core.Model
     {
         // Properties
         public int RankingID { get; set; }
-        public IUser User { get; set; }
+        public User User { get; set; }
+        IUser IRankingItem.User { get { return User; } }
         public int CurrentTicks { get; set; }
         public int MaxWeekTicks { get; set; }
         public int TotalTicks { get; set; }

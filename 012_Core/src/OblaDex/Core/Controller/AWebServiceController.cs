@@ -253,6 +253,15 @@ namespace OblaDex.Core.Controller
                 sObjectJson = serializer.Deserialize<string>(sObjectJson);
 
                 objArray = serializer.Deserialize<ActivityReport[]>(sObjectJson);
+
+                //The same TimeSpan fix as for the stats, for each report
+                Dictionary<string, object>[] arrDicReports = serializer.Deserialize<Dictionary<string, object>[]>(sObjectJson);
+                for (int i = 0; i < objArray.Length; i++)
+                {
+                    Dictionary<string, object> dicWorkedTime = (Dictionary<string, object>)arrDicReports[i]["WorkedTime"];
+                    objArray[i].WorkedTime = new TimeSpan(Convert.ToInt32(dicWorkedTime["Days"]), Convert.ToInt32(dicWorkedTime["Hours"]),
+                        Convert.ToInt32(dicWorkedTime["Minutes"]), Convert.ToInt32(dicWorkedTime["Seconds"]), Convert.ToInt32(dicWorkedTime["Milliseconds"]));
+                }
             }
             catch (Exception ex)
             {
@@ -362,10 +371,7 @@ namespace OblaDex.Core.Controller
             {
                 HttpWebRequest httpRequest = CreateJsonRequest(sServiceName);
 
-                ASCIIEncoding encoding = new ASCIIEncoding();
-                byte[] bytes = encoding.GetBytes(sJson);
-
-                byte[] utfBytes = Encoding.Convert(Encoding.ASCII, Encoding.UTF8, bytes);
+                byte[] utfBytes = Encoding.UTF8.GetBytes(sJson);
                 
                 httpRequest.ContentLength = utfBytes.Length;
 
