@@ -1,11 +1,11 @@
 using System;
 using System.IO;
-using System.Web.Services;
 using System.Globalization;
-using System.Web.Services.Protocols;
+using System.ServiceModel;
 using Microsoft.Win32;
 using JaldeFen.Utilities.IO;
-using JaldeFen.NET.Client.JaldeFen.Services.NET;
+using JaldeFen.NET.Client.Controllers;
+using JaldeFen.NET.Client.NetWS;
 
 namespace JaldeFen.NET.Client
 {
@@ -17,7 +17,7 @@ namespace JaldeFen.NET.Client
         /// <summary>
         /// Web Service responsável por fornecer as mensagem de erro, de acordo com o idioma local.
         /// </summary>
-        private static MelnoNia CONST_OBJ_NET_SERVICE = new MelnoNia();
+        private static MelnoNiaSoapClient CONST_OBJ_NET_SERVICE = DefaultServiceConnector.GetDefaultClient();
 
         /// <summary>
         /// Método utilizado para recuperar mensagens de erro desconhecidas e apresentar uma mensagem amigável.
@@ -29,8 +29,8 @@ namespace JaldeFen.NET.Client
             try
             {
                 // A direct cast is used as the type test. Any exception that is not a
-                // SoapException throws InvalidCastException and takes the untranslated path below.
-                return (GetErrorMessage((SoapException)excUnknownError));
+                // FaultException throws InvalidCastException and takes the untranslated path below.
+                return (GetErrorMessage((FaultException)excUnknownError));
             }
             catch (InvalidCastException)
             {
@@ -40,11 +40,11 @@ namespace JaldeFen.NET.Client
         }
 
         /// <summary>
-        /// Método utilizado para recuperar mensagens de erro, vindas de erros do tipo SoapException, e apresentar uma mensagem amigável.
+        /// Método utilizado para recuperar mensagens de erro, vindas de erros do tipo FaultException, e apresentar uma mensagem amigável.
         /// </summary>
-        /// <param name="excError">Objeto do tipo SoapException que representa o erro.</param>
-        /// <returns>Mensagem amigável que representa o erro do tipo SoapException.</returns>
-        public static string GetErrorMessage(SoapException excError)
+        /// <param name="excError">Objeto do tipo FaultException que representa o erro.</param>
+        /// <returns>Mensagem amigável que representa o erro do tipo FaultException.</returns>
+        public static string GetErrorMessage(FaultException excError)
         {
             LogError(excError);
             try
@@ -54,7 +54,7 @@ namespace JaldeFen.NET.Client
                 // together with the UI culture name, for example "pt-BR".
                 return CONST_OBJ_NET_SERVICE.GetErrorMessage(excError.Message, CultureInfo.CurrentCulture.Name);
             }
-            catch (SoapException)
+            catch (FaultException)
             {
                 // A SOAP fault from the translating call leads to one more identical request. If
                 // that also fails, the caller gets the message of the new failure, not of the
@@ -99,11 +99,11 @@ namespace JaldeFen.NET.Client
         }
 
         /// <summary>
-        /// Método utilizado para recuperar mensagens de erro, vindas de erros do tipo SoapException originadas no Web Service JaldeFen.NET.
+        /// Método utilizado para recuperar mensagens de erro, vindas de erros do tipo FaultException originadas no Web Service JaldeFen.NET.
         /// </summary>
-        /// <param name="excError">Objeto do tipo SoapException, originada no Web Service JaldeFen.NET, que representa o erro.</param>
-        /// <returns>Mensagem amigável que representa o erro do tipo SoapException.</returns>
-        private static string GetMelnoNiaErrorMessage(SoapException excError)
+        /// <param name="excError">Objeto do tipo FaultException, originada no Web Service JaldeFen.NET, que representa o erro.</param>
+        /// <returns>Mensagem amigável que representa o erro do tipo FaultException.</returns>
+        private static string GetMelnoNiaErrorMessage(FaultException excError)
         {
             try
             {

@@ -11,8 +11,8 @@ namespace JaldeFen.NET.Client
     internal class NETFieldsManager
     {
         #region Member Variables
-        private Dictionary<int, JaldeFen.Services.NET.BRAVAFENFieldCultured> _mapFieldsByID;
-        private Dictionary<int, List<JaldeFen.Services.NET.BRAVAFENFieldOptionCultured>> _mapOptionsByFieldID;
+        private Dictionary<int, NetWS.BRAVAFENFieldCultured> _mapFieldsByID;
+        private Dictionary<int, List<NetWS.BRAVAFENFieldOptionCultured>> _mapOptionsByFieldID;
         
         private string _sCulture;
         #endregion
@@ -25,7 +25,7 @@ namespace JaldeFen.NET.Client
         #endregion
 
         #region Public functions
-        public JaldeFen.Services.NET.BRAVAFENFieldCultured GetFieldByID(int iFieldID)
+        public NetWS.BRAVAFENFieldCultured GetFieldByID(int iFieldID)
         {
             // Throws KeyNotFoundException for an ID absent from the loaded field list.
             return _mapFieldsByID[iFieldID];
@@ -33,12 +33,12 @@ namespace JaldeFen.NET.Client
         /// <summary>
         /// Calls the web service each time; callers go through the indexer so the result is cached.
         /// </summary>
-        private List<JaldeFen.Services.NET.BRAVAFENFieldOptionCultured> GetOptions(int iFieldID)
+        private List<NetWS.BRAVAFENFieldOptionCultured> GetOptions(int iFieldID)
         {
-            List<JaldeFen.Services.NET.BRAVAFENFieldOptionCultured> listOptions = new List<JaldeFen.Services.NET.BRAVAFENFieldOptionCultured>();
-            JaldeFen.Services.NET.MelnoNia objService = new JaldeFen.Services.NET.MelnoNia();
-            JaldeFen.Services.NET.BRAVAFENFieldOptionCultured[] arrOptions = objService.GetUserFieldOptions("YOUR_SERVICE_AUTH_KEY", iFieldID, _sCulture);
-            foreach (JaldeFen.Services.NET.BRAVAFENFieldOptionCultured objOption in arrOptions)
+            List<NetWS.BRAVAFENFieldOptionCultured> listOptions = new List<NetWS.BRAVAFENFieldOptionCultured>();
+            NetWS.MelnoNiaSoapClient objService = Controllers.DefaultServiceConnector.GetDefaultClient();
+            NetWS.BRAVAFENFieldOptionCultured[] arrOptions = objService.GetUserFieldOptions("YOUR_SERVICE_AUTH_KEY", iFieldID, _sCulture);
+            foreach (NetWS.BRAVAFENFieldOptionCultured objOption in arrOptions)
             {
                 listOptions.Add(objOption);
             }
@@ -55,8 +55,8 @@ namespace JaldeFen.NET.Client
             }
             catch (NullReferenceException)
             {
-                _mapOptionsByFieldID = new Dictionary<int, List<JaldeFen.Services.NET.BRAVAFENFieldOptionCultured>>();
-                _mapFieldsByID = new Dictionary<int, JaldeFen.Services.NET.BRAVAFENFieldCultured>();
+                _mapOptionsByFieldID = new Dictionary<int, List<NetWS.BRAVAFENFieldOptionCultured>>();
+                _mapFieldsByID = new Dictionary<int, NetWS.BRAVAFENFieldCultured>();
             }
             // Cleared options must not survive a culture change, since they were fetched in the
             // old culture's language.
@@ -66,9 +66,9 @@ namespace JaldeFen.NET.Client
         private void LoadFieldListCultured()
         {
             _mapFieldsByID.Clear();
-            JaldeFen.Services.NET.MelnoNia objService = new JaldeFen.Services.NET.MelnoNia();
-            JaldeFen.Services.NET.BRAVAFENFieldCultured[] arrFieldList = objService.GetUserFields("YOUR_SERVICE_AUTH_KEY", _sCulture);
-            foreach (JaldeFen.Services.NET.BRAVAFENFieldCultured objFieldData in arrFieldList)
+            NetWS.MelnoNiaSoapClient objService = Controllers.DefaultServiceConnector.GetDefaultClient();
+            NetWS.BRAVAFENFieldCultured[] arrFieldList = objService.GetUserFields("YOUR_SERVICE_AUTH_KEY", _sCulture);
+            foreach (NetWS.BRAVAFENFieldCultured objFieldData in arrFieldList)
             {
                 // A duplicate field ID from the service makes Add throw, leaving the map partly
                 // filled.
@@ -82,11 +82,11 @@ namespace JaldeFen.NET.Client
         /// Options are fetched from the service on first request for a field and then served from
         /// the cache until the culture changes.
         /// </summary>
-        public List<JaldeFen.Services.NET.BRAVAFENFieldOptionCultured> this[int iFieldID]
+        public List<NetWS.BRAVAFENFieldOptionCultured> this[int iFieldID]
         {
             get
             {
-                List<JaldeFen.Services.NET.BRAVAFENFieldOptionCultured> listOptions;
+                List<NetWS.BRAVAFENFieldOptionCultured> listOptions;
                 try
                 {
                     return _mapOptionsByFieldID[iFieldID];
@@ -99,7 +99,7 @@ namespace JaldeFen.NET.Client
                 }
             }
         }
-        public ICollection<JaldeFen.Services.NET.BRAVAFENFieldCultured> Fields
+        public ICollection<NetWS.BRAVAFENFieldCultured> Fields
         {
             get { return _mapFieldsByID.Values; }
         }

@@ -2,7 +2,8 @@ using System;
 using System.Windows.Forms;
 using JaldeFen.NET.Client;
 using JaldeFen.NET.Client.Interface;
-using JaldeFen.NET.Client.JaldeFen.Services.NET;
+using JaldeFen.NET.Client.Controllers;
+using JaldeFen.NET.Client.NetWS;
 using JaldeFen.Utilities.Logger;
 using JaldeFen.Windows.Proxy;
 
@@ -65,9 +66,65 @@ namespace JaldeFen.NET.Client
                 return objLoginForm.ShowDialog(objOwner);
             }
         }
+        /// <summary>
+        /// As DoLogin, but a remembered Facebook sign-in is tried first and the form also offers the
+        /// Facebook sign-in, asking for the given permissions.
+        /// </summary>
+        public static DialogResult DoLogin(IWin32Window objOwner, string[] arrFacebookPermissions)
+        {
+            if (NETClientController.GetDefaultFacebookToken() != null)
+            {
+                try
+                {
+                    NETClientController.LoginUsingRememberedFacebook();
+                    return DialogResult.OK;
+                }
+                catch (Exception)
+                {
+                    // An expired or refused token falls back to the other ways of signing in.
+                }
+            }
+            if (NETClientController.ShouldUseRememberMeInfo())
+            {
+                try
+                {
+                    NETClientController.LoginUsingRememberedInfo();
+                    return DialogResult.OK;
+                }
+                catch (Exception)
+                {
+                }
+            }
+            LoginForm objLoginForm = new LoginForm(null, LoginOptions.AllOptionsEnable, arrFacebookPermissions);
+            return objLoginForm.ShowDialog(objOwner);
+        }
+        /// <summary>
+        /// Signs in to Facebook with the given permissions; the Facebook account is then linked to
+        /// the signed-in user (when bLinkToCurrentUser and someone is signed in) or used to sign in.
+        /// Cancel when the Facebook sign-in is cancelled.
+        /// </summary>
+        public static DialogResult LoginWithOrLinkToFacebook(IWin32Window objOwner, bool bLinkToCurrentUser, string[] arrPermissions)
+        {
+            string[] arrSignIn = Facebook.FacebookSignIn.SignIn(arrPermissions);
+            if (arrSignIn == null)
+            {
+                return DialogResult.Cancel;
+            }
+            FacebookInfo objFbInfo = new FacebookInfo { Token = arrSignIn[0], Expiration = arrSignIn[1], ID = arrSignIn[2] };
+
+            if (bLinkToCurrentUser && NETClientController.Current != null && NETClientController.Current.SessionInfo != null)
+            {
+                NETClientController.Current.LinkFacebookAccount(objFbInfo);
+            }
+            else
+            {
+                NETClientController.LoginWithFacebook(objFbInfo.Token, objFbInfo.Expiration, objFbInfo.ID);
+            }
+            return DialogResult.OK;
+        }
         public static DialogResult ViewProfile(IWin32Window objOwner, int iIDUser)
         {
-            MelnoNia objService = new MelnoNia();
+            MelnoNiaSoapClient objService = DefaultServiceConnector.GetDefaultClient();
             // Needs a current session, so the user must already be logged in before this is
             // called.
             BRAVAFEN_USER objUser = objService.GetUserProfile("YOUR_SERVICE_AUTH_KEY", NETClientController.Current.SessionInfo.Key, iIDUser);

@@ -13,7 +13,7 @@ namespace JaldeFen.NET.Client.Controllers {
         /// Each call returns a new client instance. Nothing is cached here.
         /// </summary>
         public static MelnoNiaSoapClient GetDefaultClient() {
-            return new MelnoNiaSoapClient(GetBasicBinding("MelnoNiaSoap"), new EndpointAddress("https://webservices.example/ClientNetwork.asmx"));
+            return new MelnoNiaSoapClient(GetBasicBinding("MelnoNiaSoap"), new EndpointAddress(Properties.Settings.Default.NETServiceAddress));
         }
 
         private static BasicHttpBinding GetBasicBinding(string sBindingName) {
@@ -40,9 +40,9 @@ namespace JaldeFen.NET.Client.Controllers {
             objBasicHttpBinding.ReaderQuotas.MaxArrayLength = 2000000;
             objBasicHttpBinding.ReaderQuotas.MaxBytesPerRead = 2000000;
             objBasicHttpBinding.ReaderQuotas.MaxNameTableCharCount = 2000000;
-            // Transport mode means HTTPS with no client credential. In this mode the
-            // message-security settings below have no effect.
-            objBasicHttpBinding.Security.Mode = BasicHttpSecurityMode.Transport;
+            // Transport mode means HTTPS with no client credential; an http address (a service on
+            // this machine) goes without it. The message-security settings below have no effect.
+            objBasicHttpBinding.Security.Mode = Properties.Settings.Default.NETServiceAddress.StartsWith("https:") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None;
             objBasicHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
             objBasicHttpBinding.Security.Transport.ProxyCredentialType = HttpProxyCredentialType.None;
             objBasicHttpBinding.Security.Transport.Realm = "";

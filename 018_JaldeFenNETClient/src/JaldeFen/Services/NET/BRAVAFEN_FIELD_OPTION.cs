@@ -1,4 +1,4 @@
-namespace JaldeFen.NET.Client.JaldeFen.Services.NET
+namespace JaldeFen.NET.Client.NetWS
 {
     using System;
     using System.CodeDom.Compiler;
