@@ -31,7 +31,7 @@ namespace PELRIMEX.Tests.NETClient
         }
 
         /// <summary>Runs the action on each form of type T that opens while dlgRun runs, once per form (posted, so a dialog it opens does not block the timer).</summary>
-        static void WhileOpen<T>(Action dlgRun, Action<T> onForm) where T : Form
+        internal static void WhileOpen<T>(Action dlgRun, Action<T> onForm) where T : Form
         {
             var seen = new ArrayList();
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -40,8 +40,8 @@ namespace PELRIMEX.Tests.NETClient
             try { dlgRun(); } finally { timer.Stop(); }
         }
 
-        static void Click(Form f, string name) { ((Button)f.Controls.Find(name, true)[0]).PerformClick(); }
-        static void Type(Form f, string name, string text) { f.Controls.Find(name, true)[0].Text = text; }
+        internal static void Click(Form f, string name) { ((Button)f.Controls.Find(name, true)[0]).PerformClick(); }
+        internal static void Type(Form f, string name, string text) { f.Controls.Find(name, true)[0].Text = text; }
 
         [Fact]
         public void LoginFormSignsInWithTheRightPassword()
