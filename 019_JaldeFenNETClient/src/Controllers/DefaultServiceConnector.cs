@@ -10,10 +10,17 @@ namespace JaldeFen.NET.Client.Controllers {
     public static class DefaultServiceConnector {
 
         /// <summary>
+        /// The service's address: the app setting NETServiceAddress, else the published one.
+        /// </summary>
+        private static string ServiceAddress {
+            get { return System.Configuration.ConfigurationManager.AppSettings["NETServiceAddress"] ?? "https://webservices.example/ClientNetwork.asmx"; }
+        }
+
+        /// <summary>
         /// Each call returns a new client instance. Nothing is cached here.
         /// </summary>
         public static MelnoNiaSoapClient GetDefaultClient() {
-            return new MelnoNiaSoapClient(GetBasicBinding("MelnoNiaSoap"), new EndpointAddress(Properties.Settings.Default.NETServiceAddress));
+            return new MelnoNiaSoapClient(GetBasicBinding("MelnoNiaSoap"), new EndpointAddress(ServiceAddress));
         }
 
         private static BasicHttpBinding GetBasicBinding(string sBindingName) {
@@ -42,7 +49,7 @@ namespace JaldeFen.NET.Client.Controllers {
             objBasicHttpBinding.ReaderQuotas.MaxNameTableCharCount = 2000000;
             // Transport mode means HTTPS with no client credential; an http address (a service on
             // this machine) goes without it. The message-security settings below have no effect.
-            objBasicHttpBinding.Security.Mode = Properties.Settings.Default.NETServiceAddress.StartsWith("https:") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None;
+            objBasicHttpBinding.Security.Mode = ServiceAddress.StartsWith("https:") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None;
             objBasicHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
             objBasicHttpBinding.Security.Transport.ProxyCredentialType = HttpProxyCredentialType.None;
             objBasicHttpBinding.Security.Transport.Realm = "";

@@ -21,14 +21,5 @@ namespace JaldeFen.NET.Client.Properties {
                 return ((string)(this["NETClientLogFile"]));
             }
         }
-        
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8731/ClientNetwork.asmx")]
-        public string NETServiceAddress {
-            get {
-                return ((string)(this["NETServiceAddress"]));
-            }
-        }
     }
 }
