@@ -1,19 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using CatalogueServices;
 using JaldeFen.Utilities.Logger;
-using Microsoft.Win32;
 using PELRIMEX.Common.Interface.Services;
 using Xunit;
 
 namespace PELRIMEX.Tests.Common
 {
     /// <summary>
-    /// ServiceUpdater, ServiceWeb and ServiceLogger.SendLog against the catalogue stand-in on this machine.
+    /// ServiceUpdater, ServiceWeb and ServiceLogger.SendLog against the catalogue stand-in at ServiceWeb's default address.
     /// </summary>
+    [Collection("ServiceLogger")]
     public class CatalogueServiceTests : IDisposable
     {
         private readonly string _sRoot = Path.Combine(Path.GetTempPath(), "c001cat-" + Guid.NewGuid().ToString("N"));
@@ -21,22 +19,14 @@ namespace PELRIMEX.Tests.Common
 
         public CatalogueServiceTests()
         {
-            var objListener = new TcpListener(IPAddress.Loopback, 0);
-            objListener.Start();
-            int iPort = ((IPEndPoint)objListener.LocalEndpoint).Port;
-            objListener.Stop();
-            string sBase = string.Format("http://127.0.0.1:{0}/CatalogueServices/", iPort);
             Directory.CreateDirectory(_sRoot);
-            _objStub = new CatalogueServicesStub(_sRoot, sBase);
-            ServiceRegistryCommon.SetRegProperty("CatalogueServicesAddress", sBase);
+            _objStub = new CatalogueServicesStub(_sRoot, ServiceWeb.BaseAddress);
             ServiceLogger.Initialize();
         }
 
         public void Dispose()
         {
             _objStub.Dispose();
-            using (var objKey = Registry.CurrentUser.OpenSubKey(ServiceRegistryCommon.CONST_S_REGISTRY_ROOT, true))
-                objKey.DeleteValue("CatalogueServicesAddress");
             Directory.Delete(_sRoot, true);
         }
 
@@ -65,7 +55,7 @@ namespace PELRIMEX.Tests.Common
         [Fact]
         public void UnreachableServerIsAConnectionProblem()
         {
-            ServiceRegistryCommon.SetRegProperty("CatalogueServicesAddress", "http://127.0.0.1:1/CatalogueServices/");
+            _objStub.Dispose();
             ServiceUpdater.Initialize(@"SOFTWARE\jaldefen\tests", "000-00000000", "5.0.0.0", "OBLADEX2015", "en-US", "OblaDex2015ForAutoCAD");
             Assert.Equal(LiveUpdateStatus.ConnectionProblem, ServiceUpdater.CheckForAppUpdates());
             Assert.Equal(LiveUpdateStatus.CheckFailed, ServiceUpdater.CheckForAllUpdates());

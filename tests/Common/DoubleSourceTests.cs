@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using Xunit;
@@ -75,6 +76,24 @@ namespace PELRIMEX.Tests.Common
         {
             var mapThumbs = new Dictionary<ItemNumber, string> { { new ItemNumber("Auth", "Lib", "pn-1"), "thumb" } };
             Assert.True(mapThumbs.ContainsKey(new ItemNumber("AUTH", "lib", "PN-1")));
+        }
+    
+        [Fact]
+        public void FavoritesListenerRemembersMarkedItems()
+        {
+            var objChair = new Item { Number = "CHAIR" };
+            var objDesk = new Item { Number = "DESK" };
+            ICollection<IMetroItem> lstRemoved = null;
+            Action<ICollection<IMetroItem>> evRemoved = l => lstRemoved = l;
+            FavoritesListener.FavoritesRemoved += evRemoved;
+
+            FavoritesListener.RaiseFavoritesAdded(new IMetroItem[] { objChair, objDesk, objChair });
+            FavoritesListener.RaiseFavoritesRemoved(new IMetroItem[] { objDesk });
+            FavoritesListener.FavoritesRemoved -= evRemoved;
+
+            Assert.Equal(new IMetroItem[] { objChair }, FavoritesListener.GetAllFavorites());
+            Assert.Same(objDesk, lstRemoved.Single());
+            FavoritesListener.RaiseFavoritesRemoved(new IMetroItem[] { objChair });
         }
     }
 }

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace PELRIMEX.Tests.Common
 {
+    [Collection("ServiceLogger")]
     public class ServiceLoggerTests
     {
         private static string ReadLog()
