@@ -5,6 +5,7 @@ using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
+using PELRIMEX.Core.Entities.Search;
 using Xunit;
 
 namespace PELRIMEX.Tests.Common
@@ -69,6 +70,36 @@ namespace PELRIMEX.Tests.Common
 
             Assert.Equal("9+1", objLoader.Calls.Last());
             Assert.Equal(10, objSource.FullItems.Count);
+        }
+
+        private class PageLoader : AListDataLoader
+        {
+            public PageLoader() : base(SearchGraphicFilter.ALL) { }
+            protected override void LoadItems(ICollection<IMetroItem> lstItems, int iPageSize) { LoadNextItems(lstItems, 1, iPageSize); }
+            protected override void LoadNextItems(ICollection<IMetroItem> lstItems, int iPage, int iPageSize)
+            {
+                if (iPageSize > 100) throw new InvalidOperationException("page too big");
+                for (int i = (iPage - 1) * iPageSize + 1; i <= iPage * iPageSize; i++) lstItems.Add(new Item { Number = "P" + i });
+            }
+        }
+
+        [Fact]
+        public void LoaderReadsOnAWorkerAndHandsOnTheItemsAfterTheOffset()
+        {
+            var lstItems = new List<IMetroItem>();
+            Exception excCancel = null;
+            var objDone = new System.Threading.ManualResetEventSlim();
+            var objLoader = new PageLoader();
+
+            objLoader.LoadNextItemsAsyncWithOffset(lstItems, 7, 3, objDone.Set, e => { excCancel = e; objDone.Set(); });
+            Assert.True(objDone.Wait(5000));
+            Assert.Equal(new[] { "P8", "P9", "P10" }, lstItems.Select(i => i.Number));
+
+            objDone.Reset();
+            objLoader.LoadItemsAsync(lstItems, 500, objDone.Set, e => { excCancel = e; objDone.Set(); });
+            Assert.True(objDone.Wait(5000));
+            Assert.Equal("page too big", excCancel.Message);
+            Assert.Equal(3, lstItems.Count);
         }
 
         [Fact]
