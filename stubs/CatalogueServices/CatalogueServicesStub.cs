@@ -12,6 +12,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using PELRIMEX.Common.Interface.PELRIMEXCloudService;
 using PELRIMEX.Common.Interface.PELRIMEXLibraryService;
 using PELRIMEX.Common.Interface.PELRIMEXMailService;
@@ -25,6 +26,11 @@ namespace CatalogueServices
 
         public CatalogueServicesStub(string sRootFolder, string sBaseAddress)
         {
+            // Mono's WCF hosts keep pool threads waiting on their listeners; more threads up front
+            // keep the rest of the process (background workers) from starving behind them.
+            int iWorkers, iPorts;
+            ThreadPool.GetMinThreads(out iWorkers, out iPorts);
+            ThreadPool.SetMinThreads(Math.Max(iWorkers, 32), Math.Max(iPorts, 32));
             _arrHosts = new[]
             {
                 Open(new ProductsService(sRootFolder), typeof(JaldeFenProductsSoap), sBaseAddress + "ProductsService"),

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using CatalogueServices;
 using JaldeFen.Utilities.Logger;
 using PELRIMEX.Common.Interface.Services;
@@ -9,25 +11,50 @@ using Xunit;
 namespace PELRIMEX.Tests.Common
 {
     /// <summary>
-    /// ServiceUpdater, ServiceWeb and ServiceLogger.SendLog against the catalogue stand-in at ServiceWeb's default address.
+    /// The catalogue stand-in on a free port of this machine, with ServiceWeb pointed at it.
     /// </summary>
-    [Collection("ServiceLogger")]
-    public class CatalogueServiceTests : IDisposable
+    public sealed class CatalogueFixture : IDisposable
     {
-        private readonly string _sRoot = Path.Combine(Path.GetTempPath(), "c001cat-" + Guid.NewGuid().ToString("N"));
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "c001cat-" + Guid.NewGuid().ToString("N"));
+        public readonly string Address = string.Format("http://127.0.0.1:{0}/CatalogueServices/", FreePort());
         private readonly CatalogueServicesStub _objStub;
 
-        public CatalogueServiceTests()
+        public CatalogueFixture()
         {
-            Directory.CreateDirectory(_sRoot);
-            _objStub = new CatalogueServicesStub(_sRoot, ServiceWeb.BaseAddress);
+            Directory.CreateDirectory(Root);
+            _objStub = new CatalogueServicesStub(Root, Address);
+            ServiceWeb.BaseAddress = Address;
             ServiceLogger.Initialize();
+        }
+
+        public static int FreePort()
+        {
+            var objListener = new TcpListener(IPAddress.Loopback, 0);
+            objListener.Start();
+            int iPort = ((IPEndPoint)objListener.LocalEndpoint).Port;
+            objListener.Stop();
+            return iPort;
         }
 
         public void Dispose()
         {
             _objStub.Dispose();
-            Directory.Delete(_sRoot, true);
+            ServiceWeb.BaseAddress = null;
+            Directory.Delete(Root, true);
+        }
+    }
+
+    /// <summary>
+    /// ServiceUpdater, ServiceWeb and ServiceLogger.SendLog against the catalogue stand-in.
+    /// </summary>
+    [Collection("ServiceLogger")]
+    public class CatalogueServiceTests : IClassFixture<CatalogueFixture>
+    {
+        private readonly string _sRoot;
+
+        public CatalogueServiceTests(CatalogueFixture objFixture)
+        {
+            _sRoot = objFixture.Root;
         }
 
         private void AddUpdate(string sVersion, string sRelativePath)
@@ -55,10 +82,12 @@ namespace PELRIMEX.Tests.Common
         [Fact]
         public void UnreachableServerIsAConnectionProblem()
         {
-            _objStub.Dispose();
+            string sAddress = ServiceWeb.BaseAddress;
+            ServiceWeb.BaseAddress = string.Format("http://127.0.0.1:{0}/CatalogueServices/", CatalogueFixture.FreePort());
             ServiceUpdater.Initialize(@"SOFTWARE\jaldefen\tests", "000-00000000", "5.0.0.0", "OBLADEX2015", "en-US", "OblaDex2015ForAutoCAD");
             Assert.Equal(LiveUpdateStatus.ConnectionProblem, ServiceUpdater.CheckForAppUpdates());
             Assert.Equal(LiveUpdateStatus.CheckFailed, ServiceUpdater.CheckForAllUpdates());
+            ServiceWeb.BaseAddress = sAddress;
         }
 
         [Fact]

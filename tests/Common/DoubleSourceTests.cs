@@ -91,13 +91,14 @@ namespace PELRIMEX.Tests.Common
             var objDone = new System.Threading.ManualResetEventSlim();
             var objLoader = new PageLoader();
 
-            objLoader.LoadNextItemsAsyncWithOffset(lstItems, 7, 3, objDone.Set, e => { excCancel = e; objDone.Set(); });
-            Assert.True(objDone.Wait(5000));
+            // Started off xunit's synchronization context, which the worker would post its end to.
+            System.Threading.Tasks.Task.Run(() => objLoader.LoadNextItemsAsyncWithOffset(lstItems, 7, 3, objDone.Set, e => { excCancel = e; objDone.Set(); }));
+            Assert.True(objDone.Wait(10000));
             Assert.Equal(new[] { "P8", "P9", "P10" }, lstItems.Select(i => i.Number));
 
             objDone.Reset();
-            objLoader.LoadItemsAsync(lstItems, 500, objDone.Set, e => { excCancel = e; objDone.Set(); });
-            Assert.True(objDone.Wait(5000));
+            System.Threading.Tasks.Task.Run(() => objLoader.LoadItemsAsync(lstItems, 500, objDone.Set, e => { excCancel = e; objDone.Set(); }));
+            Assert.True(objDone.Wait(10000));
             Assert.Equal("page too big", excCancel.Message);
             Assert.Equal(3, lstItems.Count);
         }

@@ -7,18 +7,24 @@ using PELRIMEX.Common.Interface.PELRIMEXProductsService;
 namespace PELRIMEX.Common.Interface.Services
 {
     /// <summary>
-    /// Calls to the catalogue web services. Each service answers under the base address (registry
-    /// value CatalogueServicesAddress of ServiceRegistryCommon, this machine when unset) followed
-    /// by its name; errors reach the caller.
+    /// Calls to the catalogue web services. Each service answers under the base address (set by the
+    /// host, else registry value CatalogueServicesAddress of ServiceRegistryCommon, else this
+    /// machine) followed by its name; errors reach the caller.
     /// </summary>
     public static partial class ServiceWeb
     {
         private const string CONST_S_ADDRESS_KEY = "CatalogueServicesAddress";
         private const string CONST_S_DEFAULT_ADDRESS = "http://127.0.0.1:8733/CatalogueServices/";
 
+        private static string _sBaseAddress;
+
+        /// <summary>
+        /// Set by a host that knows where the services are; otherwise read from the registry.
+        /// </summary>
         public static string BaseAddress
         {
-            get { return ServiceRegistryCommon.GetRegProperty(CONST_S_ADDRESS_KEY) ?? CONST_S_DEFAULT_ADDRESS; }
+            get { return _sBaseAddress ?? ServiceRegistryCommon.GetRegProperty(CONST_S_ADDRESS_KEY) ?? CONST_S_DEFAULT_ADDRESS; }
+            set { _sBaseAddress = value; }
         }
 
         /// <summary>
