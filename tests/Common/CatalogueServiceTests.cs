@@ -5,39 +5,56 @@ using System.Net;
 using System.Net.Sockets;
 using CatalogueServices;
 using JaldeFen.Utilities.Logger;
-using Microsoft.Win32;
 using PELRIMEX.Common.Interface.Services;
 using Xunit;
 
 namespace PELRIMEX.Tests.Common
 {
     /// <summary>
-    /// ServiceUpdater, ServiceWeb and ServiceLogger.SendLog against the catalogue stand-in on this machine.
+    /// The catalogue stand-in on a free port of this machine, with ServiceWeb pointed at it.
     /// </summary>
-    public class CatalogueServiceTests : IDisposable
+    public sealed class CatalogueFixture : IDisposable
     {
-        private readonly string _sRoot = Path.Combine(Path.GetTempPath(), "c001cat-" + Guid.NewGuid().ToString("N"));
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "c001cat-" + Guid.NewGuid().ToString("N"));
+        public readonly string Address = string.Format("http://127.0.0.1:{0}/CatalogueServices/", FreePort());
         private readonly CatalogueServicesStub _objStub;
 
-        public CatalogueServiceTests()
+        public CatalogueFixture()
+        {
+            Directory.CreateDirectory(Root);
+            _objStub = new CatalogueServicesStub(Root, Address);
+            ServiceWeb.BaseAddress = Address;
+            ServiceLogger.Initialize();
+        }
+
+        public static int FreePort()
         {
             var objListener = new TcpListener(IPAddress.Loopback, 0);
             objListener.Start();
             int iPort = ((IPEndPoint)objListener.LocalEndpoint).Port;
             objListener.Stop();
-            string sBase = string.Format("http://127.0.0.1:{0}/CatalogueServices/", iPort);
-            Directory.CreateDirectory(_sRoot);
-            _objStub = new CatalogueServicesStub(_sRoot, sBase);
-            ServiceRegistryCommon.SetRegProperty("CatalogueServicesAddress", sBase);
-            ServiceLogger.Initialize();
+            return iPort;
         }
 
         public void Dispose()
         {
             _objStub.Dispose();
-            using (var objKey = Registry.CurrentUser.OpenSubKey(ServiceRegistryCommon.CONST_S_REGISTRY_ROOT, true))
-                objKey.DeleteValue("CatalogueServicesAddress");
-            Directory.Delete(_sRoot, true);
+            ServiceWeb.BaseAddress = null;
+            Directory.Delete(Root, true);
+        }
+    }
+
+    /// <summary>
+    /// ServiceUpdater, ServiceWeb and ServiceLogger.SendLog against the catalogue stand-in.
+    /// </summary>
+    [Collection("ServiceLogger")]
+    public class CatalogueServiceTests : IClassFixture<CatalogueFixture>
+    {
+        private readonly string _sRoot;
+
+        public CatalogueServiceTests(CatalogueFixture objFixture)
+        {
+            _sRoot = objFixture.Root;
         }
 
         private void AddUpdate(string sVersion, string sRelativePath)
@@ -65,10 +82,12 @@ namespace PELRIMEX.Tests.Common
         [Fact]
         public void UnreachableServerIsAConnectionProblem()
         {
-            ServiceRegistryCommon.SetRegProperty("CatalogueServicesAddress", "http://127.0.0.1:1/CatalogueServices/");
+            string sAddress = ServiceWeb.BaseAddress;
+            ServiceWeb.BaseAddress = string.Format("http://127.0.0.1:{0}/CatalogueServices/", CatalogueFixture.FreePort());
             ServiceUpdater.Initialize(@"SOFTWARE\jaldefen\tests", "000-00000000", "5.0.0.0", "OBLADEX2015", "en-US", "OblaDex2015ForAutoCAD");
             Assert.Equal(LiveUpdateStatus.ConnectionProblem, ServiceUpdater.CheckForAppUpdates());
             Assert.Equal(LiveUpdateStatus.CheckFailed, ServiceUpdater.CheckForAllUpdates());
+            ServiceWeb.BaseAddress = sAddress;
         }
 
         [Fact]
