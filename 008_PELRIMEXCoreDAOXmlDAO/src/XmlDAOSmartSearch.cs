@@ -75,7 +75,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 XmlNode objConditionNode = AXmlDB.CreateNewEmptyElement(CONST_S_CONDITION_TAG, objNode);
                 AXmlDB.SetStringAttribute(objConditionNode, "field", objCondition.Field.Name);
                 AXmlDB.SetStringAttribute(objConditionNode, "criteria", objCondition.Criteria.Name);
-                object objTerm = objCondition.Term;
+                object objTerm = objCondition.OriginalTerm;
                 if (objTerm is ILIBRARY)
                 {
                     AXmlDB.SetStringAttribute(objConditionNode, "ttype", "library");

@@ -246,7 +246,7 @@ namespace PELRIMEX.Tests.XmlDAO
             _objFx.Manager.SmartSearchServices.LoadSmartSearches(lstSearches);
             ISmartSearch objRead = lstSearches.Single(objItem => objItem.Number == objSaved.Number);
             Assert.Equal("Chairs only", objRead.Name);
-            Assert.Equal("LIB1", ((ILIBRARY)objRead.Search.Conditions.Single().Term).Number);
+            Assert.Equal("LIB1", ((ILIBRARY)objRead.Search.Conditions.Single().OriginalTerm).Number);
             objRead.Search.RefreshResults(_objFx.Location);
             Assert.Equal(2, objRead.Search.Results.Count);
 

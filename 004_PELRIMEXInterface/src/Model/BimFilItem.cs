@@ -6,7 +6,6 @@ using PELRIMEX.Common.Interface.General.Command;
 using PELRIMEX.Interface.UI.ViewModel;
 using System.Collections.ObjectModel;
 using PELRIMEX.Interface.Properties;
-using PELRIMEX.Interface.Windows;
 
 namespace PELRIMEX.Interface.Model
 {

@@ -20,7 +20,7 @@ namespace PELRIMEX.Interface.UI
             // Global settings are loaded on every conversion; editing needs both admin access on
             // the location and the preference-change permission.
             IGlobalSettings objSettings = ServiceCorporate.LoadGlobalSettings();
-            return objLocation.Access == LocationAccess.ADMIN && objSettings.HasPermissionChangePreferences;
+            return objLocation.Access == LocationAccess.ReadWrite && objSettings.HasPermissionChangePreferences;
         }
          
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

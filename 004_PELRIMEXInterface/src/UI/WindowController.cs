@@ -19,7 +19,6 @@ using PELRIMEX.Core.Utils.IOLongPaths;
 using PELRIMEX.Interface.Localization;
 using PELRIMEX.Interface.Model.FSR;
 using PELRIMEX.Interface.Services;
-using PELRIMEX.Interface.Tools;
 using PELRIMEX.Interface.UI.Metro;
 using PELRIMEX.Interface.UI.ViewModel;
 using PELRIMEX.IO.File.Data;
@@ -561,7 +560,7 @@ namespace PELRIMEX.Interface.UI
         /// <param name="sSerial">The product serial</param>
         /// <param name="imgSide">The big image to be shown on the right side</param>
         /// <param name="mapExtraLogFiles">The dictionary of extra logger instances (i.e. "Client" and the client logger).</param>
-        public static void RunAbout(IntPtr iParentHwnd, String sProductName, String sVersion, String sProductSeed, String sCopyright, String sSerial, Image imgSide, Dictionary<String, OFCILogger> mapExtraLogFiles)
+        public static void RunAbout(IntPtr iParentHwnd, String sProductName, String sVersion, String sProductSeed, String sCopyright, String sSerial, Image imgSide, Dictionary<String, OFCILogger> mapExtraLogFiles = null)
         {
             try
             {
@@ -591,7 +590,7 @@ namespace PELRIMEX.Interface.UI
         {
             try
             {
-                WindowPreferences dlgPreferences = new WindowPreferences();
+                WindowPreferences dlgPreferences = new WindowPreferences(null, null);
 
                 WindowInteropHelper winIOP = new WindowInteropHelper(dlgPreferences);
                 winIOP.Owner = iParentHwnd;
@@ -610,7 +609,7 @@ namespace PELRIMEX.Interface.UI
         {
             try
             {
-                WindowPreferences dlgPreferences = new WindowPreferences(lstExtraTabs);
+                WindowPreferences dlgPreferences = new WindowPreferences(lstExtraTabs, null);
 
                 WindowInteropHelper winIOP = new WindowInteropHelper(dlgPreferences);
                 winIOP.Owner = iParentHwnd;

@@ -15,7 +15,6 @@ using System.Collections;
 using PELRIMEX.Common.Interface.Classes.UIHelpers;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Common.Interface;
-using PELRIMEX.Common.Interface.UI.Project;
 
 #endregion
 

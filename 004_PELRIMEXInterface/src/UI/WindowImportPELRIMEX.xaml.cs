@@ -3,8 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using PELRIMEX.Core.PELRIMEX;
-using PELRIMEX.IO.File.Common;
 using PELRIMEX.IO.File.Parser;
 using Microsoft.Win32;
 using PELRIMEX.Common.Interface.Services;

@@ -107,7 +107,7 @@ namespace PELRIMEX.Interface.UI
                 ServiceManager.Current.LocationServices.AddListener((IAddNewLocationListener)this);
                 ServiceManager.Current.LocationServices.AddListener((IChangeLocationListener)this);
                 if (this._sNumber == null)
-                { ServiceManager.Current.LocationServices.SaveNewLocation(sName, sPath, LocationAccess.READ); }
+                { ServiceManager.Current.LocationServices.SaveNewLocation(sName, sPath, LocationAccess.Read); }
                 else
                 {
                     // The name comparison is exact and case-sensitive, so a change of case alone

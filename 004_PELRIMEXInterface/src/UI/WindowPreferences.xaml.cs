@@ -187,10 +187,8 @@ namespace PELRIMEX.Interface.UI
          if (chkWarehouseAutoCheck.IsChecked.Value)
          {
             pnlWarehouseCheckIntervalInfo.IsEnabled = true;
-            // The displayed value is Math.Min(0, stored interval), so it is never positive: a
-            // stored 15 shows as 0, and the field must be filled in again before the interval
-            // counts.
-            txtWarehouseCheckInterval.Text = Math.Min(0, ServiceMain.UserSettings.Warehouse_CheckMessagesInterval).ToString();
+            // A stored negative interval shows as 0.
+            txtWarehouseCheckInterval.Text = Math.Max(0, ServiceMain.UserSettings.Warehouse_CheckMessagesInterval).ToString();
             if (NETClientController.Current != null)
             {
                txtWarehouseUser.Text = NETClientController.Current.SessionInfo.User.Email;
@@ -541,7 +539,7 @@ namespace PELRIMEX.Interface.UI
    	private void FillSharedFolderInfo()
    	{
 			// The list contains the locations 
-			var objFirstLocation = _lstLocations.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWriteAccess);
+			var objFirstLocation = _lstLocations.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWrite);
 			cboSharedFolderLocation.ItemsSource = _lstLocations;
 			cboSharedFolderLocation.SelectedItem = objFirstLocation;
 			LoadDgSharedFolder(objFirstLocation);
@@ -674,7 +672,7 @@ namespace PELRIMEX.Interface.UI
          // read-write location.
          MainLocationComboItems = _lstLocations.Where(objLocation => objLocation.IsActive);
          dgLocations.ItemsSource = _lstLocations;
-         cboMainLocation.SelectedItem = MainLocationComboItems.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWriteAccess);
+         cboMainLocation.SelectedItem = MainLocationComboItems.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWrite);
       }
      
       private void CreateNewLocation()
@@ -728,7 +726,7 @@ namespace PELRIMEX.Interface.UI
          // You can't remove the local locatoon
          var objRemovedLocation = (ILOCATION) dgLocations.SelectedItem;
          // The read-write (main) location cannot be removed; the button is also disabled for it.
-         if (objRemovedLocation.Access != LocationAccess.ReadWriteAccess)
+         if (objRemovedLocation.Access != LocationAccess.ReadWrite)
          {
             ServiceManager.Current.LocationServices.RemoveLocation(objRemovedLocation.Number);
             _lstLocations.Remove(objRemovedLocation);
@@ -752,7 +750,7 @@ namespace PELRIMEX.Interface.UI
          }
 
          // If the current location is the same, do nothing
-         var objCurrentMainLocation = _lstLocations.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWriteAccess);
+         var objCurrentMainLocation = _lstLocations.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWrite);
          var objNewMainLocation = (ILOCATION) cboMainLocation.SelectedItem;
          if (objCurrentMainLocation != null && objCurrentMainLocation.Number.Equals(objNewMainLocation.Number, StringComparison.InvariantCultureIgnoreCase))
          {
@@ -763,7 +761,7 @@ namespace PELRIMEX.Interface.UI
          {
             // A false result from ChangeAccess still reloads the list, so the combo reflects
             // whatever access actually took effect.
-            if (!ServiceManager.Current.LocationServices.ChangeAccess(objNewMainLocation.Number, LocationAccess.ReadWriteAccess))
+            if (!ServiceManager.Current.LocationServices.ChangeAccess(objNewMainLocation.Number, LocationAccess.ReadWrite))
             {
                MessageBox.Show(string.Format(CONST_S_ACCESS_ERROR_SETTING_MAIN_LOCATION, objNewMainLocation.Path), CONST_S_UNEXPECTED_ERROR_SETTING_MAIN_LOCATION_TITLE, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
@@ -786,8 +784,8 @@ namespace PELRIMEX.Interface.UI
          ServiceManager.Current.LocationServices.LoadLocations(_lstLocations);
          _bLocationsChanged = true;
          MainLocationComboItems = _lstLocations.Where(objLocation => objLocation.IsActive);
-         cboMainLocation.SelectedItem = MainLocationComboItems.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWriteAccess);
-         cboSharedFolderLocation.SelectedItem = _lstLocations.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWriteAccess);
+         cboMainLocation.SelectedItem = MainLocationComboItems.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWrite);
+         cboSharedFolderLocation.SelectedItem = _lstLocations.FirstOrDefault(objItem => objItem.Access == LocationAccess.ReadWrite);
       }
 
       /// <summary>
@@ -968,7 +966,7 @@ namespace PELRIMEX.Interface.UI
       {
          btnEditLocation.IsEnabled = dgLocations.SelectedItem != null && ChangePermitted;
          // Remove stays disabled for the read-write location and when changes are not permitted.
-         btnRemoveLocation.IsEnabled = dgLocations.SelectedItem != null && ((ILOCATION)dgLocations.SelectedItem).Access != LocationAccess.ReadWriteAccess && ChangePermitted;
+         btnRemoveLocation.IsEnabled = dgLocations.SelectedItem != null && ((ILOCATION)dgLocations.SelectedItem).Access != LocationAccess.ReadWrite && ChangePermitted;
       }
 
       private void dgLocations_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -10,7 +10,6 @@ namespace PELRIMEX.Interface.UI
     using PELRIMEX.Common.Interface;
     using PELRIMEX.Common.Interface.Models;
     using PELRIMEX.Common.Interface.Services;
-    using PELRIMEX.Core.Utilities;
 
 
 

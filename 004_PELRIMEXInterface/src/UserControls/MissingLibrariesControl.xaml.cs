@@ -6,21 +6,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using PELRIMEX.Interface.Application;
 using PELRIMEX.Interface.Classes;
-using PELRIMEX.Interface.Integration;
 using PELRIMEX.Interface.Localization;
 
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
-using PELRIMEX.Core.CAD;
-using PELRIMEX.Core.Conventions;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.FinishedProduct;
-using PELRIMEX.Core.Operations;
-using PELRIMEX.Core.ReportBuilder.Enums;
-using PELRIMEX.Core.Templates;
 using PELRIMEX.IO.File.Data;
 
 namespace PELRIMEX.Interface.UserControls

@@ -9,11 +9,8 @@ using System.Windows.Media;
 
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.Models;
-using PELRIMEX.Core.ApplicationSettings;
-using PELRIMEX.Core.Conventions;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.FinishedProduct;
-using PELRIMEX.Core.ReportBuilder.Enums;
 using System.ComponentModel;
 
 namespace PELRIMEX.Interface.UserControls

@@ -9,18 +9,18 @@ namespace PELRIMEX.Core.Entities.Search
         {
             Field = objField;
             Criteria = objCriteria;
-            Term = objTerm;
+            OriginalTerm = objTerm;
             FormattedTerm = objCriteria.FormatTerm(objTerm);
         }
 
         public ISearchField Field { get; private set; }
         public ISearchCriteria Criteria { get; private set; }
-        public object Term { get; private set; }
+        public object OriginalTerm { get; private set; }
         public object FormattedTerm { get; private set; }
 
         public SearchCondition Clone()
         {
-            return new SearchCondition(Field, Criteria, Term);
+            return new SearchCondition(Field, Criteria, OriginalTerm);
         }
     }
 }

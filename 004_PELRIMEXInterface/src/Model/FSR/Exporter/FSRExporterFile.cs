@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PELRIMEX.Interface.Model.FSR;
-using PELRIMEX.Common.Interface.IO;
 using PELRIMEX.Common.Interface.Classes;
 
 namespace PELRIMEX.Interface.Model.FSR.Exporter
