@@ -112,6 +112,7 @@ namespace PELRIMEX.Tests.FSR
             EnumResourceNameConverter oConverter = new EnumResourceNameConverter();
             Assert.Equal("\")\" is missing", oConverter.Convert(SyntaxErrorCode.PARENTHESIS_CLOSING_MISSING, typeof(SyntaxErrorCode), null, null));
             Assert.Equal("+", oConverter.Convert(FunctionWordType.OPERATOR_SUM, typeof(FunctionWordType), null, null));
+            Assert.Equal(@"P?V\d+", oConverter.Convert(FunctionWordType.PARAMETER_MODEL, typeof(FunctionWordType), null, null));
         }
     }
 }

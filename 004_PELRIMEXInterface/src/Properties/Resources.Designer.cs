@@ -684,6 +684,18 @@ namespace PELRIMEX.Interface.Properties {
             }
         }
         
+        public static string eFunctionWordTypeParameterModel {
+            get {
+                return ResourceManager.GetString("eFunctionWordTypeParameterModel", resourceCulture);
+            }
+        }
+        
+        public static string eFunctionWordTypeParameterModelRef {
+            get {
+                return ResourceManager.GetString("eFunctionWordTypeParameterModelRef", resourceCulture);
+            }
+        }
+        
         public static string eFunctionWordTypeProjectValue {
             get {
                 return ResourceManager.GetString("eFunctionWordTypeProjectValue", resourceCulture);

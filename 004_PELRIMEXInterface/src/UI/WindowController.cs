@@ -782,9 +782,9 @@ namespace PELRIMEX.Interface.UI
         /// <param name="iParentHwnd">The windows handle for the parent window.</param>
         /// <param name="sProductName">The commercial name of the Interface Professional version.</param>
         /// <param name="sFeature">The name of the feature that is not allowed in Interface Basic.</param>
-        public static void ShowUpgradeToPROMessage(IntPtr iParentHwnd, String sProductName, String sFeature)
+        public static bool ShowUpgradeToPROMessage(IntPtr iParentHwnd, String sProductName, String sFeature)
         {
-            ShowUpgradeToPROMessage(iParentHwnd, sProductName, sFeature, null);
+            return ShowUpgradeToPROMessage(iParentHwnd, sProductName, sFeature, null);
         }
 
         /// <summary>
@@ -794,7 +794,8 @@ namespace PELRIMEX.Interface.UI
         /// <param name="sProductName">The commercial name of the Interface Professional version.</param>
         /// <param name="sFeature">The name of the feature that is not allowed in Interface Basic.</param>
         /// <param name="evOnTrialClick">OnClick event handler for the Trial button.</param>
-        public static void ShowUpgradeToPROMessage(IntPtr iParentHwnd, 
+        /// <returns><code>false</code>: the feature stays refused for this call, whether the user closed the offer or asked for the trial.</returns>
+        public static bool ShowUpgradeToPROMessage(IntPtr iParentHwnd, 
                                                    String sProductName, 
                                                    String sFeature, 
                                                    Action<IntPtr, String> evOnTrialClick)
@@ -810,6 +811,7 @@ namespace PELRIMEX.Interface.UI
 
                 dlgUpgradeToPro.ShowDialog();
             });
+            return false;
         }
 
         /// <summary>

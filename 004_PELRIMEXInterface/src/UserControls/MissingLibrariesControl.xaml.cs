@@ -10,6 +10,7 @@ using PELRIMEX.Interface.Classes;
 using PELRIMEX.Interface.Localization;
 
 using PELRIMEX.Common.Interface;
+using PELRIMEXLibraryService = PELRIMEX.Common.Interface.PELRIMEXLibraryService;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities;
