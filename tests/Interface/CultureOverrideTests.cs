@@ -1,0 +1,37 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using PELRIMEX.Core.Utils;
+using PELRIMEX.Interface.Localization;
+using Xunit;
+
+namespace PELRIMEX.Tests.Interface
+{
+    public class CultureOverrideTests
+    {
+        [Fact]
+        public void Use_runs_under_the_user_locale_and_puts_the_cultures_back_even_when_the_action_throws()
+        {
+            CultureInfo objCulture = Thread.CurrentThread.CurrentCulture, objUICulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr-FR");
+                string sUserLocale = PInvokeHelper.GetUserDefaultLocaleName();
+                string sInside = null;
+                BRAVAFENCultureOverride.Use(() => sInside = Thread.CurrentThread.CurrentUICulture.Name);
+                Assert.Equal(string.IsNullOrEmpty(sUserLocale) ? "fr-FR" : CultureInfo.CreateSpecificCulture(sUserLocale).Name, sInside);
+                Assert.Equal("fr-FR", Thread.CurrentThread.CurrentCulture.Name);
+
+                Assert.Throws<InvalidOperationException>(() => BRAVAFENCultureOverride.Use(() => { throw new InvalidOperationException(); }));
+                Assert.Equal("fr-FR", Thread.CurrentThread.CurrentUICulture.Name);
+                Assert.Equal("fr-FR", PELRIMEX.Interface.Properties.Resources.Culture.Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = objCulture;
+                Thread.CurrentThread.CurrentUICulture = objUICulture;
+                PELRIMEX.Interface.Properties.Resources.Culture = null;
+            }
+        }
+    }
+}
