@@ -217,9 +217,7 @@ namespace PELRIMEX.Interface.UserControls
             set
             {
                 _objCriteria = value;
-                // Raises a name that no binding uses, not "Criteria", so the criteria combo box is
-                // not refreshed by this setter.
-                this.FirePropertyChanged("ISearchCriteria");
+                this.FirePropertyChanged("Criteria");
             }
             get
             {
