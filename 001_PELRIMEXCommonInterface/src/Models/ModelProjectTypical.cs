@@ -4,10 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Documents;
 using PELRIMEX.Common.Interface.Services;
-using PELRIMEX.Core.ApplicationParameters;
 using PELRIMEX.Core.Entities;
-using PELRIMEX.Core.Utils.CommonPropertiesName;
-using PELRIMEX.Core.Utils.IOShortPath;
 using PELRIMEX.IO.File.Data;
 
 namespace PELRIMEX.Common.Interface.Models

@@ -9,6 +9,7 @@ using PELRIMEX.Common.Interface.PELRIMEXLibraryService;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Properties;
 using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Core.Utils.IOLongPaths;
 using PELRIMEX.IO.File.Data;

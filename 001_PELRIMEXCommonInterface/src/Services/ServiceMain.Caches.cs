@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Core.Entities.Search;
 
@@ -10,7 +9,12 @@ namespace PELRIMEX.Common.Interface.Services
         static partial void InitializeCaches(DisplayGraphicType enumDisplayType, ICollection<SearchGraphicFilter> lstGraphicPriorities)
         {
             ServiceCache.Initialize();
-            MetroDataManager.Initialize(enumDisplayType, lstGraphicPriorities);
+            InitializeMetroData(enumDisplayType, lstGraphicPriorities);
         }
+
+        /// <summary>
+        /// Starts the start-page data (ServiceMain.MetroData.cs).
+        /// </summary>
+        static partial void InitializeMetroData(DisplayGraphicType enumDisplayType, ICollection<SearchGraphicFilter> lstGraphicPriorities);
     }
 }

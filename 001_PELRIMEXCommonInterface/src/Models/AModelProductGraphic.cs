@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using PELRIMEX.Common.Interface.ProductDownloader;
+using PELRIMEX.Common.Interface.Services;
+using PELRIMEX.Core.Entities;
+using PELRIMEX.IO.File.Data;
+
+namespace PELRIMEX.Common.Interface.Models
+{
+    /// <summary>
+    /// One graphic file of a product, fetched from the catalogue server when the location lacks it.
+    /// </summary>
+    public abstract class AModelProductGraphic : AModelAncestor
+    {
+        private bool _bIsSelected;
+        private int _iGraphicDownloadPercent;
+        private Phase _enumGraphicDownloadPhase;
+
+        protected AModelProductGraphic(ModelProduct objProductOwner)
+        {
+            ProductOwner = objProductOwner;
+        }
+
+        public ModelProduct ProductOwner { get; private set; }
+        public abstract string GraphicType { get; }
+        public abstract IPRODUCT_GRAPHIC GetAssociatedGraphic();
+
+        public string FilenameDisplay { get { return GetAssociatedGraphic().Filename; } }
+        public string PartNumber { get { return ProductOwner.PartNumber; } }
+        public string ProductPartNumber { get { return ProductOwner.PartNumber; } }
+        public string Description { get { return ProductOwner.Description; } }
+        public ModelAuthor Author { get { return ProductOwner.Author; } }
+        public ModelLibrary Library { get { return ProductOwner.Library; } }
+        public string AuthorNumber { get { return ProductOwner.Product.Library.Author.Number; } }
+        public string LibraryNumber { get { return ProductOwner.LibraryNumber; } }
+        public virtual bool IsProduct { get { return true; } }
+        public virtual bool IsTypical { get { return false; } }
+
+        public bool IsSelected
+        {
+            get { return _bIsSelected; }
+            set { _bIsSelected = value; FirePropertyChanged("IsSelected"); }
+        }
+
+        public int GraphicDownloadPercent
+        {
+            get { return _iGraphicDownloadPercent; }
+            private set { _iGraphicDownloadPercent = value; FirePropertyChanged("GraphicDownloadPercent"); }
+        }
+
+        public Phase GraphicDownloadPhase
+        {
+            get { return _enumGraphicDownloadPhase; }
+            private set { _enumGraphicDownloadPhase = value; FirePropertyChanged("GraphicDownloadPhase"); }
+        }
+
+        /// <summary>
+        /// Makes sure the graphic file is on disk, downloading it (with progress) when the location lacks it.
+        /// </summary>
+        public bool CheckGraphicFilename()
+        {
+            return GetFullFilename(GetAssociatedGraphic()) != null;
+        }
+
+        protected string GetFullFilename(IPRODUCT_GRAPHIC objGraphic)
+        {
+            GraphicDownloadPhase = Phase.Checking;
+            var objServices = ProductOwner.Location.Manager.ProductServices;
+            string sFilename = null;
+            try
+            {
+                sFilename = objServices.GetGraphicFileFullPath(objGraphic, null);
+                if (sFilename == null)
+                {
+                    GraphicDownloadPercent = 0;
+                    GraphicDownloadPhase = Phase.NeedDownload;
+                    var objDownloader = new Services.ProductDownloader(objGraphic, true);
+                    objDownloader.ProgressChanged += iPercent => GraphicDownloadPercent = iPercent;
+                    sFilename = objServices.GetGraphicFileFullPath(objGraphic, objDownloader);
+                }
+            }
+            catch (Exception e)
+            {
+                ServiceLogger.LogError(e);
+            }
+            GraphicDownloadPhase = sFilename != null ? Phase.Done : Phase.Failed;
+            return sFilename;
+        }
+
+        public string GetFullFilename()
+        {
+            return GetFullFilename(GetAssociatedGraphic());
+        }
+
+        /// <summary>
+        /// Records the use of the product in the location's statistics (recent and top items).
+        /// </summary>
+        public Task TryLoggingContentUseAsync(string sSource)
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    ProductOwner.Location.Manager.StatisticsServices.LogUse(new List<ILIBRARY_ITEM>(), ProductOwner.Product);
+                }
+                catch (Exception e)
+                {
+                    ServiceLogger.LogMessage(string.Format("*** ERROR logging the use of {0} ({1}).", PartNumber, sSource));
+                    ServiceLogger.LogError(e);
+                }
+            });
+        }
+
+        public PELRIMEXProduct ToPELRIMEXProduct()
+        {
+            return ProductOwner.ToPELRIMEXProduct();
+        }
+
+        public override string ToString()
+        {
+            return FilenameDisplay;
+        }
+    }
+
+    public class ModelProductGraphicRFA : AModelProductGraphic
+    {
+        public ModelProductGraphicRFA(ModelProduct objProductOwner) : base(objProductOwner) { }
+        public override string GraphicType { get { return "RFA"; } }
+        public override IPRODUCT_GRAPHIC GetAssociatedGraphic() { return ProductOwner.Product.RFA; }
+        public string FamilyType { get { return ProductOwner.Product.RFA.FamilyType; } }
+    }
+
+    public class ModelProductGraphicRVT : AModelProductGraphic
+    {
+        public ModelProductGraphicRVT(ModelProduct objProductOwner) : base(objProductOwner) { }
+        public override string GraphicType { get { return "RVT"; } }
+        public override IPRODUCT_GRAPHIC GetAssociatedGraphic() { return ProductOwner.Product.RVT; }
+    }
+
+    public class ModelProductGraphicDWG2D : AModelProductGraphic
+    {
+        public ModelProductGraphicDWG2D(ModelProduct objProductOwner) : base(objProductOwner) { }
+        public override string GraphicType { get { return "DWG2D"; } }
+        public override IPRODUCT_GRAPHIC GetAssociatedGraphic() { return ProductOwner.Product.DWG2D; }
+    }
+
+    public class ModelProductGraphicDWG3D : AModelProductGraphic
+    {
+        public ModelProductGraphicDWG3D(ModelProduct objProductOwner) : base(objProductOwner) { }
+        public override string GraphicType { get { return "DWG3D"; } }
+        public override IPRODUCT_GRAPHIC GetAssociatedGraphic() { return ProductOwner.Product.DWG3D; }
+    }
+
+    /// <summary>
+    /// The 2D and 3D drawings of a product as one graphic; the 2D one leads when both exist.
+    /// </summary>
+    public class ModelProductGraphicDWG2D3D : AModelProductGraphic
+    {
+        public ModelProductGraphicDWG2D3D(ModelProduct objProductOwner) : base(objProductOwner) { }
+        public override string GraphicType { get { return "DWG2D3D"; } }
+        public override IPRODUCT_GRAPHIC GetAssociatedGraphic() { return (IPRODUCT_GRAPHIC)ProductOwner.Product.DWG2D ?? ProductOwner.Product.DWG3D; }
+        public bool Has2D { get { return ProductOwner.HasGraphicDWG2D; } }
+        public bool Has3D { get { return ProductOwner.HasGraphicDWG3D; } }
+        public string GetFullFilename2D() { return Has2D ? GetFullFilename(ProductOwner.Product.DWG2D) : null; }
+        public string GetFullFilename3D() { return Has3D ? GetFullFilename(ProductOwner.Product.DWG3D) : null; }
+    }
+}

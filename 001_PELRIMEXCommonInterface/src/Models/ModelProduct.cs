@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PELRIMEX.Core.Entities;
+using PELRIMEX.IO.File.Data;
+
+namespace PELRIMEX.Common.Interface.Models
+{
+    /// <summary>
+    /// A catalogue product of a location with its graphics (RFA, RVT, DWG 2D/3D) and thumbnail.
+    /// </summary>
+    public class ModelProduct : AModelAncestor
+    {
+        private List<AModelProductGraphic> _lstGraphics;
+        private string _sThumbnailPath;
+
+        public ModelProduct(ModelLocation objLocation, IPRODUCT objProduct)
+        {
+            Location = objLocation;
+            Product = objProduct;
+        }
+
+        public ModelLocation Location { get; private set; }
+        public IPRODUCT Product { get; private set; }
+        public ModelAuthor Author { get { return Location.GetAuthor(Product.Library.Author.Number); } }
+        public ModelLibrary Library { get { return Author.GetLibrary(Product.Library.Number); } }
+        public string LibraryNumber { get { return Product.Library.Number; } }
+        public string PartNumber { get { return Product.PartNumber; } }
+        public string Description { get { return Product.Description; } }
+        public IOPTION_RULE Rule { get { return Product.Rule; } }
+        public ModelProduct MirrorProduct { get { return Product.MirrorProduct == null ? null : new ModelProduct(Location, Product.MirrorProduct); } }
+
+        /// <summary>
+        /// The product's graphics, in the order RFA, RVT, DWG 3D, DWG 2D.
+        /// </summary>
+        public IList<AModelProductGraphic> Graphics
+        {
+            get
+            {
+                if (_lstGraphics == null)
+                {
+                    _lstGraphics = new List<AModelProductGraphic>();
+                    if (HasGraphicRFA) _lstGraphics.Add(new ModelProductGraphicRFA(this));
+                    if (HasGraphicRVT) _lstGraphics.Add(new ModelProductGraphicRVT(this));
+                    if (HasGraphicDWG3D) _lstGraphics.Add(new ModelProductGraphicDWG3D(this));
+                    if (HasGraphicDWG2D) _lstGraphics.Add(new ModelProductGraphicDWG2D(this));
+                }
+                return _lstGraphics;
+            }
+        }
+
+        public bool HasGraphicRFA { get { return Product.RFA != null; } }
+        public bool HasGraphicRVT { get { return Product.RVT != null; } }
+        public bool HasGraphicDWG2D { get { return Product.DWG2D != null; } }
+        public bool HasGraphicDWG3D { get { return Product.DWG3D != null; } }
+
+        public ModelProductGraphicRFA GraphicRFA { get { return Graphics.OfType<ModelProductGraphicRFA>().FirstOrDefault(); } }
+        public ModelProductGraphicRVT GraphicRVT { get { return Graphics.OfType<ModelProductGraphicRVT>().FirstOrDefault(); } }
+        public ModelProductGraphicDWG2D GraphicDWG2D { get { return Graphics.OfType<ModelProductGraphicDWG2D>().FirstOrDefault(); } }
+        public ModelProductGraphicDWG3D GraphicDWG3D { get { return Graphics.OfType<ModelProductGraphicDWG3D>().FirstOrDefault(); } }
+
+        /// <summary>
+        /// The DWG graphics as one: null when the product has neither a 2D nor a 3D drawing.
+        /// </summary>
+        public ModelProductGraphicDWG2D3D GraphicDWG2D3D
+        {
+            get { return (HasGraphicDWG2D || HasGraphicDWG3D) ? new ModelProductGraphicDWG2D3D(this) : null; }
+        }
+
+        public AModelProductGraphic GetGraphicByFilename(string sFilename)
+        {
+            return Graphics.FirstOrDefault(objGraphic => objGraphic.GetAssociatedGraphic().Filename.Equals(sFilename, StringComparison.InvariantCultureIgnoreCase));
+        }
+
+        public string ThumbnailPath
+        {
+            get { return _sThumbnailPath; }
+            private set
+            {
+                _sThumbnailPath = value;
+                FirePropertyChanged("ThumbnailPath");
+            }
+        }
+
+        /// <summary>
+        /// Points ThumbnailPath at the cached thumbnail of the first graphic that has one.
+        /// </summary>
+        public void RefreshThumbnail()
+        {
+            var objServices = Location.Manager.ProductServices;
+            var objGraphic = Graphics.Select(objItem => objItem.GetAssociatedGraphic()).FirstOrDefault(objServices.IsGraphicThumbUpToDate);
+            ThumbnailPath = objGraphic == null ? null : objServices.GetGraphicThumbFullPath(objGraphic);
+        }
+
+        public PELRIMEXProduct ToPELRIMEXProduct()
+        {
+            var objProduct = new PELRIMEXProduct(PartNumber, Guid.NewGuid().ToString(), LibraryNumber, Product.Library.Author.Number);
+            objProduct.Author.Name = Product.Library.Author.Name;
+            objProduct.Library.Name = Product.Library.Name;
+            objProduct.Description = Description;
+            return objProduct;
+        }
+    }
+}

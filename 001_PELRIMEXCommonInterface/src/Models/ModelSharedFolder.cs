@@ -1,0 +1,45 @@
+using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Entities.Search;
+
+namespace PELRIMEX.Common.Interface.Models
+{
+    /// <summary>
+    /// A shared folder of a location (built by SharedFolderFactory for the core).
+    /// </summary>
+    public class ModelSharedFolder : NotifyPropertyChangedBase, ISharedFolder
+    {
+        private string _sName;
+
+        public ModelSharedFolder(string sNumber, string sName, ModelLocation objLocation) : this(sNumber, sName, objLocation, null)
+        {
+        }
+
+        public ModelSharedFolder(string sNumber, string sName, ModelLocation objLocation, ISharedFolder objParent)
+        {
+            Number = sNumber;
+            _sName = sName;
+            ModelLocation = objLocation;
+            Parent = objParent;
+        }
+
+        public string Number { get; private set; }
+        public string Name
+        {
+            get { return _sName; }
+            set { _sName = value; FirePropertyChanged("Name"); }
+        }
+        public ISharedFolder Parent { get; private set; }
+        public ModelLocation ModelLocation { get; private set; }
+        public ILOCATION Location { get { return ModelLocation.Location; } }
+    }
+
+    /// <summary>
+    /// A saved search kept in a shared folder.
+    /// </summary>
+    public class ModelSharedSmartSearch : ModelSmartSearch, ISharedSmartSearch
+    {
+        public ModelSharedSmartSearch(string sNumber, string sName, ISearch objSearch, ILOCATION objLocation) : base(sNumber, sName, objSearch, objLocation)
+        {
+        }
+    }
+}
