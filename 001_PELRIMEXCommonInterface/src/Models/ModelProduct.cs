@@ -13,6 +13,7 @@ namespace PELRIMEX.Common.Interface.Models
     {
         private List<AModelProductGraphic> _lstGraphics;
         private string _sThumbnailPath;
+        private ModelProductGraphicDWG2D3D _objGraphicDWG2D3D;
 
         public ModelProduct(ModelLocation objLocation, IPRODUCT objProduct)
         {
@@ -64,7 +65,12 @@ namespace PELRIMEX.Common.Interface.Models
         /// </summary>
         public ModelProductGraphicDWG2D3D GraphicDWG2D3D
         {
-            get { return (HasGraphicDWG2D || HasGraphicDWG3D) ? new ModelProductGraphicDWG2D3D(this) : null; }
+            get
+            {
+                if (_objGraphicDWG2D3D == null && (HasGraphicDWG2D || HasGraphicDWG3D))
+                    _objGraphicDWG2D3D = new ModelProductGraphicDWG2D3D(this);
+                return _objGraphicDWG2D3D;
+            }
         }
 
         public AModelProductGraphic GetGraphicByFilename(string sFilename)
