@@ -5,12 +5,14 @@ using System.Linq;
 using System.Threading;
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.Factories;
 using PELRIMEX.Common.Interface.DataSources.Local;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities.Search;
+using PELRIMEX.Core.Factories;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Tests.XmlDAO;
 using Xunit;
@@ -28,7 +30,9 @@ namespace PELRIMEX.Tests.Common
         public ServiceCacheTests(LocationFixture objFx)
         {
             _objFx = objFx;
-            ServiceManager.Initialize(objFx.Factory, ServiceManager.Current.EntitiesFactory);
+            // The entity factories ServiceMain's start hands the core.
+            ServiceManager.Initialize(objFx.Factory, new EntitiesFactory { FinishedProductFactory = new ModelFinishedItemFactory(), LocalTypicalFactory = new LocalTypicalFactory(),
+                LibraryTypicalFactory = new LibraryTypicalFactory(), SmartSearchFactory = new SmartSearchFactory(), SharedFolderFactory = new SharedFolderFactory() });
             ServiceCache.ResetCache();
             ServiceCache.WaitForLastSelection();
         }
@@ -46,7 +50,10 @@ namespace PELRIMEX.Tests.Common
             // The tree: shared folders, then the author, its library and classifications.
             var objLocation = ServiceCache.Locations.Single();
             objLocation.IsExpanded = true;
-            Assert.IsType<ViewModelRootSharedFolder>(objLocation.Children[0]);
+            var objRootFolder = (ViewModelRootSharedFolder)objLocation.Children[0];
+            objRootFolder.IsExpanded = true;
+            var objFolder = objRootFolder.AddNewSharedFolder("Favourites " + Guid.NewGuid());
+            Assert.Same(ServiceCache.MainLocation, ((ModelSharedFolder)objFolder.SharedFolder).ModelLocation);
             var objAuthor = (ViewModelAuthor)objLocation.Children[1];
             objAuthor.IsExpanded = true;
             var objLibrary = (ViewModelLibrary)objAuthor.Children.Single();

@@ -89,9 +89,7 @@ namespace PELRIMEX.Common.Interface.Models
             }
             set
             {
-                // Throws if Name is set before any getter has loaded the fields, since _sName is
-                // still null.
-                if (_sName.Equals(value, StringComparison.InvariantCulture))
+                if (string.Equals(Name, value, StringComparison.InvariantCulture))
                 {
                     return;
                 }
@@ -121,7 +119,7 @@ namespace PELRIMEX.Common.Interface.Models
             {
                 // Unlike Name, a change in letter case alone is ignored here and fires no
                 // notification.
-                if (_sDescription.Equals(value, StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(Description, value, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return;
                 }
