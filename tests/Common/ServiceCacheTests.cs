@@ -53,7 +53,10 @@ namespace PELRIMEX.Tests.Common
             var objRootFolder = (ViewModelRootSharedFolder)objLocation.Children[0];
             objRootFolder.IsExpanded = true;
             var objFolder = objRootFolder.AddNewSharedFolder("Favourites " + Guid.NewGuid());
-            Assert.Same(ServiceCache.MainLocation, ((ModelSharedFolder)objFolder.SharedFolder).ModelLocation);
+            Assert.Same(ServiceCache.MainLocation, objFolder.SharedFolder.ModelLocation);
+            objFolder.AddItemLibrary(new AModelProductGraphic[] { ServiceCache.SearchProduct("LIB1", "P1").GraphicRFA });
+            Assert.Equal(new[] { "RFA", "DWG2D" }, objFolder.SharedFolder.GetProductAllGraphics(DisplayGraphicType.All).Select(o => o.GraphicType));
+            Assert.Empty(objFolder.SharedFolder.ProductRVTGraphics);
             var objAuthor = (ViewModelAuthor)objLocation.Children[1];
             objAuthor.IsExpanded = true;
             var objLibrary = (ViewModelLibrary)objAuthor.Children.Single();
@@ -61,7 +64,9 @@ namespace PELRIMEX.Tests.Common
             var objClassification = (ViewModelProductClassification)objLibrary.Children.Single();
             Assert.Equal("P2", objClassification.Products.Single().PartNumber);
             objClassification.IsExpanded = true;
-            Assert.Equal("P1", ((ViewModelProductClassification)objClassification.Children.Single()).Products.Single().PartNumber);
+            var objSeats = (ViewModelProductClassification)objClassification.Children.Single();
+            Assert.Equal("P1", objSeats.Products.Single().PartNumber);
+            Assert.Equal("p1.dwg", objSeats.ProductDWG2D3DGraphics.Single().FilenameDisplay);
         }
 
         [Fact]

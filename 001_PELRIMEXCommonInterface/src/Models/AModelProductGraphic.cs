@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using PELRIMEX.Common.Interface.ProductDownloader;
 using PELRIMEX.Common.Interface.Services;
@@ -26,7 +27,7 @@ namespace PELRIMEX.Common.Interface.Models
         public abstract string GraphicType { get; }
         public abstract IPRODUCT_GRAPHIC GetAssociatedGraphic();
 
-        public string FilenameDisplay { get { return GetAssociatedGraphic().Filename; } }
+        public virtual string FilenameDisplay { get { return GetAssociatedGraphic().Filename; } }
         public string PartNumber { get { return ProductOwner.PartNumber; } }
         public string ProductPartNumber { get { return ProductOwner.PartNumber; } }
         public string Description { get { return ProductOwner.Description; } }
@@ -117,6 +118,14 @@ namespace PELRIMEX.Common.Interface.Models
             return ProductOwner.ToPELRIMEXProduct();
         }
 
+        /// <summary>
+        /// The Revit family the product belongs to, if any.
+        /// </summary>
+        public IPRODUCT_FAMILY GetProductFamily()
+        {
+            return ProductOwner.Location.Manager.ProductServices.GetFamilyByProdPartNumber(ProductOwner.Product.Library, ProductOwner.Product);
+        }
+
         public override string ToString()
         {
             return FilenameDisplay;
@@ -129,6 +138,16 @@ namespace PELRIMEX.Common.Interface.Models
         public override string GraphicType { get { return "RFA"; } }
         public override IPRODUCT_GRAPHIC GetAssociatedGraphic() { return ProductOwner.Product.RFA; }
         public string FamilyType { get { return ProductOwner.Product.RFA.FamilyType; } }
+
+        /// <summary>
+        /// The products of the library that share this RFA file (types of one family).
+        /// </summary>
+        public IList<IPRODUCT> GetAllProductsSharingThisFamily()
+        {
+            var lstProducts = new List<IPRODUCT>();
+            ProductOwner.Location.Manager.ProductServices.LoadAllProducts(lstProducts, ProductOwner.Product.Library);
+            return lstProducts.Where(objProduct => objProduct.RFA != null && objProduct.RFA.Filename.Equals(FilenameDisplay, StringComparison.InvariantCultureIgnoreCase)).ToList();
+        }
     }
 
     public class ModelProductGraphicRVT : AModelProductGraphic
@@ -164,5 +183,37 @@ namespace PELRIMEX.Common.Interface.Models
         public bool Has3D { get { return ProductOwner.HasGraphicDWG3D; } }
         public string GetFullFilename2D() { return Has2D ? GetFullFilename(ProductOwner.Product.DWG2D) : null; }
         public string GetFullFilename3D() { return Has3D ? GetFullFilename(ProductOwner.Product.DWG3D) : null; }
+    }
+
+    /// <summary>
+    /// A library typical shown among the products; its owner is the typical's main product.
+    /// </summary>
+    public class ModelProductGraphicTypical : AModelProductGraphic
+    {
+        public ModelProductGraphicTypical(ModelProduct objProductOwner, ModelLibraryTypical objTypical) : base(objProductOwner)
+        {
+            ModelLibraryTypical = objTypical;
+        }
+
+        public ModelLibraryTypical ModelLibraryTypical { get; private set; }
+        public override string GraphicType { get { return "Typical"; } }
+        public override IPRODUCT_GRAPHIC GetAssociatedGraphic() { return null; }
+        public override string FilenameDisplay { get { return ModelLibraryTypical.Name; } }
+        public override bool IsProduct { get { return false; } }
+        public override bool IsTypical { get { return true; } }
+
+        /// <summary>
+        /// The typical's graphic, or null when its main product is not in the catalogue.
+        /// </summary>
+        public static ModelProductGraphicTypical Create(ModelLibraryTypical objTypical)
+        {
+            var objProject = objTypical.GetPELRIMEXProject();
+            if (objProject == null || string.IsNullOrEmpty(objProject.MainPartNumber))
+            {
+                return null;
+            }
+            var objOwner = Services.ServiceCache.SearchProduct(objTypical.Library.Number, objProject.MainPartNumber);
+            return objOwner == null ? null : new ModelProductGraphicTypical(objOwner, objTypical);
+        }
     }
 }

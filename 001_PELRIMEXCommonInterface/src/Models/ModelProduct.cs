@@ -28,6 +28,7 @@ namespace PELRIMEX.Common.Interface.Models
         public string LibraryNumber { get { return Product.Library.Number; } }
         public string PartNumber { get { return Product.PartNumber; } }
         public string Description { get { return Product.Description; } }
+        public ILIBRARY_ITEM LibraryItem { get { return Product; } }
         public IOPTION_RULE Rule { get { return Product.Rule; } }
         public ModelProduct MirrorProduct { get { return Product.MirrorProduct == null ? null : new ModelProduct(Location, Product.MirrorProduct); } }
 
@@ -63,6 +64,33 @@ namespace PELRIMEX.Common.Interface.Models
         /// <summary>
         /// The DWG graphics as one: null when the product has neither a 2D nor a 3D drawing.
         /// </summary>
+        /// <summary>
+        /// The graphics of the products (and library typicals) a view shows for the display type;
+        /// All, or a combination of types, gives every graphic of the kinds it holds.
+        /// </summary>
+        public static List<AModelProductGraphic> GetGraphics(IEnumerable<ModelProduct> lstProducts, IEnumerable<ILIBRARY_ITEM> lstTypicals, DisplayGraphicType enumType)
+        {
+            var lstProductList = lstProducts.ToList();
+            switch (enumType)
+            {
+                case DisplayGraphicType.RFA: return lstProductList.Where(o => o.HasGraphicRFA).Select(o => (AModelProductGraphic)o.GraphicRFA).ToList();
+                case DisplayGraphicType.EmptyRFAFile: return lstProductList.Where(o => o.HasGraphicRFA && o.Product.RFA.FileSize == 0).Select(o => (AModelProductGraphic)o.GraphicRFA).ToList();
+                case DisplayGraphicType.RvtFile: return lstProductList.Where(o => o.HasGraphicRVT).Select(o => (AModelProductGraphic)o.GraphicRVT).ToList();
+                case DisplayGraphicType.Revit: return lstProductList.SelectMany(o => o.Graphics.Where(g => g is ModelProductGraphicRFA || g is ModelProductGraphicRVT)).ToList();
+                case DisplayGraphicType.AutoCAD2D: return lstProductList.Where(o => o.HasGraphicDWG2D).Select(o => (AModelProductGraphic)o.GraphicDWG2D).ToList();
+                case DisplayGraphicType.AutoCAD3D: return lstProductList.Where(o => o.HasGraphicDWG3D).Select(o => (AModelProductGraphic)o.GraphicDWG3D).ToList();
+                case DisplayGraphicType.AutoCAD2D3D: return lstProductList.Select(o => (AModelProductGraphic)o.GraphicDWG2D3D).Where(g => g != null).ToList();
+                case DisplayGraphicType.Typical: return lstTypicals.OfType<ModelLibraryTypical>().Select(ModelProductGraphicTypical.Create).Where(g => g != null).Cast<AModelProductGraphic>().ToList();
+            }
+            var lstAll = new List<AModelProductGraphic>();
+            foreach (DisplayGraphicType enumKind in new[] { DisplayGraphicType.RFA, DisplayGraphicType.RvtFile, DisplayGraphicType.AutoCAD3D, DisplayGraphicType.AutoCAD2D, DisplayGraphicType.Typical })
+            {
+                if (enumType == DisplayGraphicType.All || (enumType & enumKind) == enumKind)
+                    lstAll.AddRange(GetGraphics(lstProductList, lstTypicals, enumKind));
+            }
+            return lstAll;
+        }
+
         public ModelProductGraphicDWG2D3D GraphicDWG2D3D
         {
             get

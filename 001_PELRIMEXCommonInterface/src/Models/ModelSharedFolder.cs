@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Search;
 
@@ -6,7 +7,7 @@ namespace PELRIMEX.Common.Interface.Models
     /// <summary>
     /// A shared folder of a location (built by SharedFolderFactory for the core).
     /// </summary>
-    public class ModelSharedFolder : NotifyPropertyChangedBase, ISharedFolder
+    public class ModelSharedFolder : AModelGraphicsSource, ISharedFolder
     {
         private string _sName;
 
@@ -31,6 +32,15 @@ namespace PELRIMEX.Common.Interface.Models
         public ISharedFolder Parent { get; private set; }
         public ModelLocation ModelLocation { get; private set; }
         public ILOCATION Location { get { return ModelLocation.Location; } }
+
+        protected override ModelLocation GraphicsLocation { get { return ModelLocation; } }
+
+        protected override IEnumerable<ILIBRARY_ITEM> LoadGraphicItems()
+        {
+            var lstItems = new List<ILIBRARY_ITEM>();
+            ModelLocation.Manager.SharedFolderServices.LoadFolderItems(this, lstItems);
+            return lstItems;
+        }
     }
 
     /// <summary>

@@ -95,6 +95,16 @@ namespace PELRIMEX.Common.Interface.Models
                 Children.Add(new ViewModelProductClassification(this, this, objClassification));
         }
 
+        /// <summary>
+        /// Deletes the library from its location and from the tree.
+        /// </summary>
+        public void RemoveLibrary()
+        {
+            Library.Location.Manager.LibraryServices.RemoveLibrary(Library.Library);
+            Library.Author.Libraries.Remove(Library);
+            Parent.Children.Remove(this);
+        }
+
         public void ShowInWindowsExplorer()
         {
             Process.Start(Directory.GetParent(ServiceManager.GetCurrentLocationLibraryCommonPath(Library.Library)).FullName);
@@ -143,6 +153,28 @@ namespace PELRIMEX.Common.Interface.Models
             _lstProducts = null;
             base.Refresh();
         }
+
+        private ClassificationGraphics Graphics { get { return new ClassificationGraphics(this); } }
+        public List<AModelProductGraphic> GetProductAllGraphics(DisplayGraphicType enumTypes) { return Graphics.GetProductAllGraphics(enumTypes); }
+        public List<AModelProductGraphic> ProductEmptyGraphics { get { return Graphics.ProductEmptyGraphics; } }
+        public List<AModelProductGraphic> ProductRFAGraphics { get { return Graphics.ProductRFAGraphics; } }
+        public List<AModelProductGraphic> ProductRVTGraphics { get { return Graphics.ProductRVTGraphics; } }
+        public List<AModelProductGraphic> ProductRevitGraphics { get { return Graphics.ProductRevitGraphics; } }
+        public List<AModelProductGraphic> ProductDWG2DGraphics { get { return Graphics.ProductDWG2DGraphics; } }
+        public List<AModelProductGraphic> ProductDWG3DGraphics { get { return Graphics.ProductDWG3DGraphics; } }
+        public List<AModelProductGraphic> ProductDWG2D3DGraphics { get { return Graphics.ProductDWG2D3DGraphics; } }
+        public List<AModelProductGraphic> ProductTypicalGraphics { get { return Graphics.ProductTypicalGraphics; } }
+
+        private class ClassificationGraphics : AModelGraphicsSource
+        {
+            private readonly ViewModelProductClassification _objOwner;
+            public ClassificationGraphics(ViewModelProductClassification objOwner) { _objOwner = objOwner; }
+            protected override ModelLocation GraphicsLocation { get { return _objOwner.ParentLibrary.Library.Location; } }
+            protected override IEnumerable<ILIBRARY_ITEM> LoadGraphicItems()
+            {
+                return _objOwner.Classification.Products.Cast<ILIBRARY_ITEM>().Concat(_objOwner.Classification.Typicals);
+            }
+        }
     }
 
     /// <summary>
@@ -182,12 +214,67 @@ namespace PELRIMEX.Common.Interface.Models
 
         public ViewModelSharedFolder(TreeViewItemViewModel objParent, ISharedFolder objSharedFolder) : base(objParent, true)
         {
-            SharedFolder = objSharedFolder;
+            SharedFolder = (ModelSharedFolder)objSharedFolder;
         }
 
-        public ISharedFolder SharedFolder { get; private set; }
+        public ModelSharedFolder SharedFolder { get; private set; }
         public string Number { get { return SharedFolder.Number; } }
-        public string Name { get { return SharedFolder.Name; } }
+
+        /// <summary>
+        /// Renaming saves the folder and ends the editing.
+        /// </summary>
+        public string Name
+        {
+            get { return SharedFolder.Name; }
+            set
+            {
+                SharedFolder.Name = value;
+                Services.Post(SharedFolder);
+                IsEditing = false;
+                FirePropertyChanged("Name");
+            }
+        }
+
+        public void Rename()
+        {
+            IsEditing = true;
+        }
+
+        public void RemoveSharedFolder()
+        {
+            Services.RemoveFolder(SharedFolder);
+            Parent.Children.Remove(this);
+        }
+
+        /// <summary>
+        /// Adds the graphics' products (or typicals) to the folder.
+        /// </summary>
+        public void AddItemLibrary(IList<AModelProductGraphic> lstGraphics)
+        {
+            foreach (var objGraphic in lstGraphics)
+            {
+                var objTypical = objGraphic as ModelProductGraphicTypical;
+                Services.AddItem(SharedFolder, objTypical != null ? (ILIBRARY_ITEM)objTypical.ModelLibraryTypical : objGraphic.ProductOwner.LibraryItem);
+            }
+        }
+
+        public void CopySmartSearch(ISmartSearch objSmartSearch)
+        {
+            var objCopy = Services.CopySearchToFolder(SharedFolder, objSmartSearch);
+            if (objCopy != null && !HasDummyChild)
+                Children.Add(new ViewModelSharedSmartSearch(this, objCopy));
+        }
+
+        public void MoveSmartSearch(ISharedSmartSearch objSmartSearch, ISharedFolder objSource, ISharedFolder objDestination)
+        {
+            Services.MoveSearch(objSmartSearch, objSource, objDestination);
+        }
+
+        public void RemoveSmartSearch(ViewModelSharedSmartSearch objSmartSearch)
+        {
+            Services.RemoveSearch(SharedFolder, objSmartSearch.SharedSmartSearch);
+            Children.Remove(objSmartSearch);
+        }
 
         public bool IsEditing
         {
