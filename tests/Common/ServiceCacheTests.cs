@@ -131,5 +131,24 @@ namespace PELRIMEX.Tests.Common
             Assert.Equal(MetroItemFactory.CreateItem(ServiceCache.SearchProduct("LIB1", "P1")), lstRecent.Single());
             Assert.Contains(lstRecent.Single(), Load(new LocalTopForYouDataLoader(objFilter, SearchGraphicFilter.ALL)));
         }
+
+        [Fact]
+        public void FavoriteProductIsSavedAndListed()
+        {
+            var objGraphic = ServiceCache.SearchProduct("LIB1", "P1").GraphicRFA;
+            objGraphic.IsFavorite = true;
+            try
+            {
+                // Read back from the favorites file as a product favorite.
+                Assert.Equal("P1", ServiceFavorite.GetProductFavoritesGroup().Favorites.OfType<PELRIMEXProductFavorite>().Single().Product.PartNumber);
+                Assert.True(objGraphic.IsFavorite);
+                Assert.Contains(MetroItemFactory.CreateItem(objGraphic.ProductOwner), Load(new LocalFavoritesLoader(new SearchGraphicTypeFilter(SearchGraphicFilter.ALL), SearchGraphicFilter.ALL)));
+            }
+            finally
+            {
+                objGraphic.IsFavorite = false;
+            }
+            Assert.Empty(ServiceFavorite.GetProductFavoritesGroup().Favorites);
+        }
     }
 }

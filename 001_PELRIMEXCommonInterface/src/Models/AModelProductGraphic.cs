@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
+using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities;
@@ -54,6 +56,34 @@ namespace PELRIMEX.Common.Interface.Models
         {
             get { return _enumGraphicDownloadPhase; }
             private set { _enumGraphicDownloadPhase = value; FirePropertyChanged("GraphicDownloadPhase"); }
+        }
+
+        /// <summary>
+        /// Whether the product is in the user's favorite products; changing it saves the group
+        /// and tells the start pages.
+        /// </summary>
+        public bool IsFavorite
+        {
+            get { return ServiceFavorite.IsLinkedToGroup(PELRIMEXProductFavorite.GetObjectNumber(ProductOwner.Product), ServiceFavorite.CONST_S_PRODUCT_FAVORITES_GROUP); }
+            set
+            {
+                if (value == IsFavorite)
+                    return;
+                var objGroup = ServiceFavorite.GetProductFavoritesGroup();
+                var sObjectNumber = PELRIMEXProductFavorite.GetObjectNumber(ProductOwner.Product);
+                var lstItems = new List<IMetroItem> { MetroItemFactory.CreateItem(ProductOwner) };
+                if (value)
+                {
+                    ServiceFavorite.SaveFavorite(new PELRIMEXProductFavorite(objGroup, Guid.NewGuid().ToString(), Description, sObjectNumber));
+                    FavoritesListener.RaiseFavoritesAdded(lstItems);
+                }
+                else
+                {
+                    ServiceFavorite.Remove(objGroup.Favorites.First(objFavorite => string.Equals(objFavorite.ObjectNumber, sObjectNumber, StringComparison.InvariantCultureIgnoreCase)));
+                    FavoritesListener.RaiseFavoritesRemoved(lstItems);
+                }
+                FirePropertyChanged("IsFavorite");
+            }
         }
 
         /// <summary>
