@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.Factories;
 using PELRIMEX.Common.Interface.DataSources.Local;
@@ -46,6 +45,8 @@ namespace PELRIMEX.Tests.Common
             Assert.Same(objProduct, ServiceCache.SearchProduct("lib1", "p1"));
             Assert.Equal("O2", ServiceCache.GetFinishNumber("LIB1", "P1", 0, "02"));
             Assert.Null(ServiceCache.SearchProduct("LIB1", "NOPE"));
+            // Codes match whatever their letter case, as the cache keys do.
+            Assert.Equal("CH", ServiceCache.SearchLibraryByCatalogCodeInAllLocations("acm", "ch").CatalogCode);
 
             // The tree: shared folders, then the author, its library and classifications.
             var objLocation = ServiceCache.Locations.Single();
@@ -86,11 +87,23 @@ namespace PELRIMEX.Tests.Common
             }
             Assert.Equal(sThumb, ServiceCache.GetGraphicThumbnailPath("LIB1", "P1"));
 
-            // A Revit or AutoCAD file's preview is the PNG inside it.
+            // Without a cached thumbnail the start page reads the preview PNG inside the RFA, and keeps it.
             var arrPng = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 7, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82 };
-            var sFile = Path.Combine(_objFx.Root, "preview.rfa");
-            File.WriteAllBytes(sFile, new byte[] { 1, 2, 3 }.Concat(arrPng).Concat(new byte[] { 9 }).ToArray());
-            Assert.Equal(arrPng, ThumbnailCreator.GetThumbnail(sFile));
+            var sRFA = Path.Combine(ServiceManager.GetCurrentLocationLibraryGraphicsPath(objProduct.Product.Library), "p1.rfa");
+            Directory.CreateDirectory(Path.GetDirectoryName(sRFA));
+            File.WriteAllBytes(sRFA, new byte[] { 1, 2, 3 }.Concat(arrPng).Concat(new byte[] { 9 }).ToArray());
+            try
+            {
+                var objItem = MetroItemFactory.CreateItem(objProduct);
+                ModelThumbnailManager.Current.AddToCurrent(objItem);
+                for (int i = 0; i < 200 && !objItem.IsThumbnailFilled(); i++) Thread.Sleep(50);
+                Assert.Equal(arrPng, objItem.Thumbnail.ImageData);
+                Assert.Equal(arrPng, ServiceCache.GetDefaultThumbnail("a1", "lib1", "p1"));
+            }
+            finally
+            {
+                File.Delete(sRFA);
+            }
         }
 
         [Fact]

@@ -437,8 +437,8 @@ namespace PELRIMEX.Common.Interface.Services
             catch (Exception e)
             {
                 // Any failure during the restore is only logged, so a broken stored selection
-                // never reaches the caller; the message text refers to library updates.
-                ServiceLogger.LogMessage("*** UNEXPECTED ERROR trying to check for library updates. See details below.");
+                // never reaches the caller.
+                ServiceLogger.LogMessage("*** UNEXPECTED ERROR trying to restore the last selection. See details below.");
                 ServiceLogger.LogError(e);
             }
         }
@@ -491,10 +491,7 @@ namespace PELRIMEX.Common.Interface.Services
                 // No matter, just run thru the system, find the author and cache it for next time.
                 foreach (var objViewLocation in Locations)
                 {
-                    // The manufacturer code is compared with ordinal, case-sensitive Equals here,
-                    // while the cache key ignores case, so a differently cased code can miss the
-                    // scan yet hit a cached entry.
-                    var lstResults = objViewLocation.Location.Authors.Where(objModelAuthor => objModelAuthor.ManufacturerCode.Equals(sManufacturerCode));
+                    var lstResults = objViewLocation.Location.Authors.Where(objModelAuthor => objModelAuthor.ManufacturerCode.Equals(sManufacturerCode, StringComparison.InvariantCultureIgnoreCase));
                     if (lstResults.Count() <= 0)
                     {
                         continue;
@@ -527,7 +524,7 @@ namespace PELRIMEX.Common.Interface.Services
             }
             // Requires MainLocation to be set; after Dispose or a failed Initialize it is null and
             // this throws.
-            var lstResults = MainLocation.Authors.Where(objModelAuthor => objModelAuthor.ManufacturerCode.Equals(sManufacturerCode));
+            var lstResults = MainLocation.Authors.Where(objModelAuthor => objModelAuthor.ManufacturerCode.Equals(sManufacturerCode, StringComparison.InvariantCultureIgnoreCase));
             if (lstResults.Count() == 0)
             {
                 return null;
