@@ -163,5 +163,22 @@ namespace PELRIMEX.Tests.Common
             }
             Assert.Empty(ServiceFavorite.GetProductFavoritesGroup().Favorites);
         }
+
+        [Fact]
+        public void TagsJoinTheLibrarysAndTheUsers()
+        {
+            var objChair = ServiceCache.SearchProduct("LIB1", "P1");
+            var objTable = ServiceCache.SearchProduct("LIB1", "P2");
+            objChair.AddNewTag("office");
+            objTable.AddNewTag("office");
+            objChair.AddNewTag("lounge");
+            Assert.Equal(new[] { "wood", "office", "lounge" }, objChair.ReadOnlyModelTags.Select(o => o.Name));
+            Assert.IsType<ModelUserTag>(objChair.ReadOnlyModelTags.Last());
+            var lstCommon = new List<IModelItemTag>();
+            ModelProduct.LoadCommonTags(new List<ModelProduct> { objChair, objTable }, lstCommon);
+            Assert.Equal(new[] { "office" }, lstCommon.Select(o => o.Name));
+            objChair.RemoveTag("lounge");
+            Assert.Equal(2, objChair.ReadOnlyModelTags.Count);
+        }
     }
 }

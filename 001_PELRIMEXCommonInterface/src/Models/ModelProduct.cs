@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using PELRIMEX.Core.DAO;
 using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Services;
 using PELRIMEX.IO.File.Data;
 
 namespace PELRIMEX.Common.Interface.Models
@@ -125,6 +128,60 @@ namespace PELRIMEX.Common.Interface.Models
             var objGraphic = Graphics.Select(objItem => objItem.GetAssociatedGraphic()).FirstOrDefault(objServices.IsGraphicThumbUpToDate);
             ThumbnailPath = objGraphic == null ? null : objServices.GetGraphicThumbFullPath(objGraphic);
         }
+
+        #region Tags
+        private IUserTagDAO UserTags
+        {
+            get { return ServiceManager.Current.DAOFactory.GetUserTagDAO(Location.Location); }
+        }
+
+        /// <summary>
+        /// The library's tags of the product, then the user's.
+        /// </summary>
+        public ReadOnlyObservableCollection<IModelItemTag> ReadOnlyModelTags
+        {
+            get
+            {
+                var lstTags = new ObservableCollection<IModelItemTag>();
+                LoadCommonTags(new List<ModelProduct> { this }, lstTags);
+                return new ReadOnlyObservableCollection<IModelItemTag>(lstTags);
+            }
+        }
+
+        public void AddNewTag(string sTag)
+        {
+            UserTags.Associate(Product, sTag);
+            FirePropertyChanged("ReadOnlyModelTags");
+        }
+
+        public void RemoveTag(string sTag)
+        {
+            UserTags.Dissociate(Product, sTag);
+            FirePropertyChanged("ReadOnlyModelTags");
+        }
+
+        /// <summary>
+        /// The tags all the products share: library tags, then user tags.
+        /// </summary>
+        public static void LoadCommonTags(IList<ModelProduct> lstProducts, IList<IModelItemTag> lstTags)
+        {
+            if (lstProducts.Count == 0)
+                return;
+            var lstProductTags = new List<string>();
+            lstProducts[0].Location.Manager.ProductServices.LoadCommonProductTags(lstProductTags, lstProducts.Select(o => o.Product).ToList());
+            IEnumerable<string> lstUserTags = null;
+            foreach (var objProduct in lstProducts)
+            {
+                var lstItemTags = new List<string>();
+                objProduct.UserTags.LoadUserTags(lstItemTags, objProduct.Product);
+                lstUserTags = lstUserTags == null ? lstItemTags : lstUserTags.Intersect(lstItemTags, StringComparer.InvariantCultureIgnoreCase).ToList();
+            }
+            foreach (var sTag in lstProductTags)
+                lstTags.Add(new ModelProductTag(sTag));
+            foreach (var sTag in lstUserTags)
+                lstTags.Add(new ModelUserTag(sTag));
+        }
+        #endregion
 
         public PELRIMEXProduct ToPELRIMEXProduct()
         {
