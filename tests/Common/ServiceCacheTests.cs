@@ -178,7 +178,9 @@ namespace PELRIMEX.Tests.Common
             ModelProduct.LoadCommonTags(new List<ModelProduct> { objChair, objTable }, lstCommon);
             Assert.Equal(new[] { "office" }, lstCommon.Select(o => o.Name));
             objChair.RemoveTag("lounge");
-            Assert.Equal(2, objChair.ReadOnlyModelTags.Count);
+            objChair.RemoveTag("office");
+            objTable.RemoveTag("office");
+            Assert.Equal(new[] { "wood" }, objChair.ReadOnlyModelTags.Select(o => o.Name));
         }
     }
 }
