@@ -146,6 +146,28 @@ namespace PELRIMEX.Tests.Common
         }
 
         [Fact]
+        public void OfflineSearchListsTheGraphicsFound()
+        {
+            var objLocation = ServiceCache.Locations.Single();
+            objLocation.IsExpanded = true;
+            var objAuthor = (ViewModelAuthor)objLocation.Children[1];
+            objAuthor.IsExpanded = true;
+            var objDone = new ManualResetEvent(false);
+            EventHandler evDone = (s, e) => objDone.Set();
+            ServiceSearch.OnSearchOfflineCompleted += evDone;
+            try
+            {
+                ServiceSearch.SearchOffline(objLocation, objAuthor, (ViewModelLibrary)objAuthor.Children.Single(), "oak", ProductSearchContextType.ProductAndSmartSearch, DisplayGraphicType.All);
+                Assert.True(objDone.WaitOne(20000));
+            }
+            finally
+            {
+                ServiceSearch.OnSearchOfflineCompleted -= evDone;
+            }
+            Assert.Equal(new[] { "p1.rfa", "p1.dwg" }, ServiceSearch.SearchResultsOffline.Select(o => o.FilenameDisplay));
+        }
+
+        [Fact]
         public void FavoriteProductIsSavedAndListed()
         {
             var objGraphic = ServiceCache.SearchProduct("LIB1", "P1").GraphicRFA;
