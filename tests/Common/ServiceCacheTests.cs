@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Win32;
 using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.Factories;
 using PELRIMEX.Common.Interface.DataSources.Local;
@@ -68,6 +69,31 @@ namespace PELRIMEX.Tests.Common
             var objSeats = (ViewModelProductClassification)objClassification.Children.Single();
             Assert.Equal("P1", objSeats.Products.Single().PartNumber);
             Assert.Equal("p1.dwg", objSeats.ProductDWG2D3DGraphics.Single().FilenameDisplay);
+        }
+
+        [Fact]
+        public void LastTreeSelectionIsRestoredFromTheRegistry()
+        {
+            var mapSelection = new Dictionary<string, string> { { "LastSelectedLocation", _objFx.Location.Number }, { "LastSelectedAuthor", "A1" }, { "LastSelectedLibrary", "LIB1" },
+                { "LastSelectedProductClassification", "C2" }, { "LastSelectedProductPartNumber", "P1" }, { "LastSelectedProductGraphic", "P1.DWG" } };
+            foreach (var objEntry in mapSelection)
+                ServiceRegistryCommon.SetRegProperty(objEntry.Key, objEntry.Value);
+            try
+            {
+                ServiceCache.ResetCache();
+                ServiceCache.WaitForLastSelection();
+            }
+            finally
+            {
+                using (var objKey = Registry.CurrentUser.OpenSubKey(ServiceRegistryCommon.CONST_S_REGISTRY_ROOT, true))
+                    foreach (var sName in mapSelection.Keys)
+                        objKey.DeleteValue(sName);
+            }
+            var objLibrary = (ViewModelLibrary)ServiceCache.Locations.Single().Children[1].Children.Single();
+            Assert.True(objLibrary.IsSelected && objLibrary.IsExpanded);
+            var objSeats = (ViewModelProductClassification)objLibrary.Children.Single().Children.Single();
+            Assert.True(objSeats.IsSelected);
+            Assert.True(objSeats.Products.Single().GraphicDWG2D.IsSelected);
         }
 
         [Fact]
