@@ -190,7 +190,7 @@ namespace PELRIMEX.Tests.Common
             {
                 ServiceSearch.OnSearchOfflineCompleted -= evDone;
             }
-            Assert.Equal(new[] { "p1.rfa", "p1.dwg" }, ServiceSearch.SearchResultsOffline.Select(o => o.FilenameDisplay));
+            Assert.Equal(new[] { "p1.rfa", "p1.dwg" }, ServiceSearch.SearchResultsOffline.Select(o => o.GetModelGraphic(false).FilenameDisplay));
         }
 
         [Fact]

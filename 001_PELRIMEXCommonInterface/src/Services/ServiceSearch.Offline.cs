@@ -30,7 +30,7 @@ namespace PELRIMEX.Common.Interface.Services
         public static event EventHandler OnSearchOfflineRunning;
         public static event EventHandler OnSearchOfflineCompleted;
 
-        public static ObservableCollection<AModelProductGraphic> SearchResultsOffline { get; private set; }
+        public static ObservableCollection<ModelOfflineProductGraphic> SearchResultsOffline { get; private set; }
 
         /// <summary>
         /// The last search run (its conditions can be saved as a smart search).
@@ -39,7 +39,7 @@ namespace PELRIMEX.Common.Interface.Services
 
         static ServiceSearch()
         {
-            SearchResultsOffline = new ObservableCollection<AModelProductGraphic>();
+            SearchResultsOffline = new ObservableCollection<ModelOfflineProductGraphic>();
             Search = new AllConditionsSearch(new List<SearchCondition>(), SearchServices.GetFilterStrategy(SearchGraphicFilter.ALL));
         }
 
@@ -125,7 +125,7 @@ namespace PELRIMEX.Common.Interface.Services
                     var arrResult = (object[])e.Result;
                     Search = (AllConditionsSearch)arrResult[0];
                     foreach (var objGraphic in (List<AModelProductGraphic>)arrResult[1])
-                        SearchResultsOffline.Add(objGraphic);
+                        SearchResultsOffline.Add(new ModelOfflineProductGraphic(objGraphic));
                 }
                 var evCompleted = OnSearchOfflineCompleted;
                 if (evCompleted != null)
