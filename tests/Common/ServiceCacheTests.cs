@@ -14,6 +14,7 @@ using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Factories;
 using PELRIMEX.Core.Services;
+using PELRIMEX.IO.File.Data;
 using PELRIMEX.Tests.XmlDAO;
 using Xunit;
 
@@ -191,6 +192,33 @@ namespace PELRIMEX.Tests.Common
                 ServiceSearch.OnSearchOfflineCompleted -= evDone;
             }
             Assert.Equal(new[] { "p1.rfa", "p1.dwg" }, ServiceSearch.SearchResultsOffline.Select(o => o.GetModelGraphic(false).FilenameDisplay));
+        }
+
+        [Fact]
+        public void CurrentProjectKeepsItsUniqueProducts()
+        {
+            var objProject = new PELRIMEXProject();
+            objProject.AddProduct(new PELRIMEXProduct("P1", "h1", "LIB1", "A1"));
+            objProject.AddProduct(new PELRIMEXProduct("P1", "h2", "LIB1", "A1"));
+            objProject.AddProduct(new PELRIMEXProduct("P2", "h3", "LIB1", "A1"));
+            var lstEvents = new List<string>();
+            Action<PELRIMEXProduct> evAdded = o => lstEvents.Add("+" + o.Id), evRemoved = o => lstEvents.Add("-" + o.Id);
+            CurrentProjectListener.UniqueProductsAdded += evAdded;
+            CurrentProjectListener.UniqueProductsRemoved += evRemoved;
+            try
+            {
+                CurrentProjectListener.ChangeCurrentProject(objProject);
+                Assert.Equal(2, CurrentProjectListener.UniqueProductsCount);
+                CurrentProjectListener.ItemAdded(new PELRIMEXProduct("P1", "h4", "LIB1", "A1"));
+                CurrentProjectListener.ItemRemoved(objProject.Products[2]);
+                CurrentProjectListener.ItemRemoved(objProject.Products[2]);
+                Assert.Equal(new[] { "-P2" }, lstEvents);
+            }
+            finally
+            {
+                CurrentProjectListener.UniqueProductsAdded -= evAdded;
+                CurrentProjectListener.UniqueProductsRemoved -= evRemoved;
+            }
         }
 
         [Fact]
