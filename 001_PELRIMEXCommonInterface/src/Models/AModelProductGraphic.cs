@@ -97,19 +97,13 @@ namespace PELRIMEX.Common.Interface.Models
         protected string GetFullFilename(IPRODUCT_GRAPHIC objGraphic)
         {
             GraphicDownloadPhase = Phase.Checking;
-            var objServices = ProductOwner.Location.Manager.ProductServices;
             string sFilename = null;
             try
             {
-                sFilename = objServices.GetGraphicFileFullPath(objGraphic, null);
-                if (sFilename == null)
-                {
-                    GraphicDownloadPercent = 0;
-                    GraphicDownloadPhase = Phase.NeedDownload;
-                    var objDownloader = new Services.ProductDownloader(objGraphic, true);
-                    objDownloader.ProgressChanged += iPercent => GraphicDownloadPercent = iPercent;
-                    sFilename = objServices.GetGraphicFileFullPath(objGraphic, objDownloader);
-                }
+                var objDownloader = new Services.ProductDownloader(objGraphic, true);
+                objDownloader.DownloadStarted += () => { GraphicDownloadPercent = 0; GraphicDownloadPhase = Phase.NeedDownload; };
+                objDownloader.ProgressChanged += iPercent => GraphicDownloadPercent = iPercent;
+                sFilename = ProductOwner.Location.Manager.ProductServices.GetGraphicFileFullPath(objGraphic, objDownloader);
             }
             catch (Exception e)
             {

@@ -16,6 +16,7 @@ namespace PELRIMEX.Common.Interface.Services
         private readonly bool _bReportProgress;
         private Exception _objLastError;
 
+        public event Action DownloadStarted;
         public event Action<int> ProgressChanged;
 
         public ProductDownloader(IPRODUCT_GRAPHIC objGraphic, bool bReportProgress)
@@ -32,6 +33,11 @@ namespace PELRIMEX.Common.Interface.Services
         public bool DownloadFile(IPRODUCT_GRAPHIC objGraphic, string sDestinationFile)
         {
             var sTempFile = sDestinationFile + ".part";
+            var evStarted = DownloadStarted;
+            if (evStarted != null)
+            {
+                evStarted();
+            }
             try
             {
                 using (var objClient = new WebClient())
