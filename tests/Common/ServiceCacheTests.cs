@@ -149,6 +149,37 @@ namespace PELRIMEX.Tests.Common
             Assert.Equal(Phase.Failed, objRFA.GraphicDownloadPhase);
         }
 
+        [Fact]
+        public void MissingGraphicIsDownloadedFromTheCatalogueServer()
+        {
+            var objRFA = ServiceCache.SearchProduct("LIB1", "P1").GraphicRFA;
+            string sAddress = ServiceWeb.BaseAddress;
+            ServiceWeb.BaseAddress = string.Format("http://127.0.0.1:{0}/", CatalogueFixture.FreePort());
+            var objServer = new System.Net.HttpListener();
+            objServer.Prefixes.Add(ServiceWeb.BaseAddress);
+            objServer.Start();
+            objServer.GetContextAsync().ContinueWith(t =>
+            {
+                var arrBody = t.Result.Request.Url.AbsolutePath == "/Graphics/A1/LIB1/p1.rfa" ? new byte[] { 1, 2, 3 } : new byte[0];
+                t.Result.Response.StatusCode = arrBody.Length > 0 ? 200 : 404;
+                t.Result.Response.OutputStream.Write(arrBody, 0, arrBody.Length);
+                t.Result.Response.Close();
+            });
+            var lstPhases = new List<Phase>();
+            objRFA.PropertyChanged += (s, e) => { if (e.PropertyName == "GraphicDownloadPhase") lstPhases.Add(objRFA.GraphicDownloadPhase); };
+            try
+            {
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(objRFA.GetFullFilename()));
+            }
+            finally
+            {
+                objServer.Close();
+                ServiceWeb.BaseAddress = sAddress;
+                File.Delete(Path.Combine(ServiceManager.GetCurrentLocationLibraryGraphicsPath(objRFA.ProductOwner.Product.Library), "p1.rfa"));
+            }
+            Assert.Equal(new[] { Phase.Checking, Phase.NeedDownload, Phase.Done }, lstPhases.ToArray());
+        }
+
         private static List<IMetroItem> Load(IListDataLoader objLoader)
         {
             var lstItems = new List<IMetroItem>();
