@@ -2,11 +2,12 @@ using System.Collections.Generic;
 using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Interface.UserControls;
+using PELRIMEX.Tests.XmlDAO;
 using Xunit;
 
 namespace PELRIMEX.Tests.Interface
 {
-    public class SearchConditionRowTests
+    public class SearchConditionRowTests : IClassFixture<LocationFixture>
     {
         [Fact]
         public void A_condition_row_starts_on_the_first_criteria_keeps_a_term_of_the_same_kind_and_restores_a_saved_condition()
