@@ -6,11 +6,8 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Interop;
 using PELRIMEX.Common.Interface.Classes;
-using PELRIMEX.Common.Interface.Helpers;
 using PELRIMEX.Common.Interface.Services;
 using OblaDex.Core.Model;
-using OblaDex.Interface.Controls;
-using OblaDex.Interface.Helpers;
 using OblaDex.Interface.Services;
 
 namespace OblaDex.Interface

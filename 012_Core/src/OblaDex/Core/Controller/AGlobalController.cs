@@ -1,5 +1,6 @@
 namespace OblaDex.Core.Controller
 {
+    using PELRIMEX.Common.Interface;
     using PELRIMEX.Common.Interface.Services;
     using JaldeFen.NET.Client;
     using JaldeFen.NET.Client.NetWS;
