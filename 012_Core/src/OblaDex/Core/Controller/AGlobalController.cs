@@ -182,7 +182,8 @@ namespace OblaDex.Core.Controller
             {
                 if (MonitorKeyboardMouse.GetLastIterationInMinutes() < _iTimeIdle)
                 {
-                    if (Client.CurrentActivitySession != null)
+                    // A file opened or saved while paused already runs a period of its own.
+                    if (Client.CurrentActivitySession != null && !Client.CurrentActivitySession.CurrentPeriod.IsActive)
                     {
                         Client.CurrentActivitySession.AddNewPeriod();
                     }
