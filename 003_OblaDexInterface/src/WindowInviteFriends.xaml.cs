@@ -89,9 +89,9 @@ namespace OblaDex.Interface
 					if (WindowInviteFriendsService.OnGetFacebookFriendsWithoutOblaDexFriendship != null)
 					{
 						ISocialUser[] arrPossibleNewFriends = WindowInviteFriendsService.OnGetFacebookFriendsWithoutOblaDexFriendship();
-						// An empty result shows the "no user found" text, but a null result would
-						// throw here. Nothing in this handler catches it.
-						if (arrPossibleNewFriends.Length > 0)
+						// An empty result, or null when the web call failed, shows the "no user
+						// found" text.
+						if (arrPossibleNewFriends != null && arrPossibleNewFriends.Length > 0)
 						{
 							RunWindowSelectFriends(arrPossibleNewFriends);
 						}
