@@ -1,5 +1,6 @@
 namespace OblaDex.Core.Controller
 {
+    using PELRIMEX.Common.Interface;
     using PELRIMEX.Common.Interface.Services;
     using JaldeFen.NET.Client;
     using JaldeFen.NET.Client.NetWS;
@@ -181,7 +182,8 @@ namespace OblaDex.Core.Controller
             {
                 if (MonitorKeyboardMouse.GetLastIterationInMinutes() < _iTimeIdle)
                 {
-                    if (Client.CurrentActivitySession != null)
+                    // A file opened or saved while paused already runs a period of its own.
+                    if (Client.CurrentActivitySession != null && !Client.CurrentActivitySession.CurrentPeriod.IsActive)
                     {
                         Client.CurrentActivitySession.AddNewPeriod();
                     }
