@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
+using PELRIMEX.Core.Entities.Search;
 using Xunit;
 
 namespace PELRIMEX.Tests.Common
@@ -70,11 +72,59 @@ namespace PELRIMEX.Tests.Common
             Assert.Equal(10, objSource.FullItems.Count);
         }
 
+        private class PageLoader : AListDataLoader
+        {
+            public PageLoader() : base(SearchGraphicFilter.ALL) { }
+            protected override void LoadItems(ICollection<IMetroItem> lstItems, int iPageSize) { LoadNextItems(lstItems, 1, iPageSize); }
+            protected override void LoadNextItems(ICollection<IMetroItem> lstItems, int iPage, int iPageSize)
+            {
+                if (iPageSize > 100) throw new InvalidOperationException("page too big");
+                for (int i = (iPage - 1) * iPageSize + 1; i <= iPage * iPageSize; i++) lstItems.Add(new Item { Number = "P" + i });
+            }
+        }
+
+        [Fact]
+        public void LoaderReadsOnAWorkerAndHandsOnTheItemsAfterTheOffset()
+        {
+            var lstItems = new List<IMetroItem>();
+            Exception excCancel = null;
+            var objDone = new System.Threading.ManualResetEventSlim();
+            var objLoader = new PageLoader();
+
+            objLoader.LoadNextItemsAsyncWithOffset(lstItems, 7, 3, objDone.Set, e => { excCancel = e; objDone.Set(); });
+            Assert.True(objDone.Wait(5000));
+            Assert.Equal(new[] { "P8", "P9", "P10" }, lstItems.Select(i => i.Number));
+
+            objDone.Reset();
+            objLoader.LoadItemsAsync(lstItems, 500, objDone.Set, e => { excCancel = e; objDone.Set(); });
+            Assert.True(objDone.Wait(5000));
+            Assert.Equal("page too big", excCancel.Message);
+            Assert.Equal(3, lstItems.Count);
+        }
+
         [Fact]
         public void ThumbnailKeysIgnoreLetterCase()
         {
             var mapThumbs = new Dictionary<ItemNumber, string> { { new ItemNumber("Auth", "Lib", "pn-1"), "thumb" } };
             Assert.True(mapThumbs.ContainsKey(new ItemNumber("AUTH", "lib", "PN-1")));
+        }
+    
+        [Fact]
+        public void FavoritesListenerRemembersMarkedItems()
+        {
+            var objChair = new Item { Number = "CHAIR" };
+            var objDesk = new Item { Number = "DESK" };
+            ICollection<IMetroItem> lstRemoved = null;
+            Action<ICollection<IMetroItem>> evRemoved = l => lstRemoved = l;
+            FavoritesListener.FavoritesRemoved += evRemoved;
+
+            FavoritesListener.RaiseFavoritesAdded(new IMetroItem[] { objChair, objDesk, objChair });
+            FavoritesListener.RaiseFavoritesRemoved(new IMetroItem[] { objDesk });
+            FavoritesListener.FavoritesRemoved -= evRemoved;
+
+            Assert.Equal(new IMetroItem[] { objChair }, FavoritesListener.GetAllFavorites());
+            Assert.Same(objDesk, lstRemoved.Single());
+            FavoritesListener.RaiseFavoritesRemoved(new IMetroItem[] { objChair });
         }
     }
 }
