@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
+using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities;
@@ -57,6 +59,34 @@ namespace PELRIMEX.Common.Interface.Models
         }
 
         /// <summary>
+        /// Whether the product is in the user's favorite products; changing it saves the group
+        /// and tells the start pages.
+        /// </summary>
+        public bool IsFavorite
+        {
+            get { return ServiceFavorite.IsLinkedToGroup(PELRIMEXProductFavorite.GetObjectNumber(ProductOwner.Product), ServiceFavorite.CONST_S_PRODUCT_FAVORITES_GROUP); }
+            set
+            {
+                if (value == IsFavorite)
+                    return;
+                var objGroup = ServiceFavorite.GetProductFavoritesGroup();
+                var sObjectNumber = PELRIMEXProductFavorite.GetObjectNumber(ProductOwner.Product);
+                var lstItems = new List<IMetroItem> { MetroItemFactory.CreateItem(ProductOwner) };
+                if (value)
+                {
+                    ServiceFavorite.SaveFavorite(new PELRIMEXProductFavorite(objGroup, Guid.NewGuid().ToString(), Description, sObjectNumber));
+                    FavoritesListener.RaiseFavoritesAdded(lstItems);
+                }
+                else
+                {
+                    ServiceFavorite.Remove(objGroup.Favorites.First(objFavorite => string.Equals(objFavorite.ObjectNumber, sObjectNumber, StringComparison.InvariantCultureIgnoreCase)));
+                    FavoritesListener.RaiseFavoritesRemoved(lstItems);
+                }
+                FirePropertyChanged("IsFavorite");
+            }
+        }
+
+        /// <summary>
         /// Makes sure the graphic file is on disk, downloading it (with progress) when the location lacks it.
         /// </summary>
         public bool CheckGraphicFilename()
@@ -67,19 +97,13 @@ namespace PELRIMEX.Common.Interface.Models
         protected string GetFullFilename(IPRODUCT_GRAPHIC objGraphic)
         {
             GraphicDownloadPhase = Phase.Checking;
-            var objServices = ProductOwner.Location.Manager.ProductServices;
             string sFilename = null;
             try
             {
-                sFilename = objServices.GetGraphicFileFullPath(objGraphic, null);
-                if (sFilename == null)
-                {
-                    GraphicDownloadPercent = 0;
-                    GraphicDownloadPhase = Phase.NeedDownload;
-                    var objDownloader = new Services.ProductDownloader(objGraphic, true);
-                    objDownloader.ProgressChanged += iPercent => GraphicDownloadPercent = iPercent;
-                    sFilename = objServices.GetGraphicFileFullPath(objGraphic, objDownloader);
-                }
+                var objDownloader = new Services.ProductDownloader(objGraphic, true);
+                objDownloader.DownloadStarted += () => { GraphicDownloadPercent = 0; GraphicDownloadPhase = Phase.NeedDownload; };
+                objDownloader.ProgressChanged += iPercent => GraphicDownloadPercent = iPercent;
+                sFilename = ProductOwner.Location.Manager.ProductServices.GetGraphicFileFullPath(objGraphic, objDownloader);
             }
             catch (Exception e)
             {
