@@ -1,10 +1,11 @@
 // Stands in for the catalogue web services that 001's ServiceWeb calls (products/updates, library, mail, cloud),
-// on this machine: WCF BasicHttpBinding services at <base>ProductsService, LibraryService, MailService and
-// CloudService, where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
+// on this machine: WCF BasicHttpBinding services at <base>ProductsService, LibraryService, MailService,
+// CloudService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
 //   Updates/<product>/<version>/...        the files of that product's update package for that version
 //   Libraries/<author>/author.txt          the author's name; each sub-folder is one of its libraries
 //   Libraries/<author>/<library>/library.txt   the library's name (line 1) and version (line 2)
 //   Libraries/<author>/<library>/changelog-<version>.txt   the changes of that version
+//   Libraries/<author>/<library>/package/...   the library's files, sent as its package (GetUserProductUpdatePackage)
 //   FSR/<construction type>.csv            Name;Rule;Unit;SelectionType;DefaultValue;DefaultProjectValue per line
 //   Mail/                                  every mail sent is written here as a text file
 // Trial days belong to the licence: like the activation server, that call always refuses.
@@ -37,6 +38,7 @@ namespace CatalogueServices
                 Open(new LibraryService(sRootFolder), typeof(ILibraryService), sBaseAddress + "LibraryService"),
                 Open(new MailService(sRootFolder), typeof(JaldeFenMailingSoap), sBaseAddress + "MailService"),
                 Open(new CloudService(sRootFolder), typeof(ICloudService), sBaseAddress + "CloudService"),
+                Open(new MetroContentService(sRootFolder), typeof(PELRIMEX.Common.Interface.MetroContentService.IMetroContentService), sBaseAddress + "MetroContentService"),
             };
         }
 
@@ -106,7 +108,23 @@ namespace CatalogueServices
         public bool IsUserProductUpdateRequired(string a, string b, string c, string d, string e, string f, string g, DateTime h) { throw new NotSupportedException(); }
         public BRAVAFENPckgHeader GetUserProductUpdatePackageInfo(string a, string b, string c, string d, string e, string f, string g, DateTime h) { throw new NotSupportedException(); }
         public BRAVAFENPckgHeader GetUserProductCurrentInfo(string a, string b, string c, string d, string e, string f) { throw new NotSupportedException(); }
-        public BRAVAFENPckg GetUserProductUpdatePackage(string a, string b, string c, string d, string e, string f, string g, DateTime h) { throw new NotSupportedException(); }
+        /// <summary>A library's package (product "author/library"): every file under its package folder; refused without a session.</summary>
+        public BRAVAFENPckg GetUserProductUpdatePackage(string sServiceKey, string sSessionKey, string sUserSerialNumber, string sProductGUID, string sLanguageNumber, string sPlatformNumber, string sProductLocalVersion, DateTime dtProductLocalVersion)
+        {
+            if (string.IsNullOrEmpty(sSessionKey))
+                throw new FaultException("Not signed in.");
+            string[] arrNumbers = sProductGUID.Split('/');
+            string sLibrary = Path.Combine(_sRoot, "Libraries", arrNumbers[0], arrNumbers[1]);
+            string sPackage = Path.Combine(sLibrary, "package");
+            if (!Directory.Exists(sPackage))
+                throw new FaultException("No package for " + sProductGUID);
+            return new BRAVAFENPckg
+            {
+                Header = new BRAVAFENPckgHeader { Version = File.ReadAllLines(Path.Combine(sLibrary, "library.txt")).Skip(1).FirstOrDefault() },
+                Files = Directory.GetFiles(sPackage, "*", SearchOption.AllDirectories)
+                    .Select(f => new BRAVAFENFile { RelativePath = f.Substring(sPackage.Length + 1), Content = File.ReadAllBytes(f) }).ToArray()
+            };
+        }
         public string StartGeneratingUserProductUpdatePackage(string a, string b, string c, string d, string e, string f, string g, DateTime h) { throw new NotSupportedException(); }
         public string StartGeneratingUserProductUpdatePackage2013(string a, string b, string c, string d, string e, string f, string g, DateTime h) { throw new NotSupportedException(); }
         public BRAVAFENUserProductUpdateEligibilityResult GetUserProductUpdateEligibility(string a, string b, string c, string d, string e, string f, string g, string h, string i, DateTime j) { throw new NotSupportedException(); }

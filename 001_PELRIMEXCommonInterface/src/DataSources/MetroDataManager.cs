@@ -6,7 +6,7 @@ using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities.Search;
-using MelnoNia.Client.NetWS;
+using JaldeFen.NET.Client.NetWS;
 using PELRIMEX.IO.File.Data;
 namespace PELRIMEX.Common.Interface.DataSources
 {

@@ -11,7 +11,7 @@ using PELRIMEX.Common.Interface.PELRIMEXLibraryService;
 using PELRIMEX.Common.Interface.Properties;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
-using MelnoNia.Client;
+using JaldeFen.NET.Client;
 
 namespace PELRIMEX.Common.Interface.Dialogs
 {
@@ -148,7 +148,7 @@ namespace PELRIMEX.Common.Interface.Dialogs
 
         private void ClosePopupAndFlip(DependencyObject sender, ListBox objList)
         {
-            var objPopup = sender.FindLogicalAncestor<Popup>();
+            var objPopup = ControlHelper.FindLogicalAncestor<Popup>(sender);
             if (null == objPopup) return;
             objPopup.IsOpen = false;
         }
@@ -217,7 +217,7 @@ namespace PELRIMEX.Common.Interface.Dialogs
             var objLibraryContainer = (sender as DependencyObject).FindAncestor<ListViewItem>();
        
             // Get the visual tree for the listviewitem
-            Popup objPopup = objLibraryContainer.FindVisualChild<Popup>();
+            Popup objPopup = ControlHelper.FindVisualChild<Popup>(objLibraryContainer);
             // The popup lives inside the item template, so it is found in that item's visual tree
             // rather than by name.
             objPopup.IsOpen = true;
@@ -226,7 +226,7 @@ namespace PELRIMEX.Common.Interface.Dialogs
 
         private void btnLessInfo_Click(object sender, RoutedEventArgs e)
         {
-            var objPopup = (sender as DependencyObject).FindLogicalAncestor<Popup>();
+            var objPopup = ControlHelper.FindLogicalAncestor<Popup>(sender as DependencyObject);
             objPopup.IsOpen = false;
         }
 

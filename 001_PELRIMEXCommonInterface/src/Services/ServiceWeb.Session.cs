@@ -1,6 +1,8 @@
 using JaldeFen.NET.Client;
 using JaldeFen.NET.Client.NetWS;
+using System;
 using PELRIMEX.Common.Interface.PELRIMEXCloudService;
+using PELRIMEX.Common.Interface.PELRIMEXProductsService;
 using PELRIMEX.Common.Interface.PELRIMEXTypicalRenderService;
 
 namespace PELRIMEX.Common.Interface.Services
@@ -28,6 +30,14 @@ namespace PELRIMEX.Common.Interface.Services
         public static TypicalRequestResult RequestTypicalRenderFromWarehouse(string sProjectID, int iWidth, int iHeight)
         {
             return Call<ITypicalCloudRenderServices, TypicalRequestResult>("TypicalRenderService", s => s.StartTypicalRenderRequestFromWarehouse(ServiceMain.WebServiceKey, SessionKey, sProjectID, iWidth, iHeight));
+        }
+
+        /// <summary>
+        /// The package of a library's files (product "author/library") for the user, from its local version on.
+        /// </summary>
+        public static BRAVAFENPckg GetLibraryPackage(string sAuthorNumber, string sLibraryNumber, string sLocalVersion)
+        {
+            return CallProducts(s => s.GetUserProductUpdatePackage(ServiceMain.WebServiceKey, SessionKey, string.Empty, sAuthorNumber + "/" + sLibraryNumber, ServiceMain.CultureName, ServiceMain.PlatformNumber, sLocalVersion, DateTime.UtcNow));
         }
     }
 }
