@@ -9,6 +9,7 @@ using Microsoft.Win32;
 using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.DataSources.Online;
 using PELRIMEX.Common.Interface.Factories;
+using PELRIMEX.Common.Interface.MetroContentService;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.Services;
@@ -102,6 +103,40 @@ namespace PELRIMEX.Tests.Common
             // The package is the user's: signed out, none is fetched.
             NETClientController.Current.Logout();
             Assert.ThrowsAny<Exception>(() => ServiceCache.MainLocation.Manager.LibraryServices.DownloadLibrary("A1", "LIB1", new LibraryDownloader("1.0")));
+        }
+
+        static string[] Search(string sTerm)
+        {
+            DoubleSource objSource = MetroDataManager.Current.GetSearchSource(sTerm);
+            System.Threading.Tasks.Task.Run(() => objSource.LoadNextAsync()).Wait();
+            Assert.True(SpinWait.SpinUntil(() => !objSource.FullItems.IsLoading, 20000));
+            return objSource.FullItems.Select(o => o.Number).ToArray();
+        }
+
+        [Fact]
+        public void SigningInTurnsTheStartPageOnline()
+        {
+            ServiceRegistryCommon.SetOnlineContentPalleteDataSource(true);
+            NETClientController.Current.Logout();
+            MelnoNiaLoginListener.Check();
+            MetroDataManager.Initialize(DisplayGraphicType.All, new[] { SearchGraphicFilter.ALL });
+            Assert.Equal(new[] { "P1" }, Search("oak"));
+
+            // Signed in, the search goes to the content service too (P9 is not installed).
+            NETClientController.Login("ann@example.com", "secret1", false);
+            MelnoNiaLoginListener.Check();
+            Assert.Equal(new[] { "P1", "P9" }, Search("oak"));
+
+            // An insert is logged with the service, which lists it among the user's recent items.
+            MetroDataManager.Current.LogItemInsert(new MetroOnlineItem(new MetroContentItem { AuthorNumber = "A1", LibraryNumber = "LIB1", Number = "P9" }), "TEST");
+            Exception exc;
+            Assert.Equal("P9", Load(new OnlineRecentDataLoader(SearchGraphicFilter.ALL), out exc).Single().Number);
+
+            // Signed out again, it reads the local catalogue only.
+            NETClientController.Current.Logout();
+            MelnoNiaLoginListener.Check();
+            Assert.Equal(new[] { "P1" }, Search("oak"));
+            ServiceRegistryCommon.SetOnlineContentPalleteDataSource(false);
         }
     }
 }
