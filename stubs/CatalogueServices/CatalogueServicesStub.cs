@@ -1,6 +1,6 @@
 // Stands in for the catalogue web services that 001's ServiceWeb calls (products/updates, library, mail, cloud),
 // on this machine: WCF BasicHttpBinding services at <base>ProductsService, LibraryService, MailService,
-// CloudService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
+// CloudService, TypicalRenderService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
 //   Updates/<product>/<version>/...        the files of that product's update package for that version
 //   Libraries/<author>/author.txt          the author's name; each sub-folder is one of its libraries
 //   Libraries/<author>/<library>/library.txt   the library's name (line 1) and version (line 2)
@@ -8,6 +8,7 @@
 //   Libraries/<author>/<library>/package/...   the library's files, sent as its package (GetUserProductUpdatePackage)
 //   FSR/<construction type>.csv            Name;Rule;Unit;SelectionType;DefaultValue;DefaultProjectValue per line
 //   Mail/                                  every mail sent is written here as a text file
+//   Renders/<project>.txt                  each typical render request (width x height), refused without a session
 // Trial days belong to the licence: like the activation server, that call always refuses.
 using System;
 using System.IO;
@@ -18,6 +19,7 @@ using PELRIMEX.Common.Interface.PELRIMEXCloudService;
 using PELRIMEX.Common.Interface.PELRIMEXLibraryService;
 using PELRIMEX.Common.Interface.PELRIMEXMailService;
 using PELRIMEX.Common.Interface.PELRIMEXProductsService;
+using PELRIMEX.Common.Interface.PELRIMEXTypicalRenderService;
 
 namespace CatalogueServices
 {
@@ -38,6 +40,7 @@ namespace CatalogueServices
                 Open(new LibraryService(sRootFolder), typeof(ILibraryService), sBaseAddress + "LibraryService"),
                 Open(new MailService(sRootFolder), typeof(JaldeFenMailingSoap), sBaseAddress + "MailService"),
                 Open(new CloudService(sRootFolder), typeof(ICloudService), sBaseAddress + "CloudService"),
+                Open(new TypicalRenderService(sRootFolder), typeof(ITypicalCloudRenderServices), sBaseAddress + "TypicalRenderService"),
                 Open(new MetroContentService(sRootFolder), typeof(PELRIMEX.Common.Interface.MetroContentService.IMetroContentService), sBaseAddress + "MetroContentService"),
             };
         }
@@ -236,5 +239,24 @@ namespace CatalogueServices
         public ContentCommunityProductResult GetProduct(string a, string b, string c, string d, string e) { throw new NotSupportedException(); }
         public byte[] GetTextureActualImage(string a, string b, string c, string d) { throw new NotSupportedException(); }
         public byte[] GetTextureThumbnailImage(string a, string b, string c, string d, int e, int f) { throw new NotSupportedException(); }
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    internal sealed class TypicalRenderService : ITypicalCloudRenderServices
+    {
+        private readonly string _sRenders;
+        public TypicalRenderService(string sRoot) { _sRenders = Path.Combine(sRoot, "Renders"); }
+
+        public TypicalRequestResult StartTypicalRenderRequestFromWarehouse(string sServiceKey, string sSessionKey, string sProjectID, int iWidth, int iHeight)
+        {
+            if (string.IsNullOrEmpty(sSessionKey))
+                throw new FaultException("Not signed in.");
+            Directory.CreateDirectory(_sRenders);
+            File.AppendAllText(Path.Combine(_sRenders, sProjectID + ".txt"), iWidth + "x" + iHeight + "\n");
+            return new TypicalRequestResult();
+        }
+
+        public TypicalRequestResult StartTypicalRenderRequest(string a, string b, byte[] c, int d, int e) { throw new NotSupportedException(); }
+        public TypicalRequestResult GetTypicalRequestStatus(string a, string b, string c) { throw new NotSupportedException(); }
     }
 }

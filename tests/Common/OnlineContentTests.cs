@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using JaldeFen.NET.Client;
 using JaldeFen.NET.Client.NetWS;
-using Microsoft.Win32;
 using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.DataSources.Online;
 using PELRIMEX.Common.Interface.Factories;
@@ -40,7 +39,6 @@ namespace PELRIMEX.Tests.Common
             Write("Libraries/A1/author.txt", "Acme");
             Write("Libraries/A1/LIB1/library.txt", "Chairs\n2.0");
             Write("Libraries/A1/LIB1/items.txt", "P1;Red oak chair\nP9;Oak bench\nP8;Pine shelf");
-            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\JaldeFen\NET", false);
             _objUserHost = UserService.UserServiceHost.Start(new UserService.UserService(), "http://127.0.0.1:8731/ClientNetwork.asmx");
             NETClientController.SaveNewUser(new BRAVAFEN_USER { Name = "Ann", Email = "ann@example.com", Password = "secret1" });
             NETClientController.Login("ann@example.com", "secret1", false);
@@ -48,9 +46,10 @@ namespace PELRIMEX.Tests.Common
 
         public void Dispose()
         {
+            // The start page's manager leaves the shared listeners (internal Dispose).
+            typeof(MetroDataManager).GetMethod("Dispose", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
             NETClientController.Current.Logout();
             _objUserHost.Dispose();
-            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\JaldeFen\NET", false);
         }
 
         void Write(string sRelative, string sText)
@@ -137,6 +136,14 @@ namespace PELRIMEX.Tests.Common
             MelnoNiaLoginListener.Check();
             Assert.Equal(new[] { "P1" }, Search("oak"));
             ServiceRegistryCommon.SetOnlineContentPalleteDataSource(false);
+        }
+
+        [Fact]
+        public void CallsInTheUsersNameReachTheServerButTrialDaysAreRefused()
+        {
+            ServiceWeb.RequestTypicalRenderFromWarehouse("DOC7", 640, 480);
+            Assert.Equal("640x480", File.ReadAllText(Path.Combine(_sRoot, "Renders", "DOC7.txt")).Trim());
+            Assert.Equal("FaultException", Assert.ThrowsAny<Exception>(() => ServiceWeb.GetTrialDaysForProduct(3, "FSR")).GetType().Name);
         }
     }
 }

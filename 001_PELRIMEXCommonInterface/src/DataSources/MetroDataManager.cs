@@ -47,22 +47,23 @@ namespace PELRIMEX.Common.Interface.DataSources
         private ICollection<SearchGraphicFilter> _lstGraphicTypePriorities; 
 
         /// <summary>
-        /// Replaces any earlier instance without detaching its static event handlers; those stay
-        /// until the old instance's finalizer runs, so a stale instance can keep reacting to events
-        /// for a while.
+        /// Replaces any earlier instance, detaching its static event handlers first.
         /// </summary>
         public static void Initialize(DisplayGraphicType objDisplayType, ICollection<SearchGraphicFilter> lstPriorities)
         {
+            Dispose();
             _objCurrent = new MetroDataManager(objDisplayType, ServiceSearch.GetGraphicFilter(objDisplayType), lstPriorities);
             _objCurrent.Initialize();
         }
 
         /// <summary>
-        /// Only drops the reference. Static event subscriptions keep the instance reachable, so
-        /// listener detachment in the finalizer does not happen while they remain attached.
+        /// Detaches the instance's static event handlers (which would keep it reachable and
+        /// reacting) and drops it.
         /// </summary>
         internal static void Dispose()
         {
+            if (_objCurrent != null)
+                _objCurrent.DetachAllListeners();
             _objCurrent = null;
         }
 
@@ -155,6 +156,11 @@ namespace PELRIMEX.Common.Interface.DataSources
         /// handler is still attached.
         /// </summary>
         ~MetroDataManager()
+        {
+            DetachAllListeners();
+        }
+
+        private void DetachAllListeners()
         {
             DetachPreferencesListeners();
             DetachConnectionListeners();
