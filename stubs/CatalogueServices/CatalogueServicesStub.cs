@@ -1,4 +1,4 @@
-// Stands in for the catalogue web services that 001's ServiceWeb calls (products/updates, library, mail, cloud),
+// Stands in for the catalogue web services that 001's ServiceWeb calls (products/updates and library packages, library, mail, cloud, typical render, start-page content),
 // on this machine: WCF BasicHttpBinding services at <base>ProductsService, LibraryService, MailService,
 // CloudService, TypicalRenderService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
 //   Updates/<product>/<version>/...        the files of that product's update package for that version

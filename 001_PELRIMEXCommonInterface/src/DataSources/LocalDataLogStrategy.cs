@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.Services;
+using PELRIMEX.Core.Entities;
 
 namespace PELRIMEX.Common.Interface.DataSources
 {
@@ -26,7 +28,7 @@ namespace PELRIMEX.Common.Interface.DataSources
         {
             ModelProduct objProduct = ServiceCache.SearchProduct(objItem.LibraryNumber, objItem.Number);
             if (objProduct != null)
-                objProduct.Location.Manager.StatisticsServices.LogUse(new System.Collections.Generic.List<PELRIMEX.Core.Entities.ILIBRARY_ITEM>(), objProduct.Product);
+                objProduct.Location.Manager.StatisticsServices.LogUse(new List<ILIBRARY_ITEM>(), objProduct.Product);
         }
 
         public void LogSearch(string sTermSearched)
