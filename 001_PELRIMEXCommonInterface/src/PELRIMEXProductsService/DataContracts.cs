@@ -38,6 +38,8 @@ namespace PELRIMEX.Common.Interface.PELRIMEXProductsService
     [XmlType(Namespace = "http://webservices.catalogportal.example/")]
     public class BRAVAFEN_PRODUCT_CHANGE_LOG
     {
+        public string Version { get; set; }
+        public string ChangeLog { get; set; }
     }
 
     [XmlType(Namespace = "http://webservices.catalogportal.example/")]

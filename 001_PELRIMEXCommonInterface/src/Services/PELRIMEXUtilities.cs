@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Reflection;
+using PELRIMEX.Common.Interface.PELRIMEXProductsService;
 
 namespace PELRIMEX.Common.Interface.Services
 {
@@ -16,6 +17,14 @@ namespace PELRIMEX.Common.Interface.Services
         public static bool IsWindowsInPortuguese()
         {
             return CultureInfo.InstalledUICulture.TwoLetterISOLanguageName == "pt";
+        }
+
+        /// <summary>
+        /// The product's change log entries up to the given version, from the products service.
+        /// </summary>
+        public static BRAVAFEN_PRODUCT_CHANGE_LOG[] GetProductHistory(string sProductVersion)
+        {
+            return ServiceWeb.CallProducts(s => s.GetProductChangeLog(ServiceMain.WebServiceKey, sProductVersion));
         }
 
         public static string GetAssemblyVersion(this Assembly objAssembly)

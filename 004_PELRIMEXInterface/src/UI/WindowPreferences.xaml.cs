@@ -18,9 +18,9 @@ using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Interface.Properties;
 
-using MelnoNia.Client;
-using MelnoNia.Client.Controllers;
-using MelnoNia.Client.NetWS;
+using JaldeFen.NET.Client;
+using JaldeFen.NET.Client.Controllers;
+using JaldeFen.NET.Client.NetWS;
 
 using JaldeFen.Windows.Proxy;
 

@@ -7,9 +7,8 @@ using PELRIMEX.Warehouse.Client;
 using PELRIMEX.Common.Interface;
 using System.IO;
 using System.ComponentModel;
-using MelnoNia.Client;
-using MelnoNia.Client.Controllers;
-using PELRIMEX.Core.Logging;
+using JaldeFen.NET.Client;
+using JaldeFen.NET.Client.Controllers;
 using PELRIMEX.Warehouse.Core;
 using PELRIMEX.Common.Interface.Services;
 using System.Threading;
@@ -26,7 +25,7 @@ namespace PELRIMEX.Interface.UI
         private WarehouseClient _objClient;
         private string _sAttachmentTempPath;
         private DocumentType _objDocumentType;
-        private MelnoNia.Client.NetWS.BRAVAFEN_USER _objUserSender;
+        private JaldeFen.NET.Client.NetWS.BRAVAFEN_USER _objUserSender;
         private bool _bUploading;
 
         private Document[] _arrSentDocuments;
@@ -67,7 +66,7 @@ namespace PELRIMEX.Interface.UI
 
             // Reads the current session's user without a null check, so a session must already
             // exist when the dialog is built; RequestLogin covers later logins.
-            _objUserSender = MelnoNia.Client.NETClientController.Current.SessionInfo.User;
+            _objUserSender = JaldeFen.NET.Client.NETClientController.Current.SessionInfo.User;
 
             _objClient = new WarehouseClient(ServiceLogger.Logger);
             _objClient.AddListener((IWarehouseClientListener)this);
@@ -230,7 +229,7 @@ namespace PELRIMEX.Interface.UI
             {
                 // Any exception from the lookup, network errors included, is treated as an invalid
                 // destination rather than surfaced.
-                MelnoNia.Client.NetWS.BRAVAFEN_USER objBRAVAFENUser = DefaultServiceConnector.GetDefaultClient().VerifyEmailAddress(ServiceMain.WebServiceKey, sDestinationEmail);
+                JaldeFen.NET.Client.NetWS.BRAVAFEN_USER objBRAVAFENUser = DefaultServiceConnector.GetDefaultClient().VerifyEmailAddress(ServiceMain.WebServiceKey, sDestinationEmail);
                 return objBRAVAFENUser != null;
             }
             catch
@@ -419,7 +418,7 @@ namespace PELRIMEX.Interface.UI
 
         #region ISAWarehouseSendProjectListener Members
 
-        public MelnoNia.Client.NetWS.BRAVAFEN_USER Sender
+        public JaldeFen.NET.Client.NetWS.BRAVAFEN_USER Sender
         {
             get { return _objUserSender; }
         }

@@ -19,7 +19,7 @@ using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Interface.Properties;
 using PELRIMEX.Interface.UserControls.Metro;
-using MelnoNia.Client;
+using JaldeFen.NET.Client;
 using System.ComponentModel;
 
 namespace PELRIMEX.Interface.UI.Metro 
