@@ -1,5 +1,6 @@
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.FinishedProduct;
+using PELRIMEX.Common.Interface.Services;
 
 namespace PELRIMEX.Common.Interface.Models
 {
@@ -33,5 +34,21 @@ namespace PELRIMEX.Common.Interface.Models
     {
         public ModelFinishedProduct(string sHandle, IPRODUCT objProduct) : base(sHandle, objProduct) { }
         public ModelFinishedProduct(string sHandle, IPRODUCT objProduct, string sFinishValue) : base(sHandle, objProduct, sFinishValue) { }
+
+        /// <summary>The product is looked up in the cache; one that is not installed throws NullReferenceException.</summary>
+        public ModelFinishedProduct(string sHandle, string sLibraryNumber, string sPartNumber, string sFinishValue)
+            : this(sHandle, ServiceCache.SearchProduct(sLibraryNumber, sPartNumber), sFinishValue) { }
+
+        private ModelFinishedProduct(string sHandle, ModelProduct objProduct, string sFinishValue) : base(sHandle, objProduct.Product, sFinishValue)
+        {
+            _objProductModel = objProduct;
+        }
+
+        private ModelProduct _objProductModel;
+
+        public ModelProduct ProductModel
+        {
+            get { return _objProductModel ?? (_objProductModel = ServiceCache.SearchProduct(Product.Library.Number, Product.PartNumber)); }
+        }
     }
 }

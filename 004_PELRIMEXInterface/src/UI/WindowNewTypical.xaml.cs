@@ -377,7 +377,7 @@ namespace PELRIMEX.Interface.UI
             double dCurrentRotationValue = 0;
 
             // Only Degree and Radian are converted; any other pairing leaves rotations untouched.
-            if (_objProject.AngleUnit.Type == (AngleUnitType)AngleUnitType.Degree)
+            if (_objProject.AngleUnit.Type == (AngleUnitType)AngleUnitType.Degrees)
             {
                 foreach (PELRIMEXProduct item in _objProject.Products)
                 {
@@ -397,7 +397,7 @@ namespace PELRIMEX.Interface.UI
                     }
                 }
             }
-            else if (_objProject.AngleUnit.Type == (AngleUnitType)AngleUnitType.Radian)
+            else if (_objProject.AngleUnit.Type == (AngleUnitType)AngleUnitType.Radians)
             {
                 foreach (PELRIMEXProduct item in _objProject.Products)
                 {

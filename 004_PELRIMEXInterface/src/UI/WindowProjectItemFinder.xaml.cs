@@ -554,7 +554,7 @@ namespace PELRIMEX.Interface.UI
                 OnGroupChanged(objModifiedProject);
                 // UnionWith adds products from the modified project that are not already present;
                 // the ones already there were changed in place above.
-                this.Project.Products.UnionWith(objModifiedProject.Products);
+                this.Project.Products.AddRange(objModifiedProject.Products.Except(this.Project.Products).ToList());
             }
         }
 

@@ -38,6 +38,7 @@ namespace PELRIMEX.IO.File.Data
         public string PhaseCreatedName { get; set; }
         public string PhaseDemolishedName { get; set; }
         public string GroupName { get; set; }
+        public PELRIMEXProjectGroup Group { get { return string.IsNullOrEmpty(GroupName) ? null : new PELRIMEXProjectGroup(GroupName); } }
         public string ViewName { get; set; }
         public bool Is3D { get; set; }
         public string OptionsNumber { get; set; }
