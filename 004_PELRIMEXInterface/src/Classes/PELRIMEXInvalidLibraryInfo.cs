@@ -66,7 +66,7 @@ namespace PELRIMEX.Interface.Classes
         {
             if (e.PropertyName.Equals("LibraryInstallProgress", StringComparison.InvariantCultureIgnoreCase))
             {
-                InstallProgress = _objOnlineLibrary.LibraryInstallProgress; 
+                InstallProgress = (int)_objOnlineLibrary.LibraryInstallProgress; 
             }
 
             if (e.PropertyName.Equals("CurrentStatus", StringComparison.InvariantCultureIgnoreCase))

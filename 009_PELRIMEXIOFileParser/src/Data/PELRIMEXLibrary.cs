@@ -20,6 +20,11 @@ namespace PELRIMEX.IO.File.Data
         /// </summary>
         public string Name { get; set; }
 
+        /// <summary>
+        /// Not in the file: set once the library is found in a local location.
+        /// </summary>
+        public bool Resolved { get; set; }
+
         public override bool Equals(object obj)
         {
             PELRIMEXLibrary objOther = obj as PELRIMEXLibrary;
