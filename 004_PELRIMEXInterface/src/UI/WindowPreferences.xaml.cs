@@ -15,6 +15,7 @@ using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Interface.Properties;
 
