@@ -5,10 +5,10 @@ using System.Linq;
 using System.Threading;
 using JaldeFen.NET.Client;
 using JaldeFen.NET.Client.NetWS;
-using Microsoft.Win32;
 using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.DataSources.Online;
 using PELRIMEX.Common.Interface.Factories;
+using PELRIMEX.Common.Interface.MetroContentService;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.Services;
@@ -39,7 +39,6 @@ namespace PELRIMEX.Tests.Common
             Write("Libraries/A1/author.txt", "Acme");
             Write("Libraries/A1/LIB1/library.txt", "Chairs\n2.0");
             Write("Libraries/A1/LIB1/items.txt", "P1;Red oak chair\nP9;Oak bench\nP8;Pine shelf");
-            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\JaldeFen\NET", false);
             _objUserHost = UserService.UserServiceHost.Start(new UserService.UserService(), "http://127.0.0.1:8731/ClientNetwork.asmx");
             NETClientController.SaveNewUser(new BRAVAFEN_USER { Name = "Ann", Email = "ann@example.com", Password = "secret1" });
             NETClientController.Login("ann@example.com", "secret1", false);
@@ -47,9 +46,10 @@ namespace PELRIMEX.Tests.Common
 
         public void Dispose()
         {
+            // The start page's manager leaves the shared listeners (internal Dispose).
+            typeof(MetroDataManager).GetMethod("Dispose", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
             NETClientController.Current.Logout();
             _objUserHost.Dispose();
-            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\JaldeFen\NET", false);
         }
 
         void Write(string sRelative, string sText)
@@ -102,6 +102,48 @@ namespace PELRIMEX.Tests.Common
             // The package is the user's: signed out, none is fetched.
             NETClientController.Current.Logout();
             Assert.ThrowsAny<Exception>(() => ServiceCache.MainLocation.Manager.LibraryServices.DownloadLibrary("A1", "LIB1", new LibraryDownloader("1.0")));
+        }
+
+        static string[] Search(string sTerm)
+        {
+            DoubleSource objSource = MetroDataManager.Current.GetSearchSource(sTerm);
+            System.Threading.Tasks.Task.Run(() => objSource.LoadNextAsync()).Wait();
+            Assert.True(SpinWait.SpinUntil(() => !objSource.FullItems.IsLoading, 20000));
+            return objSource.FullItems.Select(o => o.Number).ToArray();
+        }
+
+        [Fact]
+        public void SigningInTurnsTheStartPageOnline()
+        {
+            ServiceRegistryCommon.SetOnlineContentPalleteDataSource(true);
+            NETClientController.Current.Logout();
+            MelnoNiaLoginListener.Check();
+            MetroDataManager.Initialize(DisplayGraphicType.All, new[] { SearchGraphicFilter.ALL });
+            Assert.Equal(new[] { "P1" }, Search("oak"));
+
+            // Signed in, the search goes to the content service too (P9 is not installed).
+            NETClientController.Login("ann@example.com", "secret1", false);
+            MelnoNiaLoginListener.Check();
+            Assert.Equal(new[] { "P1", "P9" }, Search("oak"));
+
+            // An insert is logged with the service, which lists it among the user's recent items.
+            MetroDataManager.Current.LogItemInsert(new MetroOnlineItem(new MetroContentItem { AuthorNumber = "A1", LibraryNumber = "LIB1", Number = "P9" }), "TEST");
+            Exception exc;
+            Assert.Equal("P9", Load(new OnlineRecentDataLoader(SearchGraphicFilter.ALL), out exc).Single().Number);
+
+            // Signed out again, it reads the local catalogue only.
+            NETClientController.Current.Logout();
+            MelnoNiaLoginListener.Check();
+            Assert.Equal(new[] { "P1" }, Search("oak"));
+            ServiceRegistryCommon.SetOnlineContentPalleteDataSource(false);
+        }
+
+        [Fact]
+        public void CallsInTheUsersNameReachTheServerButTrialDaysAreRefused()
+        {
+            ServiceWeb.RequestTypicalRenderFromWarehouse("DOC7", 640, 480);
+            Assert.Equal("640x480", File.ReadAllText(Path.Combine(_sRoot, "Renders", "DOC7.txt")).Trim());
+            Assert.Equal("FaultException", Assert.ThrowsAny<Exception>(() => ServiceWeb.GetTrialDaysForProduct(3, "FSR")).GetType().Name);
         }
     }
 }
