@@ -11,6 +11,7 @@ using System.Windows.Interop;
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.Classes;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities;

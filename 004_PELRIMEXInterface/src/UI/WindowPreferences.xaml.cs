@@ -12,6 +12,7 @@ using System.Windows.Input;
 
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities;

@@ -44,7 +44,7 @@ namespace PELRIMEX.IO.File.Data
         public string OptionsNumber { get; set; }
         public string OptionsDescription { get; set; }
         public string Description { get; set; }
-        public double[] Transform { get; private set; }
+        public double[] Transform { get; set; }
         public PELRIMEXDrawing Drawing { get; set; }
 
         public void SetHandle(string sHandle) { Handle = sHandle; }

@@ -10,6 +10,7 @@ using System.Windows.Threading;
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.Classes;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
