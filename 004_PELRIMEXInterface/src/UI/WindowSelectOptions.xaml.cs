@@ -21,7 +21,6 @@ namespace PELRIMEX.Interface.UI {
     using PELRIMEX.Core.Services;
     using PELRIMEX.Core.Utils;
     using PELRIMEX.Core.DAO.XmlDAO;
-    using PELRIMEX.Core.Extensions;
     using PELRIMEX.Interface.Services;
     using PELRIMEX.Interface.UserControls;
     using Microsoft.Win32;
