@@ -2,6 +2,7 @@
 // on this machine: WCF BasicHttpBinding services at <base>ProductsService, LibraryService, MailService,
 // CloudService, TypicalRenderService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
 //   Updates/<product>/<version>/...        the files of that product's update package for that version
+//   Updates/<product>/changelog-<version>.txt   the changes of that version (product history, up to the running version)
 //   Libraries/<author>/author.txt          the author's name; each sub-folder is one of its libraries
 //   Libraries/<author>/<library>/library.txt   the library's name (line 1) and version (line 2)
 //   Libraries/<author>/<library>/changelog-<version>.txt   the changes of that version
@@ -103,7 +104,14 @@ namespace CatalogueServices
         public BRAVAFENFile DoDownloadWithoutSession(string a, string b, int c) { throw new NotSupportedException(); }
         public BRAVAFEN_PRODUCT GetProductByProductKey(string a, string b, string c) { throw new NotSupportedException(); }
         public BRAVAFEN_PRODUCT GetProductByProductKeyWithoutSession(string a, string b) { throw new NotSupportedException(); }
-        public BRAVAFEN_PRODUCT_CHANGE_LOG[] GetProductChangeLog(string a, string b) { throw new NotSupportedException(); }
+        public BRAVAFEN_PRODUCT_CHANGE_LOG[] GetProductChangeLog(string sProductGUID, string sProductVersion)
+        {
+            string sFolder = Path.Combine(_sRoot, "Updates", sProductGUID);
+            return !Directory.Exists(sFolder) ? new BRAVAFEN_PRODUCT_CHANGE_LOG[0] : Directory.GetFiles(sFolder, "changelog-*.txt")
+                .Select(f => new BRAVAFEN_PRODUCT_CHANGE_LOG { Version = Path.GetFileNameWithoutExtension(f).Substring("changelog-".Length), ChangeLog = File.ReadAllText(f) })
+                .Where(c => CatalogueServicesStub.ParseVersion(c.Version) <= CatalogueServicesStub.ParseVersion(sProductVersion))
+                .OrderByDescending(c => CatalogueServicesStub.ParseVersion(c.Version)).ToArray();
+        }
         public System.Data.DataSet GetProductDownloadReport(string a, string b, int c, int d, DateTime e, DateTime f) { throw new NotSupportedException(); }
         public BRAVAFENPckgHeader GetUpdatePackageHeader(string a, BRAVAFENPckgHeader b) { throw new NotSupportedException(); }
         public bool IsUserProductUpdatePackageGenerating(string a, string b, string c, string d, string e, string f, string g, DateTime h) { throw new NotSupportedException(); }
