@@ -18,6 +18,9 @@ namespace PELRIMEX.Tests.Common
             public string LibraryNumber { get { return "L1"; } }
             public string Number { get; set; }
             public string Description { get { return Number; } }
+            public string Author { get { return "A"; } }
+            public string Library { get { return "L"; } }
+            public string Tags { get { return ""; } }
             public ModelThumbnail Thumbnail { get; set; }
             public bool IsThumbnailFilled() { return Thumbnail != null; }
         }

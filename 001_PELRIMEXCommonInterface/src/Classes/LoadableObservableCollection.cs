@@ -6,9 +6,14 @@ namespace PELRIMEX.Common.Interface.Classes
     /// <summary>
     /// A list that also tells whether it is being filled.
     /// </summary>
-    public class LoadableObservableCollection<T> : ObservableCollection<T>
+    public class LoadableObservableCollection<T> : ObservableCollection<T>, IListNotifyStatus
     {
         private bool _bIsLoading;
+
+        public IListNotifyStatus CurrentStatus
+        {
+            get { return this; }
+        }
 
         public bool IsLoading
         {

@@ -10,6 +10,9 @@ namespace PELRIMEX.Common.Interface.Models.Metro
         string LibraryNumber { get; }
         string Number { get; }
         string Description { get; }
+        string Author { get; }
+        string Library { get; }
+        string Tags { get; }
         ModelThumbnail Thumbnail { get; set; }
         bool IsThumbnailFilled();
     }

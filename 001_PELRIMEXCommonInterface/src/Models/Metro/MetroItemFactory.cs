@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace PELRIMEX.Common.Interface.Models.Metro
 {
@@ -31,6 +32,7 @@ namespace PELRIMEX.Common.Interface.Models.Metro
         public string Description { get { return Product.Description; } }
         public string Author { get { return Product.Product.Library.Author.Name; } }
         public string Library { get { return Product.Product.Library.Name; } }
+        public string Tags { get { return string.Join(", ", Product.ReadOnlyModelTags.Select(t => t.Name)); } }
         public ModelThumbnail Thumbnail { get; set; }
 
         public bool IsThumbnailFilled()

@@ -20,6 +20,7 @@ namespace PELRIMEX.Common.Interface.Models.Metro
         public string Description { get { return Content.Description; } }
         public string Author { get { return Content.AuthorName; } }
         public string Library { get { return Content.LibraryName; } }
+        public string Tags { get { return string.Empty; } }  // the content service sends no tags
         public ModelThumbnail Thumbnail { get; set; }
 
         public bool IsThumbnailFilled()
