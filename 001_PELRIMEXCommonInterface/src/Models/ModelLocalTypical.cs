@@ -42,6 +42,14 @@ namespace PELRIMEX.Common.Interface.Models
             return Project as PELRIMEXProject;
         }
 
+        /// <summary>
+        /// The products of the typical's project.
+        /// </summary>
+        public System.Collections.Generic.List<PELRIMEXProduct> Items
+        {
+            get { return GetPELRIMEXProject().Products; }
+        }
+
         public void FireAllPropertiesChanged()
         {
             foreach (PropertyInfo objProperty in GetType().GetProperties())
@@ -67,8 +75,24 @@ namespace PELRIMEX.Common.Interface.Models
     /// </summary>
     public class ModelLocalTypicalGroup : ALocalTypicalGroup, INotifyPropertyChanged
     {
+        private bool _bIsEditing;
+
         public ModelLocalTypicalGroup(string sNumber, string sName) : base(sNumber, sName)
         {
+        }
+
+        /// <summary>
+        /// True while the group's name is being edited in place.
+        /// </summary>
+        public bool IsEditing
+        {
+            get { return _bIsEditing; }
+            set
+            {
+                _bIsEditing = value;
+                if (PropertyChanged != null)
+                    PropertyChanged(this, new PropertyChangedEventArgs("IsEditing"));
+            }
         }
 
         public void FireAllPropertiesChanged()
