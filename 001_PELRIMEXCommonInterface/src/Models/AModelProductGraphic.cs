@@ -19,6 +19,7 @@ namespace PELRIMEX.Common.Interface.Models
         private bool _bIsSelected;
         private int _iGraphicDownloadPercent;
         private Phase _enumGraphicDownloadPhase;
+        private byte[] _arrThumbnail;
 
         protected AModelProductGraphic(ModelProduct objProductOwner)
         {
@@ -116,6 +117,30 @@ namespace PELRIMEX.Common.Interface.Models
         public string GetFullFilename()
         {
             return GetFullFilename(GetAssociatedGraphic());
+        }
+
+        /// <summary>
+        /// The graphic's preview picture, set by CheckThumbnail.
+        /// </summary>
+        public byte[] Thumbnail
+        {
+            get { return _arrThumbnail; }
+            private set { _arrThumbnail = value; FirePropertyChanged("Thumbnail"); }
+        }
+
+        /// <summary>
+        /// Loads Thumbnail without downloading: the cached thumbnail while it is up to date, else the
+        /// preview embedded in the graphic file when the location holds it.
+        /// </summary>
+        public void CheckThumbnail()
+        {
+            var objServices = ProductOwner.Location.Manager.ProductServices;
+            var objGraphic = GetAssociatedGraphic();
+            string sGraphicFile = System.IO.Path.Combine(PELRIMEX.Core.Services.ServiceManager.GetCurrentLocationLibraryGraphicsPath(objGraphic.Product.Library), objGraphic.Filename);
+            if (objServices.IsGraphicThumbUpToDate(objGraphic))
+                Thumbnail = System.IO.File.ReadAllBytes(objServices.GetGraphicThumbFullPath(objGraphic));
+            else
+                Thumbnail = System.IO.File.Exists(sGraphicFile) ? ThumbnailCreator.GetThumbnail(sGraphicFile) : null;
         }
 
         /// <summary>
