@@ -10,6 +10,7 @@ using System.Windows.Threading;
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.Classes;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
@@ -19,7 +20,7 @@ using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Interface.Properties;
 using PELRIMEX.Interface.UserControls.Metro;
-using MelnoNia.Client;
+using JaldeFen.NET.Client;
 using System.ComponentModel;
 
 namespace PELRIMEX.Interface.UI.Metro 
