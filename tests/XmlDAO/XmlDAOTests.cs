@@ -100,6 +100,7 @@ namespace PELRIMEX.Tests.XmlDAO
             public ISearch Search { get; set; }
             public ILOCATION Location { get; set; }
             public ISharedFolder Parent { get; set; }
+            public bool IsVisible { get; set; }
         }
 
         class SearchFactory : ISmartSearchFactory, ISharedFolderFactory

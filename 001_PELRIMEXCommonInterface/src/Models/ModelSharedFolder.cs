@@ -10,6 +10,7 @@ namespace PELRIMEX.Common.Interface.Models
     public class ModelSharedFolder : AModelGraphicsSource, ISharedFolder
     {
         private string _sName;
+        private bool _bIsVisible;
 
         public ModelSharedFolder(string sNumber, string sName, ModelLocation objLocation) : this(sNumber, sName, objLocation, null)
         {
@@ -32,6 +33,15 @@ namespace PELRIMEX.Common.Interface.Models
         public ISharedFolder Parent { get; private set; }
         public ModelLocation ModelLocation { get; private set; }
         public ILOCATION Location { get { return ModelLocation.Location; } }
+
+        /// <summary>
+        /// Shown in the location's tree (the user's choice in Preferences).
+        /// </summary>
+        public bool IsVisible
+        {
+            get { return _bIsVisible; }
+            set { _bIsVisible = value; FirePropertyChanged("IsVisible"); }
+        }
 
         protected override ModelLocation GraphicsLocation { get { return ModelLocation; } }
 

@@ -604,7 +604,7 @@ namespace PELRIMEX.Interface.UI
 			objLocation.Location.Manager.SharedFolderServices.ChangeFolderVisibility(objSharedFolder, bNewVisibility);
 			// After a visibility change each root shared folder view model of the location is
 			// refreshed so other views show the new state.
-			foreach (ViewModelRootSharedFolder objRootFolder in objLocation.Location.RootSharedFolder)
+			foreach (ViewModelRootSharedFolder objRootFolder in objLocation.Children.OfType<ViewModelRootSharedFolder>())
 			{
 				objRootFolder.Refresh();
 			}

@@ -9,5 +9,6 @@ namespace PELRIMEX.Core.Entities.Search
         string Name { get; }
         ISharedFolder Parent { get; }
         ILOCATION Location { get; }
+        bool IsVisible { get; set; }
     }
 }
