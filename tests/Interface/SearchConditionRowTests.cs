@@ -6,7 +6,8 @@ using Xunit;
 
 namespace PELRIMEX.Tests.Interface
 {
-    public class SearchConditionRowTests
+    [Collection("ServiceLogger")]
+    public class SearchConditionRowTests : IClassFixture<PELRIMEX.Tests.XmlDAO.LocationFixture>  // the search fields need a started ServiceManager
     {
         [Fact]
         public void A_condition_row_starts_on_the_first_criteria_keeps_a_term_of_the_same_kind_and_restores_a_saved_condition()
