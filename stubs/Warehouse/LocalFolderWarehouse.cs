@@ -71,6 +71,20 @@ namespace Warehouse
             return objMessage;
         }
 
+        /// <summary>The user's inbox messages (any password is taken); removed unless left on the server.</summary>
+        public Message[] ReceiveMessages(string sUser, string sPassword, bool bLeaveOnServer)
+        {
+            if (!UserExists(sUser))
+                throw new UnauthorizedAccessException("Unknown warehouse user.");
+            return Directory.GetFiles(Path.Combine(UserFolder(sUser), "inbox"), "*.txt").Select(sFile =>
+            {
+                string[] arrLines = File.ReadAllLines(sFile);
+                if (!bLeaveOnServer) File.Delete(sFile);
+                return new Message { MessageID = Path.GetFileNameWithoutExtension(sFile), From = arrLines[0], To = sUser, Title = arrLines[1], Body = String.Join(Environment.NewLine, arrLines.Skip(3)),
+                    Attachments = arrLines[2].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(sId => new Document { DocumentID = sId }).ToArray() };
+            }).ToArray();
+        }
+
         /// <summary>The content of a stored document.</summary>
         public byte[] ReadDocument(string sDocumentID)
         {

@@ -55,6 +55,24 @@ namespace PELRIMEX.Common.Interface.Models
             }
         }
 
+        /// <summary>
+        /// True when the author's folder in this location can be written, so its libraries may be removed.
+        /// </summary>
+        public bool CheckIsAuthorReadOnly(IAUTHOR objAuthor)
+        {
+            string sProbe = System.IO.Path.Combine(Location.Path, "Libraries", objAuthor.Number, "write.lck");
+            try
+            {
+                System.IO.File.WriteAllText(sProbe, string.Empty);
+                System.IO.File.Delete(sProbe);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         public ModelAuthor GetAuthor(string sAuthorNumber)
         {
             return Authors.FirstOrDefault(objAuthor => objAuthor.Number.Equals(sAuthorNumber, StringComparison.InvariantCultureIgnoreCase));

@@ -197,7 +197,7 @@ namespace PELRIMEX.Common.Interface.Models
                 Children.Add(new ViewModelSharedFolder(this, objFolder));
         }
 
-        public ViewModelSharedFolder AddNewSharedFolder(string sName)
+        public ViewModelSharedFolder AddNewSharedFolder(string sName = "New folder")
         {
             var objFolder = ParentLocation.Location.Manager.SharedFolderServices.CreateNewSharedFolder(sName);
             if (objFolder == null)
@@ -265,6 +265,15 @@ namespace PELRIMEX.Common.Interface.Models
                 Children.Add(new ViewModelSharedSmartSearch(this, objCopy));
         }
 
+        /// <summary>
+        /// Saves an edited shared search: the old one leaves the folder and the edited one is stored in its place.
+        /// </summary>
+        public void PostSharedSmartSearch(ViewModelSharedSmartSearch objOld, ISmartSearch objEdited)
+        {
+            RemoveSmartSearch(objOld);
+            CopySmartSearch(objEdited);
+        }
+
         public void MoveSmartSearch(ISharedSmartSearch objSmartSearch, ISharedFolder objSource, ISharedFolder objDestination)
         {
             Services.MoveSearch(objSmartSearch, objSource, objDestination);
@@ -299,7 +308,7 @@ namespace PELRIMEX.Common.Interface.Models
                 Children.Add(new ViewModelSharedSmartSearch(this, objSearch));
         }
 
-        public ViewModelSharedFolder AddNewSharedFolder(string sName)
+        public ViewModelSharedFolder AddNewSharedFolder(string sName = "New folder")
         {
             var objFolder = Services.CreateNewSharedFolder(sName, SharedFolder);
             if (objFolder == null)

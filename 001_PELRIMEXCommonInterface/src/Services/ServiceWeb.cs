@@ -51,6 +51,14 @@ namespace PELRIMEX.Common.Interface.Services
             }
         }
 
+        /// <summary>
+        /// Libraries and products of all online libraries matching the term (iFilterValue: SearchGraphicFilter flags).
+        /// </summary>
+        public static PELRIMEX.Common.Interface.PELRIMEXSearchLibraryService.SearchResult[] SearchAllLibraries(string sTerm, int iFilterValue)
+        {
+            return Call<PELRIMEX.Common.Interface.PELRIMEXSearchLibraryService.ISearchLibraryService, PELRIMEX.Common.Interface.PELRIMEXSearchLibraryService.SearchResult[]>("SearchLibraryService", s => s.SearchAllLibraries(sTerm, iFilterValue));
+        }
+
         #region Library service
         public static ContentCommunityAuthor[] GetAuthors()
         {

@@ -568,7 +568,7 @@ namespace PELRIMEX.Interface.UI {
                     // Positions, title and limitations are loaded only from the first product that
                     // produces a key. Later products with the same key reuse them.
                     lstPositions = new List<FinishedOptionGroupPosition>();
-                    FinishedItem.LoadRuleAndPositionInfo(objFinishedProduct, lstPositions, ref sTitle);
+                    FinishedItem.LoadRuleAndPositionInfo(objFinishedProduct, lstPositions, out sTitle);
 
                     SelectionInfoAndProductPair objNewPair = new SelectionInfoAndProductPair(sTitle,
                         new ObservableCollection<ModelOptionGroupPosition>(lstPositions.Cast<ModelOptionGroupPosition>()), this.GetLimitations(objFinishedProduct));

@@ -11,6 +11,7 @@ namespace PELRIMEX.Warehouse.Client
         void UploadChunk(LoginSession objSession, string sDocumentID, byte[] arrChunk, int iCount);
         void UpdateDocumentInfo(LoginSession objSession, Document objDocument);
         Message SendMessage(LoginSession objSession, string sTo, string sTitle, string sBody, Document[] arrAttachments);
+        Message[] ReceiveMessages(string sUser, string sPassword, bool bLeaveOnServer);
     }
 
     public interface IWarehouseClientListener

@@ -8,5 +8,7 @@ namespace PELRIMEX.Core.Entities.Search
         ReadOnlyCollection<SearchCondition> Conditions { get; }
         void RefreshResults(ILOCATION objLocation);
         ISearch Clone();
+        void AddCondition(SearchCondition objCondition);
+        void ClearCondition();
     }
 }

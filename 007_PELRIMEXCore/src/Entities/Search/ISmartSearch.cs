@@ -6,7 +6,7 @@ namespace PELRIMEX.Core.Entities.Search
     public interface ISmartSearch
     {
         string Number { get; }
-        string Name { get; }
+        string Name { get; set; }
         ISearch Search { get; }
         ILOCATION Location { get; }
     }
