@@ -38,11 +38,15 @@ namespace PELRIMEX.Interface
         /// <summary>Receives the waiting messages; an unreachable server or refused user yields none.</summary>
         public static Message[] CheckMessages()
         {
+            return CheckMessages(ServiceMain.UserSettings.Warehouse_WarehouseUser, ServiceMain.UserSettings.Warehouse_WarehousePassword, ServiceMain.UserSettings.Warehouse_LeaveMessageOnServer);
+        }
+
+        public static Message[] CheckMessages(string sUser, string sPassword, bool bLeaveOnServer)
+        {
             Message[] arrMessages;
             try
             {
-                arrMessages = WarehouseClient.Server.ReceiveMessages(ServiceMain.UserSettings.Warehouse_WarehouseUser,
-                    ServiceMain.UserSettings.Warehouse_WarehousePassword, ServiceMain.UserSettings.Warehouse_LeaveMessageOnServer);
+                arrMessages = WarehouseClient.Server.ReceiveMessages(sUser, sPassword, bLeaveOnServer);
             }
             catch (Exception)
             {

@@ -1,11 +1,12 @@
 // Stands in for the catalogue web services that 001's ServiceWeb calls (products/updates and library packages, library, mail, cloud, typical render, start-page content),
 // on this machine: WCF BasicHttpBinding services at <base>ProductsService, LibraryService, MailService,
-// CloudService, TypicalRenderService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
+// CloudService, TypicalRenderService, SearchLibraryService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
 //   Updates/<product>/<version>/...        the files of that product's update package for that version
 //   Updates/<product>/changelog-<version>.txt   the changes of that version (product history, up to the running version)
 //   Libraries/<author>/author.txt          the author's name; each sub-folder is one of its libraries
 //   Libraries/<author>/<library>/library.txt   the library's name (line 1) and version (line 2)
 //   Libraries/<author>/<library>/changelog-<version>.txt   the changes of that version
+//   Libraries/<author>/<library>/items.txt     number;description per line (see MetroContentService.cs), also what SearchLibraryService finds
 //   Libraries/<author>/<library>/package/...   the library's files, sent as its package (GetUserProductUpdatePackage)
 //   FSR/<construction type>.csv            Name;Rule;Unit;SelectionType;DefaultValue;DefaultProjectValue per line
 //   Mail/                                  every mail sent is written here as a text file
@@ -20,6 +21,7 @@ using PELRIMEX.Common.Interface.PELRIMEXCloudService;
 using PELRIMEX.Common.Interface.PELRIMEXLibraryService;
 using PELRIMEX.Common.Interface.PELRIMEXMailService;
 using PELRIMEX.Common.Interface.PELRIMEXProductsService;
+using PELRIMEX.Common.Interface.PELRIMEXSearchLibraryService;
 using PELRIMEX.Common.Interface.PELRIMEXTypicalRenderService;
 
 namespace CatalogueServices
@@ -42,6 +44,7 @@ namespace CatalogueServices
                 Open(new MailService(sRootFolder), typeof(JaldeFenMailingSoap), sBaseAddress + "MailService"),
                 Open(new CloudService(sRootFolder), typeof(ICloudService), sBaseAddress + "CloudService"),
                 Open(new TypicalRenderService(sRootFolder), typeof(ITypicalCloudRenderServices), sBaseAddress + "TypicalRenderService"),
+                Open(new SearchLibraryService(sRootFolder), typeof(ISearchLibraryService), sBaseAddress + "SearchLibraryService"),
                 Open(new MetroContentService(sRootFolder), typeof(PELRIMEX.Common.Interface.MetroContentService.IMetroContentService), sBaseAddress + "MetroContentService"),
             };
         }
@@ -266,5 +269,33 @@ namespace CatalogueServices
 
         public TypicalRequestResult StartTypicalRenderRequest(string a, string b, byte[] c, int d, int e) { throw new NotSupportedException(); }
         public TypicalRequestResult GetTypicalRequestStatus(string a, string b, string c) { throw new NotSupportedException(); }
+    }
+
+    /// <summary>Libraries whose name, and products whose part number or description, hold the term (any case).</summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    internal sealed class SearchLibraryService : ISearchLibraryService
+    {
+        private readonly LibraryService _objLibraries;
+        private readonly string _sLibraries;
+        public SearchLibraryService(string sRoot) { _objLibraries = new LibraryService(sRoot); _sLibraries = Path.Combine(sRoot, "Libraries"); }
+
+        private static bool Holds(string sText, string sTerm) { return sText != null && sText.IndexOf(sTerm, StringComparison.InvariantCultureIgnoreCase) >= 0; }
+
+        public SearchResult[] SearchLibrary(string sTerm, string sAuthorNumber, string sLibraryNumber, int iFilterValue)
+        {
+            return _objLibraries.GetAuthors().Where(a => sAuthorNumber == null || a.Number == sAuthorNumber).SelectMany(a => _objLibraries.GetLibraries(a.Number)
+                .Where(l => sLibraryNumber == null || l.Number == sLibraryNumber).SelectMany(l =>
+                {
+                    string sFile = Path.Combine(_sLibraries, a.Number, l.Number, "items.txt");
+                    var lstProducts = (File.Exists(sFile) ? File.ReadAllLines(sFile) : new string[0]).Select(s => s.Split(';'))
+                        .Where(arr => Holds(arr[0], sTerm) || Holds(arr.ElementAtOrDefault(1), sTerm))
+                        .Select(arr => new SearchResult { AuthorNumber = a.Number, AuthorName = a.Name, LibraryNumber = l.Number, LibraryName = l.Name, PartNumber = arr[0], Description = arr.ElementAtOrDefault(1) });
+                    return Holds(l.Name, sTerm) ? new[] { new SearchResult { AuthorNumber = a.Number, AuthorName = a.Name, LibraryNumber = l.Number, LibraryName = l.Name } }.Concat(lstProducts) : lstProducts;
+                })).ToArray();
+        }
+
+        public SearchResult[] SearchAllLibraries(string sTerm, int iFilterValue) { return SearchLibrary(sTerm, null, null, iFilterValue); }
+        public SearchResult[] SearchAllLibrariesWithUser(string a, string b, string sTerm, int iFilterValue) { return SearchLibrary(sTerm, null, null, iFilterValue); }
+        public SearchResult[] SearchAuthorLibraries(string sTerm, string sAuthorNumber, int iFilterValue) { return SearchLibrary(sTerm, sAuthorNumber, null, iFilterValue); }
     }
 }

@@ -62,7 +62,7 @@ namespace PELRIMEX.Common.Interface.Models
         {
             var objProduct = MainProduct.Product;
             var lstPaths = ServiceCache.GetGraphicThumbnailCacheList(objProduct.Library.Number, objProduct.PartNumber, MainProduct.SelectedOptionsDisplayNumber);
-            var lstThumbnails = lstPaths == null ? new List<byte[]>() : lstPaths.Select(File.ReadAllBytes).ToList();
+            var lstThumbnails = lstPaths == null ? new List<byte[]>() : lstPaths.OrderBy(sPath => sPath).Select(File.ReadAllBytes).ToList();
             if (lstThumbnails.Count == 0 && ServiceCache.HasDefaultThumbnail(objProduct))
             {
                 lstThumbnails.Add(ServiceCache.GetDefaultThumbnail(objProduct));
