@@ -33,7 +33,10 @@ namespace PELRIMEX.Tests.Common
         [Fact]
         public void ProductsWithTheSameFinishesShareAGroupWhoseCachedRendersArePagedRoundTheList()
         {
-            ServiceCache.SetGraphicThumbnailCacheList("LIB1", "P1", "", new List<byte[]> { new byte[] { 1 }, new byte[] { 2 } });
+            string sRenders = ProductServices.GetGraphicRenderRootFolder("A1", "LIB1");
+            Directory.CreateDirectory(sRenders);
+            File.WriteAllBytes(Path.Combine(sRenders, "P1__0.png"), new byte[] { 1 });
+            File.WriteAllBytes(Path.Combine(sRenders, "P1__1.png"), new byte[] { 2 });
             var objGroup = new ModelFinishedProductGroup(new ModelFinishedProduct("h1", "LIB1", "P1", null));
             Assert.Equal(ModelFinishedProductGroup.GetKey(new ModelFinishedProduct("h2", "LIB1", "P1", null)), objGroup.Key);
             Assert.True(objGroup.HasMultipleThumbnails);
