@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Collections.ObjectModel;
 using System;
 using PELRIMEX.Presentation.Entities;
+using PELRIMEX.Interface.Localization;
 
 namespace PELRIMEX.MEP.Interface
 {

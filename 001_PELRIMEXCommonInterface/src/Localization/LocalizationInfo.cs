@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
 using System;
-using PELRIMEX.Interface.Properties;
+using PELRIMEX.Common.Interface.Properties;
+using System.Globalization;
 using System.Threading;
 
 namespace PELRIMEX.Interface.Localization
@@ -44,6 +45,19 @@ namespace PELRIMEX.Interface.Localization
         /// elements are removed on the next UpdateResources.
         /// </summary>
         private static HashSet<WeakReference> Elements = new HashSet<WeakReference>();
+
+        /// <summary>
+        /// The UI culture of the calling thread; setting it refreshes every localized element.
+        /// </summary>
+        public static CultureInfo UICulture
+        {
+            get { return Thread.CurrentThread.CurrentUICulture; }
+            set
+            {
+                Thread.CurrentThread.CurrentUICulture = value;
+                UpdateResources();
+            }
+        }
 
         /// <summary>
         /// Assign localization information to a <see cref="DependencyObject"/>; typically a <see cref="DependencyProperty"/>
