@@ -12,15 +12,17 @@ using System.Windows.Input;
 
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.DataSources;
+using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Services;
 using PELRIMEX.Interface.Properties;
 
-using MelnoNia.Client;
-using MelnoNia.Client.Controllers;
-using MelnoNia.Client.NetWS;
+using JaldeFen.NET.Client;
+using JaldeFen.NET.Client.Controllers;
+using JaldeFen.NET.Client.NetWS;
 
 using JaldeFen.Windows.Proxy;
 

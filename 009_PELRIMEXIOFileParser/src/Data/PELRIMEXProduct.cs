@@ -38,12 +38,13 @@ namespace PELRIMEX.IO.File.Data
         public string PhaseCreatedName { get; set; }
         public string PhaseDemolishedName { get; set; }
         public string GroupName { get; set; }
+        public PELRIMEXProjectGroup Group { get { return string.IsNullOrEmpty(GroupName) ? null : new PELRIMEXProjectGroup(GroupName); } }
         public string ViewName { get; set; }
         public bool Is3D { get; set; }
         public string OptionsNumber { get; set; }
         public string OptionsDescription { get; set; }
         public string Description { get; set; }
-        public double[] Transform { get; private set; }
+        public double[] Transform { get; set; }
         public PELRIMEXDrawing Drawing { get; set; }
 
         public void SetHandle(string sHandle) { Handle = sHandle; }
