@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using PELRIMEX.Interface.Model.FSR;
 using PELRIMEX.Interface.Model.FSR.FunctionCompiler;
-using PELRIMEX.Interface.FSR.Revit.API;
 
 namespace PELRIMEX.PlugIn.Revit.Controllers
 {

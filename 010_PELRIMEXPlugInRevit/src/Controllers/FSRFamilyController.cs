@@ -10,7 +10,6 @@ using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Utils.IOLongPaths;
 using PELRIMEX.Interface.Model.FSR;
 using PELRIMEX.PlugIn.Revit.Properties;
-using PELRIMEX.Interface.Interfaces.FSR;
 
 namespace PELRIMEX.PlugIn.Revit.Controllers
 {

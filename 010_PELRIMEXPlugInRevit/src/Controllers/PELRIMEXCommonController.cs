@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI;
 using PELRIMEX.Common.Interface;
-using PELRIMEX.Common.Interface.Managers;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.IO.File.Data;
 using PELRIMEX.Interface.UI;

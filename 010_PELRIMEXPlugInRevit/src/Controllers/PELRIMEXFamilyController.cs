@@ -21,7 +21,6 @@ using Autodesk.Revit.DB.Structure;
 using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
-using PELRIMEX.Core.PluginHelpers;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.IO.File.Data.Drawing.Operation;
 using PELRIMEX.IO.File.Data.Drawing.Util;

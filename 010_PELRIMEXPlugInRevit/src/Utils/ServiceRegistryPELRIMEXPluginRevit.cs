@@ -2,7 +2,6 @@ using System;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
 using PELRIMEX.Common.Interface.Services;
-using PELRIMEX.Interface.Model.FSR.DataHelper;
 using Microsoft.Win32;
 
 namespace PELRIMEX.PlugIn.Revit.Utils
