@@ -102,12 +102,12 @@ namespace PELRIMEX.PlugIn.Revit
             ServiceLogger.Initialize();
 
             //Check for activation
-            var Result = CheckActivationStatus();
+            var objResult = CheckActivationStatus();
             // An activation failure or cancellation is passed straight back to Revit. No updater,
             // document or service hooks are added in that case.
-            if (Result != Result.Succeeded)
+            if (objResult != Result.Succeeded)
             {
-                return Result;
+                return objResult;
             }
 
             //Set service updater

@@ -53,7 +53,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                         }
                     }
 
-                    var bimFilItemType = BimFilItem_TYPE.SPACE;
+                    var bimFilItemType = BimFilItem_TYPE.Other;
                     // Assumes every element here has a category. A null Category would throw and
                     // end the whole command in the catch block.
                     var category = (Autodesk.Revit.DB.BuiltInCategory)element.Category.Id.IntegerValue;
@@ -61,25 +61,25 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                     switch (category)
                     {
                         case Autodesk.Revit.DB.BuiltInCategory.OST_Doors:
-                            bimFilItemType = BimFilItem_TYPE.DOOR;
+                            bimFilItemType = BimFilItem_TYPE.Door;
                             break;
                         case Autodesk.Revit.DB.BuiltInCategory.OST_Windows:
-                            bimFilItemType = BimFilItem_TYPE.WINDOW;
+                            bimFilItemType = BimFilItem_TYPE.Window;
                             break;
                         case Autodesk.Revit.DB.BuiltInCategory.OST_Walls:
-                            bimFilItemType = BimFilItem_TYPE.WALL;
+                            bimFilItemType = BimFilItem_TYPE.Wall;
                             break;
                         case Autodesk.Revit.DB.BuiltInCategory.OST_Areas:
-                            bimFilItemType = BimFilItem_TYPE.AREA;
+                            bimFilItemType = BimFilItem_TYPE.Area;
                             break;
                         case Autodesk.Revit.DB.BuiltInCategory.OST_Rooms:
-                            bimFilItemType = BimFilItem_TYPE.ROOM;
+                            bimFilItemType = BimFilItem_TYPE.Room;
                             break;
                         case Autodesk.Revit.DB.BuiltInCategory.OST_StructuralColumns:
-                            bimFilItemType = BimFilItem_TYPE.COLUMN;
+                            bimFilItemType = BimFilItem_TYPE.Column;
                             break;
                         case Autodesk.Revit.DB.BuiltInCategory.OST_StructuralFraming:
-                            bimFilItemType = BimFilItem_TYPE.BEAM;
+                            bimFilItemType = BimFilItem_TYPE.Beam;
                             break;
                     }
 
@@ -145,7 +145,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                 }
 
                 var view = new WindowBimFilter();
-                var viewModelBimFilter = new MainWinBimFilVM(DialogMode.SETTINGS);
+                var viewModelBimFilter = new MainWinBimFilVM(DialogMode.Normal);
                 // Trial users get the same professional-level features as Pro users here.
                 viewModelBimFilter.IsProfessionalOrTrial = (PELRIMEXMainApplication.IsProfessional() || PELRIMEXMainApplication.IsTrial());
                 Autodesk.Revit.DB.Document currentDocument = revit.Application.ActiveUIDocument.Document;

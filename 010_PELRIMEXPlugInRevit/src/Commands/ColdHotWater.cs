@@ -42,7 +42,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                 // clean run shows nothing.
                 if (validationMEP.CountMessagesValidation() > 0)
                 {
-                    validationMEP.ShowMEPReportDialog(PELRIMEXRevitInterfaceController.RevitHandle, true, ReportType.Normal);
+                    validationMEP.ShowMEPReportDialog(PELRIMEXRevitInterfaceController.RevitHandle, true, ReportType.ColdWater);
                 }
 
                 return Result.Succeeded;

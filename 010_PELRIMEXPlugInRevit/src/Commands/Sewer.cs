@@ -42,7 +42,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                 // report only when any exist; the result is Succeeded either way.
                 if(objValidation.CountMessagesValidation() > 0)
                 {
-                    objValidation.ShowMEPReportDialog(PELRIMEXRevitInterfaceController.RevitHandle, true, ReportType.Warning);
+                    objValidation.ShowMEPReportDialog(PELRIMEXRevitInterfaceController.RevitHandle, true, ReportType.Sewer);
                 }
                 return Result.Succeeded;
 

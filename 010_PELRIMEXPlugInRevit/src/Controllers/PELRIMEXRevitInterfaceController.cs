@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using PELRIMEX.Core.Entities.Search;
+using PELRIMEX.Common.Interface;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Core.Utils;
@@ -37,7 +38,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 // Find Revit window and sets it as a main parent
                 System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
                 IntPtr iMainRevitWindow = currentProcess.MainWindowHandle;
-                _hWndRevit = new WindowHandle(iMainRevitWindow);
+                _hWndRevit = new WindowOwner(iMainRevitWindow);
             }
         }
 
@@ -124,28 +125,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
         #region Static Members
 
-        private static WindowHandle _hWndRevit;
+        private static WindowOwner _hWndRevit;
         private static ICollection<SearchGraphicFilter> _lstGraphicPriorities;
 
         #endregion Static Members
     }
 
-    public class WindowHandle : IWin32Window
-    {
-        private IntPtr _hwnd;
-        public WindowHandle(IntPtr h)
-        {
-            // A zero handle leaves _hwnd at its default IntPtr.Zero.
-            if (IntPtr.Zero != h)
-            {
-                _hwnd = h;
-            }
-        }
-
-        public IntPtr Handle
-        {
-            get { return _hwnd; }
-        }
-    }
 
 }

@@ -192,7 +192,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                     // The dialog is built with the OK/Apply mode so that empty lists can be shown.
                     WindowBimFilter objSelector = new WindowBimFilter();
                     // Creates viewmodel for the form, use dialog mode as the rule form it's okay to show empty lists
-                    MainWinBimFilVM dialogVM = new MainWinBimFilVM(DialogMode.OkApply)
+                    MainWinBimFilVM dialogVM = new MainWinBimFilVM(DialogMode.Get_Area)
                     {
                         IsProfessionalOrTrial = PELRIMEXMainApplication.IsProfessional() || PELRIMEXMainApplication.IsTrial()
                     };
