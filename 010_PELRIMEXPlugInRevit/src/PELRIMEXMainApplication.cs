@@ -24,7 +24,7 @@ using System.Windows.Forms;
 namespace PELRIMEX.PlugIn.Revit
 {
     [TransactionAttribute(TransactionMode.Automatic)]
-    class PELRIMEXMainApplication : IExternalApplication
+    public class PELRIMEXMainApplication : IExternalApplication
     {
         private const string CONST_S_ASSEMBLY_ERROR = "The system was unable to load the dll file [{0}]. It is required to run this application. Please try again or contact jaldefen at support@helpdesk.example.\n\nMore details: {1}";
         private const string CONST_S_ASSEMBLY_ERROR_TILE = "Could not load dll file";
