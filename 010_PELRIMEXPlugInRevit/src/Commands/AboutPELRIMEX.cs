@@ -7,7 +7,6 @@ using PELRIMEX.PlugIn.Revit.Controllers;
 using PELRIMEX.SysUpdate;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Common.Interface.Models;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 using PELRIMEX.Interface.UI;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using PELRIMEX.PlugIn.Revit.Controllers;
 using PELRIMEX.Interface.UI;
 using PELRIMEX.Common.Interface.Services;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 
 namespace PELRIMEX.PlugIn.Revit.Commands

@@ -10,7 +10,6 @@ using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Interface.UI;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.IO.File.Data;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.PlugIn.Revit.Utils;

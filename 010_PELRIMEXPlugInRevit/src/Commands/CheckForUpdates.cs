@@ -8,7 +8,6 @@ using PELRIMEX.Interface.UI;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.IO.File.Data;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 
 namespace PELRIMEX.PlugIn.Revit.Commands

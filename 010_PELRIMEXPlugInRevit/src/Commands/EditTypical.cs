@@ -2,7 +2,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using PELRIMEX.Common.Interface.Enums;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.IO.File.Data;

@@ -9,7 +9,6 @@ using PELRIMEX.Interface.UI;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.IO.File.Data;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 using PELRIMEX.PlugIn.Revit.Utils;
 

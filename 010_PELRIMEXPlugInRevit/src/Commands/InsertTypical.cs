@@ -10,7 +10,6 @@ using PELRIMEX.Core.Entities;
 using PELRIMEX.IO.File.Data;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Common.Interface.Models;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 using PELRIMEX.PlugIn.Revit.Utils;
 

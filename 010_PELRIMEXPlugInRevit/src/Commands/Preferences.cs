@@ -9,7 +9,6 @@ using PELRIMEX.Interface.UI;
 using System;
 using PELRIMEX.PlugIn.Revit.UserControls;
 using PELRIMEX.Common.Interface.Services;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 
 namespace PELRIMEX.PlugIn.Revit.Commands

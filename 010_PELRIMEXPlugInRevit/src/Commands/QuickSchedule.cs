@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using PELRIMEX.PlugIn.Revit.Controllers;
 using PELRIMEX.Interface.UI;
 using PELRIMEX.Common.Interface.Services;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 using System;
 

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.Interface.Localization;
-using PELRIMEX.Interface.ExternalCommands;
 using PELRIMEX.Interface.UI;
 using PELRIMEX.MEP.Interface;
 using PELRIMEX.MEP.Interface.Calculation.ColdWaterTank;

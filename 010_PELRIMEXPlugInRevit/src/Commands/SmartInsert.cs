@@ -9,7 +9,6 @@ using PELRIMEX.Core.Entities;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.IO.File.Data;
 using System;
-using PELRIMEX.Core.Common.PluginClasses;
 using PELRIMEX.PlugIn.Revit.Classes;
 
 namespace PELRIMEX.PlugIn.Revit.Commands

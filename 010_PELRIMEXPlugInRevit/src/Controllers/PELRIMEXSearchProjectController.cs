@@ -184,7 +184,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             PELRIMEXFamilyController.XYZInsert objXYZInsert = new PELRIMEXFamilyController.XYZInsert(new XYZ(
                                                                                                objTransform.Origin.X,
                                                                                                objTransform.Origin.Y,
-                                                                                               objTransform.Origin.Z - objLevel.ProjectElevation));
+                                                                                               objTransform.Origin.Z - objLevel.ProjectElevation), 1, 1);
 
             string strFileNameTemp = System.IO.Path.Combine(System.IO.Path.GetTempPath(), RALMETEC_Fields_Family.JALDEFEN_RALMETEC_TEMP_FAMILY + ".rfa");
 

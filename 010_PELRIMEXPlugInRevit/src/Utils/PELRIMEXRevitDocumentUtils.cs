@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Core.Entities;
+using PELRIMEX.Core.Utilities;
 using PELRIMEX.Interface.Model;
 using PELRIMEX.Interface.Model.FSR;
 using PELRIMEX.Interface.Model.FSR.FunctionCompiler;
