@@ -24,5 +24,9 @@ namespace PELRIMEX.Common.Interface.Models
         public string Name { get { return Library.Name; } }
 
         public string CatalogCode { get { return Library.CatalogCode; } }
+
+        public AngleUnitType AngleUnit { get { return Library.AngleUnit; } }
+
+        public ScaleUnitType ScaleUnit { get { return Library.ScaleUnit; } }
     }
 }

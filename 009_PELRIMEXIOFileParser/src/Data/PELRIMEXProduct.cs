@@ -65,6 +65,8 @@ namespace PELRIMEX.IO.File.Data
         }
 
         public bool HasProperty(string sName) { return GetProperty(sName) != null; }
+        /// <summary>The typical's main part: property "isMain" is "1".</summary>
+        public bool IsMain { get { PELRIMEXProductProperty objProp = GetProperty("isMain"); return objProp != null && objProp.Value == "1"; } }
         public bool RemoveProperty(string sName) { return _lstProperties.Remove(GetProperty(sName)); }
         public PELRIMEXProductProperty[] GetProperties() { return _lstProperties.ToArray(); }
 

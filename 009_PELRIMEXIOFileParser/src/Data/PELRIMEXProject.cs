@@ -77,6 +77,7 @@ namespace PELRIMEX.IO.File.Data
         }
 
         public bool HasProduct(string sHandle) { return FindByHandle(sHandle) != null; }
+        public PELRIMEXProduct FindProduct(string sId) { return Products.FirstOrDefault(o => string.Equals(o.Id, sId, System.StringComparison.InvariantCultureIgnoreCase)); }
 
         /// <summary>
         /// How many times the product (same part number, library, author and finish) is placed.
