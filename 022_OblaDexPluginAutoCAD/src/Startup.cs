@@ -31,7 +31,7 @@ using PELRIMEX.Common.Interface.Services;
 namespace OblaDex.Plugin.AutoCAD
 {
     // Application startup
-    class Startup : IExtensionApplication
+    public class Startup : IExtensionApplication
     {
         #region Constant
         private const string CONST_S_CAD_FILENAME_FORMAT = "{0} {1}";
@@ -90,7 +90,8 @@ namespace OblaDex.Plugin.AutoCAD
         }       
 
         public void Terminate()
-        {            
+        {
+            OblaDexService.ClientClosed(GetProductName());
         }
 
         public static string GetProductName()

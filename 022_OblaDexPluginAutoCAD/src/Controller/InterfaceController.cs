@@ -17,24 +17,18 @@ using Autodesk.AutoCAD.Ribbon;
 using System.Threading;
 using PELRIMEX.Common.Interface.Services;
 using PELRIMEX.SysUpdate;
+using PELRIMEX.Common.Interface;
 using System.Windows;
 using Autodesk.Windows;
 using OblaDex.Core.Localization;
-using OblaDex.Core.Localization.Resources;
 using OblaDex.Core.Model;
 using OblaDex.Core.Services;
-using OblaDex.Core.UserSettings;
-using OblaDex.Core.View;
 using OblaDex.Interface;
-using OblaDex.Interface.Entities;
 using OblaDex.Interface.Services;
 using PELRIMEX.Core.Utils;
-using OblaDex.Interface.Exceptions;
-using PELRIMEX.Core.Licensing;
-using OblaDex.Interface.Util;
 using PELRIMEX.Interface.UI;
-using OblaDex.Core.Model.UIEntities;
 using PELRIMEX.Interface.Services;
+using ServiceRegistry = OblaDex.Interface.Services.ServiceRegistry;
 
 namespace OblaDex.Plugin.AutoCAD.Controller
 {
@@ -54,7 +48,7 @@ namespace OblaDex.Plugin.AutoCAD.Controller
         //Variables
         static bool _bManualPause = false;
 
-        private static WindowHandle _hWndAutoCAD = null;
+        private static WindowOwner _hWndAutoCAD = null;
         private static string _sAddInPath = typeof(InterfaceController).Assembly.Location;
         private static string _sIconsFolder = Path.GetDirectoryName(_sAddInPath) + "\\Resources\\";
         private static System.Threading.Timer _objTimer;
@@ -521,7 +515,7 @@ namespace OblaDex.Plugin.AutoCAD.Controller
         {
             Process currentProcess = Process.GetCurrentProcess();
             IntPtr iWndHandle = currentProcess.MainWindowHandle;
-            _hWndAutoCAD = new WindowHandle(iWndHandle);
+            _hWndAutoCAD = new WindowOwner(iWndHandle);
         }
 
         /// <summary>
@@ -546,31 +540,6 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             get
             {
                 return _hWndAutoCAD;
-            }
-        }
-    }
-
-    /// <summary>
-    /// Wraps a raw handle so WinForms dialogs can take AutoCAD's window as their owner.
-    /// </summary>
-    public class WindowHandle : IWin32Window
-    {
-        private IntPtr _iHwnd;
-
-        public WindowHandle(IntPtr iHwnd)
-        {
-            // A zero handle is not stored, so Handle then stays at its default of zero.
-            if (IntPtr.Zero != iHwnd)
-            {
-                _iHwnd = iHwnd;
-            }
-        }
-
-        public IntPtr Handle
-        {
-            get
-            {
-                return _iHwnd;
             }
         }
     }

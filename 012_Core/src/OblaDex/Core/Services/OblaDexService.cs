@@ -70,6 +70,11 @@ namespace OblaDex.Core.Services
             Run(() => _objController.SoftwareOpened(sClientName));
         }
 
+        public static void ClientClosed(string sClientName)
+        {
+            Run(() => _objController.SoftwareClosed(sClientName));
+        }
+
         public static void ActivityOpened(string sFileName, IActivityParameter objActivityParameter)
         {
             Run(() => _objController.ActivityOpened(sFileName, objActivityParameter));
