@@ -28,8 +28,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                 if (PELRIMEXMainApplication.IsFree())
                 {
                     WindowController.ShowUpgradeToPROMessage(PELRIMEXRevitInterfaceController.RevitHandle,
-                        PELRIMEXMainApplication.GetProductSingleName(), keyData: "CMDADDTYPICAL",
-                        objActivation: PELRIMEXActivatorSetting.ActivateTrial);
+                        PELRIMEXMainApplication.GetProductSingleName(), sFeature: "CMDADDTYPICAL",
+                        evOnTrialClick: PELRIMEXActivatorSetting.ActivateTrial);
                     return Result.Cancelled;
                 }
 
@@ -59,8 +59,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
             if (PELRIMEXMainApplication.IsFree())
             {
                 WindowController.ShowUpgradeToPROMessage(PELRIMEXRevitInterfaceController.RevitHandle,
-                    PELRIMEXMainApplication.GetProductSingleName(), keyData: "CMDADDTYPICAL",
-                    objActivation: PELRIMEXActivatorSetting.ActivateTrial);
+                    PELRIMEXMainApplication.GetProductSingleName(), sFeature: "CMDADDTYPICAL",
+                    evOnTrialClick: PELRIMEXActivatorSetting.ActivateTrial);
                 return Result.Cancelled;
             }
             

@@ -29,8 +29,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                 if (PELRIMEXMainApplication.IsFree())
                 {
                     WindowController.ShowUpgradeToPROMessage(PELRIMEXRevitInterfaceController.RevitHandle,
-                        PELRIMEXMainApplication.GetProductSingleName(), keyData: "CMDFAVORITES",
-                        objActivation: PELRIMEXActivatorSetting.ActivateTrial);
+                        PELRIMEXMainApplication.GetProductSingleName(), sFeature: "CMDFAVORITES",
+                        evOnTrialClick: PELRIMEXActivatorSetting.ActivateTrial);
                     return Result.Cancelled;
                 }
                 

@@ -24,8 +24,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
             if (PELRIMEXMainApplication.IsFree())
             {
                 WindowController.ShowUpgradeToPROMessage(PELRIMEXRevitInterfaceController.RevitHandle,
-                    PELRIMEXMainApplication.GetProductSingleName(), keyData: "CMDFINISHES",
-                    objActivation: PELRIMEXActivatorSetting.ActivateTrial);
+                    PELRIMEXMainApplication.GetProductSingleName(), sFeature: "CMDFINISHES",
+                    evOnTrialClick: PELRIMEXActivatorSetting.ActivateTrial);
                 return Result.Cancelled;
             }
 

@@ -25,8 +25,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
             if (PELRIMEXMainApplication.IsFree())
             {
                 WindowController.ShowUpgradeToPROMessage(PELRIMEXRevitInterfaceController.RevitHandle,
-                    PELRIMEXMainApplication.GetProductSingleName(), keyData: "CMDINSERTTYPICAL",
-                    objActivation: PELRIMEXActivatorSetting.ActivateTrial);
+                    PELRIMEXMainApplication.GetProductSingleName(), sFeature: "CMDINSERTTYPICAL",
+                    evOnTrialClick: PELRIMEXActivatorSetting.ActivateTrial);
                 return Result.Cancelled;
             }
 
