@@ -124,5 +124,28 @@ namespace PELRIMEX.Tests.Revit
             Assert.Equal(2, NestedFamilyFunctions.GetFilteredNestedFamilyInstances(nested.Name, string.Empty, famDoc, true).Count);
             Assert.Empty(NestedFamilyFunctions.GetFilteredNestedFamilyInstances("Other", string.Empty, famDoc, false));
         }
+
+        [Fact]
+        public void UpgradeFamily_MovesAnOldItemsParametersIntoExtensibleStorage()
+        {
+            Family family;
+            Document doc = ProjectWithScheduleFamily(out family);
+            FamilySymbol symbol = family.Symbols.Cast<FamilySymbol>().Single();
+            FamilyInstance inst;
+            using (var t = new Transaction(doc, "Old item"))
+            {
+                t.Start();
+                inst = doc.Create.NewFamilyInstance(XYZ.Zero, symbol, (Level)null, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                foreach (var kv in new[] { new[] { "OFCD_PartNumber", "P-1" }, new[] { "OFCD_Author_GUID", "A-9" }, new[] { "OFCD_Line_GUID", "L-7" }, new[] { "OFCD_Line", "Chairs" }, new[] { "OFCD_Description", "Chair" } })
+                    symbol.AddParameter(new InternalDefinition(kv[0], ParameterType.Text), StorageType.String).Set(kv[1]);
+                t.Commit();
+            }
+
+            PELRIMEXExtensibleStorageController.UpgradeFamily(inst);
+
+            var values = new[] { StorageFields.OFCD_PartNumber, StorageFields.OFCD_PartNumberMirrored, StorageFields.OFCD_Description, StorageFields.OFCD_Line, StorageFields.OFCD_Line_GUID, StorageFields.OFCD_Author, StorageFields.OFCD_Author_GUID }
+                .Select(f => { string v = null; Assert.True(PELRIMEXExtensibleStorageController.GetField(inst, f, ref v)); return v; });
+            Assert.Equal(new[] { "P-1", "P-1", "Chair", "Chairs", "L-7", "", "A-9" }, values);
+        }
     }
 }
