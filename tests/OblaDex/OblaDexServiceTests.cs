@@ -4,7 +4,7 @@ using System.Linq;
 using JaldeFen.NET.Client;
 using JaldeFen.NET.Client.NetWS;
 using OblaDex.Core.Controller;
-using OblaDex.Core.Localization;
+using PELRIMEX.Interface.Localization;
 using OblaDex.Core.Model;
 using OblaDex.Core.Properties;
 using OblaDex.Core.Services;
@@ -140,7 +140,7 @@ namespace PELRIMEX.Tests.OblaDex
         [Fact]
         public void RibbonResourcesResolveUnderTheCultureOverride()
         {
-            OblaDexCultureOverride.Use(() => Assert.Equal("Current", Resources.panelCurrent));
+            BRAVAFENCultureOverride.Use(() => Assert.Equal("Current", Resources.panelCurrent));
             Assert.Equal(1, Resources.CheckForUpdates.Width);
             Assert.False(OblaDexService.IsFromAutodeskAppStore());
         }

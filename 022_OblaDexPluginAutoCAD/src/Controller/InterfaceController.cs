@@ -20,7 +20,7 @@ using PELRIMEX.SysUpdate;
 using PELRIMEX.Common.Interface;
 using System.Windows;
 using Autodesk.Windows;
-using OblaDex.Core.Localization;
+using PELRIMEX.Interface.Localization;
 using OblaDex.Core.Model;
 using OblaDex.Core.Services;
 using OblaDex.Interface;
@@ -85,7 +85,7 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             }
             else
             {
-                OblaDexCultureOverride.Use(CreateRibbon);
+                BRAVAFENCultureOverride.Use(CreateRibbon);
             }
             //Open Current Active Document
             var parameter = new AutoCADActivityParameter();
@@ -99,7 +99,7 @@ namespace OblaDex.Plugin.AutoCAD.Controller
         {
             if (ComponentManager.Ribbon != null)
             {
-                OblaDexCultureOverride.Use(CreateRibbon);
+                BRAVAFENCultureOverride.Use(CreateRibbon);
                 // Unsubscribing after the first successful build keeps later ribbon items from
                 // adding a second tab.
                 ComponentManager.ItemInitialized -= ComponentManager_ItemInitialized;
