@@ -553,7 +553,9 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             objTransaction.Start("Delete old schema");
             objFamilyInstance.DeleteEntity(objOldSchema);
             objTransaction.Commit();
-            Schema schema = null;
+            // Version 2.0 is built once a session; GetInstanceSchema() above may have built it.
+            Schema schema = Schema.Lookup(CONST_GUID_INSTANCE_SCHEMA_v2_0);
+            if (schema != null) return schema;
             Guid g = CONST_GUID_INSTANCE_SCHEMA_v2_0;
             // Version 2.0 is rebuilt with the same field set as GetInstanceSchema(). Both lists
             // must stay identical.
