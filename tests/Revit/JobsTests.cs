@@ -1,10 +1,13 @@
+using System.Collections;
 using System.IO;
 using System.Linq;
+using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using PELRIMEX.IO.File.Data;
 using PELRIMEX.PlugIn.Revit.Controllers;
+using PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation;
 using PELRIMEX.PlugIn.Revit.Utils;
 using Xunit;
 
@@ -50,6 +53,49 @@ namespace PELRIMEX.Tests.Revit
             PELRIMEXProduct exported = project.GetProducts().Single();
             Assert.Equal("P-1", exported.Id);
             Assert.Equal(3 * PELRIMEXRevitDocumentUtils.GetLengthExportFactor(project.LengthUnit), exported.Transform[3], 6);
+        }
+
+        /// <summary>A sanitary fixture (UHC 6) → branch pipe → collector pipe whose far end is the outlet; diameters in mm.</summary>
+        private static Pipe SewerNetwork(FamilyInstance fixture, double dBranchMm, double dCollectorMm)
+        {
+            Document doc = fixture.Document;
+            var sanitary = doc.Add(new PipingSystemType("Sanitary", PipeSystemType.Sanitary));
+            fixture.Category = Category.Of(BuiltInCategory.OST_PlumbingFixtures);
+            fixture.AddParameter(new InternalDefinition("UHC", ParameterType.Number), StorageType.Double).Set(6.0);
+            fixture.AddParameter(new InternalDefinition("System Type", ParameterType.Invalid), StorageType.ElementId, BuiltInParameter.RBS_SYSTEM_TYPE_PARAM).Set(sanitary.Id);
+            fixture.MEPModel = new MEPModel(fixture);
+            Connector outlet = fixture.MEPModel.ConnectorManager.AddConnector(new XYZ(3, 4, 0), ConnectorType.End, PipeSystemType.Sanitary, FlowDirectionType.Out);
+            Pipe branch = Pipe.Create(doc, sanitary.Id, ElementId.InvalidElementId, ElementId.InvalidElementId, new XYZ(3, 4, 0), new XYZ(3, 0, 0));
+            Pipe collector = Pipe.Create(doc, sanitary.Id, ElementId.InvalidElementId, ElementId.InvalidElementId, new XYZ(3, 0, 0), new XYZ(9, 0, 0));
+            branch.Diameter = dBranchMm / 304.8;
+            collector.Diameter = dCollectorMm / 304.8;
+            outlet.ConnectTo(branch.ConnectorManager.Connectors.Cast<Connector>().First());
+            branch.ConnectorManager.Connectors.Cast<Connector>().Last().ConnectTo(collector.ConnectorManager.Connectors.Cast<Connector>().First());
+            return collector;
+        }
+
+        private static string[] Messages(IDSMEPValidation validation) =>
+            ((ArrayList)typeof(IDSMEPValidation).GetField("_arrValidationResult", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(validation))
+                .Cast<IDSMEPValidationResult>().Select(r => r.CreateReportMessageProxy().Description).ToArray();
+
+        private static string[] RunStandard(string sClass, string sMethod, UIApplication uiApp)
+        {
+            var validation = new IDSMEPValidation();
+            typeof(IDSMEPValidation).Assembly.GetType("PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards." + sClass).GetMethod(sMethod).Invoke(null, new object[] { new ExternalCommandData(uiApp), validation });
+            return Messages(validation);
+        }
+
+        [Fact]
+        public void SewerCheck_SizesBranchAndCollectorByNbr8160()
+        {
+            UIApplication uiApp;
+            Pipe collector = SewerNetwork(TaggedInstance(out uiApp), 100, 100);
+            uiApp.ActiveUIDocument.Selection.Picks.AddRange(new Element[] { collector, collector });  // start pick, then no stacks
+            TaskDialog.Replies.Enqueue(TaskDialogResult.CommandLink2);  // 1 %
+            string[] ok = RunStandard("IDSMEPStandardSewer", "RunSewer", uiApp);
+            Assert.Equal(3, ok.Length);
+            Assert.EndsWith("está de acordo com o critério do número máximo de unidades de Hunter de contribuição.", ok[0]);
+            Assert.EndsWith("O projeto do coletor predial está de acordo com o critério da somatória das UHC.", ok[2]);
         }
     }
 }

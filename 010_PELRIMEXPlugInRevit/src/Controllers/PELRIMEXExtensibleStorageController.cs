@@ -501,8 +501,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         private static Schema GetInstanceSchema()
         {
             // When the older schema is absent, the version 2.0 schema is built under the v2 GUID.
-            // The older GUID is never rebuilt here.
-            Schema schema = Schema.Lookup(CONST_GUID_INSTANCE_SCHEMA);
+            // The older GUID is never rebuilt here, nor version 2.0 once built this session.
+            Schema schema = Schema.Lookup(CONST_GUID_INSTANCE_SCHEMA) ?? Schema.Lookup(CONST_GUID_INSTANCE_SCHEMA_v2_0);
             if (schema == null)
             {
                 Guid g = CONST_GUID_INSTANCE_SCHEMA_v2_0;
