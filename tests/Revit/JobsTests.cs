@@ -97,5 +97,19 @@ namespace PELRIMEX.Tests.Revit
             Assert.EndsWith("está de acordo com o critério do número máximo de unidades de Hunter de contribuição.", ok[0]);
             Assert.EndsWith("O projeto do coletor predial está de acordo com o critério da somatória das UHC.", ok[2]);
         }
+
+        [Fact]
+        public void SewerAndWaterChecks_ReportAnUndersizedBranchAndRefuseAnotherSystemKind()
+        {
+            UIApplication uiApp;
+            Pipe collector = SewerNetwork(TaggedInstance(out uiApp), 40, 100);
+            uiApp.ActiveUIDocument.Selection.Picks.AddRange(new Element[] { collector, collector });
+            TaskDialog.Replies.Enqueue(TaskDialogResult.CommandLink2);
+            Assert.Contains("O projeto do ramal de esgoto NÃO está de acordo", RunStandard("IDSMEPStandardSewer", "RunSewer", uiApp)[0]);
+
+            uiApp.ActiveUIDocument.Selection.Picks.Add(collector);
+            Assert.Equal(new[] { "O elemento selecionado não está conectado a um tipo de sistema que possue validações.", "O Sistema está vazio ou inválido." },
+                RunStandard("IDSMEPStandardColdHotWater", "RunColdHotWater", uiApp));
+        }
     }
 }
