@@ -19,7 +19,7 @@ namespace PELRIMEX.Tests.Revit
         private static readonly string AddinDir = Path.GetDirectoryName(new System.Uri(typeof(ScheduleCreationUtility).Assembly.CodeBase).LocalPath);
 
         /// <summary>A project holding one instance of the shipped family at (3, 4, 0), tagged as product P-1 of library L-7.</summary>
-        private static FamilyInstance TaggedInstance(out UIApplication uiApp)
+        internal static FamilyInstance TaggedInstance(out UIApplication uiApp, string sPart = "P-1", string sLibrary = "L-7", string sAuthor = "A-9")
         {
             var app = new Application();
             Document doc = app.NewProjectDocument(string.Empty);
@@ -33,7 +33,7 @@ namespace PELRIMEX.Tests.Revit
                 inst = doc.Create.NewFamilyInstance(new XYZ(3, 4, 0), family.Symbols.Cast<FamilySymbol>().Single(), (Level)null, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
                 t.Commit();
             }
-            var product = new PELRIMEXProduct("P-1", "h", "L-7", "A-9") { Description = "Chair", OptionsDescription = "Oak", OptionsNumber = "02", GroupName = "Room 1" };
+            var product = new PELRIMEXProduct(sPart, "h", sLibrary, sAuthor) { Description = "Chair", OptionsDescription = "Oak", OptionsNumber = "02", GroupName = "Room 1" };
             PELRIMEXExtensibleStorageController.SetExtensibleStorage(inst, new ProductProxy(product), product);
             return inst;
         }
