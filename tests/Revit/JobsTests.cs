@@ -50,7 +50,10 @@ namespace PELRIMEX.Tests.Revit
             Assert.Equal(new[] { "P-1", "L-7", "A-9", "Chair", "Oak", "02", "Room 1" }, new[] { back.Id, back.LibraryId, back.AuthorId, back.Description, back.OptionsDescription, back.OptionsNumber, back.GroupName });
 
             PELRIMEXProject project = new PELRIMEXImportExportController().ExportToProject(new ExternalCommandData(uiApp), new ElementSet());
-            PELRIMEXProduct exported = project.GetProducts().Single();
+            string sFile = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".pelrimex");
+            PELRIMEX.IO.File.Parser.PELRIMEXParser.Write(project, sFile);  // what ExportToPELRIMEXFile writes once its window has named the file
+            PELRIMEXProduct exported = PELRIMEX.IO.File.Parser.PELRIMEXParser.Read(sFile).GetProducts().Single();
+            File.Delete(sFile);
             Assert.Equal("P-1", exported.Id);
             Assert.Equal(3 * PELRIMEXRevitDocumentUtils.GetLengthExportFactor(project.LengthUnit), exported.Transform[3], 6);
         }

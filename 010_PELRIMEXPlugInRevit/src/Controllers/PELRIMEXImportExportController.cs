@@ -69,7 +69,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 {
                     t.BasisX.X, t.BasisY.X, t.BasisZ.X, t.Origin.X * dFactor,
                     t.BasisX.Y, t.BasisY.Y, t.BasisZ.Y, t.Origin.Y * dFactor,
-                    t.BasisX.Z, t.BasisY.Z, t.BasisZ.Z, t.Origin.Z * dFactor
+                    t.BasisX.Z, t.BasisY.Z, t.BasisZ.Z, t.Origin.Z * dFactor,
+                    0, 0, 0, 1
                 };
                 Level objLevel = objDoc.GetElement(objInstance.LevelId) as Level;
                 if (objLevel != null) objProduct.LayerName = objLevel.Name;
