@@ -229,8 +229,10 @@ namespace Autodesk.Revit.UI.Selection
 
     public class SelElementSet : ElementSet
     {
+        internal List<Element> Live;  // the selection this set is the live view of (Selection.Elements)
         public static SelElementSet Create() => new SelElementSet();
-        public void Add(Element element) { Insert(element); }
+        public void Add(Element element) { Insert(element); if (Live != null && !Live.Contains(element)) Live.Add(element); }
+        public new void Clear() { base.Clear(); Live?.Clear(); }
     }
 
     public class Selection
@@ -243,7 +245,7 @@ namespace Autodesk.Revit.UI.Selection
 
         public SelElementSet Elements
         {
-            get { var s = SelElementSet.Create(); foreach (var e in _selected.Where(e => e.IsValidObject)) s.Add(e); return s; }
+            get { var s = SelElementSet.Create(); foreach (var e in _selected.Where(e => e.IsValidObject)) s.Add(e); s.Live = _selected; return s; }
             set { _selected.Clear(); if (value != null) _selected.AddRange(value.Items); }
         }
 

@@ -114,5 +114,24 @@ namespace PELRIMEX.Tests.Revit
             Assert.Equal(new[] { "O elemento selecionado não está conectado a um tipo de sistema que possue validações.", "O Sistema está vazio ou inválido." },
                 RunStandard("IDSMEPStandardColdHotWater", "RunColdHotWater", uiApp));
         }
+
+        [Fact]
+        public void ExplodeTypical_UngroupsThePickedTypical()
+        {
+            UIApplication uiApp;
+            FamilyInstance inst = TaggedInstance(out uiApp);
+            Group group;
+            using (var t = new Transaction(inst.Document, "Group"))
+            {
+                t.Start();
+                group = inst.Document.Create.NewGroup(new[] { inst.Id });
+                t.Commit();
+            }
+            uiApp.ActiveUIDocument.Selection.Picks.Add(group);
+            string sMessage = null;
+            Assert.Equal(Result.Succeeded, new PELRIMEX.PlugIn.Revit.Commands.ExplodeTypical().Execute(new ExternalCommandData(uiApp), ref sMessage, new ElementSet()));
+            Assert.Null(inst.Document.GetElement(group.Id));
+            Assert.Equal(ElementId.InvalidElementId, inst.GroupId);
+        }
     }
 }
