@@ -44,5 +44,18 @@ namespace PELRIMEX.Tests.Revit
             Assert.Equal(new[] { "P1", "A1", "LIB1", inst.Id.IntegerValue.ToString() }, new[] { project.MainPartNumber, project.MainPartNumberAuthor, project.MainPartNumberLibrary, project.MainPartNumberHandle });
             Assert.Single(finished);
         }
+
+        [Fact]
+        public void Import_LeavesOutProductsMissingFromTheCatalogue()
+        {
+            UIApplication uiApp;
+            JobsTests.TaggedInstance(out uiApp);
+            var project = new PELRIMEXProject { Name = "Office" };
+            project.AddProduct(new PELRIMEXProduct("NOPE", "1", "LIB1", "A1"));
+            Group group = null;
+            Assert.Equal(Result.Succeeded, new PELRIMEXImportExportController().DoImportProject(uiApp, project, true, ref group));
+            Assert.Null(group);
+            Assert.Single(new FilteredElementCollector(uiApp.ActiveUIDocument.Document).OfClass(typeof(FamilyInstance)).ToElements());
+        }
     }
 }
