@@ -1,4 +1,4 @@
-// WindowPreferences imports this namespace; no converter is written in it yet.
+// WindowPreferences imports this namespace.
 namespace OblaDex.Interface.Converters
 {
 }
