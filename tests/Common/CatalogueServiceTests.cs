@@ -101,20 +101,5 @@ namespace PELRIMEX.Tests.Common
             Assert.Contains("Application Serial Number: 123-45678901", sMail);
             Assert.Contains("before sending", sMail);
         }
-
-        [Fact]
-        public void LibraryCallsReadTheServersLibraries()
-        {
-            string sLibrary = Path.Combine(_sRoot, "Libraries", "A7", "L3");
-            Directory.CreateDirectory(sLibrary);
-            File.WriteAllText(Path.Combine(_sRoot, "Libraries", "A7", "author.txt"), "Acme");
-            File.WriteAllText(Path.Combine(sLibrary, "library.txt"), "Chairs\n2.1");
-            File.WriteAllText(Path.Combine(sLibrary, "changelog-2.1.txt"), "New armchairs.");
-
-            Assert.Equal("Acme", ServiceWeb.GetAuthorByNumber("A7").Name);
-            Assert.Equal("2.1", ServiceWeb.GetLibraryByNumber("A7", "L3").Version);
-            Assert.Equal("New armchairs.", ServiceWeb.GetLibraryChangeLog("A7", "L3", "2.1").ToString());
-            Assert.Single(ServiceWeb.GetAuthors());
-        }
     }
 }

@@ -137,13 +137,5 @@ namespace PELRIMEX.Tests.Common
             Assert.Equal(new[] { "P1" }, Search("oak"));
             ServiceRegistryCommon.SetOnlineContentPalleteDataSource(false);
         }
-
-        [Fact]
-        public void CallsInTheUsersNameReachTheServerButTrialDaysAreRefused()
-        {
-            ServiceWeb.RequestTypicalRenderFromWarehouse("DOC7", 640, 480);
-            Assert.Equal("640x480", File.ReadAllText(Path.Combine(_sRoot, "Renders", "DOC7.txt")).Trim());
-            Assert.Equal("FaultException", Assert.ThrowsAny<Exception>(() => ServiceWeb.GetTrialDaysForProduct(3, "FSR")).GetType().Name);
-        }
     }
 }

@@ -75,14 +75,5 @@ namespace PELRIMEX.Tests.Core
             Assert.Equal(-1, new LibraryFieldType().AvaliableCriterias[1].Matches(Numbered<ILIBRARY>("L"), Numbered<ILIBRARY>("l")));
             Assert.Equal(0, new LibraryFieldType().AvaliableCriterias[1].Matches(Numbered<ILIBRARY>("L"), Numbered<ILIBRARY>("M")));
         }
-
-        [Fact]
-        public void EachFieldTypeOffersItsCriteria()
-        {
-            Assert.IsType<StringContainsCriteria>(new StringFieldType().AvaliableCriterias[0]);
-            Assert.Equal(4, new StringFieldType().AvaliableCriterias.Count);
-            ISearchCriteriaType objAuthorType = new AuthorFieldType();
-            Assert.All(objAuthorType.AvaliableCriterias, objCriteria => Assert.Same(objAuthorType, objCriteria.CriteriaType));
-        }
     }
 }

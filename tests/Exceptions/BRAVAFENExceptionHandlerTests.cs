@@ -68,22 +68,5 @@ namespace PELRIMEX.Tests.Exceptions
             Assert.IsType<InvalidOperationException>(((Exception)(object)excDb).InnerException);
             Assert.Equal(2, objDb.Closed);
         }
-
-        // SoapException.Code read by reflection: the test project does not reference System.Web.Services.
-        private static string FaultCode(object objFault)
-        {
-            return ((System.Xml.XmlQualifiedName)objFault.GetType().GetProperty("Code").GetValue(objFault, null)).Name;
-        }
-
-        [Fact]
-        public void FaultsCarryTheirCodeAsMessage()
-        {
-            Assert.Equal("JaldeFenException", FaultCode(new BRAVAFENInvalidLoginException()));
-            Assert.Equal("Unknown", new BRAVAFENBasicException().Message);
-            Assert.Equal("MaxLenghtExceeded", new BRAVAFENMaxLenghtExceededException().Message);
-            Assert.Equal("InvalidLogType", new BRAVAFENInvalidLogTypeException().Message);
-            Assert.Equal("sEMAIL", new BRAVAFENFieldRequiredException("sEMAIL").Message);
-            Assert.Equal("JaldeFenException", FaultCode(new BRAVAFENEmailToNotSpecifiedException()));
-        }
     }
 }

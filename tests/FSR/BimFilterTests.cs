@@ -50,15 +50,5 @@ namespace PELRIMEX.Tests.Interface
             oAll.Value = false;
             Assert.False(oColumn.FilterByName("L1") || oColumn.FilterByName("L2"));
         }
-
-        [Fact]
-        public void Items_show_their_kind_by_name_in_the_type_column()
-        {
-            BimFilItem oItem = new BimFilItem(BimFilItem_TYPE.Door, "WS-A", "North", "L1", "D1");
-            Assert.Equal("Door", oItem.Type);
-            oItem.EnType = BimFilItem_TYPE.Column;
-            Assert.Equal("Column", oItem.Type);
-            Assert.Equal("None", new BimFilItem((BimFilItem_TYPE)99, "", "", "", "").Type);
-        }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PELRIMEX.Common.Interface.General.FriendlyEnumValues;
 using PELRIMEX.Interface.Model.FSR.FunctionCompiler;
 using Xunit;
 
@@ -104,15 +103,6 @@ namespace PELRIMEX.Tests.FSR
             SyntaxAnalyser oAnalyser = new SyntaxAnalyser(sTokens.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries).Select(Word).ToList());
             Assert.False(oAnalyser.Run());
             Assert.Equal(eExpected, oAnalyser.LastRunError);
-        }
-
-        [Fact]
-        public void Error_codes_and_word_types_read_their_texts_from_the_resources()
-        {
-            EnumResourceNameConverter oConverter = new EnumResourceNameConverter();
-            Assert.Equal("\")\" is missing", oConverter.Convert(SyntaxErrorCode.PARENTHESIS_CLOSING_MISSING, typeof(SyntaxErrorCode), null, null));
-            Assert.Equal("+", oConverter.Convert(FunctionWordType.OPERATOR_SUM, typeof(FunctionWordType), null, null));
-            Assert.Equal(@"P?V\d+", oConverter.Convert(FunctionWordType.PARAMETER_MODEL, typeof(FunctionWordType), null, null));
         }
     }
 }

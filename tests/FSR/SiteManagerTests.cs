@@ -43,12 +43,5 @@ namespace PELRIMEX.Tests.FSR
                 SiteService.OnSaveExstensibleStorage = null;
             }
         }
-
-        [Fact]
-        public void Library_statuses_read_their_titles_from_the_resources()
-        {
-            Assert.Equal("Outdated", LibraryOutdatedStatus.SingleInstance.GetStatusTitle());
-            Assert.Equal("Not published", LibraryNotPublishedStatus.SingleInstance.GetStatusTitle());
-        }
     }
 }

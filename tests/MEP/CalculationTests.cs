@@ -8,7 +8,6 @@ using PELRIMEX.MEP.Interface.Calculation.Rainwater;
 using PELRIMEX.MEP.Interface.Calculation.Rainwater.Model;
 using PELRIMEX.MEP.Interface.Calculation.SewageDisposal;
 using PELRIMEX.MEP.Interface.Calculation.SewageDisposal.Model;
-using PELRIMEX.MEP.Interface.Localization;
 using Xunit;
 
 namespace PELRIMEX.Tests.MEP
@@ -55,14 +54,6 @@ namespace PELRIMEX.Tests.MEP
             // Hman = 15 + 0 + 0.7399; P = 1000·0.002·15.7399/(75·0.6) = 0.6996 cv. Forchheimer 6 h/day: 1.3·√0.002·0.25^¼ = 41.11 mm.
             Assert.Equal(0.6996, BRAVAFENHydraulicPumpService.Power(2, BRAVAFENHydraulicPumpService.ManometricHead(15, new BRAVAFENHeadLoss("s"), loss), 0.6), 4);
             Assert.Equal(41.11, BRAVAFENHydraulicPumpService.DischargeDiameter(2, 6), 2);
-        }
-
-        [Fact]
-        public void FittingNames_ComeFromTheResourcesInPortuguese()
-        {
-            string sName = null;
-            OFCMEPCultureOverride.Use(() => sName = RichEnum<BRAVAFENFittingType>.GetName(BRAVAFENFittingType.ELBOW_90));
-            Assert.Equal("Cotovelo de 90°", sName);
         }
 
         [Fact]

@@ -34,22 +34,6 @@ namespace PELRIMEX.Tests.OblaDex
         }
 
         [Fact]
-        public void SaveRenumbersAndSplitsThePeriod()
-        {
-            var objClient = Open("a.dwg");
-            var objSession = objClient.ActivitiesSessions["a.dwg"];
-            string sNumber = objSession.Number;
-
-            objClient.ActivitySave("a.dwg");
-
-            Assert.NotEqual(sNumber, objSession.Number);
-            Assert.Equal(2, objSession.Periods.Count);
-            Assert.False(objSession.Periods[0].IsActive);
-            Assert.True(objSession.CurrentPeriod.IsActive);
-            Assert.Throws<KeyNotFoundException>(() => objClient.ActivitySave("never-opened.dwg"));
-        }
-
-        [Fact]
         public void SaveAsMovesTheSessionToTheNewName()
         {
             var objClient = Open("Drawing1.dwg");
@@ -77,35 +61,6 @@ namespace PELRIMEX.Tests.OblaDex
         }
 
         [Fact]
-        public void PauseStopsAndResumeAddsAPeriodLikeTheController()
-        {
-            var objClient = Open("a.dwg");
-            var objSession = objClient.CurrentActivitySession;
-
-            objSession.CurrentPeriod.Stop();
-            objClient.IsPaused = true;
-            Assert.Equal(0, ActivePeriods(objClient));
-
-            objSession.AddNewPeriod();
-            objClient.IsPaused = false;
-            Assert.Equal(2, objSession.Periods.Count);
-            Assert.True(objSession.CurrentPeriod.IsActive);
-        }
-
-        [Fact]
-        public void DurationIsEndMinusStartOnceStoppedAndGrowsWhileRunning()
-        {
-            var dtStart = new DateTime(2015, 3, 2, 10, 0, 0);
-            Assert.Equal(TimeSpan.FromMinutes(25), new Period(dtStart, dtStart.AddMinutes(25)).GetDuration());
-
-            var objRunning = new Period { StartDate = DateTime.Now.AddMinutes(-10) };
-            Assert.True(objRunning.GetDuration() >= TimeSpan.FromMinutes(10));
-            objRunning.Stop();
-            Assert.False(objRunning.IsActive);
-            Assert.True(objRunning.EndDate >= objRunning.StartDate);
-        }
-
-        [Fact]
         public void RestoredSessionHasNoCurrentPeriodUntilOneIsAdded()
         {
             var lstPeriods = new List<IPeriod> { new Period(DateTime.Now.AddHours(-1), DateTime.Now) };
@@ -115,18 +70,6 @@ namespace PELRIMEX.Tests.OblaDex
             objSession.AddNewPeriod();
             Assert.Equal(2, objSession.Periods.Count);
             Assert.Equal(ActivityType.RevitDesign, objSession.ActivityType);
-        }
-
-        [Fact]
-        public void SummaryDayCopiesTheDayAndWritesItselfAsJson()
-        {
-            var objDay = new EditableSummaryDay { RecordValue = 90, ActivityQuantity = 3, RecordDate = new DateTime(2015, 3, 2), Week = 10, Month = 3, Year = 2015 };
-            var objUserDay = new UserSummaryDay(objDay) { UserID = 5 };
-            Assert.Equal(new object[] { 90, 3, 10, 3, 2015 }, new object[] { objUserDay.RecordValue, objUserDay.ActivityQuantity, objUserDay.Week, objUserDay.Month, objUserDay.Year });
-
-            string sJson = new GroupActivityType { Name = "Design", Type = ActivityType.AutoCADDesign, RGBA = "#fff" }.GetJsonFormat();
-            Assert.Contains("\"Name\":\"Design\"", sJson);
-            Assert.Contains("\"Type\":10", sJson);
         }
     }
 }

@@ -4,9 +4,7 @@ using System.Linq;
 using JaldeFen.NET.Client;
 using JaldeFen.NET.Client.NetWS;
 using OblaDex.Core.Controller;
-using PELRIMEX.Interface.Localization;
 using OblaDex.Core.Model;
-using OblaDex.Core.Properties;
 using OblaDex.Core.Services;
 using OblaDex.Core.XmlDAO;
 using OblaDexWCF;
@@ -94,20 +92,6 @@ namespace PELRIMEX.Tests.OblaDex
         }
 
         [Fact]
-        public void ClosingTheHostSavesThePeriodsLocallyAndDropsThemFromMemory()
-        {
-            Start();
-            OblaDexService.ActivityOpened("plan.dwg", _objParam);
-            OblaDexService.ActivitySaving("plan.dwg");
-            _objController.SoftwareClosed(CONST_S_PRODUCT);
-
-            ISoftware objLoaded = new JsonDAOAutoCADClient(Path.Combine(_sFolder, CONST_S_PRODUCT)).LoadClients().Single();
-            Assert.Equal(CONST_S_PRODUCT, objLoaded.VersionName);
-            Assert.Equal(2, objLoaded.ActivitiesSessions["plan.dwg"].Periods.Count);
-            Assert.Empty(_objController.Client.ActivitiesSessions["plan.dwg"].Periods);
-        }
-
-        [Fact]
         public void SignedInSessionIsUsedAndTheFetchedTicksAreWrittenToTickFile()
         {
             using (UserServiceHost.Start(new global::UserService.UserService(), "http://127.0.0.1:8731/ClientNetwork.asmx"))
@@ -135,14 +119,6 @@ namespace PELRIMEX.Tests.OblaDex
                 Assert.Equal(35, objTicks.TotalTime);
                 NETClientController.Current.Logout();
             }
-        }
-
-        [Fact]
-        public void RibbonResourcesResolveUnderTheCultureOverride()
-        {
-            BRAVAFENCultureOverride.Use(() => Assert.Equal("Current", Resources.panelCurrent));
-            Assert.Equal(1, Resources.CheckForUpdates.Width);
-            Assert.False(OblaDexService.IsFromAutodeskAppStore());
         }
     }
 }

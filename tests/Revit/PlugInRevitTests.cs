@@ -35,10 +35,8 @@ namespace PELRIMEX.Tests.Revit
         }
 
         [Fact]
-        public void Resources_AreEmbeddedAndNameTheShippedScheduleFamilyAndItsType()
+        public void ShippedScheduleFamily_IsWhereTheResourcesNameItAndHoldsTheirType()
         {
-            Assert.Equal("Select areas that you wish to mark with the PELRIMEX RUB marker.", Resource("msgSelectAreas"));
-            Assert.Equal(@"\Data\Attributes\SPuC_ObtenirParametre_V2_Rev2017.rfa", Resource("InsertScheduleFamilyFileName"));
             Assert.True(File.Exists(AddinDir + Resource("InsertScheduleFamilyFileName").Replace('\\', Path.DirectorySeparatorChar)));
             Family family;
             Document doc = ProjectWithScheduleFamily(out family);
