@@ -11,6 +11,7 @@ using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
 using PELRIMEX.Common.Interface.Services;
+using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Search;
 using PELRIMEX.Core.Factories;
 using PELRIMEX.Core.Services;
@@ -193,7 +194,7 @@ namespace PELRIMEX.Tests.Common
         public void StartPageLoadersReturnLocalItems()
         {
             var objFilter = new SearchGraphicTypeFilter(SearchGraphicFilter.ALL);
-            Assert.Equal(new[] { "P1" }, Load(new LocalSearchDataLoader("oak", objFilter, SearchGraphicFilter.ALL)).Select(o => o.Number));
+            Assert.Equal(new[] { "P1" }, Load(new LocalSearchDataLoader("red chair", objFilter, SearchGraphicFilter.ALL)).Select(o => o.Number));
             // P2 has no graphic, so the RFA filter keeps P1 only.
             Assert.False(new SearchGraphicTypeFilter(SearchGraphicFilter.RFA).IsValid(ServiceCache.SearchProduct("LIB1", "P2")));
 
@@ -201,6 +202,40 @@ namespace PELRIMEX.Tests.Common
             var lstRecent = Load(new LocalRecentDataLoader(objFilter, SearchGraphicFilter.ALL));
             Assert.Equal(MetroItemFactory.CreateItem(ServiceCache.SearchProduct("LIB1", "P1")), lstRecent.Single());
             Assert.Contains(lstRecent.Single(), Load(new LocalTopForYouDataLoader(objFilter, SearchGraphicFilter.ALL)));
+
+            // A use is related to the products already in the project: the Related list.
+            var objProject = new PELRIMEXProject();
+            objProject.AddProduct(new PELRIMEXProduct("P2", "h1", "LIB1", "A1"));
+            CurrentProjectListener.ChangeCurrentProject(objProject);
+            ServiceCache.SearchProduct("LIB1", "P1").GraphicRFA.TryLoggingContentUseAsync("TEST").Wait();
+            Assert.Equal(new[] { "P2" }, Load(new LocalRelatedDataLoader(lstRecent.Single(), objFilter, SearchGraphicFilter.ALL)).Select(o => o.Number));
+        }
+
+        [Fact]
+        public void ChangingTheMainLocationLeavesTheOldOneReadOnly()
+        {
+            var objServices = ServiceManager.Current.LocationServices;
+            string sPath = Path.Combine(_objFx.Root, "second");
+            Directory.CreateDirectory(sPath);
+            objServices.SaveNewLocation("Second", sPath, LocationAccess.Read);
+            var lstLocations = new List<ILOCATION>();
+            objServices.LoadLocations(lstLocations);
+            var objSecond = lstLocations.Single(o => o.Path == sPath);
+            string sNumber = objSecond.Number;
+            ServiceManager.Current.GetManager(objSecond);   // its services, made while it is read-only
+            try
+            {
+                Assert.True(objServices.ChangeAccess(sNumber, LocationAccess.ReadWrite));
+                ServiceCache.ResetCache();
+                ServiceCache.WaitForLastSelection();
+                Assert.Equal(sNumber, ServiceCache.MainLocation.Number);
+                Assert.Equal(LocationAccess.ReadWrite, ServiceCache.MainLocation.Manager.Location.Access);
+            }
+            finally
+            {
+                objServices.ChangeAccess(_objFx.Location.Number, LocationAccess.ReadWrite);
+                objServices.RemoveLocation(sNumber);
+            }
         }
 
         [Fact]

@@ -52,8 +52,22 @@ namespace PELRIMEX.Tests.Interface
         [Fact]
         public void A_finished_product_found_by_library_and_part_number_knows_its_catalogue_product()
         {
-            Assert.Same(ServiceCache.SearchProduct("LIB1", "P1"), new ModelFinishedProduct("h1", "LIB1", "P1", null).ProductModel);
-            Assert.Throws<NullReferenceException>(() => new ModelFinishedProduct("h2", "LIB1", "NOPE", null));
+            Assert.Same(ServiceCache.SearchProduct("LIB1", "P1"), ModelFinishedProduct.GetFinishedProduct("h1", "P1", "LIB1", null).ProductModel);
+            Assert.Null(ModelFinishedProduct.GetFinishedProduct("h2", "NOPE", "LIB1", null));
+        }
+
+        [Fact]
+        public void A_copied_typical_leaves_the_original_and_its_project_as_they_were()
+        {
+            var objProject = new PELRIMEXProject();
+            objProject.AddProduct(new PELRIMEXProduct("P1", "h1", "LIB1", "A1"));
+            string sName = "Desk " + Guid.NewGuid().ToString("N");
+            var objTypical = (ModelLocalTypical)ServiceManager.Current.LocalTypicalServices.CreateTypical(ServiceTypical.CreateNewLocalTypicalGroup("Desks"), sName, "d", objProject, new ModelTypicalThumbnail(new byte[] { 1 }));
+            // Mono can't bind a call beside the overload taking a WPF image, so the copy (declared last) is invoked.
+            var objCopy = (ModelLocalTypical)typeof(ServiceTypical).GetMethods().Where(m => m.Name == "CreateNewLocalTypical").OrderBy(m => m.MetadataToken).Last()
+                .Invoke(null, new object[] { ServiceTypical.CreateNewLocalTypicalGroup("Copies"), objTypical });
+            Assert.Equal(new[] { sName, sName + " (2)" }, new[] { objTypical.Project.Name, objCopy.Project.Name });
+            Assert.Equal("P1", ((PELRIMEXProject)objCopy.Project).Products.Single().Id);
         }
     }
 }

@@ -4,6 +4,8 @@ using System;
 using PELRIMEX.IO.File.Data;
 using System.Linq;
 using System.Windows.Threading;
+using PELRIMEX.Common.Interface.Services;
+using PELRIMEX.Core.Entities;
 
 namespace PELRIMEX.Common.Interface.DataSources
 {
@@ -119,6 +121,16 @@ namespace PELRIMEX.Common.Interface.DataSources
             get { return _mapProjectProducts.Values; }
         }
 
+
+        /// <summary>
+        /// The catalogue products of the unique products (those installed), which a use of another
+        /// product is related to.
+        /// </summary>
+        public static List<ILIBRARY_ITEM> GetUniqueLibraryItems()
+        {
+            return _mapProjectProducts.Values.Select(objProduct => ServiceCache.SearchProduct(objProduct.LibraryNumber, objProduct.ProductPartNumber))
+                .Where(objProduct => objProduct != null).Select(objProduct => (ILIBRARY_ITEM)objProduct.Product).ToList();
+        }
 
         public static int UniqueProductsCount
         {

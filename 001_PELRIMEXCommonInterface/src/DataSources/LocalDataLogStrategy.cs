@@ -28,7 +28,7 @@ namespace PELRIMEX.Common.Interface.DataSources
         {
             ModelProduct objProduct = ServiceCache.SearchProduct(objItem.LibraryNumber, objItem.Number);
             if (objProduct != null)
-                objProduct.Location.Manager.StatisticsServices.LogUse(new List<ILIBRARY_ITEM>(), objProduct.Product);
+                objProduct.Location.Manager.StatisticsServices.LogUse(CurrentProjectListener.GetUniqueLibraryItems(), objProduct.Product);
         }
 
         public void LogSearch(string sTermSearched)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.DataSources.Listeners;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
@@ -144,15 +145,17 @@ namespace PELRIMEX.Common.Interface.Models
         }
 
         /// <summary>
-        /// Records the use of the product in the location's statistics (recent and top items).
+        /// Records the use of the product in the location's statistics (recent and top items), related
+        /// to the products already in the current project.
         /// </summary>
         public Task TryLoggingContentUseAsync(string sSource)
         {
+            var lstPreviouslyUsed = CurrentProjectListener.GetUniqueLibraryItems();
             return Task.Run(() =>
             {
                 try
                 {
-                    ProductOwner.Location.Manager.StatisticsServices.LogUse(new List<ILIBRARY_ITEM>(), ProductOwner.Product);
+                    ProductOwner.Location.Manager.StatisticsServices.LogUse(lstPreviouslyUsed, ProductOwner.Product);
                 }
                 catch (Exception e)
                 {

@@ -39,6 +39,13 @@ namespace PELRIMEX.Common.Interface.Models
         public ModelFinishedProduct(string sHandle, string sLibraryNumber, string sPartNumber, string sFinishValue)
             : this(sHandle, ServiceCache.SearchProduct(sLibraryNumber, sPartNumber), sFinishValue) { }
 
+        /// <summary>The finished product of the installed product; null for one not found.</summary>
+        public static ModelFinishedProduct GetFinishedProduct(string sHandle, string sPartNumber, string sLibraryNumber, string sFinishValue)
+        {
+            ModelProduct objProduct = ServiceCache.SearchProduct(sLibraryNumber, sPartNumber);
+            return objProduct == null ? null : new ModelFinishedProduct(sHandle, objProduct, sFinishValue);
+        }
+
         private ModelFinishedProduct(string sHandle, ModelProduct objProduct, string sFinishValue) : base(sHandle, objProduct.Product, sFinishValue)
         {
             _objProductModel = objProduct;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using PELRIMEX.Core.Entities.Search;
@@ -18,7 +19,7 @@ namespace PELRIMEX.Common.Interface.Services
         public static IList<SearchCondition> Conditions { get; set; }
 
         /// <summary>
-        /// The quick search: the term contained in any field. Empty when there is no term.
+        /// The quick search: each word of the term contained in any field. Empty when there is no term.
         /// </summary>
         public static IList<SearchCondition> CreateNewCondition(string sTerm)
         {
@@ -26,11 +27,10 @@ namespace PELRIMEX.Common.Interface.Services
             SearchServices.LoadAllFields(lstFields);
             var objField = lstFields.OfType<AllFieldsField>().First();
             var objCriteria = objField.CriteriaType.AvaliableCriterias.OfType<StringContainsCriteria>().First();
-            var objCondition = SearchServices.CreateNewCondition(sTerm, objField, objCriteria);
             var lstConditions = new List<SearchCondition>();
-            if (objCondition != null)
+            foreach (string sWord in (sTerm ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
             {
-                lstConditions.Add(objCondition);
+                lstConditions.Add(SearchServices.CreateNewCondition(sWord, objField, objCriteria));
             }
             return lstConditions;
         }

@@ -117,7 +117,8 @@ namespace PELRIMEX.Common.Interface.Services
         }
 
         /// <summary>
-        /// A copy of the typical in the group, under a free name.
+        /// A copy of the typical in the group, under a free name, with a copy of its project (saving
+        /// writes the name and number into the project).
         /// </summary>
         public static ModelLocalTypical CreateNewLocalTypical(ModelLocalTypicalGroup objGroup, ModelLocalTypical objTypical)
         {
@@ -126,7 +127,7 @@ namespace PELRIMEX.Common.Interface.Services
             {
                 sName = string.Format("{0} ({1})", objTypical.Name, i);
             }
-            return Services.CreateTypical(objGroup, sName, objTypical.Description, objTypical.Project, objTypical.Thumbnail) as ModelLocalTypical;
+            return Services.CreateTypical(objGroup, sName, objTypical.Description, PELRIMEXProject.Clone((PELRIMEXProject)objTypical.Project), objTypical.Thumbnail) as ModelLocalTypical;
         }
 
         public static void RemoveLocalTypical(ModelLocalTypical objTypical)

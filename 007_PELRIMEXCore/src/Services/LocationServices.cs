@@ -91,14 +91,25 @@ namespace PELRIMEX.Core.Services
         }
 
         /// <summary>
-        /// Write access is only granted where this machine can write; returns false otherwise.
+        /// Write access is only granted where this machine can write; returns false otherwise. The
+        /// read-write location is the main one, so the one that was main becomes read-only.
         /// </summary>
         public bool ChangeAccess(string sNumber, LocationAccess objAccess)
         {
             ILOCATION objLocation = _objLocationDAO.GetLocationByNumber(sNumber);
             if (objLocation == null || (objAccess == LocationAccess.ReadWrite && !CanWrite(objLocation.Path)))
                 return false;
+            List<ILOCATION> lstLocations = new List<ILOCATION>();
+            if (objAccess == LocationAccess.ReadWrite)
+                _objLocationDAO.LoadLocations(lstLocations);
+            foreach (ILOCATION objOther in lstLocations.FindAll(objItem => objItem.Access == LocationAccess.ReadWrite && objItem.Number != objLocation.Number))
+            {
+                _objLocationDAO.SaveLocation(objOther.Number, objOther.Name, objOther.Path, LocationAccess.Read, objOther.IsActive);
+                ServiceManager.Current.ForgetManager(objOther.Number);
+            }
             _objLocationDAO.SaveLocation(sNumber, objLocation.Name, objLocation.Path, objAccess, objLocation.IsActive);
+            // A location's services were made for its old access.
+            ServiceManager.Current.ForgetManager(sNumber);
             return true;
         }
 

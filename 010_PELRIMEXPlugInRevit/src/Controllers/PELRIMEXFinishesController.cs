@@ -36,7 +36,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
             PELRIMEXExtensibleStorageController.GetField(objFamilyInstance, StorageFields.OFCD_FinishesCodes, ref strPELRIMEXFinish);
 
-            ModelFinishedProduct objProduct = new ModelFinishedProduct(strElementId, strPELRIMEXLine, strPELRIMEXPartNumber, strPELRIMEXFinish);
+            ModelFinishedProduct objProduct = ModelFinishedProduct.GetFinishedProduct(strElementId, strPELRIMEXPartNumber, strPELRIMEXLine, strPELRIMEXFinish);
 
             return objProduct;
         }
