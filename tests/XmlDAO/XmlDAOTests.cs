@@ -38,7 +38,6 @@ namespace PELRIMEX.Tests.XmlDAO
         public LocationFixture()
         {
             Write("locations.xml", "<locations><location number='L" + Guid.NewGuid().ToString("N") + "' name='Main' path='" + Path.Combine(Root, "loc") + "' access='rw'/></locations>");
-            Write("loc/authors.xml", "<authors><author nb='A1' nm='Acme' mcode='ACM' tex='true'><library nb='LIB1' nm='Chairs' code='CH' pricing='true' pricedate='20250101000000'/></author></authors>");
             Write("loc/Textures/A1/T1.xml", "<XmlTexture Classes='wood' Glossiness='0.5'><Image FileName='t1.png' FileSize='7'/></XmlTexture>");
 
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "appdata"));
@@ -50,7 +49,8 @@ namespace PELRIMEX.Tests.XmlDAO
         }
 
         /// <summary>
-        /// Puts the sample library's files in the folder the library is downloaded to.
+        /// Puts the sample library's files in the folder the library is downloaded to and lists it in the
+        /// location's authors.xml, as a download does.
         /// </summary>
         class Downloader : ILibraryDownloader
         {
@@ -59,6 +59,7 @@ namespace PELRIMEX.Tests.XmlDAO
 
             public bool DownloadLibraryMetadata(ILOCATION objLocation, string sAuthorNumber, string sLibraryNumber, string sLib)
             {
+                _objFx.Write("loc/authors.xml", "<authors><author nb='A1' nm='Acme' mcode='ACM' tex='true'><library nb='LIB1' nm='Chairs' code='CH' pricing='true' pricedate='20250101000000'/></author></authors>");
                 _objFx.Write(Path.Combine(sLib, "library.xml"), "<library>" +
                     "<prod pn='P1' desc='Red oak chair' rule='R1' w='600' lmod='20200101000000'><dwg2d fn='p1.dwg' size='10'/><rfa fn='p1.rfa' ftype='Chair'/><tlay nb='1' texture='T1'/></prod>" +
                     "<prod pn='P2' desc='Steel table' lmod='20230101000000'/></library>");
@@ -197,10 +198,10 @@ namespace PELRIMEX.Tests.XmlDAO
             public byte[] AsArray() { return new byte[] { 1, 2, 3 }; }
         }
 
-        ISearch Search(ISearchField objField, string sTerm)
+        ISearch Search(ISearchField objField, string sTerm, LocationManager objManager = null)
         {
             ISearchCriteria objCriteria = objField.CriteriaType.AvaliableCriterias.First(objItem => objItem.Name == "Contains");
-            return _objFx.Manager.SearchServices.SearchAllConditions(new List<SearchCondition> { new SearchCondition(objField, objCriteria, sTerm) }, SearchGraphicFilter.ALL);
+            return (objManager ?? _objFx.Manager).SearchServices.SearchAllConditions(new List<SearchCondition> { new SearchCondition(objField, objCriteria, sTerm) }, SearchGraphicFilter.ALL);
         }
 
         ISearchField Field(string sName)
@@ -218,6 +219,27 @@ namespace PELRIMEX.Tests.XmlDAO
             Assert.Equal(new[] { "P2" }, Search(Field("Item Description"), "steel").Results.Select(objItem => objItem.Item.Identifier));
             Assert.Empty(Search(Field("Item Description"), "P2").Results);
             Assert.Equal(new[] { "P2" }, Search(Field("Item Name/ID"), "P2").Results.Select(objItem => objItem.Item.Identifier));
+        }
+
+        [Fact]
+        public void LibraryOfALocationAddedLaterIsSearched()
+        {
+            // Copied by hand into a folder then added in Preferences: never downloaded.
+            _objFx.Write("shared/authors.xml", "<authors><author nb='A2' nm='Bolt'><library nb='LIB2' nm='Desks'/></author></authors>");
+            _objFx.Write("shared/Libraries/A2/LIB2/Common/library.xml", "<library><prod pn='D1' desc='Standing desk'/></library>");
+            LocationServices objLocations = ServiceManager.Current.LocationServices;
+            objLocations.SaveNewLocation("Shared", Path.Combine(_objFx.Root, "shared"), LocationAccess.Read);
+            List<ILOCATION> lstLocations = new List<ILOCATION>();
+            objLocations.LoadLocations(lstLocations);
+            ILOCATION objShared = lstLocations.Single(objItem => objItem.Name == "Shared");
+            try
+            {
+                Assert.Equal(new[] { "D1" }, Search(SearchServices.DefaultField, "desk", ServiceManager.Current.GetManager(objShared)).Results.Select(objItem => objItem.Item.Identifier));
+            }
+            finally
+            {
+                objLocations.RemoveLocation(objShared.Number);
+            }
         }
 
         [Fact]

@@ -77,8 +77,27 @@ namespace PELRIMEX.Core.Services
                 {
                     objManager = new LocationManager(objLocation, DAOFactory);
                     _mapManagers[objLocation.Number] = objManager;
+                    CheckIndexes(objManager);
                 }
                 return objManager;
+            }
+        }
+
+        /// <summary>
+        /// A download indexes only the library it brings: the libraries a location already holds
+        /// (put there by hand, or in a location added in Preferences) are checked when its services start.
+        /// </summary>
+        private void CheckIndexes(LocationManager objManager)
+        {
+            ISearchDAO objSearchDAO = DAOFactory.GetSearchDAO(objManager.Location);
+            List<IAUTHOR> lstAuthors = new List<IAUTHOR>();
+            objManager.AuthorServices.LoadAuthors(lstAuthors);
+            foreach (IAUTHOR objAuthor in lstAuthors)
+            {
+                List<ILIBRARY> lstLibraries = new List<ILIBRARY>();
+                objManager.LibraryServices.LoadLibraries(lstLibraries, objAuthor);
+                foreach (ILIBRARY objLibrary in lstLibraries)
+                    objSearchDAO.CheckIndex(objLibrary);
             }
         }
 
