@@ -98,10 +98,24 @@ namespace PELRIMEX.Tests.Common
             Assert.Equal(new[] { 100 }, objProgress);
             ServiceCache.ResetCache();
             Assert.Equal("Walnut stool", ServiceCache.SearchProduct("LIB1", "P3").Description);
+            Assert.Equal("2.0", ServiceCache.SearchLibraryInAllLocations("LIB1").Version);
 
             // The package is the user's: signed out, none is fetched.
             NETClientController.Current.Logout();
             Assert.ThrowsAny<Exception>(() => ServiceCache.MainLocation.Manager.LibraryServices.DownloadLibrary("A1", "LIB1", new LibraryDownloader("1.0")));
+        }
+
+        [Fact]
+        public void NewLibraryLoadsAfterItsDownload()
+        {
+            Write("Libraries/A2/author.txt", "Bolt");
+            Write("Libraries/A2/LIB2/library.txt", "Desks\n1.4");
+            Write("Libraries/A2/LIB2/package/library.xml", "<library><prod pn='D1' desc='Standing desk'/></library>");
+            Assert.True(ServiceCache.MainLocation.Manager.LibraryServices.DownloadLibrary("A2", "LIB2", new LibraryDownloader(null)));
+            ServiceCache.ResetCache();
+            var objLibrary = ServiceCache.SearchLibraryInAllLocations("LIB2");
+            Assert.Equal(new[] { "Bolt", "Desks", "1.4" }, new[] { objLibrary.Author.Name, objLibrary.Name, objLibrary.Version });
+            Assert.Equal("Standing desk", ServiceCache.SearchProduct("LIB2", "D1").Description);
         }
 
         static string[] Search(string sTerm)
