@@ -1,6 +1,7 @@
 // Stands in for the catalogue web services that 001's ServiceWeb calls (products/updates and library packages, library, mail, cloud, typical render, start-page content),
 // on this machine: WCF BasicHttpBinding services at <base>ProductsService, LibraryService, MailService,
-// CloudService, TypicalRenderService, SearchLibraryService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold. Answers come from a folder:
+// CloudService, TypicalRenderService, SearchLibraryService and MetroContentService (see MetroContentService.cs), where <base> is what ServiceWeb.BaseAddress must hold,
+// and plain HTTP downloads at <base>Graphics/... and <base>Thumbnails/... (HttpListener). Answers come from a folder:
 //   Updates/<product>/<version>/...        the files of that product's update package for that version
 //   Updates/<product>/changelog-<version>.txt   the changes of that version (product history, up to the running version)
 //   Libraries/<author>/author.txt          the author's name; each sub-folder is one of its libraries
@@ -8,6 +9,8 @@
 //   Libraries/<author>/<library>/changelog-<version>.txt   the changes of that version
 //   Libraries/<author>/<library>/items.txt     number;description per line (see MetroContentService.cs), also what SearchLibraryService finds
 //   Libraries/<author>/<library>/package/...   the library's files, sent as its package (GetUserProductUpdatePackage)
+//   Graphics/<author>/<library>/<file>     product graphics (ProductDownloader), sent as they are; a missing file is HTTP 404
+//   Thumbnails/<author>.png, Thumbnails/<author>/<library>.png, Thumbnails/<author>/<library>/<item>.png   pictures of authors, libraries and start-page items
 //   FSR/<construction type>.csv            Name;Rule;Unit;SelectionType;DefaultValue;DefaultProjectValue per line
 //   Mail/                                  every mail sent is written here as a text file
 //   Renders/<project>.txt                  each typical render request (width x height), refused without a session
@@ -15,6 +18,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.ServiceModel;
 using System.Threading;
 using PELRIMEX.Common.Interface.PELRIMEXCloudService;
@@ -29,6 +33,7 @@ namespace CatalogueServices
     public sealed class CatalogueServicesStub : IDisposable
     {
         private readonly ServiceHost[] _arrHosts;
+        private readonly HttpListener _objFiles = new HttpListener();
 
         public CatalogueServicesStub(string sRootFolder, string sBaseAddress)
         {
@@ -47,6 +52,30 @@ namespace CatalogueServices
                 Open(new SearchLibraryService(sRootFolder), typeof(ISearchLibraryService), sBaseAddress + "SearchLibraryService"),
                 Open(new MetroContentService(sRootFolder), typeof(PELRIMEX.Common.Interface.MetroContentService.IMetroContentService), sBaseAddress + "MetroContentService"),
             };
+            // Mono's WCF hosts listen on every address of their port: the files share that listener.
+            Uri objBase = new Uri(sBaseAddress);
+            _objFiles.Prefixes.Add(string.Format("http://*:{0}{1}Graphics/", objBase.Port, objBase.AbsolutePath));
+            _objFiles.Prefixes.Add(string.Format("http://*:{0}{1}Thumbnails/", objBase.Port, objBase.AbsolutePath));
+            _objFiles.Start();
+            new Thread(() => ServeFiles(sRootFolder, objBase.AbsolutePath)) { IsBackground = true, Name = "CatalogueServicesStub files" }.Start();
+        }
+
+        /// <summary>The file under the folder at the path asked for below the base address, or HTTP 404.</summary>
+        private void ServeFiles(string sRootFolder, string sBasePath)
+        {
+            while (_objFiles.IsListening)
+            {
+                HttpListenerContext objContext;
+                try { objContext = _objFiles.GetContext(); }
+                catch (Exception) { return; }
+                string sFile = Path.Combine(sRootFolder, Uri.UnescapeDataString(objContext.Request.Url.AbsolutePath.Substring(sBasePath.Length)));
+                bool bFound = File.Exists(sFile);
+                byte[] arrBytes = bFound ? File.ReadAllBytes(sFile) : new byte[0];
+                objContext.Response.StatusCode = bFound ? 200 : 404;
+                objContext.Response.ContentLength64 = arrBytes.Length;
+                objContext.Response.OutputStream.Write(arrBytes, 0, arrBytes.Length);
+                objContext.Response.Close();
+            }
         }
 
         private static ServiceHost Open(object objService, Type tContract, string sAddress)
@@ -61,6 +90,7 @@ namespace CatalogueServices
         {
             foreach (ServiceHost objHost in _arrHosts)
                 objHost.Close();
+            _objFiles.Close();
         }
 
         internal static Version ParseVersion(string sText)

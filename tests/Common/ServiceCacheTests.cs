@@ -21,16 +21,19 @@ using Xunit;
 namespace PELRIMEX.Tests.Common
 {
     /// <summary>
-    /// ServiceCache and the start-page loaders over the XML DAO's sample location (one writable location).
+    /// ServiceCache and the start-page loaders over the XML DAO's sample location (one writable location),
+    /// with the catalogue stand-in as the server of missing graphics.
     /// </summary>
     [Collection("ServiceLogger")]
-    public class ServiceCacheTests : IClassFixture<LocationFixture>
+    public class ServiceCacheTests : IClassFixture<LocationFixture>, IClassFixture<CatalogueFixture>
     {
         readonly LocationFixture _objFx;
+        readonly string _sCatalogue;
 
-        public ServiceCacheTests(LocationFixture objFx)
+        public ServiceCacheTests(LocationFixture objFx, CatalogueFixture objCatalogue)
         {
             _objFx = objFx;
+            _sCatalogue = objCatalogue.Root;
             // The entity factories ServiceMain's start hands the core.
             ServiceManager.Initialize(objFx.Factory, new EntitiesFactory { FinishedProductFactory = new ModelFinishedItemFactory(), LocalTypicalFactory = new LocalTypicalFactory(),
                 LibraryTypicalFactory = new LibraryTypicalFactory(), SmartSearchFactory = new SmartSearchFactory(), SharedFolderFactory = new SharedFolderFactory() });
@@ -153,28 +156,16 @@ namespace PELRIMEX.Tests.Common
         public void MissingGraphicIsDownloadedFromTheCatalogueServer()
         {
             var objRFA = ServiceCache.SearchProduct("LIB1", "P1").GraphicRFA;
-            string sAddress = ServiceWeb.BaseAddress;
-            ServiceWeb.BaseAddress = string.Format("http://127.0.0.1:{0}/", CatalogueFixture.FreePort());
-            var objServer = new System.Net.HttpListener();
-            objServer.Prefixes.Add(ServiceWeb.BaseAddress);
-            objServer.Start();
-            objServer.GetContextAsync().ContinueWith(t =>
-            {
-                var arrBody = t.Result.Request.Url.AbsolutePath == "/Graphics/A1/LIB1/p1.rfa" ? new byte[] { 1, 2, 3 } : new byte[0];
-                t.Result.Response.StatusCode = arrBody.Length > 0 ? 200 : 404;
-                t.Result.Response.OutputStream.Write(arrBody, 0, arrBody.Length);
-                t.Result.Response.Close();
-            });
+            _objFx.Write(Path.Combine(_sCatalogue, "Graphics/A1/LIB1/p1.rfa"), "rfa");
             var lstPhases = new List<Phase>();
             objRFA.PropertyChanged += (s, e) => { if (e.PropertyName == "GraphicDownloadPhase") lstPhases.Add(objRFA.GraphicDownloadPhase); };
             try
             {
-                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(objRFA.GetFullFilename()));
+                Assert.Equal("rfa", File.ReadAllText(objRFA.GetFullFilename()));
             }
             finally
             {
-                objServer.Close();
-                ServiceWeb.BaseAddress = sAddress;
+                Directory.Delete(Path.Combine(_sCatalogue, "Graphics"), true);
                 File.Delete(Path.Combine(ServiceManager.GetCurrentLocationLibraryGraphicsPath(objRFA.ProductOwner.Product.Library), "p1.rfa"));
             }
             Assert.Equal(new[] { Phase.Checking, Phase.NeedDownload, Phase.Done }, lstPhases.ToArray());
