@@ -96,6 +96,23 @@ namespace PELRIMEX.Tests.FSR
         }
 
         [Fact]
+        public void In_Revit_areas_and_volumes_are_converted_from_square_and_cubic_feet()
+        {
+            try
+            {
+                FSRService.IsRevitMode = true;
+                ParameterModel oParameter = new ParameterModel { Unit = FSRUnits.SQUARE_METER };
+                Assert.Equal(300, oParameter.TransformUnit(3229.1729), 3);
+                oParameter.Unit = FSRUnits.CUBIC_INCH;
+                Assert.Equal(1728, oParameter.TransformUnit(1));
+            }
+            finally
+            {
+                FSRService.IsRevitMode = false;
+            }
+        }
+
+        [Fact]
         public void Linked_project_values_are_read_through_the_host_hooks()
         {
             bool? bSelected = null;

@@ -538,7 +538,7 @@ namespace PELRIMEX.Interface.Model.FSR
         public double TransformUnit(double dInput)
         {
             // Outside Revit mode values pass through unchanged; inside it, values are treated as
-            // feet and scaled, e.g. 10 ft * 0.3048 = 3.048 m.
+            // feet, square feet or cubic feet and scaled, e.g. 10 ft * 0.3048 = 3.048 m.
             if (FSRService.IsRevitMode == false)
             {
                 return dInput;
@@ -557,10 +557,10 @@ namespace PELRIMEX.Interface.Model.FSR
                     dUnitOut = dInput * 0.3048;
                     break;
                 case FSRUnits.SQUARE_METER:
-                    dUnitOut = dInput * 0.3048;
+                    dUnitOut = dInput * 0.09290304;
                     break;
                 case FSRUnits.CUBIC_METER:
-                    dUnitOut = dInput * 0.3048;
+                    dUnitOut = dInput * 0.028316846592;
                     break;
                 case FSRUnits.KILOMETER:
                     dUnitOut = dInput * 0.0003048;
@@ -569,10 +569,10 @@ namespace PELRIMEX.Interface.Model.FSR
                     dUnitOut = dInput * 12;
                     break;
                 case FSRUnits.SQUARE_INCH:
-                    dUnitOut = dInput * 12;
+                    dUnitOut = dInput * 144;
                     break;
                 case FSRUnits.CUBIC_INCH:
-                    dUnitOut = dInput * 12;
+                    dUnitOut = dInput * 1728;
                     break;
                 case FSRUnits.MILE:
                     dUnitOut = dInput * 0.000189393939;
