@@ -40,7 +40,7 @@ namespace JaldeFen.NET.Client.Interface {
             _objAddress = arrAddresses != null && arrAddresses.Length > 0 ? arrAddresses[0] : new BRAVAFEN_USER_ADDRESS();
 
             txtName = AddRow("txtName", "Name:", new BRAVAFENTextBox { Text = objUser.Name });
-            cboCountry = AddRow("cboCountry", "Country:", new BRAVAFENComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            cboCountry = AddRow("cboCountry", "Country:", new BRAVAFENComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FormattingEnabled = true });
             cboCountry.DisplayMember = "Name";
             List<BRAVAFEN_COUNTRY> lstCountries = new List<BRAVAFEN_COUNTRY>(NETClientController.GetCountries());
             cboCountry.DataSource = lstCountries;

@@ -19,7 +19,7 @@ namespace JaldeFen.NET.Client.Interface {
             txtEmail = AddRow("txtEmail", "E-mail:", new BRAVAFENTextBox());
             txtPassword = AddRow("txtPassword", "Password:", new BRAVAFENTextBox { UseSystemPasswordChar = true });
             txtConfirm = AddRow("txtConfirm", "Confirm password:", new BRAVAFENTextBox { UseSystemPasswordChar = true });
-            cboCountry = AddRow("cboCountry", "Country:", new BRAVAFENComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            cboCountry = AddRow("cboCountry", "Country:", new BRAVAFENComboBox { DropDownStyle = ComboBoxStyle.DropDownList, FormattingEnabled = true });
             cboCountry.DisplayMember = "Name";
             cboCountry.DataSource = new ArrayList(NETClientController.GetCountries());
             cboCountry.SelectedIndex = -1;
