@@ -13,7 +13,7 @@ namespace PELRIMEX.SysUpdate
     /// </summary>
     public static class PELRIMEXUpdateManager
     {
-        private const string CONST_S_EMPTY_SERIAL = "000-00000000";
+        internal const string CONST_S_EMPTY_SERIAL = "000-00000000";
         private const string CONST_S_WEB_SERVICE_KEY = @"YOUR_SERVICE_KEY";
 
         /// <summary>

@@ -55,6 +55,31 @@ namespace PELRIMEX.Tests.Activation
         }
 
         [Fact]
+        public void EmptySerialIsAskedAgainAndPreviousFromTheRefusalLeadsToTheSerial()
+        {
+            var result = Start(f =>
+            {
+                try
+                {
+                    NETClientTests.Click(f, "btnNext");                   // asks for the serial
+                    NETClientTests.Click(f, "btnNext");                   // nothing typed: the empty serial is stored
+                    NETClientTests.Click(f, "btnNext");                   // asks again
+                    NETClientTests.Type(f, "txtSerialNumber", "12345678901");
+                    NETClientTests.Click(f, "btnNext");
+                    NETClientTests.Click(f, "btnNext");                   // refused
+                    NETClientTests.Click(f, "btnPrevious");
+                    NETClientTests.Click(f, "btnPrevious");               // back to the serial
+                    NETClientTests.Type(f, "txtSerialNumber", "98765432101");
+                    NETClientTests.Click(f, "btnNext");
+                    NETClientTests.Click(f, "btnNext");                   // refused again
+                }
+                finally { f.Close(); }                                    // also when a step is missing
+            });
+            Assert.Equal(PELRIMEXActivatorResult.FailedToActivate, result);
+            Assert.Equal("987-65432101", PELRIMEXUpdateManager.GetCurrentSerialNumber(_seed));
+        }
+
+        [Fact]
         public void WizardShowsOncePerDayUnlessEnsured()
         {
             int shown = 0;

@@ -32,7 +32,7 @@ namespace PELRIMEX.SysUpdate.Interface
 
         internal override StepMainControl GetNextStepControl()
         {
-            if (ActivationInfo.SerialNumber.Trim().Length == 0)
+            if (ActivationInfo.SerialNumber.Trim().Length == 0 || ActivationInfo.SerialNumber == PELRIMEXUpdateManager.CONST_S_EMPTY_SERIAL)
             {
                 return new StepMissingSerialNumber(WebServiceKey, ActivationInfo, ParentWizard);
             }

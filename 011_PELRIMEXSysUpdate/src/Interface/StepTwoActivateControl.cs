@@ -58,7 +58,7 @@ namespace PELRIMEX.SysUpdate.Interface
 
         internal override StepMainControl GetPreviousStepControl()
         {
-            return new StepOneControl(WebServiceKey, ActivationInfo, ParentWizard);
+            return new StepMissingSerialNumber(WebServiceKey, ActivationInfo, ParentWizard);
         }
     }
 }
