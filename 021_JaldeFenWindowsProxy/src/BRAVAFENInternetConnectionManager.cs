@@ -70,7 +70,8 @@ namespace JaldeFen.Windows.Proxy
         }
 
         /// <summary>
-        /// Any answer from the test address, an HTTP error included, means the internet is reached.
+        /// Any answer from the test address, an HTTP error included, means the internet is reached;
+        /// a 407 (the proxy refused the user or password) is not an answer from it.
         /// </summary>
         public static void TestSettings(BRAVAFENInternetConnectionSettings objSettings, OFCILogger objLogger)
         {
@@ -86,7 +87,7 @@ namespace JaldeFen.Windows.Proxy
             }
             catch (WebException ex)
             {
-                if (ex.Response != null)
+                if (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode != HttpStatusCode.ProxyAuthenticationRequired)
                 {
                     ex.Response.Close();
                 }

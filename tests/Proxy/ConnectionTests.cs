@@ -16,8 +16,11 @@ namespace PELRIMEX.Tests.Proxy
         readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         public string Address { get; private set; }
 
-        public LocalSite()
+        readonly string _status;
+
+        public LocalSite(string status = "200 OK")
         {
+            _status = status;
             _listener.Start();
             Address = "http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port + "/";
             new Thread(Serve) { IsBackground = true }.Start();
@@ -33,7 +36,7 @@ namespace PELRIMEX.Tests.Proxy
                     {
                         var s = c.GetStream();
                         s.Read(new byte[4096], 0, 4096);
-                        var r = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 2\r\n\r\nok");
+                        var r = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 " + _status + "\r\nContent-Length: 2\r\n\r\nok");
                         s.Write(r, 0, r.Length);
                     }
             }
@@ -96,6 +99,21 @@ namespace PELRIMEX.Tests.Proxy
                 var saved = BRAVAFENInternetConnectionManager.GetCurrentConnectionSettings();
                 Assert.True(saved.UseProxy);
                 Assert.Equal(settings.Port, saved.Port);
+            }
+        }
+
+        [Fact]
+        public void ProxyRefusingTheUserIsAProxyFailureAndNotSaved()
+        {
+            using (var site = new LocalSite("407 Proxy Authentication Required"))
+            {
+                LocalSite.PointTestAt("http://webservices.example/");
+                var settings = BRAVAFENInternetConnectionManager.GetCurrentConnectionSettings();
+                settings.UseProxy = true;
+                settings.Server = "127.0.0.1";
+                settings.Port = new Uri(site.Address).Port;
+                Assert.Throws<BRAVAFENProxyException>(() => BRAVAFENInternetConnectionManager.SaveSettings(settings, null));
+                Assert.False(BRAVAFENInternetConnectionManager.GetCurrentConnectionSettings().UseProxy);
             }
         }
 
