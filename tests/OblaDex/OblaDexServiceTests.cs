@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using JaldeFen.NET.Client;
 using JaldeFen.NET.Client.NetWS;
 using OblaDex.Core.Controller;
@@ -135,6 +136,18 @@ namespace PELRIMEX.Tests.OblaDex
                 Assert.Equal(35, objTicks.TotalTime);
                 NETClientController.Current.Logout();
             }
+        }
+
+        [Fact]
+        public void AFailedNotificationPollKeepsTheLastCheckTime()
+        {
+            Start();
+            var fldLastCheck = typeof(OblaDexService).GetField("_dtLastNotificationCheck", BindingFlags.NonPublic | BindingFlags.Static);
+            DateTime dtLastCheck = DateTime.Now.AddMinutes(-5);
+            fldLastCheck.SetValue(null, dtLastCheck);
+            // Not signed in: the poll gets no answer.
+            typeof(OblaDexService).GetMethod("CheckNotifications", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { null });
+            Assert.Equal(dtLastCheck, fldLastCheck.GetValue(null));
         }
 
         [Fact]

@@ -207,8 +207,8 @@ namespace OblaDex.Core.Services
             {
                 DateTime dtCheck = DateTime.Now;
                 INotification[] arrNotifications = _objController.GetNewNotifications(_dtLastNotificationCheck, CONST_I_NOTIFICATION_IMAGE_SIZE, CONST_I_NOTIFICATION_IMAGE_SIZE);
-                _dtLastNotificationCheck = dtCheck;
                 if (arrNotifications == null) return;
+                _dtLastNotificationCheck = dtCheck;
 
                 foreach (INotification objNotification in arrNotifications)
                 {
