@@ -16,6 +16,7 @@ namespace PELRIMEX.Tests.AutoCAD
     /// The add-in started as AutoCAD starts it, on the AutoCAD stand-in: its document events become periods,
     /// and Terminate keeps the time not yet saved.
     /// </summary>
+    [Collection("OblaDexService")]
     public class AddInTests : IDisposable
     {
         private readonly string _sFolder = Path.Combine(Path.GetTempPath(), "obladex-acad-" + Guid.NewGuid().ToString("N"));

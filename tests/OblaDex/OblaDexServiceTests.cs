@@ -18,6 +18,7 @@ namespace PELRIMEX.Tests.OblaDex
     /// The add-in's calls through OblaDexService into an AutoCADController. Its Initialize ends in the user32 keyboard
     /// hook, which fails here and is logged; everything before it (login, timers, idle threshold) has run.
     /// </summary>
+    [Collection("OblaDexService")]
     public class OblaDexServiceTests : IDisposable
     {
         private const string CONST_S_PRODUCT = "AutoCAD 2015";
