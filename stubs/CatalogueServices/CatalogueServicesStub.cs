@@ -71,10 +71,15 @@ namespace CatalogueServices
                 string sFile = Path.Combine(sRootFolder, Uri.UnescapeDataString(objContext.Request.Url.AbsolutePath.Substring(sBasePath.Length)));
                 bool bFound = File.Exists(sFile);
                 byte[] arrBytes = bFound ? File.ReadAllBytes(sFile) : new byte[0];
-                objContext.Response.StatusCode = bFound ? 200 : 404;
-                objContext.Response.ContentLength64 = arrBytes.Length;
-                objContext.Response.OutputStream.Write(arrBytes, 0, arrBytes.Length);
-                objContext.Response.Close();
+                // A response that can no longer be written (the stand-in was closed meanwhile) ends only that answer.
+                try
+                {
+                    objContext.Response.StatusCode = bFound ? 200 : 404;
+                    objContext.Response.ContentLength64 = arrBytes.Length;
+                    objContext.Response.OutputStream.Write(arrBytes, 0, arrBytes.Length);
+                    objContext.Response.Close();
+                }
+                catch (Exception) { }
             }
         }
 

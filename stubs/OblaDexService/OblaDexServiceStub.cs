@@ -55,25 +55,31 @@ namespace OblaDexWCF
                 catch (Exception) { return; }
 
                 string sAnswer;
+                int iStatus = 200;
                 try
                 {
                     string sBody;
                     using (var objReader = new StreamReader(objContext.Request.InputStream, Encoding.UTF8)) sBody = objReader.ReadToEnd();
                     string sOperation = Path.GetFileNameWithoutExtension(objContext.Request.Url.AbsolutePath);
                     sAnswer = Answer(sOperation, (IDictionary<string, object>)_objSerializer.DeserializeObject(sBody));
-                    objContext.Response.StatusCode = 200;
                 }
                 catch (Exception ex)
                 {
                     sAnswer = ex.Message;
-                    objContext.Response.StatusCode = 500;
+                    iStatus = 500;
                 }
 
-                byte[] arrBytes = Encoding.UTF8.GetBytes(sAnswer);
-                objContext.Response.ContentType = "application/json; charset=utf-8";
-                objContext.Response.ContentLength64 = arrBytes.Length;
-                objContext.Response.OutputStream.Write(arrBytes, 0, arrBytes.Length);
-                objContext.Response.Close();
+                // A response that can no longer be written (the stand-in was closed meanwhile) ends only that answer.
+                try
+                {
+                    byte[] arrBytes = Encoding.UTF8.GetBytes(sAnswer);
+                    objContext.Response.StatusCode = iStatus;
+                    objContext.Response.ContentType = "application/json; charset=utf-8";
+                    objContext.Response.ContentLength64 = arrBytes.Length;
+                    objContext.Response.OutputStream.Write(arrBytes, 0, arrBytes.Length);
+                    objContext.Response.Close();
+                }
+                catch (Exception) { }
             }
         }
 

@@ -99,6 +99,9 @@ namespace PELRIMEX.Tests.Common
             ServiceCache.ResetCache();
             Assert.Equal("Walnut stool", ServiceCache.SearchProduct("LIB1", "P3").Description);
             Assert.Equal("2.0", ServiceCache.SearchLibraryInAllLocations("LIB1").Version);
+            // The index built at the first install is older than the update: it is built again.
+            var objSearch = ServiceCache.MainLocation.Manager.SearchServices.SearchAllConditions(ServiceSearch.CreateNewCondition("walnut stool"), SearchGraphicFilter.ALL);
+            Assert.Equal("P3", objSearch.Results.Single().Item.Identifier);
 
             // The package is the user's: signed out, none is fetched.
             NETClientController.Current.Logout();

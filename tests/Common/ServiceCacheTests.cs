@@ -7,6 +7,7 @@ using Microsoft.Win32;
 using PELRIMEX.Common.Interface.DataSources;
 using PELRIMEX.Common.Interface.Factories;
 using PELRIMEX.Common.Interface.DataSources.Local;
+using PELRIMEX.Common.Interface.MetroContentService;
 using PELRIMEX.Common.Interface.Models;
 using PELRIMEX.Common.Interface.Models.Metro;
 using PELRIMEX.Common.Interface.ProductDownloader;
@@ -134,6 +135,28 @@ namespace PELRIMEX.Tests.Common
             finally
             {
                 File.Delete(sRFA);
+            }
+        }
+
+        [Fact]
+        public void CatalogueItemNotInstalledGetsItsPictureOnline()
+        {
+            string sNumber = "PT-" + Guid.NewGuid().ToString("N");
+            _objFx.Write(Path.Combine(_sCatalogue, "Thumbnails/A1/LIB9/" + sNumber + ".png"), "png");
+            // The connectivity check's host never resolves here: the manager is told the network came online, as the
+            // check tells it (the check's other listeners, such as the OblaDex add-in's sign-in, are left out).
+            const System.Reflection.BindingFlags CONST_E_PRIVATE = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(ModelThumbnailManager).GetMethod("InternetConnectivityListener_NetworkOnline", CONST_E_PRIVATE).Invoke(ModelThumbnailManager.Current, null);
+            try
+            {
+                var objItem = new MetroOnlineItem(new MetroContentItem { AuthorNumber = "A1", LibraryNumber = "LIB9", Number = sNumber });
+                ModelThumbnailManager.Current.AddToCurrent(objItem);
+                Assert.True(SpinWait.SpinUntil(objItem.IsThumbnailFilled, 10000));
+                Assert.Equal("png", System.Text.Encoding.ASCII.GetString(objItem.Thumbnail.ImageData));
+            }
+            finally
+            {
+                typeof(ModelThumbnailManager).GetMethod("InternetConnectivityListener_NetworkOffline", CONST_E_PRIVATE).Invoke(ModelThumbnailManager.Current, null);
             }
         }
 

@@ -305,8 +305,9 @@ namespace PELRIMEX.Common.Interface.Models
                 var objProduct = ServiceCache.SearchProduct(objThumbnail.Number.LibraryNumber, objThumbnail.Number.Number);
 
 
-                IPRODUCT objIPRODUCT = objProduct.Product;
-                if (objIPRODUCT.RFA != null)
+                // A catalogue item that is not installed has no product here: it is downloaded.
+                IPRODUCT objIPRODUCT = objProduct?.Product;
+                if (objIPRODUCT != null && objIPRODUCT.RFA != null)
                 {
                     if (objThumbnail.ImageData == null)
                     {

@@ -169,10 +169,13 @@ namespace PELRIMEX.Core.Services
                     return false;
                 }
 
-                // The search index is checked before the library's cache is reset, so the reloaded
-                // entry reflects the downloaded data.
-                _objSearchDAO.CheckIndex(objLibrary);
+                // The library's cache is reset before the search index is checked, so an index
+                // built here reads the downloaded data. An index older than the downloaded library
+                // is cleared so that it is rebuilt.
                 _objLibraryDAO.ResetLibraryCache(sAuthorNumber, sLibraryNumber);
+                if (_objSearchDAO.CompareIndexDate(objLibrary) < 0)
+                    _objSearchDAO.ClearIndex(objLibrary);
+                _objSearchDAO.CheckIndex(objLibrary);
             }
             return bResult;
         }
