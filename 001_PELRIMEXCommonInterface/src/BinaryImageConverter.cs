@@ -1,6 +1,5 @@
-using System.IO;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
+using PELRIMEX.Common.Interface.Services;
 
 namespace PELRIMEX.Common.Interface
 {
@@ -11,18 +10,7 @@ namespace PELRIMEX.Common.Interface
     {
         public static ImageSource ConvertToImageSource(byte[] arrImage)
         {
-            if (arrImage == null || arrImage.Length == 0)
-                return null;
-            var objImage = new BitmapImage();
-            using (var objStream = new MemoryStream(arrImage))
-            {
-                objImage.BeginInit();
-                objImage.CacheOption = BitmapCacheOption.OnLoad;
-                objImage.StreamSource = objStream;
-                objImage.EndInit();
-            }
-            objImage.Freeze();
-            return objImage;
+            return ServiceTypical.GetThumbnail(arrImage);
         }
     }
 }
