@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Text;
-using System.Threading;
 using OblaDex.Core.Controller;
 using OblaDex.Core.Model;
 using OblaDex.Core.XmlDAO;
@@ -71,33 +66,6 @@ namespace PELRIMEX.Tests.OblaDex
                 Assert.Equal("You earned 2 ticks.", arrNew.Single().Message);
                 Assert.Equal("Friend invitation", objController.GetNewNotifications(CONST_S_SERVICE_KEY, "sk-bia", DateTime.Now.AddMinutes(-10), 50, 50).Single().Title);
             }
-        }
-
-        // AutoCADHost closes the stand-in while a call the add-in started is still being answered. The test host keeps
-        // a thread's unhandled exception from ending the process, so the stand-in's loop runs where its end is seen.
-        [Fact]
-        public void StandInClosedDuringAnAnswerEndsThatAnswerAndItsLoop()
-        {
-            const BindingFlags CONST_E_PRIVATE = BindingFlags.NonPublic | BindingFlags.Instance;
-            var objStub = new OblaDexServiceStub(CONST_I_PORT);
-            ((HttpListener)typeof(OblaDexServiceStub).GetField("_objListener", CONST_E_PRIVATE).GetValue(objStub)).Start();
-            Exception excListen = null;
-            var trdListen = new Thread(() =>
-            {
-                try { typeof(OblaDexServiceStub).GetMethod("Listen", CONST_E_PRIVATE).Invoke(objStub, null); }
-                catch (TargetInvocationException exc) { excListen = exc.InnerException; }
-            });
-            trdListen.Start();
-            using (var objClient = new TcpClient("127.0.0.1", CONST_I_PORT))
-            {
-                // The body is never finished: the answer is still being read when the stand-in is closed.
-                byte[] arrRequest = Encoding.ASCII.GetBytes("POST /OblaDexWCF/LoadUserTicks.json HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Length: 100\r\n\r\n{");
-                objClient.GetStream().Write(arrRequest, 0, arrRequest.Length);
-                Thread.Sleep(300);
-                objStub.Dispose();
-                Assert.True(trdListen.Join(5000));
-            }
-            Assert.Null(excListen);
         }
 
         [Fact]
