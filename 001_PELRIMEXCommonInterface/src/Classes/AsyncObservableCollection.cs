@@ -38,7 +38,7 @@ namespace PELRIMEX.Common.Interface.Classes
                 return;
             }
             // If no context is current the field stays null, and a notice raised from another
-            // thread would then fail on the Post call.
+            // thread would then fail on the Send or Post call.
             if (SynchronizationContext.Current != null)
             {
                 _objSynchronizationContext = SynchronizationContext.Current;
@@ -47,8 +47,8 @@ namespace PELRIMEX.Common.Interface.Classes
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            // Posting is asynchronous, so a change made off the creator thread is reported after
-            // the call returns, possibly after later changes.
+            // Sending is synchronous, so a change made off the creator thread is reported before
+            // the call returns, in order with later changes.
             if (SynchronizationContext.Current == _objSynchronizationContext)
             {
                 // Execute the CollectionChanged event on the current thread
@@ -57,7 +57,7 @@ namespace PELRIMEX.Common.Interface.Classes
             else
             {
                 // Raises the CollectionChanged event on the creator thread
-                _objSynchronizationContext.Post(RaiseCollectionChanged, e);
+                _objSynchronizationContext.Send(RaiseCollectionChanged, e);
             }
         }
 
