@@ -46,7 +46,7 @@ namespace PELRIMEX.Common.Interface
         {
             long lTarDataSize = 0;
 
-            using (Stream objInputStream = File.Open(sInputTarFilePath, FileMode.Open))
+            using (Stream objInputStream = File.Open(sInputTarFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (Stream objTarGZipInputStream = new GZipInputStream(objInputStream))
                 {
@@ -64,7 +64,7 @@ namespace PELRIMEX.Common.Interface
                     }
                 }
             }
-            using (Stream objInputStream = File.Open(sInputTarFilePath, FileMode.Open))
+            using (Stream objInputStream = File.Open(sInputTarFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (Stream objTarGZipInputStream = new GZipInputStream(objInputStream))
                 {

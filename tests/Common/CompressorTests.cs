@@ -50,6 +50,19 @@ namespace PELRIMEX.Tests.Common
         }
 
         [Fact]
+        public void ArchiveOpenForReadingElsewhereStillUnpacks()
+        {
+            Write("in/a.txt", "alpha");
+            string sTgz = Path.Combine(_sRoot, "open.tar.gz");
+            new Compressor().CompressFolder(sTgz, Path.Combine(_sRoot, "in"), null);
+            using (File.Open(sTgz, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                new Compressor().DecompressFile(sTgz, Path.Combine(_sRoot, "back"));
+            }
+            Assert.Equal("alpha", File.ReadAllText(Path.Combine(_sRoot, "back", "a.txt")));
+        }
+
+        [Fact]
         public void CompressFoldersTakesOnlyMatchingFolders()
         {
             Write("in/x/Graphics/g.txt", "g");
