@@ -178,6 +178,11 @@ namespace PELRIMEX.Common.Interface.Dialogs
                 // Raised so the ContentControl bound to ChangeLog picks up the newly fetched log.
                 FirePropertyChanged("ChangeLog");
             }
+            else
+            {
+                colLibraryChangeLog.Width = new GridLength(0d);
+                FirePropertyChanged("ChangeLog");
+            }
         }
         #endregion
 
