@@ -74,7 +74,10 @@ namespace PELRIMEX.Common.Interface.Models
                 if (IsActive())
                 {
                     _objMainWorker.CancelAsync();
-                    _lstSubWorkers.Clear();
+                    lock (_lstSubWorkers)
+                    {
+                        _lstSubWorkers.Clear();
+                    }
                     // Handlers are detached so a cancelled worker's completion does not touch the
                     // manager's state once a new worker has been created.
                     _objMainWorker.DoWork -= DownloadWorker_DoWork;
@@ -112,7 +115,7 @@ namespace PELRIMEX.Common.Interface.Models
         /// </summary>
         private void DownloadSubWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            _iProcessingQuantity--;
+            System.Threading.Interlocked.Decrement(ref _iProcessingQuantity);
             var objBgWorker = (sender as BackgroundWorker);
             if (objBgWorker != null)
             {
@@ -129,11 +132,18 @@ namespace PELRIMEX.Common.Interface.Models
         {
             var objWorker = sender as BackgroundWorker;
             
-            foreach (var objItem in this._lstModelThumbnailAncestor)
+            lock (_lstSubWorkers)
             {
-                if (!objItem.Thumbnail.IsValid())
+                if (objWorker.CancellationPending)
                 {
-                    _lstSubWorkers.Enqueue(objItem);
+                    return;
+                }
+                foreach (var objItem in this._lstModelThumbnailAncestor)
+                {
+                    if (!objItem.Thumbnail.IsValid())
+                    {
+                        _lstSubWorkers.Enqueue(objItem);
+                    }
                 }
             }
 
@@ -148,8 +158,16 @@ namespace PELRIMEX.Common.Interface.Models
             {
                 if (_iProcessingQuantity < CONST_I_MAX_PROCESSOR)
                 {
-                    _iProcessingQuantity++;
-                    var objTarget = _lstSubWorkers.Dequeue();
+                    IModelThumbnailAncestor objTarget;
+                    lock (_lstSubWorkers)
+                    {
+                        if (objWorker.CancellationPending || _lstSubWorkers.Count == 0)
+                        {
+                            return;
+                        }
+                        objTarget = _lstSubWorkers.Dequeue();
+                    }
+                    System.Threading.Interlocked.Increment(ref _iProcessingQuantity);
                     var subWorker = new BackgroundWorker();
                     subWorker.WorkerSupportsCancellation = true;
                     subWorker.DoWork += DownloadSubWorker_DoWork;
