@@ -120,6 +120,8 @@ namespace PELRIMEX.Common.Interface.Models
             {
                 lstThumbs = new List<ModelThumbnail>(_queueThumbnailsToBeUpdated);
                 _queueThumbnailsToBeUpdated.Clear();
+                if (lstThumbs.Count == 0 && _objWorker == objWorker)
+                    _objWorker = null;
             }
             while (lstThumbs.Count > 0)
             {
@@ -167,6 +169,8 @@ namespace PELRIMEX.Common.Interface.Models
                 {
                     lstThumbs = new List<ModelThumbnail>(_queueThumbnailsToBeUpdated);
                     _queueThumbnailsToBeUpdated.Clear();
+                    if (lstThumbs.Count == 0 && _objWorker == objWorker)
+                        _objWorker = null;
                 }
             }
         }
