@@ -78,6 +78,18 @@ namespace PELRIMEX.Tests.Common
         }
 
         [Fact]
+        public void CodeLookupsAfterAResetReturnTheNewLocationsModels()
+        {
+            Assert.NotNull(ServiceCache.SearchLibraryByCatalogCodeInAllLocations("acm", "ch"));
+            ServiceCache.ResetCache();
+            ServiceCache.WaitForLastSelection();
+
+            var objAuthor = ServiceCache.SearchAuthorByManufacturerCodeInAllLocations("acm");
+            Assert.Same(ServiceCache.MainLocation.Authors.Single(o => o.ManufacturerCode.Equals("acm", StringComparison.InvariantCultureIgnoreCase)), objAuthor);
+            Assert.Same(objAuthor.Libraries.Single(o => o.CatalogCode.Equals("ch", StringComparison.InvariantCultureIgnoreCase)), ServiceCache.SearchLibraryByCatalogCodeInAllLocations("acm", "ch"));
+        }
+
+        [Fact]
         public void LastTreeSelectionIsRestoredFromTheRegistry()
         {
             var mapSelection = new Dictionary<string, string> { { "LastSelectedLocation", _objFx.Location.Number }, { "LastSelectedAuthor", "A1" }, { "LastSelectedLibrary", "LIB1" },

@@ -75,9 +75,11 @@ namespace PELRIMEX.Common.Interface.Services
         internal static void Dispose()
         {
             _objMainLocation = null;
-            // Only these four maps are cleared here; the author, catalog-code, thumbnail-path and
-            // default-thumbnail maps keep their entries across a reset, so lookups cached before a
-            // reset can still return models from the previous location set.
+            // The thumbnail-path and default-thumbnail maps keep their entries across a reset.
+            _mapMainLocationAuthorByManufacturerCodeCache.Clear();
+            _mapAuthorByManufacturerCodeCache.Clear();
+            _mapMainLocationLibraryByCatalogCodeCache.Clear();
+            _mapLibraryByCatalogCodeCache.Clear();
             _mapMainLocationLibraryCache.Clear();
             _mapLibraryCache.Clear();
             _mapProductByLibrary.Clear();
@@ -1077,12 +1079,13 @@ namespace PELRIMEX.Common.Interface.Services
             {
                 byte[] arrRender = lstRenders[iRender];
                 // Files are named part_options_index.png with the index from 0; an existing file
-                // with the same name is overwritten and gets no new creation time on that account,
-                // which the expiry check above relies on.
+                // with the same name is overwritten and its creation time is set to now, which the
+                // expiry check above relies on.
                 var sPath = ZlpPathHelper.Combine(sRenderRootFolder, string.Format("{0}_{1}_{2}.png", sPartNumber, sOptionsPartNumber, iRender));
                 try
                 {
                     System.IO.File.WriteAllBytes(sPath, arrRender);
+                    System.IO.File.SetCreationTime(sPath, DateTime.Now);
                     // Both thumbnail keys are overwritten on every iteration, so after the loop
                     // they point at the last render written, not at index 0.
                     var sKey = string.Format("{0}{1}", sLibraryNumber, sPartNumber);
