@@ -346,9 +346,13 @@ namespace PELRIMEX.Common.Interface.UserControls.Metro
         {
             if (pnlContent.Children.Count > 1)
             {
-                var objLastCtrl = pnlContent.Children[pnlContent.Children.Count - 1] as ContentControl;
-                AddToMap(objLastCtrl.Name, objLastCtrl.Content as FrameworkElement);
-                pnlContent.Children.RemoveAt(pnlContent.Children.Count - 1);
+                var iFirstRemoved = (int) Math.Round(Math.Abs(pnlContent.Margin.Left)/ActualWidth) + 1;
+                for (int i = iFirstRemoved; i < pnlContent.Children.Count; i++)
+                {
+                    var objLastCtrl = pnlContent.Children[i] as ContentControl;
+                    AddToMap(objLastCtrl.Name, objLastCtrl.Content as FrameworkElement);
+                }
+                pnlContent.Children.RemoveRange(iFirstRemoved, pnlContent.Children.Count - iFirstRemoved);
             }
         }
 
