@@ -109,7 +109,8 @@ namespace PELRIMEX.MEP.Interface
 
             // When the last used line cannot be restored, the first line of the supplier is used,
             // which needs at least one line.
-            if (!StyleService.SetLastLineSelected())
+            if (!StyleService.SetLastLineSelected() &&
+                StyleService.CurrentStyleView.CurrentLines.Count > 0)
             {
                 StyleService.CurrentStyleView.CurrentLine =
                     StyleService.CurrentStyleView.CurrentLines[0];
