@@ -112,7 +112,10 @@ namespace PELRIMEX.MEP.Interface
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((ID != null ? ID.GetHashCode() : 0) * 397) ^ (Value != null ? Value.GetHashCode() : 0);
+            }
         }
 
         /// <summary>
@@ -124,8 +127,8 @@ namespace PELRIMEX.MEP.Interface
         {
             PropertyProxy objPropertyProxy = new PropertyProxy();
 
-            // ID, Name, Value and Order must be non-null here, because string.Copy throws on null;
-            // only Category is guarded.
+            // ID, Name and Value must be non-null here, because string.Copy throws on null;
+            // Category and Order are guarded.
             objPropertyProxy.ID = string.Copy(orig.ID);
             objPropertyProxy.Name = string.Copy(orig.Name);
             objPropertyProxy.Category = orig.Category != null ? string.Copy(orig.Category) : null;
@@ -133,7 +136,7 @@ namespace PELRIMEX.MEP.Interface
             // Has no lasting effect, because Index is recomputed from Value and Values.
             objPropertyProxy.Index = orig.Index;
             objPropertyProxy.IsOnlySuggested = orig.IsOnlySuggested;
-            objPropertyProxy.Order = string.Copy(orig.Order);
+            objPropertyProxy.Order = orig.Order != null ? string.Copy(orig.Order) : null;
 
             // The lists are cleared before copying so the copy's order matches the original
             // exactly, which keeps Index aligned with Masks.
