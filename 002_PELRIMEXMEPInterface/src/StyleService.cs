@@ -199,7 +199,7 @@ namespace PELRIMEX.MEP.Interface
 
         /// <summary>
         /// Needs CurrentLines, as set by SetLastSupplierSelected; always selects the first style of
-        /// the chosen line and throws if that line has none.
+        /// the chosen line, and a line with no styles is not chosen.
         /// </summary>
         public static bool SetLastLineSelected()
         {
@@ -210,7 +210,7 @@ namespace PELRIMEX.MEP.Interface
             {
                 foreach (LineProxy oLine in CurrentStyleView.CurrentLines)
                 {
-                    if (oLine.Name.Equals(sLineName, StringComparison.CurrentCultureIgnoreCase))
+                    if (oLine.Name.Equals(sLineName, StringComparison.CurrentCultureIgnoreCase) && oLine.Styles.Count > 0)
                     {
                         StyleProxy oStyle = CurrentStyleView.CurrentLines[CurrentStyleView.CurrentLines.IndexOf(oLine)].Styles[0];
                         oStyle.IsSelected = true;
@@ -222,7 +222,7 @@ namespace PELRIMEX.MEP.Interface
                 }
             }
             
-            if (!result && CurrentStyleView.CurrentLines.Count > 0)
+            if (!result && CurrentStyleView.CurrentLines.Count > 0 && CurrentStyleView.CurrentLines[0].Styles.Count > 0)
             {
                 StyleProxy oStyle = CurrentStyleView.CurrentLines[0].Styles[0];
                 oStyle.IsSelected = true;
