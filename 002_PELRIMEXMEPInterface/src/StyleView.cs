@@ -198,18 +198,16 @@ namespace PELRIMEX.MEP.Interface
                     });
                     if (objLine != null)
                     {
-                        // The counter tracks the ForEach position, so each match is written back
-                        // at the same index. Replacing an item by index does not change the list's
-                        // version, so ForEach does not throw.
-                        int i = 0;
-                        objLine.Styles.ForEach(delegate(StyleProxy e)
+                        // The counter walks the list by index, so each match is written back
+                        // at the same index. Replacing an item by index changes the list's
+                        // version, so a plain loop is used instead of ForEach.
+                        for (int i = 0; i < objLine.Styles.Count; i++)
                         {
-                            if (e.Equals(CurrentStyle))
+                            if (objLine.Styles[i].Equals(CurrentStyle))
                             {
                                 objLine.Styles[i] = CurrentStyle;
                             }
-                            i++;
-                        });
+                        }
                     }
                 }
             }
@@ -218,15 +216,13 @@ namespace PELRIMEX.MEP.Interface
             // instance as one of them, it is simply written twice.
             if (CurrentLine != null)
             {
-                int i = 0;
-                CurrentLine.Styles.ForEach(delegate(StyleProxy e)
+                for (int i = 0; i < CurrentLine.Styles.Count; i++)
                 {
-                    if (e.Equals(CurrentStyle))
+                    if (CurrentLine.Styles[i].Equals(CurrentStyle))
                     {
                         CurrentLine.Styles[i] = CurrentStyle;
                     }
-                    i++;
-                });
+                }
             }
         }
 
