@@ -70,5 +70,29 @@ namespace PELRIMEX.Tests.MEP
             edit.Cancel.Execute(null);
             Assert.Null(edit.RainwaterOutput);
         }
+
+        [Fact]
+        public void SewageHeights_AreReadInTheCultureTheyAreShownIn()
+        {
+            // Shown in pt-BR (the UI culture) while the thread's culture is en-US: "1,50" is 1.5 m, not 150.
+            var objOldCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var objOldUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("pt-BR");
+            try
+            {
+                var calc = new SewageDisposalCalc();
+                var vm = new SewageDisposalComplementaryTreatmentVM(calc) { FilterBedTotalHeight = "1,50", GutterHeight = "0,15", SpareHeight = "0,25" };
+                Assert.Equal(1.5, calc.FilterBedTotalHeight, 6);
+                Assert.Equal(0.15, calc.GutterHeight, 6);
+                Assert.Equal(0.25, calc.SpareHeight, 6);
+                Assert.Equal("1,50", vm.FilterBedTotalHeight);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = objOldCulture;
+                System.Threading.Thread.CurrentThread.CurrentUICulture = objOldUICulture;
+            }
+        }
     }
 }

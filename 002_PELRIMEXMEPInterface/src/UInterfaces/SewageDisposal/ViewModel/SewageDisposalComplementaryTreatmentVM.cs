@@ -118,7 +118,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
                 // box shows the last valid value again.
                 Double dValue = 0.0;
                 string sValue = value;
-                if (Double.TryParse(sValue, out dValue))
+                if (Double.TryParse(sValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
                 {
                     _objCalc.FilterBedTotalHeight = dValue;
                 }
@@ -170,7 +170,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
             {
                 Double dValue = 0.0;
                 string sValue = value;
-                if (Double.TryParse(sValue, out dValue))
+                if (Double.TryParse(sValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
                 {
                     // The total anaerobic filter height is raised after this, so its display
                     // follows the new gutter height.
@@ -193,7 +193,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
             {
                 Double dValue = 0.0;
                 string sValue = value;
-                if (Double.TryParse(sValue, out dValue))
+                if (Double.TryParse(sValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
                 {
                     // The total height is re-read after this change as well.
                     _objCalc.SpareHeight = dValue;
