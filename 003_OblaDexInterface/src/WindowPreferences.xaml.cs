@@ -16,7 +16,7 @@ namespace OblaDex.Interface
 {
     /// <summary>
     /// Reminder intervals shown in the preferences combo. NEVER has no minute value: the
-    /// conversions below map it to 0 minutes when saving, and no stored value converts back to it.
+    /// conversions below map it to 0 minutes when saving, and a stored 0 converts back to it.
     /// </summary>
     public enum NotificationTimeEnum
     {
@@ -93,13 +93,15 @@ namespace OblaDex.Interface
         }
 
         /// <summary>
-        /// Maps stored minutes to an interval. Any value other than 30, 60, 120 or 240, including
-        /// the 0 saved for NEVER, falls back to every 4 hours.
+        /// Maps stored minutes to an interval. The 0 saved for NEVER maps back to NEVER; any value
+        /// other than 0, 30, 60, 120 or 240 falls back to every 4 hours.
         /// </summary>
         private NotificationTimeEnum ConvertTimeinEnumTime(int iTime)
         {
             switch (iTime)
             {
+                case 0:
+                     return NotificationTimeEnum.NEVER;
                 case 30:
                      return NotificationTimeEnum.EVERY_30_MINUTES;
                 case 60:
