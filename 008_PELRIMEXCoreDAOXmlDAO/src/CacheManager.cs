@@ -257,7 +257,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             /// <returns>true if it exists</returns>
             public bool Contains(T2 objKey)
             {
-                return _mapCacheItems.ContainsKey(objKey);
+                lock (_objLocker)
+                {
+                    return _mapCacheItems.ContainsKey(objKey);
+                }
             }
             /// <summary>
             /// Retrieves the item value by its key
@@ -268,17 +271,20 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             {
                 // A miss returns default(T3), so a stored default value cannot be told apart from
                 // a missing key. Use Contains to tell them apart.
-                if (!_mapCacheItems.ContainsKey(objKey))
+                lock (_objLocker)
                 {
-                    return default(T3);
-                }
-                else
-                {
-                    CacheItem<DateTime, T3> objPair = _mapCacheItems[objKey];
-                    // Reading an item counts as a use, so GetItem moves the key to the newest
-                    // position just as Update does.
-                    DoUpdatePairHistory(objKey, objPair);
-                    return objPair.Value;
+                    if (!_mapCacheItems.ContainsKey(objKey))
+                    {
+                        return default(T3);
+                    }
+                    else
+                    {
+                        CacheItem<DateTime, T3> objPair = _mapCacheItems[objKey];
+                        // Reading an item counts as a use, so GetItem moves the key to the newest
+                        // position just as Update does.
+                        DoUpdatePairHistory(objKey, objPair);
+                        return objPair.Value;
+                    }
                 }
             }
             /// <summary>
@@ -314,14 +320,14 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             /// <param name="objKey">Item's key</param>
             public void Remove(T2 objKey)
             {
-                // The existence check runs outside _objLocker.
-                if (!_mapCacheItems.ContainsKey(objKey))
-                {
-                    return;
-                }
-                CacheItem<DateTime, T3> objPair = _mapCacheItems[objKey];
+                // The existence check runs inside _objLocker.
                 lock (_objLocker)
                 {
+                    if (!_mapCacheItems.ContainsKey(objKey))
+                    {
+                        return;
+                    }
+                    CacheItem<DateTime, T3> objPair = _mapCacheItems[objKey];
                     _lstCurrentItems.Remove(objPair.Key);
                     _mapCacheItems.Remove(objKey);
                 }
@@ -334,7 +340,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             {
                 // Returns a copy, so callers can iterate it while the cache changes. The keys are
                 // in dictionary order, not recency order.
-                return _mapCacheItems.Keys.ToList();
+                lock (_objLocker)
+                {
+                    return _mapCacheItems.Keys.ToList();
+                }
             }
             /// <summary>
             /// Clear all the cache
