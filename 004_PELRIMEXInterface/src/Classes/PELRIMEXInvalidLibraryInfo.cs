@@ -128,9 +128,9 @@ namespace PELRIMEX.Interface.Classes
         /// </summary>
         public string LibraryNumber
         {
-            // Reads from the online model, so this throws NullReferenceException on instances
-            // built from plain names.
-            get { return _objOnlineLibrary.Number; }
+            // Reads from the online model; instances built from plain names have no number and
+            // return an empty string.
+            get { return _objOnlineLibrary != null ? _objOnlineLibrary.Number : string.Empty; }
         }
 
         /// <summary>
