@@ -33,5 +33,25 @@ namespace PELRIMEX.Tests.Interface
                 PELRIMEX.Interface.Properties.Resources.Culture = null;
             }
         }
+
+        [Fact]
+        public void A_restored_override_leaves_the_resource_culture_alone_when_it_is_collected()
+        {
+            try
+            {
+                // Run on another thread so that no reference to the override is left on this stack.
+                Thread objThread = new Thread(() => BRAVAFENCultureOverride.Use(() => { }));
+                objThread.Start();
+                objThread.Join();
+                PELRIMEX.Interface.Properties.Resources.Culture = new CultureInfo("de-DE");
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Assert.Equal("de-DE", PELRIMEX.Interface.Properties.Resources.Culture.Name);
+            }
+            finally
+            {
+                PELRIMEX.Interface.Properties.Resources.Culture = null;
+            }
+        }
     }
 }

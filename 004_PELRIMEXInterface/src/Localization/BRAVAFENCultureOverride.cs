@@ -84,6 +84,7 @@ namespace PELRIMEX.Interface.Localization
                     // Restored to the previous UI culture, which may differ from what
                     // Resources.Culture was before the override.
                     Resources.Culture = _objPrevUICulture;
+                    GC.SuppressFinalize(this);
                 }
             }
             catch
