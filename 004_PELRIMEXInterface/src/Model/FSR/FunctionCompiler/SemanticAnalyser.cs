@@ -74,6 +74,7 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
             // NaN marks "nothing computed yet"; a null result is kept as a valid stack value while
             // NaN stops the run.
             this._dLastRunOutput = double.NaN;
+            this.Unstacked.Clear();
             // Runs from the last function to the first, so the result of function i is stored
             // under "$i" before any lower-indexed function that refers to it is evaluated.
             for (int i = this.Functions.Count - 1; i >= 0; i--)
@@ -86,8 +87,8 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 
                 if (this._dLastRunOutput == null)
                 {
-                    // Dictionary.Add throws if "$i" already exists, so calling Run a second time
-                    // on the same instance fails.
+                    // Stored results are cleared at the start of each run, so "$i" is added once
+                    // per run.
                     this.Unstacked.Add("$" + Convert.ToString(i, CultureInfo.CurrentUICulture), this._dLastRunOutput);
                 }
                 else if (!double.IsNaN(this._dLastRunOutput.Value))
