@@ -29,8 +29,9 @@ namespace PELRIMEX.Interface.UI
 
 			InitializeContent(items, itemDefault);
 
-			// The first item is shown selected when the dialog opens.
-			cmbItems.SelectedIndex = 0;
+			// The first item is shown selected when no default was matched.
+			if (cmbItems.SelectedIndex < 0)
+				cmbItems.SelectedIndex = 0;
 		}
 
 		/// <summary>
@@ -47,8 +48,9 @@ namespace PELRIMEX.Interface.UI
 			lblCombo.Content = sComments;
 			InitializeContent(items, itemDefault);
 
-			// The first item is shown selected when the dialog opens.
-			cmbItems.SelectedIndex = 0;
+			// The first item is shown selected when no default was matched.
+			if (cmbItems.SelectedIndex < 0)
+				cmbItems.SelectedIndex = 0;
 		}
 
 		/// <summary>
@@ -72,6 +74,10 @@ namespace PELRIMEX.Interface.UI
 
 				iCbo.Tag = items[i, 0].ToString();
 				iCbo.Content = items[i, 1].ToString();
+				if (items[i, 1].ToString().Equals(itemDefault, System.StringComparison.InvariantCultureIgnoreCase))
+				{
+					iCbo.IsSelected = true;
+				}
 
 				cmbItems.Items.Add(iCbo);
 			}
