@@ -302,21 +302,25 @@ namespace PELRIMEX.Interface.UI
         {
             if (this._objInsertableProduct.HasGraphicRFA)
             {
+                this._objInsertableProduct.GraphicRFA.PropertyChanged -= _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicRFA.PropertyChanged += _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicRFA.CheckThumbnail();
             }
             else if (this._objInsertableProduct.HasGraphicRVT)
             {
+                this._objInsertableProduct.GraphicRVT.PropertyChanged -= _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicRVT.PropertyChanged += _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicRVT.CheckThumbnail();
             }
             else if (this._objInsertableProduct.HasGraphicDWG3D)
             {
+                this._objInsertableProduct.GraphicDWG3D.PropertyChanged -= _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicDWG3D.PropertyChanged += _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicDWG3D.CheckThumbnail();
             }
             else if (this._objInsertableProduct.HasGraphicDWG2D)
             {
+                this._objInsertableProduct.GraphicDWG2D.PropertyChanged -= _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicDWG2D.PropertyChanged += _objInsertableProduct_PropertyChanged;
                 this._objInsertableProduct.GraphicDWG2D.CheckThumbnail();
             }
