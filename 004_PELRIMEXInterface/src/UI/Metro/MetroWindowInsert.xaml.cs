@@ -54,6 +54,7 @@ namespace PELRIMEX.Interface.UI.Metro
             this._sLocalSearchTerm = sSearchTerm;
             this.InitializeComponent();
             InternetConnectivityListener.NetworkOnline += InternetConnectivityListener_NetworkOnline;
+            this.Closed += delegate { InternetConnectivityListener.NetworkOnline -= InternetConnectivityListener_NetworkOnline; };
             // The home page must exist before OnPositionLoading is forwarded. Positioner callbacks
             // that come earlier only store the settings in _objSettings, and this line replays
             // them.
@@ -396,7 +397,15 @@ namespace PELRIMEX.Interface.UI.Metro
                 {
                     SearchGraphicFilter eCurrentPriority = evPriority.Current;
 
-                    if ((eCurrentPriority & SearchGraphicFilter.RFA) == SearchGraphicFilter.RFA)
+                    if ((eCurrentPriority & SearchGraphicFilter.ALL) == SearchGraphicFilter.ALL)
+                    {
+                        objGraphic = objProduct.GraphicDWG2D3D;
+                    }
+                    else if ((eCurrentPriority & (SearchGraphicFilter.DWG2D | SearchGraphicFilter.DWG3D)) == (SearchGraphicFilter.DWG2D | SearchGraphicFilter.DWG3D))
+                    {
+                        objGraphic = objProduct.GraphicDWG2D3D;
+                    }
+                    else if ((eCurrentPriority & SearchGraphicFilter.RFA) == SearchGraphicFilter.RFA)
                     {
                         objGraphic = objProduct.GraphicRFA;
                     }
@@ -411,14 +420,6 @@ namespace PELRIMEX.Interface.UI.Metro
                     else if ((eCurrentPriority & SearchGraphicFilter.DWG2D) == SearchGraphicFilter.DWG2D)
                     {
                         objGraphic = objProduct.GraphicDWG2D;
-                    }
-                    else if ((eCurrentPriority & (SearchGraphicFilter.DWG2D | SearchGraphicFilter.DWG3D)) == (SearchGraphicFilter.DWG2D | SearchGraphicFilter.DWG3D))
-                    {
-                        objGraphic = objProduct.GraphicDWG2D3D;
-                    }
-                    else if ((eCurrentPriority & SearchGraphicFilter.ALL) == SearchGraphicFilter.ALL)
-                    {
-                        objGraphic = objProduct.GraphicDWG2D3D;
                     }
                 }
             }
