@@ -22,6 +22,6 @@ namespace PELRIMEX.Interface.UI.ViewModel
         [LocalizableDescription("ctParkandSchools", typeof(Resources))]
         PARKSANDSCHOOLS,
         [LocalizableDescription("ctDowntown", typeof(Resources))]
-        DOWNTOWN= 5,
+        DOWNTOWN,
     }
 }
