@@ -379,9 +379,9 @@ namespace PELRIMEX.Interface.UI.ViewModel
 
         private void OnRequestClose()
         {
-            // An empty list skips the save call entirely. Saving happens before RequestClose so it
-            // completes before anyone handling the close runs.
-            if (FSRService.OnSaveExstensibleStorage != null && LstParameterItems.Count > 0)
+            // An empty list is saved too, so removed parameters stay removed. Saving happens before
+            // RequestClose so it completes before anyone handling the close runs.
+            if (FSRService.OnSaveExstensibleStorage != null)
             {
                 bool bReview = false;
                 FSRService.OnSaveExstensibleStorage(LstParameterItems.ToList(), this.SelectedConstructionType, this.TableId, this.FamilyInstanceId, this.IsTableUdpate, out bReview);

@@ -129,7 +129,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
 
         private void OnRequestClose()
         {
-            // Unlike the parameter dialog, the sites are saved even when the list is empty, so
+            // As in the parameter dialog, the sites are saved even when the list is empty, so
             // removing every site is also stored.
             if (SiteService.OnSaveExstensibleStorage != null)
             {
