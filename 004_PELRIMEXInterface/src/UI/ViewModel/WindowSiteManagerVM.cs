@@ -87,6 +87,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
                 // directly instead of going through this setter.
                 this.Name = _objSelectedSite.Name;
                 this.Description = _objSelectedSite.Description;
+                OnPropertyChanged("SelectedSite");
             }
         } 
         #endregion Properties
