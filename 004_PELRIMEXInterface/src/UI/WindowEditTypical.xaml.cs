@@ -36,6 +36,7 @@ namespace PELRIMEX.Interface.UI
             InitializeComponent();
 
             ServiceSearch.OnSearchOfflineCompleted += new EventHandler(ServiceSearch_OnSearchOfflineCompleted);
+            Closed += (sender, e) => ServiceSearch.OnSearchOfflineCompleted -= new EventHandler(ServiceSearch_OnSearchOfflineCompleted);
 
             foreach (ModelProjectTypical objTypical in lstTypicals)
             {
