@@ -100,8 +100,8 @@ namespace PELRIMEX.Interface.UI
                 catch (LibrarySearchError ex)
                 {
                     // CheckLibrary is reached with the lookup result even when it is null;
-                    // objLibrary.Author must be non-null for this row to be built.
-                    _lstInvalidLibraries.Add(new PELRIMEXInvalidLibraryInfo(objLibrary.Author.Name, objLibrary.Name, objLibrary.Version, ex.ErrorType));
+                    // in that case the row is built with empty author, name and version.
+                    _lstInvalidLibraries.Add(new PELRIMEXInvalidLibraryInfo(objLibrary?.Author?.Name, objLibrary?.Name, objLibrary != null ? objLibrary.Version : default, ex.ErrorType));
                 }
             }
         }
