@@ -165,6 +165,10 @@ namespace PELRIMEX.Interface.UI
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            if (FSRService.VmFSRMain != null)
+            {
+                FSRService.VmFSRMain.RequestClose -= OnViewModelRequestClose;
+            }
             FSRService.VmFSRMain.Close.Execute(sender);
         }
 
