@@ -125,6 +125,10 @@ namespace PELRIMEX.Interface.UI
             {
                 // Insert as new first item => manual new group
                 _sSelectedGroup = cboGroup.Text;
+                if (String.IsNullOrEmpty(_sSelectedGroup) || _sSelectedGroup.Trim().Length == 0)
+                {
+                    return;
+                }
                 lstGroups.Insert(0, _sSelectedGroup);
             }
 
