@@ -313,6 +313,13 @@ namespace PELRIMEX.Interface.UI
                 objWorker.DoWork -= objWorker_DoWork;
                 objWorker.RunWorkerCompleted -= objWorker_RunWorkerCompleted;
             }
+            if (e.Error != null)
+            {
+                ServiceLogger.LogMessage("*** ERROR trying to load online libraries. See details below.");
+                ServiceLogger.LogError(e.Error);
+                lvOnlineLibraries.Background = FindResource("WindowDefaultBrush") as VisualBrush;
+                return;
+            }
             var objOnlineAuthor = e.Result as ModelOnlineAuthor;
             ShowOnlineLibrary(objOnlineAuthor);
         }
@@ -601,6 +608,7 @@ namespace PELRIMEX.Interface.UI
                 var enuResult = MessageBox.Show(this, PELRIMEX.Interface.Properties.Resources.msgOfflineSearchZeroResults, PELRIMEX.Interface.Properties.Resources.msgOfflineSearchZeroResultsTitle, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
                 if (enuResult == MessageBoxResult.Yes)
                 {
+                    _bShouldReturnFromSearch = false;
                     tiOnline.IsSelected = true;
                     DoSearch();
                     return;
@@ -782,7 +790,7 @@ namespace PELRIMEX.Interface.UI
             _objSelectedSmartSearch = objSmartSearch;
             _objSelectedLocation = ServiceCache.GetLocationViewModel(SelectedSmartSearch.Location.Number);
 
-            ServiceSearch.SearchAdvancedOffline(SelectedLocation, objSmartSearch.Search.Conditions, CurrentDisplayGraphicType);
+            StartInstanceAdvancedLocalSearch(objSmartSearch.Search.Conditions);
 
             // Configure the interface for smart search edit and search
             ucSharedSmartCommands.Visibility = Visibility.Visible;
@@ -1132,8 +1140,8 @@ namespace PELRIMEX.Interface.UI
 
         private void objLoadProductsWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The result is null after cancellation or an error, which empties the bound list.
-            _lstClassificationProducts = (e.Result as List<AModelProductGraphic>);
+            // The list is null after cancellation or an error, which empties the bound list.
+            _lstClassificationProducts = e.Error == null ? (e.Result as List<AModelProductGraphic>) : null;
             FirePropertyChanged("ClassificationProducts");
             Cursor = Cursors.Arrow;
 
@@ -1153,7 +1161,7 @@ namespace PELRIMEX.Interface.UI
 
         private void objLoadProductsSharedFolderWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            _lstClassificationProducts = (e.Result as List<AModelProductGraphic>);
+            _lstClassificationProducts = e.Error == null ? (e.Result as List<AModelProductGraphic>) : null;
             FirePropertyChanged("ClassificationProducts");
             Cursor = Cursors.Arrow;
 
@@ -2632,7 +2640,7 @@ namespace PELRIMEX.Interface.UI
                 DoSaveSmartSearch(ServiceSearch.Search, objControl.EditFormNameValue, SelectedLocation);
                 // After saving, the new conditions are searched at once so the results match what
                 // was saved.
-                ServiceSearch.SearchAdvancedOffline(SelectedLocation, objControl.GetConditions(), CurrentDisplayGraphicType);
+                StartInstanceAdvancedLocalSearch(objControl.GetConditions());
             }
             HideInstanceAdvancedSearchForms();
         }
@@ -2663,7 +2671,7 @@ namespace PELRIMEX.Interface.UI
                 }
 
                 DoSaveSmartSearchFromEdit(objControl.EditFormNameValue, objControl.GetConditions());
-                ServiceSearch.SearchAdvancedOffline(SelectedLocation, SelectedSmartSearch.Search.Conditions, CurrentDisplayGraphicType);
+                StartInstanceAdvancedLocalSearch(SelectedSmartSearch.Search.Conditions);
             }
             HideInstanceAdvancedSearchForms();
         }
@@ -2742,7 +2750,7 @@ namespace PELRIMEX.Interface.UI
                         ServiceSearch.Search.AddCondition(objCondition);
                     }
                     DoSaveSharedSmartSearchFromEdit(objControl.EditFormNameValue, objControl.GetConditions());
-                    ServiceSearch.SearchAdvancedOffline(SelectedLocation, SelectedSmartSearch.Search.Conditions, CurrentDisplayGraphicType);
+                    StartInstanceAdvancedLocalSearch(SelectedSmartSearch.Search.Conditions);
                 }
                 HideInstanceAdvancedSearchForms();
             }
@@ -2865,18 +2873,16 @@ namespace PELRIMEX.Interface.UI
                 hitTestResult = VisualTreeHelper.GetParent(hitTestResult);
             } while (hitTestResult != null);
             
-            // When the drop point hits no item, the target falls back to the selected smart
-            // search, or to the first item when nothing is selected.
+            // When the drop point hits no item, the target falls back to the selected item, or to
+            // the first item when nothing is selected.
             if (searchItem == null)
             {
-                if (trvSmartSearches.SelectedItem == null)
+                object objFallbackItem = trvSmartSearches.SelectedItem ?? trvSmartSearches.Items[0];
+                if (objFallbackItem is ViewModelLocation)
                 {
-                    searchItem = trvSmartSearches.Items[0] as ISmartSearch;
+                    return (objFallbackItem as ViewModelLocation).Location.Location;
                 }
-                else
-                {
-                    searchItem = trvSmartSearches.SelectedItem as ISmartSearch;
-                }
+                searchItem = objFallbackItem as ISmartSearch;
             }
             return searchItem.Location;
         }
