@@ -121,7 +121,20 @@ namespace PELRIMEX.Interface.UI
 		/// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
 		private void btnExport_Click(object sender, RoutedEventArgs e)
 		{
-			DoExport();
+			try
+			{
+				DoExport();
+			}
+			catch (Exception ex)
+			{
+				ServiceLogger.LogError(ex);
+				MessageBox.Show(this,
+				                string.Format(
+						CONST_S_UNKNOWN_ERROR, ex.Message),
+				                CONST_S_UNKNONW_ERROR_TITLE,
+				                MessageBoxButton.OK,
+				                MessageBoxImage.Warning);
+			}
 		}
 
 		/// <summary>
@@ -706,26 +719,40 @@ namespace PELRIMEX.Interface.UI
 		{
 			//limpando tudo o que já estava na lista
 			PELRIMEXProject iExportProject = CurrentProject;
+			var lstOriginalProducts = new List<PELRIMEXProduct>(iExportProject.GetProducts());
+			var sOriginalFilename = iExportProject.Filename;
+			var sOriginalName = iExportProject.Name;
 
 			// CurrentProject is the project object passed to the constructor, not a copy: its
-			// products, file name and name are replaced, so the caller's project changes and later
-			// comparisons use the exported list as the current one.
-			iExportProject.Products.Clear();
-			iExportProject.Filename = sPath;
-			//adicionando apenas a primeira chave
-			//as demais, são apenas quantidades
-			foreach (ProductResult iProduct in ResultProducts)
+			// products, file name and name are replaced only while the file is written and are
+			// put back afterwards.
+			try
 			{
-				// Every grouped item is written, so quantities survive. Example: a union row with
-				// Current 2 and Proposed 5 writes seven products; a subtraction row writes only
-				// its unmatched items.
-				iExportProject.AddProducts(iProduct.Products);
+				iExportProject.Products.Clear();
+				iExportProject.Filename = sPath;
+				//adicionando apenas a primeira chave
+				//as demais, são apenas quantidades
+				if (ResultProducts != null)
+				foreach (ProductResult iProduct in ResultProducts)
+				{
+					// Every grouped item is written, so quantities survive. Example: a union row with
+					// Current 2 and Proposed 5 writes seven products; a subtraction row writes only
+					// its unmatched items.
+					iExportProject.AddProducts(iProduct.Products);
+				}
+
+				// DateTime.Now is formatted with the current culture.
+				iExportProject.Name = string.Format(CONST_S_EXPORT_NAME, DateTime.Now);
+
+				PELRIMEXParser.Write(iExportProject, iExportProject.Filename);
 			}
-
-			// DateTime.Now is formatted with the current culture.
-			iExportProject.Name = string.Format(CONST_S_EXPORT_NAME, DateTime.Now);
-
-			PELRIMEXParser.Write(iExportProject, iExportProject.Filename);
+			finally
+			{
+				iExportProject.Products.Clear();
+				iExportProject.AddProducts(lstOriginalProducts);
+				iExportProject.Filename = sOriginalFilename;
+				iExportProject.Name = sOriginalName;
+			}
 		}
 
 		/// <summary>
