@@ -51,6 +51,7 @@ namespace PELRIMEX.Interface.UI
             this._sOriginalName = objLocation.Name;
             this._sOriginalPath = objLocation.Path;
             Title = this._sOriginalName;
+            this.txtName.Text = this._sOriginalName;
             this.txtPath.Text = this._sOriginalPath;
         }
 
