@@ -347,6 +347,12 @@ namespace PELRIMEX.Interface.UI
             if (cboAngleType.SelectedItem == null)
                 throw new ArgumentException(CONST_S_INVALID_ANGLE_TYPE);
 
+            if (_objProject.LengthUnit == null)
+                throw new ArgumentNullException("LengthUnit");
+
+            if (_objProject.AngleUnit == null)
+                throw new ArgumentNullException("AngleUnit");
+
             // This has to come before the two type assignments below, because SetRotationValue
             // compares the old unit with the selection.
             SetRotationValue();
