@@ -209,7 +209,7 @@ namespace PELRIMEX.Interface.UI
                 }
                 catch (Exception ex)
                 {
-
+                    continue;
                 }
 
                 String sOldIdentifier = null;
@@ -222,10 +222,9 @@ namespace PELRIMEX.Interface.UI
 
                 }
 
-                // If generating an identifier throws, it counts as an empty string. So when both
-                // sides fail, the product is left alone. When only one side fails, the other
-                // side's value is written back: an empty string if the clone was the one that
-                // failed.
+                // If generating the clone's identifier throws, the product is left alone. If only
+                // the original's identifier fails, it counts as an empty string and the clone's
+                // value is written back.
                 if (sNewIdentifier == null)
                     sNewIdentifier = String.Empty;
                 if (sOldIdentifier == null)
@@ -328,7 +327,8 @@ namespace PELRIMEX.Interface.UI
             // later one wins.
             Dictionary<String, ModelFinishedProduct> mapProdByHandle = new Dictionary<string, ModelFinishedProduct>(StringComparer.InvariantCultureIgnoreCase);
             foreach (ModelFinishedProduct objProd in _lstProducts)
-                mapProdByHandle[objProd.Handle] = objProd;
+                if (null != objProd.Handle)
+                    mapProdByHandle[objProd.Handle] = objProd;
 
             // Only products whose handle appears in the file are updated. The options string from
             // the file replaces their finishes, and then everything is applied to the originals.
@@ -346,7 +346,8 @@ namespace PELRIMEX.Interface.UI
         {
             Dictionary<String, ModelFinishedProduct> mapProdByHandle = new Dictionary<string, ModelFinishedProduct>(StringComparer.InvariantCultureIgnoreCase);
             foreach (ModelFinishedProduct objProd in _lstProducts)
-                mapProdByHandle[objProd.Handle] = objProd;
+                if (null != objProd.Handle)
+                    mapProdByHandle[objProd.Handle] = objProd;
 
             // The project is written to a temporary file and read back to get a separate copy.
             // Updating that copy leaves _objSelectionProject untouched. The temporary file is
@@ -358,9 +359,8 @@ namespace PELRIMEX.Interface.UI
             File.Delete(sTempPath);
             foreach (PELRIMEXProduct objProduct in arrProducts)
             {
-                // Unlike ReadVisualEditorResultAndApply, there is no null check on the handle
-                // here. The dictionary lookup throws if a product's handle is null.
-                if (mapProdByHandle.ContainsKey(objProduct.Handle))
+                // As in ReadVisualEditorResultAndApply, products without a handle are skipped.
+                if (null != objProduct.Handle && mapProdByHandle.ContainsKey(objProduct.Handle))
                 {
                     objProduct.OptionsNumber = mapProdByHandle[objProduct.Handle].GenerateStringIdentifier(false);
                     objProduct.OptionsDescription = mapProdByHandle[objProduct.Handle].ToString(false, false);
