@@ -426,6 +426,7 @@ namespace PELRIMEX.Interface.UI
          SaveProxyChanges();
 			SaveGeneralChanges();
          SaveDialogPreferencesChanges();
+         SaveWarehouseChanges();
       }
 
       protected void ShowProgressbarDialog(string sTitle)
