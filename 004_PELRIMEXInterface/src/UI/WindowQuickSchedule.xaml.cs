@@ -24,6 +24,7 @@ namespace PELRIMEX.Interface.UI
 
         private ObservableCollection<PELRIMEXGroupProxy> _lstGroups;
         private ObservableCollection<PELRIMEXScheduleItem> _lstScheduleItems = new ObservableCollection<PELRIMEXScheduleItem>();
+        private bool _bIDQuoteAvailable;
 
         #endregion
 
@@ -49,7 +50,8 @@ namespace PELRIMEX.Interface.UI
             lsvGroups.ItemsSource = _lstGroups;
             dgrScheduleProducts.ItemsSource = _lstScheduleItems;
             
-            btnExport.IsEnabled = bEnableIDQuote && System.IO.File.Exists(GetIDQuoteApplicationPath());
+            _bIDQuoteAvailable = bEnableIDQuote && System.IO.File.Exists(GetIDQuoteApplicationPath());
+            btnExport.IsEnabled = _bIDQuoteAvailable;
         }
 
         #endregion
@@ -134,7 +136,7 @@ namespace PELRIMEX.Interface.UI
                 }
             }
             // With nothing selected there is nothing to send, so Export is disabled.
-            btnExport.IsEnabled = (_lstScheduleItems.Count > 0);
+            btnExport.IsEnabled = _bIDQuoteAvailable && (_lstScheduleItems.Count > 0);
         }
 
         #endregion
