@@ -850,7 +850,7 @@ namespace PELRIMEX.Interface.UI {
                 objPosition.SetFirstSelectedOption(null);
             }
 
-            this.RefreshLimitations(objPosition, iIndex);
+            this.RefreshLimitations(objPosition, this.lstPositions.SelectedIndex);
             this.UpdateTextures();
         }
 
@@ -1641,6 +1641,7 @@ namespace PELRIMEX.Interface.UI {
                 try {
                     sNew = this._lstProducts[i].GenerateStringIdentifier(false);
                 } catch {
+                    continue;
                 }
                 string sOri = null;
                 try {
@@ -1656,8 +1657,8 @@ namespace PELRIMEX.Interface.UI {
                 }
 
                 // Only products whose finish identifier changed are written back and flagged as
-                // Changed. An identifier that fails to generate counts as an empty string, so two
-                // failures compare equal and nothing is written.
+                // Changed. An original identifier that fails to generate counts as an empty
+                // string; a working copy whose identifier fails is skipped and nothing is written.
                 if (!sNew.Equals(sOri)) {
                     // _lstProducts holds clones made in the same order as _lstOriginalProducts in
                     // InitializeAttributes, so index i pairs a working copy with its original. The
