@@ -156,9 +156,9 @@ namespace PELRIMEX.Interface.UI
             worker.DoWork += (sender, e) => _objClient.SendToWarehouse(ServiceMain.WebServiceKey, this, sDestinationEmail, sTitle, sMessage, _sAttachmentTempPath, _objDocumentType);
             worker.RunWorkerCompleted += (sender, e) =>
             {
-                // An exception thrown out of SendToWarehouse is only shown here; _bUploading stays
-                // true and the temp file is kept.
-                if (e.Error != null) ShowUnknownError(e.Error);
+                // An exception thrown out of SendToWarehouse clears _bUploading and is shown here;
+                // the temp file is kept.
+                if (e.Error != null) { _bUploading = false; ShowUnknownError(e.Error); }
             };
             worker.RunWorkerAsync();
         }
@@ -263,7 +263,7 @@ namespace PELRIMEX.Interface.UI
                 this.txtMessage.IsEnabled = true;
             }
             this.pnlProgressBar.Visibility = Visibility.Hidden;
-            this.btnProceed.Visibility = Visibility.Visible;
+            this.btnProceed.Visibility = bAllowChange ? Visibility.Visible : Visibility.Hidden;
         }
 
         private void ShowInvalidDestination()
