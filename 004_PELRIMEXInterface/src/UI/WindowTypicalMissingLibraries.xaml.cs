@@ -39,12 +39,17 @@ namespace PELRIMEX.Interface.UI
         }
 
 		/// <summary>
-		/// Proceed stays disabled unless every invalid library is installed; unresolved libraries
-		/// are not checked here.
+		/// Proceed stays disabled while any library is unresolved or any invalid library is not installed.
 		/// </summary>
 		private void SetStatus(object sender, RoutedEventArgs e)
 		{
 			btnProceed.IsEnabled = false;
+
+			//unresolved libraries => can't continue.
+			if (ucMissingLibraries.UnresolvedLibraries.Count > 0)
+			{
+				return;
+			}
 
 			//validate libs
 			if (ucMissingLibraries.InvalidLibraries.Count > 0)
