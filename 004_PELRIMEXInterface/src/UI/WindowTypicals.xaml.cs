@@ -765,6 +765,9 @@ namespace PELRIMEX.Interface.UI
 			if (scrollbar != null)
 				return;
 
+			if (this.SelectedTypical == null)
+				return;
+
 			InsertTypical();
 		}
 
