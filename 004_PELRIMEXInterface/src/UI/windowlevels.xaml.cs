@@ -289,9 +289,12 @@ namespace PELRIMEX.Interface.UI
             if (txt != null)
             {
                 // The float pattern also matches an empty string, so the IsNullOrEmpty check is
-                // what rejects a blank elevation before Double.Parse runs.
+                // what rejects a blank elevation before the value is parsed.
+                double dElevation;
                 if (!System.Text.RegularExpressions.Regex.IsMatch(txt.Text,CONST_S_REGEX_FLOAT) 
-                    || string.IsNullOrEmpty(txt.Text))
+                    || string.IsNullOrEmpty(txt.Text)
+                    || !Double.TryParse(txt.Text, System.Globalization.NumberStyles.Float,
+                        System.Globalization.CultureInfo.InvariantCulture, out dElevation))
                 {
                     System.Windows.MessageBox.Show(CONST_S_MESSAGE_INVALID_ELEVATION, CONST_S_MESSAGE_TITLE,
                         MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -303,7 +306,7 @@ namespace PELRIMEX.Interface.UI
                     return;
                 PELRIMEXProjectView oldView = lvLevels.SelectedItem as PELRIMEXProjectView;
                 PELRIMEXProjectView newView = PELRIMEXProjectView.Clone(oldView);
-                newView.Elevation = Double.Parse(txt.Text);
+                newView.Elevation = dElevation;
                 OnCHANGE(_iParentHandle, oldView, newView);
             }
         }
@@ -331,9 +334,12 @@ namespace PELRIMEX.Interface.UI
             TextBox txt = sender as TextBox;
             if (txt != null)
             {
-                // Type must be a positive integer as defined by the pattern above before
-                // Int32.Parse runs.
-                if (!System.Text.RegularExpressions.Regex.IsMatch(txt.Text, CONST_S_REGEX_INT_POSITIVE))
+                // Type must be a positive integer as defined by the pattern above and must fit
+                // in an Int32.
+                int iType;
+                if (!System.Text.RegularExpressions.Regex.IsMatch(txt.Text, CONST_S_REGEX_INT_POSITIVE)
+                    || !Int32.TryParse(txt.Text, System.Globalization.NumberStyles.None,
+                        System.Globalization.CultureInfo.InvariantCulture, out iType))
                 {
                     System.Windows.MessageBox.Show(CONST_S_MESSAGE_INVALID_TYPE, CONST_S_MESSAGE_TITLE,
                         MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -345,7 +351,7 @@ namespace PELRIMEX.Interface.UI
                     return;
                 PELRIMEXProjectView oldView = lvLevels.SelectedItem as PELRIMEXProjectView;
                 PELRIMEXProjectView newView = PELRIMEXProjectView.Clone(oldView);
-                newView.Type = Int32.Parse(txt.Text);
+                newView.Type = iType;
                 OnCHANGE(_iParentHandle, oldView, newView);
             }
         }
