@@ -33,5 +33,19 @@ namespace PELRIMEX.Tests.Interface
             Assert.Equal("Chair", objSaved.Term);
             Assert.False(objSaved.CanRemove);
         }
+
+        [Fact]
+        public void Clearing_the_field_of_a_row_clears_its_criteria_and_term()
+        {
+            ModelCondition objRow = new ModelCondition(null, true);
+            objRow.Field = SearchServices.DefaultField;
+            objRow.Term = "chair";
+
+            objRow.Field = null;
+
+            Assert.Null(objRow.ModelField);
+            Assert.Null(objRow.Criteria);
+            Assert.Null(objRow.Term);
+        }
     }
 }

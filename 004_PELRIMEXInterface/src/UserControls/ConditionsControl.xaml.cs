@@ -110,10 +110,9 @@ namespace PELRIMEX.Interface.UserControls
         private void UpdateFieldValues()
         {
             // The old term is cleared when there is no criteria, or when the new field's criteria
-            // type class differs from the old one; otherwise it is kept across field changes. This
-            // dereferences _objField, so setting Field to null while a typed criteria is present
-            // would throw.
-            if (_objCriteria == null || _objCriteria.CriteriaType == null ||
+            // type class differs from the old one; otherwise it is kept across field changes. A
+            // null field also clears the term.
+            if (_objField == null || _objCriteria == null || _objCriteria.CriteriaType == null ||
                 _objCriteria.CriteriaType.GetType() != _objField.CriteriaType.GetType())
             {
                 _objTerm = null;
@@ -270,13 +269,17 @@ namespace PELRIMEX.Interface.UserControls
     public class TermTemplateSelector : DataTemplateSelector
     {
         /// <summary>
-        /// The content is the row's ModelField, which is null until a field is set; modelField is
-        /// dereferenced without a check.
+        /// The content is the row's ModelField, which is null until a field is set; a null item
+        /// falls back to the base selection.
         /// </summary>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
             FrameworkElement element = container as FrameworkElement;
             ModelConditionField modelField = item as ModelConditionField;
+            if (modelField == null)
+            {
+                return base.SelectTemplate(item, container);
+            }
 
             if (modelField.OriginalField.CriteriaType is StringFieldType)
             {
