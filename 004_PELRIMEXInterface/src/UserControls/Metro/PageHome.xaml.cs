@@ -165,6 +165,7 @@ return;}
         {
             // Returns to the group shown before the current one; before any switch the last list
             // is null.
+            if (_objLastList == null) { return; }
             ShowList(_objLastList, _btnLast, _objLastArea, _objCurrentItemListView);
         }
 
@@ -229,6 +230,7 @@ return;}
         public void CancelSearch()
         {
             _objDataSource.CancelSearch();
+            _sCurrentSearch = null;
             
             ShowLastList();
         }
