@@ -196,9 +196,8 @@ namespace PELRIMEX.Interface.UserControls.Metro
             {
                 if (lvDetails.SelectedItem != null)
                 {
-                    // The page's DataContext is the item, so this cast is null unless the item
-                    // itself is a DoubleSource.
-                    RaiseItemClickedEvent(lvDetails.SelectedItem as IMetroItem, this.DataContext as Common.Interface.DataSources.DoubleSource);
+                    // Reports the list owner source this page was opened from.
+                    RaiseItemClickedEvent(lvDetails.SelectedItem as IMetroItem, _objListOwnerSource);
                 }
             }, System.Windows.Threading.DispatcherPriority.Send);
         }
