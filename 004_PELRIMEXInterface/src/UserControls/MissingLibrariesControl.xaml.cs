@@ -193,6 +193,7 @@ namespace PELRIMEX.Interface.UserControls
             else
             {
                 this.lblError.Visibility = System.Windows.Visibility.Hidden;
+                this.btnInstalling.IsEnabled = true;
                 if (this.InvalidLibraries.Count > 0)
                 {
                     this.lblTitle.Visibility = System.Windows.Visibility.Visible;
