@@ -47,6 +47,8 @@ namespace PELRIMEX.Interface.UserControls
         }
         ~OptionGroupControl()
         {
+            if (_evItemChanged == null)
+                return;
             this.lvTextGroup.SelectionChanged -= _evItemChanged;
             this.lvVisualGroup.SelectionChanged -= _evItemChanged;
         }
