@@ -46,7 +46,6 @@ namespace OblaDex.Core.Model
             if (ActivitiesSessions.ContainsKey(sFileName))
             {
                 _objCurrentActivity = ActivitiesSessions[sFileName];
-                CurrentActivitySession.CurrentPeriod.Stop();
                 CurrentActivitySession.AddNewPeriod();
             }
             else
@@ -67,16 +66,14 @@ namespace OblaDex.Core.Model
         }
 
         /// <summary>
-        /// Stops that file's period and leaves no current session, even if a different file was
+        /// Stops the running period and leaves no current session, even if a different file was
         /// current.
         /// </summary>
         public void CloseActivity(string sFileName)
         {
             if (!ActivitiesSessions.ContainsKey(sFileName)) return;
 
-            _objCurrentActivity = ActivitiesSessions[sFileName];
-            CurrentActivitySession.CurrentPeriod.Stop();
-            _objCurrentActivity = null;
+            CloseActivity();
         }
 
         public TimeSpan GetActivityPeriod()
@@ -95,11 +92,13 @@ namespace OblaDex.Core.Model
         public void ActivitySave(string sFileName)
         {
             // The indexer throws KeyNotFoundException for a file name that was never added.
+            var bWasCurrent = CurrentActivitySession == ActivitiesSessions[sFileName];
+            if (!bWasCurrent) CloseActivity();
             _objCurrentActivity = ActivitiesSessions[sFileName];
             // A save gets a new number and starts a new period, so time before and after the save
             // is recorded apart.
             CurrentActivitySession.Save();
-            CurrentActivitySession.CurrentPeriod.Stop();
+            if (bWasCurrent) CurrentActivitySession.CurrentPeriod.Stop();
             CurrentActivitySession.AddNewPeriod();
         }
 

@@ -61,6 +61,23 @@ namespace PELRIMEX.Tests.OblaDex
         }
 
         [Fact]
+        public void ReopeningSavingOrClosingAnotherFileCreditsOnlyTheCurrentFile()
+        {
+            var objClient = Open("a.dwg", "b.dwg");
+            DateTime dtBeforeReopen = DateTime.Now;
+            System.Threading.Thread.Sleep(20);
+
+            objClient.AddNewActivityPeriod("a.dwg", new AutoCADActivitySession("a.dwg", new AutoCADActivityParameter()));
+            Assert.True(objClient.ActivitiesSessions["a.dwg"].Periods[0].EndDate <= dtBeforeReopen);
+            objClient.ActivitySave("b.dwg");
+            Assert.Equal("b.dwg", objClient.CurrentActivitySession.Name);
+            Assert.Equal(1, ActivePeriods(objClient));
+            objClient.CloseActivity("a.dwg");
+            Assert.Null(objClient.CurrentActivitySession);
+            Assert.Equal(0, ActivePeriods(objClient));
+        }
+
+        [Fact]
         public void RestoredSessionHasNoCurrentPeriodUntilOneIsAdded()
         {
             var lstPeriods = new List<IPeriod> { new Period(DateTime.Now.AddHours(-1), DateTime.Now) };
