@@ -84,12 +84,12 @@ namespace PELRIMEX.Core.Entities.Search
         #endregion
 
         /// <summary>
-        /// Results are appended to the existing list and never cleared here, so calling this twice
-        /// adds duplicates.
+        /// The existing results are cleared first, so each call lists only the current matches.
         /// </summary>
         public void RefreshResults(ILOCATION objLocation)
         {
             {
+                _lstResults.Clear();
                 // Author and library conditions are matched by CriteriaType reference, so a field
                 // must share the same type instance as AuthorField or LibraryField to be treated
                 // as one.
