@@ -20,6 +20,7 @@ namespace PELRIMEX.Core.Entities.Search.Criterias
         {
             // Formats a string search term into a regular expression
             string sTerm = objTerm as string;
+            if (string.IsNullOrEmpty(sTerm)) return objTerm;
             string sPrefix = string.Empty;
             string sSuffix = string.Empty;
             // A character counts as a boundary character when it is not a word character (a
