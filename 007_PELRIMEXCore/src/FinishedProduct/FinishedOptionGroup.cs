@@ -50,8 +50,8 @@ namespace PELRIMEX.Core.FinishedProduct
         }
 
         /// <summary>
-        /// Builds the proxy list lazily on first access to SubOptions, with one proxy per stored
-        /// option, in the stored order.
+        /// Builds the proxy list lazily on first access to SubOptions or first filtering, with one
+        /// proxy per stored option, in the stored order.
         /// </summary>
         private void LoadSubOptionProxies()
         {
@@ -85,6 +85,8 @@ namespace PELRIMEX.Core.FinishedProduct
             // With no limitations the current list is kept, so an empty range never empties the
             // options.
             if (_lstLimitations.Count == 0) return;
+            if (_lstSubOptions == null)
+                LoadSubOptionProxies();
             FinishedOption objSelected = null;
             // The selected option is captured before filtering because the index refers to the
             // unfiltered order.
@@ -94,7 +96,7 @@ namespace PELRIMEX.Core.FinishedProduct
             DoFilterLimitations();
 
             // Restores the selection by number in the new order; if the option was filtered out,
-            // the old index is left as is and may now point at a different option or past the end.
+            // the selection is cleared.
             if (objSelected != null)
             {
                 for (int i = 0; i < _lstSubOptions.Count; i++)
@@ -105,6 +107,7 @@ namespace PELRIMEX.Core.FinishedProduct
                         return;
                     }
                 }
+                SelectedOptionIndex = -1;
             }
         }
 
@@ -114,8 +117,9 @@ namespace PELRIMEX.Core.FinishedProduct
         /// </summary>
         protected void DoFilterLimitations()
         {
-            // Assumes the proxies are already loaded; callers reach this after SubOptions has
-            // built _lstSubOptions.
+            // Loads the proxies first if SubOptions has not built _lstSubOptions yet.
+            if (_lstSubOptions == null)
+                LoadSubOptionProxies();
             _lstSubOptions.Clear();
             IOPTION objOption;
             foreach (IOPTION_LIMITATION objLimit in _lstLimitations)
