@@ -153,19 +153,29 @@ namespace PELRIMEX.Core.FinishedProduct
 
                     //append the values together, number for finished value and number - description for the finished description
                     //this value will not have a trailing backslash
-                    sbFinishedValue.Append(string.Format(@"{0}\", objSelectedOption.Option.DisplayNumber));
-                    // Each level adds "number - description\", e.g. "A - Oak\B - Matte\".
-                    sbFinishedDescription.Append(string.Format(@"{0} - {1}\", objSelectedOption.Option.DisplayNumber, objSelectedOption.Option.Description));
+                    if (objSelectedOption.Option != null)
+                    {
+                        sbFinishedValue.Append(string.Format(@"{0}\", objSelectedOption.Option.DisplayNumber));
+                        // Each level adds "number - description\", e.g. "A - Oak\B - Matte\".
+                        sbFinishedDescription.Append(string.Format(@"{0} - {1}\", objSelectedOption.Option.DisplayNumber, objSelectedOption.Option.Description));
+                    }
                     objSelectedOption = objSelectedOption.SelectedSubOption;
                 }
 
                 _sFinishedValue = sbFinishedValue.ToString();
-                // Cuts the last backslash, e.g. "A\B\" becomes "A\B". The loop always appends at
-                // least once, so a backslash is present.
-                _sFinishedValue = _sFinishedValue.Remove(_sFinishedValue.LastIndexOf("\\"));
-
                 _sFinishedDescription = sbFinishedDescription.ToString();
-                _sFinishedDescription = _sFinishedDescription.Remove(_sFinishedDescription.LastIndexOf("\\"));
+                // Cuts the last backslash, e.g. "A\B\" becomes "A\B". Levels without an option
+                // append nothing, so with no text the default value is used instead.
+                if (_sFinishedValue.Length > 0)
+                {
+                    _sFinishedValue = _sFinishedValue.Remove(_sFinishedValue.LastIndexOf("\\"));
+                    _sFinishedDescription = _sFinishedDescription.Remove(_sFinishedDescription.LastIndexOf("\\"));
+                }
+                else
+                {
+                    _sFinishedValue = CONST_S_DEFAULT_FINISHED_VALUE;
+                    _sFinishedDescription = CONST_S_DEFAULT_FINISHED_VALUE;
+                }
                 
 
             }
