@@ -73,12 +73,16 @@ namespace PELRIMEX.Core.FinishedProduct
         }
 
         /// <summary>
-        /// Uses the reference hash while Equals compares by value, so two equal chains can hash
-        /// differently in hashed collections.
+        /// Hashes the option numbers of the chain, ignoring case, to match Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            int hash = 17;
+            if (_objOptionModel != null && _objOptionModel.Number != null)
+                hash = StringComparer.InvariantCultureIgnoreCase.GetHashCode(_objOptionModel.Number);
+            if (_objSelectedSubOption != null)
+                hash = unchecked(hash * 31 + _objSelectedSubOption.GetHashCode());
+            return hash;
         }
 
         /// <summary>
