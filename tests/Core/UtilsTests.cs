@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Xml;
 using PELRIMEX.Core.Utils;
 using Xunit;
 
@@ -49,6 +50,18 @@ namespace PELRIMEX.Tests.Core
             Assert.Equal(Finish.Gloss, objRead.Finish);
             Assert.Equal("M", objRead.Main.Code);
             Assert.Equal(new[] { "a", "b" }, new[] { objRead.Parts[0].Code, objRead.Parts[1].Code });
+        }
+
+        [Fact]
+        public void XmlConverterWritesANullStringAndReadsADocumentWithDeclaration()
+        {
+            // Name is null; the file read back starts with an XML declaration.
+            XmlDocument objDocument = new XmlDocument();
+            objDocument.LoadXml("<?xml version=\"1.0\" encoding=\"utf-8\"?>" + XmlConverter.ConvertToDocument(new Sample { Count = 3 }).OuterXml);
+
+            Sample objRead = new Sample();
+            XmlConverter.LoadFromDocument(objDocument, objRead, new Mapper());
+            Assert.Equal(3, objRead.Count);
         }
 
         [Fact]

@@ -292,9 +292,8 @@ namespace PELRIMEX.Core.Utils
                 XmlNode objAttribute = CreateAndAddEmptyAttribute( objDocument, objCurrentNode, objProperty );
 
                 object objValue = objProperty.GetGetMethod().Invoke( objItem, new object[0] );
-                // A null string property throws here, unlike the null check used for complex
-                // values in WriteProperties.
-                objAttribute.InnerText = objValue.ToString();
+                // A null string property is written as an empty attribute.
+                objAttribute.InnerText = ( objValue == null ? string.Empty : objValue.ToString() );
             }
 
             public override void ReadFromXml(object objItem, XmlNode objNode, PropertyInfo objProperty)
@@ -459,7 +458,7 @@ namespace PELRIMEX.Core.Utils
         public static void LoadFromDocument( XmlDocument objDocument, 
             object objEmptyItem, IXmlConverterInterfaceMapper objMapper )
         {
-            ReadProperties( objEmptyItem, objDocument.FirstChild, objMapper );
+            ReadProperties( objEmptyItem, objDocument.DocumentElement, objMapper );
         }
 
         #endregion
@@ -478,7 +477,8 @@ namespace PELRIMEX.Core.Utils
             foreach ( PropertyInfo objProperty in arrProperties )
             {
                 // Only store writable properties and not the EntityRef thing.
-                if ( ( objProperty.CanRead && objProperty.CanWrite ) || 
+                if ( ( objProperty.CanRead && objProperty.CanWrite && ( objProperty.GetSetMethod() != null ||
+                    !( HasConverter( objProperty.PropertyType ) || objProperty.PropertyType.IsEnum ) ) ) || 
                     IsExtraProperty( objItem, objProperty, mapExtraProperties ) )
                 {
                     Type objType = objProperty.PropertyType;
@@ -511,7 +511,8 @@ namespace PELRIMEX.Core.Utils
                                 foreach ( object objChild in (objValue as IList) )
                                 {
                                     // Attach the generic parameter name
-                                    Type objParameterType = objType.GetGenericArguments()[0];
+                                    Type objParameterType = objType.IsArray ? objType.GetElementType() :
+                                        objType.GetGenericArguments()[0];
                                     XmlNode objParameterNode = objDocument.CreateElement( objParameterType.Name );
                                     objPropertyNode.AppendChild( objParameterNode );
 
@@ -593,11 +594,16 @@ namespace PELRIMEX.Core.Utils
                                 // type with a public parameterless constructor.
                                 objType = objMapper.GetConcreteType( objType );
 							}
-                            object objValue = objType.InvokeMember( null, BindingFlags.CreateInstance, null, null, new object[0] );
+                            object objValue = objProperty.CanWrite ?
+                                objType.InvokeMember( null, BindingFlags.CreateInstance, null, null, new object[0] ) :
+                                objProperty.GetValue( objEmptyItem, new object[0] );
                             ReadProperties( objValue, objNode, objMapper );
-                            // The new object replaces whatever the constructor had put in the
-                            // property.
-                            objProperty.SetValue( objEmptyItem, objValue, new object[0] );
+                            // A writable property gets the new object, replacing whatever the
+                            // constructor had put there; a read-only one is filled in place.
+                            if ( objProperty.CanWrite )
+                            {
+                                objProperty.SetValue( objEmptyItem, objValue, new object[0] );
+                            }
                         }
                         else
                         {
@@ -631,9 +637,9 @@ namespace PELRIMEX.Core.Utils
 
         private static void ReadNonPrimitiveProperties( IList lstItems, XmlNode objCurrentNode, IXmlConverterInterfaceMapper objMapper )
         {
-            // This expects a generic list type; lists of simple values, enums or nested lists are
-            // skipped and stay as they are.
-            Type objItemsType = lstItems.GetType().GetGenericArguments()[0];
+            // This expects a generic list type; arrays, which cannot grow, and lists of simple
+            // values, enums or nested lists are skipped and stay as they are.
+            Type objItemsType = lstItems.GetType().IsArray ? null : lstItems.GetType().GetGenericArguments()[0];
             if ( objItemsType == null )
             {
                 return;
