@@ -724,11 +724,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         /// <returns>A datetime with the value of the given attribute.</returns>
         public static DateTime GetDatetimeAttribute(XmlNode objNode, String sAttName)
         {
-            // The parse result has Kind Unspecified even though the text was written in UTC.
-            // GetOptionalDateTimeAttribute assumes UTC instead, so the two getters can differ for
-            // the same attribute.
+            // The text was written in UTC, so the result is parsed as UTC with Kind Utc, as in
+            // GetOptionalDateTimeAttribute.
             return DateTime.ParseExact(objNode.Attributes[sAttName].Value, CONST_S_DATETIME_FORMAT,
-                CultureInfo.InvariantCulture);
+                CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
         }
 
 
@@ -987,9 +986,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 XmlReader objAttributesReader = CreateAttributesXmlReader(objReader);
                 XmlNode objNode = ReadNode(objReader);
 
-                // The parent list is shared through the whole walk, and entries added for nested
-                // items are never removed. Later siblings therefore see the attribute readers of
-                // earlier branches as well as their own ancestors.
+                // The parent list is shared through the whole walk; each entry added for a nested
+                // item is removed once its children are done, so items see only their ancestors.
                 evToExecute(objNode, lstParentReaders);
 
                 // After ReadNode the reader has moved past the item, so this checks whatever node
@@ -998,6 +996,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 {
                     lstParentReaders.Add(objAttributesReader);
                     DoExecuteOnSubtreeAndChildren(objReader, sItemTag, evToExecute, lstParentReaders);
+                    lstParentReaders.RemoveAt(lstParentReaders.Count - 1);
                 }
                 objReader.Close();
             }
@@ -1052,6 +1051,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 {
                     lstParentReaders.Add(objAttributesReader);
                     DoExecuteOnSubtreeAndChildren(objReader, sItemTag, evToExecute, lstParentReaders);
+                    lstParentReaders.RemoveAt(lstParentReaders.Count - 1);
                 }
                 objReader.Close();
             }
@@ -1077,10 +1077,13 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 Int32 iCount;
                 for (iCount = 0; iCount < arrAttributes.Length; iCount++)
                 {
-                    // Indexing a missing attribute returns null, and the ToLower call that follows
-                    // then throws. Every listed attribute must be present on every item that is
-                    // visited.
+                    // Indexing a missing attribute returns null, and such an attribute is treated
+                    // as not matching.
                     String sAttValue = objSubtreeReader[arrAttributes[iCount]];
+                    if (sAttValue == null)
+                    {
+                        continue;
+                    }
                     Match objMatch = arrSearchValues[iCount].Match(sAttValue.ToLower());
                     if (objMatch.Success)
                     {
@@ -1116,7 +1119,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 for (Int32 iCount = 0; iCount < arrAttributes.Length; iCount++)
                 {
                     String sAttValue = objSubtreeReader[arrAttributes[iCount]];
-                    Match objMatch = arrSearchValues[iCount].Match(sAttValue.ToLower());
+                    Match objMatch = (sAttValue == null) ? Match.Empty : arrSearchValues[iCount].Match(sAttValue.ToLower());
                     if (!objMatch.Success)
                     {
                         bValidItem = false;
@@ -1137,6 +1140,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                     {
                         lstParentReaders.Add(objAttributesReader);
                         DoExecuteOnSubtreeAndChildren(objReader, sItemTag, arrAttributes, arrSearchValues, evToExecute, lstParentReaders);
+                        lstParentReaders.RemoveAt(lstParentReaders.Count - 1);
                     }
                     objReader.Close();
                 }
@@ -1161,6 +1165,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 for (iCount = 0; iCount < arrAttributes.Length; iCount++)
                 {
                     String sAttValue = objSubtreeReader[arrAttributes[iCount]];
+                    if (sAttValue == null)
+                    {
+                        continue;
+                    }
                     Match objMatch = arrSearchValues[iCount].Match(sAttValue.ToLower());
                     if (objMatch.Success)
                     {
@@ -1192,6 +1200,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 for (Int32 iCount = 0; iCount < arrAttributes.Length; iCount++)
                 {
                     String sAttValue = objSubtreeReader[arrAttributes[iCount]];
+                    if (sAttValue == null)
+                    {
+                        continue;
+                    }
                     Match objMatch = arrSearchValues[iCount].Match(sAttValue.ToLower());
                     if (objMatch.Success)
                     {
@@ -1203,6 +1215,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                         {
                             lstParentReaders.Add(objAttributesReader);
                             DoExecuteOnSubtreeAndChildren(objReader, sItemTag, arrAttributes, arrSearchValues, evToExecute, lstParentReaders);
+                            lstParentReaders.RemoveAt(lstParentReaders.Count - 1);
                         }
                         objReader.Close();
                         break;
@@ -1428,6 +1441,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 for (iCount = 0; iCount < arrAttributes.Length; iCount++)
                 {
                     String sAttValue = objSubtreeReader[arrAttributes[iCount]];
+                    if (sAttValue == null)
+                    {
+                        continue;
+                    }
                     Match objMatch = arrSearchValues[iCount].Match(sAttValue.ToLower());
                     if (objMatch.Success)
                     {

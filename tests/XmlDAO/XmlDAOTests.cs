@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PELRIMEX.Core.DAO.XmlDAO;
 using PELRIMEX.Core.Entities;
 using PELRIMEX.Core.Entities.Search;
@@ -357,6 +358,20 @@ namespace PELRIMEX.Tests.XmlDAO
                 File.WriteAllText(sFamilies, sGood);
                 AXmlDB.ClearAllCache();
             }
+        }
+
+        [Fact]
+        public void AttributeSearchSkipsItemsWithoutTheAttribute()
+        {
+            // A rule with no description must not abort the search by description.
+            _objFx.Write("db/rules.xml", "<rules><rule nb='R1'/><rule nb='R2' desc='Chair finish'/></rules>");
+            SingleDepthXmlDB objDB = new SingleDepthXmlDB(Path.Combine(_objFx.Root, "db", "rules.xml"), "rules", "rule", "nb");
+            string[] arrAttributes = { "desc" };
+            Regex[] arrValues = { new Regex("chair") };
+            List<string> lstFound = new List<string>();
+            objDB.ExecuteOnAllNodes(arrAttributes, arrValues, (objNode, lstParents) => lstFound.Add(AXmlDB.GetStringAttribute(objNode, "nb")));
+            Assert.Equal(new[] { "R2" }, lstFound);
+            Assert.Equal("R2", AXmlDB.GetStringAttribute(objDB.GetAllNodes(arrAttributes, arrValues).Single(), "nb"));
         }
     }
 }
