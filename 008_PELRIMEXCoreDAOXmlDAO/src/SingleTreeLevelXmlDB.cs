@@ -246,10 +246,11 @@ namespace PELRIMEX.Core.DAO.XmlDAO {
 
                 WriteStartElement(objCur, objWriter);
                 IList<XmlNode> lstCurChildren = GetChangedChildrenNodes(sCurMapIdentifier);
-                // A new item with queued children writes those as its children instead of its own
-                // stored children.
+                // A new item with queued children writes those as its item children instead of its
+                // own stored ones, followed by its differently tagged children.
                 if (lstCurChildren.Count > 0) {
                     WriteNewChildren(sCurMapIdentifier, GetChangedChildrenNodes(sCurMapIdentifier), objWriter, ref iTotalCreated);
+                    WriteDifferentTagLeafChildren(objCur, objWriter);
                 }
                 else {
                     WriteLeafChildren(objCur, objWriter);
@@ -381,6 +382,9 @@ namespace PELRIMEX.Core.DAO.XmlDAO {
         /// </summary>
         private void WriteLeafChildren(XmlNode objChangedNode, XmlTextWriter objWriter) {
             foreach (XmlNode objCur in objChangedNode.ChildNodes) {
+                if (objCur.NodeType != XmlNodeType.Element) {
+                    continue;
+                }
                 WriteStartElement(objCur, objWriter);
                 WriteLeafChildren(objCur, objWriter);
                 WriteEndElement(objWriter);
@@ -393,7 +397,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO {
         /// </summary>
         private void WriteDifferentTagLeafChildren(XmlNode objChangedNode, XmlTextWriter objWriter) {
             foreach (XmlNode objCur in objChangedNode.ChildNodes) {
-                if (objCur.Name.Equals(objChangedNode.Name, StringComparison.InvariantCultureIgnoreCase) == false) {
+                if (objCur.NodeType == XmlNodeType.Element && objCur.Name.Equals(objChangedNode.Name, StringComparison.InvariantCultureIgnoreCase) == false) {
                     WriteStartElement(objCur, objWriter);
                     WriteLeafChildren(objCur, objWriter);
                     WriteEndElement(objWriter);
@@ -441,7 +445,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO {
             foreach (string cur in lstChangedChildren) {
                 if (_mapItemsToSave.ContainsKey(cur)) {
                     lstNodes.Add(_mapItemsToSave[cur]);
-                } else {
+                } else if (_mapItemsToSaveParents.ContainsKey(cur)) {
                     lstNodes.Add(_mapItemsToSaveParents[cur]);
                 }
             }
@@ -593,13 +597,13 @@ namespace PELRIMEX.Core.DAO.XmlDAO {
         /// </summary>
         public override void RemoveNode(XmlTagType objTagType, string sIdentifier) {
             string sMapIdentifier = GetMapIdentifier(objTagType, sIdentifier);
+            XmlNode objNode = GetNode(objTagType, sIdentifier);
             if (_mapItemsToSave.ContainsKey(sMapIdentifier)) {
                 _mapItemsToSave.Remove(sMapIdentifier);
             }
             if (!_mapItemsToRemove.ContainsKey(sMapIdentifier)) {
                 _mapItemsToRemove.Add(sMapIdentifier, sMapIdentifier);
             }
-            XmlNode objNode = GetNode(objTagType, sIdentifier);
             AddParentToChangedList(objNode);
         }
 

@@ -373,5 +373,38 @@ namespace PELRIMEX.Tests.XmlDAO
             Assert.Equal(new[] { "R2" }, lstFound);
             Assert.Equal("R2", AXmlDB.GetStringAttribute(objDB.GetAllNodes(arrAttributes, arrValues).Single(), "nb"));
         }
+
+        [Fact]
+        public void ItemSavedAndRemovedBeforeTheCommitIsNotWritten()
+        {
+            _objFx.Write("db/items.xml", "<items><item nb='A'/></items>");
+            SingleDepthXmlDB objDB = new SingleDepthXmlDB(Path.Combine(_objFx.Root, "db", "items.xml"), "items", "item", "nb");
+            System.Xml.XmlNode objNew = AXmlDB.CreateNewEmptyElement("item");
+            AXmlDB.SetStringAttribute(objNew, "nb", "B");
+            objDB.SaveNode(objNew);
+            objDB.RemoveNode("B");
+            objDB.Commit();
+            Assert.Equal(new[] { "A" }, objDB.GetAllNodes().Select(objNode => AXmlDB.GetStringAttribute(objNode, "nb")));
+        }
+
+        [Fact]
+        public void NewItemWithQueuedChildrenKeepsItsOtherChildren()
+        {
+            // A new folder F holding a note and a new sub-folder S: saving S queues F as well.
+            _objFx.Write("db/folders.xml", "<folders><folder nb='A'/></folders>");
+            SingleTreeLevelXmlDB objDB = new SingleTreeLevelXmlDB(Path.Combine(_objFx.Root, "db", "folders.xml"), "folders", new XmlTagType("folder", "nb"));
+            System.Xml.XmlNode objFolder = AXmlDB.CreateNewEmptyElement("folder");
+            AXmlDB.SetStringAttribute(objFolder, "nb", "F");
+            AXmlDB.SetStringAttribute(AXmlDB.CreateNewEmptyElement("note", objFolder), "text", "keep");
+            System.Xml.XmlNode objSubFolder = AXmlDB.CreateNewEmptyElement("folder", objFolder);
+            AXmlDB.SetStringAttribute(objSubFolder, "nb", "S");
+            objDB.SaveNode(objSubFolder);
+            objDB.Commit();
+
+            System.Xml.XmlDocument objDocument = new System.Xml.XmlDocument();
+            objDocument.Load(Path.Combine(_objFx.Root, "db", "folders.xml"));
+            Assert.NotNull(objDocument.SelectSingleNode("/folders/folder[@nb='F']/folder[@nb='S']"));
+            Assert.NotNull(objDocument.SelectSingleNode("/folders/folder[@nb='F']/note[@text='keep']"));
+        }
     }
 }
