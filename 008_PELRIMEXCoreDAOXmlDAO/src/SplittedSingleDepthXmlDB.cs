@@ -279,11 +279,11 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 			if (!Directory.Exists(this._sFilesRoot))
 				return;
 
-			Regex objPrefixFinder = new Regex(this._sPrefixFinderRegex, RegexOptions.IgnoreCase);
+			Regex objPrefixFinder = new Regex("^" + this._sPrefixFinderRegex + "$", RegexOptions.IgnoreCase);
 			string[] arrFiles = Directory.GetFiles(this._sFilesRoot, this._sFileSearchPattern);
 			foreach (string sFile in arrFiles)
 			{
-				MatchCollection objMatches = objPrefixFinder.Matches(sFile);
+				MatchCollection objMatches = objPrefixFinder.Matches(Path.GetFileName(sFile));
 				if (objMatches.Count > 0 && objMatches[0].Groups.Count > 1)
 				{
 					this.GetDBFromPrefix(objMatches[0].Groups[1].ToString());
