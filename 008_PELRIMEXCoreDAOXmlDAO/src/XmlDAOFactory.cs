@@ -227,9 +227,9 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         }
         
         /// <summary>
-        /// Switches caching off for the library, option, search, texture and pricing DAOs already
-        /// created. User tag, smart search and shared folder DAOs made later still see the flag at
-        /// creation. The loops enumerate the caches without their locks, so a DAO added by another
+        /// Switches caching off for the library, option, search, texture, pricing, library typical,
+        /// user tag, smart search and shared folder DAOs already created. DAOs made later still see
+        /// the flag at creation. The loops enumerate the caches without their locks, so a DAO added by another
         /// thread during the loop can make enumeration throw.
         /// </summary>
         public void DisableAllCaching()
@@ -260,10 +260,33 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             {
                 ((IIDSLocationAwareDAO)objPricingDAO).DisableCaching();
             }
+
+            foreach (ILibraryTypicalDAO objLibraryTypicalDAO in _mapLibraryTypicalDAOs.Values)
+            {
+                ((IIDSLocationAwareDAO)objLibraryTypicalDAO).DisableCaching();
+            }
+
+            foreach (IUserTagDAO objUserTagDAO in _mapUserTagDAOs.Values)
+            {
+                IIDSLocationAwareDAO objAwareDAO = objUserTagDAO as IIDSLocationAwareDAO;
+                if (objAwareDAO != null) objAwareDAO.DisableCaching();
+            }
+
+            foreach (ISmartSearchDAO objSmartSearchDAO in _mapSmartSearchDAOs.Values)
+            {
+                IIDSLocationAwareDAO objAwareDAO = objSmartSearchDAO as IIDSLocationAwareDAO;
+                if (objAwareDAO != null) objAwareDAO.DisableCaching();
+            }
+
+            foreach (ISharedFolderDAO objSharedFolderDAO in _mapSharedFolderDAOs.Values)
+            {
+                IIDSLocationAwareDAO objAwareDAO = objSharedFolderDAO as IIDSLocationAwareDAO;
+                if (objAwareDAO != null) objAwareDAO.DisableCaching();
+            }
         }
 
         /// <summary>
-        /// Mirror of DisableAllCaching. It covers the same five kinds of existing DAOs and clears
+        /// Mirror of DisableAllCaching. It covers the same kinds of existing DAOs and clears
         /// the flag that later creations consult.
         /// </summary>
         public void EnableAllCaching()
@@ -293,6 +316,29 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             foreach (IPricingDAO objPricingDAO in _mapPricingDAOs.Values)
             {
                 ((IIDSLocationAwareDAO)objPricingDAO).EnableCaching();
+            }
+
+            foreach (ILibraryTypicalDAO objLibraryTypicalDAO in _mapLibraryTypicalDAOs.Values)
+            {
+                ((IIDSLocationAwareDAO)objLibraryTypicalDAO).EnableCaching();
+            }
+
+            foreach (IUserTagDAO objUserTagDAO in _mapUserTagDAOs.Values)
+            {
+                IIDSLocationAwareDAO objAwareDAO = objUserTagDAO as IIDSLocationAwareDAO;
+                if (objAwareDAO != null) objAwareDAO.EnableCaching();
+            }
+
+            foreach (ISmartSearchDAO objSmartSearchDAO in _mapSmartSearchDAOs.Values)
+            {
+                IIDSLocationAwareDAO objAwareDAO = objSmartSearchDAO as IIDSLocationAwareDAO;
+                if (objAwareDAO != null) objAwareDAO.EnableCaching();
+            }
+
+            foreach (ISharedFolderDAO objSharedFolderDAO in _mapSharedFolderDAOs.Values)
+            {
+                IIDSLocationAwareDAO objAwareDAO = objSharedFolderDAO as IIDSLocationAwareDAO;
+                if (objAwareDAO != null) objAwareDAO.EnableCaching();
             }
         }
 
