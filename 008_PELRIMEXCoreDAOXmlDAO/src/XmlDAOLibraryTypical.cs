@@ -129,9 +129,11 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
         private string GetKey(ILIBRARY objLibrary, IPRODUCT objProduct)
         {
-            // The key joins author, library and part number so the same part number in different
-            // libraries or authors gets separate cache entries; lookups on it ignore case.
-            string sKey = string.Format("{0}_{1}_{2}", objLibrary.Author.Number, objLibrary.Number, objProduct.PartNumber);
+            // The key joins author, library, product library and part number so the same part number
+            // in different libraries, product libraries or authors gets separate cache entries;
+            // lookups on it ignore case.
+            string sKey = string.Format("{0}_{1}_{2}_{3}", objLibrary.Author.Number, objLibrary.Number,
+                objProduct.Library != null ? objProduct.Library.Number : string.Empty, objProduct.PartNumber);
             return sKey;
         }
 
@@ -305,8 +307,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                         {
                             foreach (IProjectItem objItem in objProject.GetItems())
                             {
-                                if (objItem.ProductPartNumber.Equals(objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase)
-                                    && objItem.LibraryNumber.Equals(objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
+                                if (string.Equals(objItem.ProductPartNumber, objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase)
+                                    && string.Equals(objItem.LibraryNumber, objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     lstTempTypicals.Add(GetProjectTypical(objLibrary, sProjectPath, objProject));
                                     // One matching item is enough; stopping here keeps each
@@ -321,8 +323,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                         // Ignore older Project which can not be cast as IEntityTypical.
                         foreach (IProjectItem objItem in objProject.GetItems())
                         {
-                            if (objItem.ProductPartNumber.Equals(objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase)
-                                && objItem.LibraryNumber.Equals(objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
+                            if (string.Equals(objItem.ProductPartNumber, objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase)
+                                && string.Equals(objItem.LibraryNumber, objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 lstTempTypicals.Add(GetProjectTypical(objLibrary, sProjectPath, objProject));
                                 break;
