@@ -263,7 +263,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             // position, which the length check does not move.
             using (Stream objFileStream = objTypical.Thumbnail.GetNewImageStreamInstance())
             {
-                if (HasChanged(objTypical, objFileStream, sTargetPath))
+                if (objFileStream != null && HasChanged(objTypical, objFileStream, sTargetPath))
                     SaveTypicalThumbnail(objTypical, objFileStream, sTargetPath);
             }
         }
@@ -330,6 +330,18 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             // The typical's own node and files go first; the group link is then dropped from the
             // group node and saved in a second commit, and a missing group leaves only the first
             // step done.
+            if (objTypical.Group == null)
+            {
+                foreach (XmlNode objNode in GetGroupNodeList(objDB))
+                {
+                    if (IsAlreadyLinked(objNode, objTypical))
+                    {
+                        RemoveTypicalLink(objNode, objTypical);
+                        SaveNode(objNode, objDB);
+                    }
+                }
+                return;
+            }
             XmlNode objGroupNode = ReadGroupNode(objTypical.Group.Number, objDB);
             if (objGroupNode != null)
             {
@@ -434,7 +446,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         #region Tools
         String GetKey(IPRODUCT objProduct)
         {
-            String sTempKey = String.Format("{0}", objProduct.PartNumber);
+            String sTempKey = String.Format("{0}_{1}", objProduct.PartNumber, objProduct.Library == null ? null : objProduct.Library.Number);
             return sTempKey;
         }
 
@@ -614,9 +626,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         public void LoadTypicalsByMainProduct(IList<ITypical> lstTypicals, IPRODUCT objProduct)
         {
             String sKey = GetKey(objProduct);
-            // Cached results are keyed by part number alone, so two products with the same part
-            // number from different libraries share one cached list, whichever was looked up
-            // first.
+            // Cached results are keyed by part number and library number, so two products with the
+            // same part number from different libraries keep separate cached lists.
             if (_mapTypicalsByMainPartNumber.ContainsKey(sKey))
             {
                 _mapTypicalsByMainPartNumber[sKey].ForEach(objItem => lstTypicals.Add(objItem));
