@@ -191,6 +191,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             /// </summary>
             private CacheManager<string, IEDITABLE_OPTION> _objOptionCacheManager = new CacheManager<string, IEDITABLE_OPTION>(500);
             private CacheManager<string, IEDITABLE_OPTION_GROUP> _objGroupCacheManager = new CacheManager<string, IEDITABLE_OPTION_GROUP>(100);
+            private int _iGroupCacheSize = 100;
             
             public CachedDataStrategy(XmlDAOOption objOwnerDAO) : base(objOwnerDAO) { }
                         
@@ -199,6 +200,13 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             {
                 _objOptionCacheManager = new CacheManager<string,IEDITABLE_OPTION>(_iCacheSize);
                 _objGroupCacheManager = new CacheManager<string,IEDITABLE_OPTION_GROUP>(_iCacheSize);
+                _iGroupCacheSize = _iCacheSize;
+            }
+
+            public void ClearCaches()
+            {
+                _objOptionCacheManager = new CacheManager<string, IEDITABLE_OPTION>(_iCacheSize);
+                _objGroupCacheManager = new CacheManager<string, IEDITABLE_OPTION_GROUP>(_iGroupCacheSize);
             }
 
             #region IDataHandleStrategy Members
@@ -304,11 +312,11 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             }
 
             /// <summary>
-            /// Cache key is library number, '|' and item number, so library "L1" and option "42"
-            /// give "L1|42". The author is not part of this key, unlike the manager key, so two
-            /// authors with the same library number share cache entries.
+            /// Cache key is author number, '|', library number, '|' and item number, so author "A",
+            /// library "L1" and option "42" give "A|L1|42". Two authors with the same library
+            /// number keep separate cache entries.
             /// </summary>
-            private static string GetCacheIdentifier(ILIBRARY objLibrary, string sNumber) { return objLibrary.Number + '|' + sNumber; }
+            private static string GetCacheIdentifier(ILIBRARY objLibrary, string sNumber) { return objLibrary.Author.Number + '|' + objLibrary.Number + '|' + sNumber; }
             #endregion
 
             public void DisableCaching()
@@ -582,6 +590,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             objMgr.RulesDB.Reset();
             objMgr.GroupsDB.Reset();
             objMgr.OptionLimitationsDB.Reset();
+            if (_objDataStrategy is CachedDataStrategy)
+            {
+                ((CachedDataStrategy)_objDataStrategy).ClearCaches();
+            }
         }
         #endregion
 
@@ -596,6 +608,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 objDB.Abort();
             }
             _lstPendingFlushDBs.Clear();
+            if (_objDataStrategy is CachedDataStrategy)
+            {
+                ((CachedDataStrategy)_objDataStrategy).ClearCaches();
+            }
         }
         #endregion
 

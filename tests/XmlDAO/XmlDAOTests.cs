@@ -243,6 +243,47 @@ namespace PELRIMEX.Tests.XmlDAO
             }
         }
 
+        /// <summary>
+        /// Adds a location holding two authors whose libraries have the same number, each with a
+        /// product P1 and an option O1 described after the author; removed again by the caller.
+        /// </summary>
+        ILOCATION AddTwoAuthorsLocation(string sName)
+        {
+            _objFx.Write(sName + "/authors.xml", "<authors><author nb='A1' nm='Acme'><library nb='LIB1' nm='Chairs'/></author><author nb='A2' nm='Bolt'><library nb='LIB1' nm='Desks'/></author></authors>");
+            foreach (string sAuthor in new[] { "A1", "A2" })
+            {
+                string sLib = sName + "/Libraries/" + sAuthor + "/LIB1/Common/";
+                _objFx.Write(sLib + "library.xml", "<library><prod pn='P1' desc='" + sAuthor + " item'/></library>");
+                _objFx.Write(sLib + "options/OPT_O1.xml", "<options><opt nb='O1' dsp='01' desc='" + sAuthor + " finish'/></options>");
+            }
+            LocationServices objLocations = ServiceManager.Current.LocationServices;
+            objLocations.SaveNewLocation(sName, Path.Combine(_objFx.Root, sName), LocationAccess.Read);
+            List<ILOCATION> lstLocations = new List<ILOCATION>();
+            objLocations.LoadLocations(lstLocations);
+            return lstLocations.Single(objItem => objItem.Name == sName);
+        }
+
+        ILIBRARY Library(LocationManager objManager, string sAuthor)
+        {
+            return objManager.LibraryServices.GetLibrary("LIB1", objManager.AuthorServices.GetAuthor(sAuthor));
+        }
+
+        [Fact]
+        public void OptionsOfTwoAuthorsWithTheSameLibraryNumberStayApart()
+        {
+            ILOCATION objLocation = AddTwoAuthorsLocation("twoauthors-options");
+            try
+            {
+                LocationManager objManager = ServiceManager.Current.GetManager(objLocation);
+                Assert.Equal("A1 finish", objManager.OptionServices.GetOption(Library(objManager, "A1"), "O1").Description);
+                Assert.Equal("A2 finish", objManager.OptionServices.GetOption(Library(objManager, "A2"), "O1").Description);
+            }
+            finally
+            {
+                ServiceManager.Current.LocationServices.RemoveLocation(objLocation.Number);
+            }
+        }
+
         [Fact]
         public void AssociatesAndDissociatesUserTags()
         {
