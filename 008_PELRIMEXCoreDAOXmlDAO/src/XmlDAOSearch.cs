@@ -671,9 +671,9 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
             for (int i = 0; i < arrTermParts.Length; i++)
             {
-                // Each term is used as a regular expression pattern, not as literal text.
-                // Characters such as '.', '(' or '*' keep their regex meaning.
-                arrFound[i] = new Regex(arrTermParts[i], RegexOptions.IgnoreCase);
+                // Each term is matched as literal text, not as a regular expression pattern.
+                // Characters such as '.', '(' or '*' match themselves.
+                arrFound[i] = new Regex(Regex.Escape(arrTermParts[i]), RegexOptions.IgnoreCase);
             }
 
             return arrFound;
