@@ -306,6 +306,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 				{
 					File.Delete(sTextureFile);
 				}
+				this._mapTextureByKey.Remove(objTextureToSave.Author.Number + '|' + objTextureToSave.Number);
 
 				return true;
 			}
