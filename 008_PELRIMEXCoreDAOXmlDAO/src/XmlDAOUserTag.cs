@@ -340,7 +340,9 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 for (int iChildIndex = 0; iChildIndex < objNode.ChildNodes.Count; iChildIndex++)
                 {
                     XmlNode objChildNode = objNode.ChildNodes[iChildIndex];
-                    if (objChildNode.LocalName.Equals(GetElementForType(objItem), StringComparison.InvariantCultureIgnoreCase) && objItem.Identifier.Equals(AXmlDB.GetStringAttribute(objChildNode, GetAttributeForType(objItem)), StringComparison.InvariantCultureIgnoreCase))
+                    if (objChildNode.LocalName.Equals(GetElementForType(objItem), StringComparison.InvariantCultureIgnoreCase) && objItem.Identifier.Equals(AXmlDB.GetStringAttribute(objChildNode, GetAttributeForType(objItem)), StringComparison.InvariantCultureIgnoreCase)
+                        && objItem.Library.Number.Equals(AXmlDB.GetStringAttribute(objChildNode, CONST_S_LIBRARY_COLUMN), StringComparison.InvariantCultureIgnoreCase)
+                        && objItem.Library.Author.Number.Equals(AXmlDB.GetStringAttribute(objChildNode, CONST_S_AUTHOR_COLUMN), StringComparison.InvariantCultureIgnoreCase))
                     {
                         objNode.RemoveChild(objChildNode);
                         break;

@@ -285,6 +285,29 @@ namespace PELRIMEX.Tests.XmlDAO
         }
 
         [Fact]
+        public void DissociatingATagLeavesTheSamePartNumberOfAnotherLibraryTagged()
+        {
+            ILOCATION objLocation = AddTwoAuthorsLocation("twoauthors-tags");
+            try
+            {
+                LocationManager objManager = ServiceManager.Current.GetManager(objLocation);
+                PELRIMEX.Core.DAO.IUserTagDAO objDAO = _objFx.Factory.GetUserTagDAO(objLocation);
+                IPRODUCT objP1OfA1 = objManager.ProductServices.GetProduct("P1", Library(objManager, "A1"));
+                IPRODUCT objP1OfA2 = objManager.ProductServices.GetProduct("P1", Library(objManager, "A2"));
+                objDAO.Associate(objP1OfA2, "spare");
+                objDAO.Associate(objP1OfA1, "spare");
+                objDAO.Dissociate(objP1OfA1, "spare");
+                ISearch objSearch = Search(Field("User Tags"), "spare", objManager);
+                Assert.NotEmpty(objSearch.Results);
+                Assert.All(objSearch.Results, objItem => Assert.Equal("A2", objItem.Item.Library.Author.Number));
+            }
+            finally
+            {
+                ServiceManager.Current.LocationServices.RemoveLocation(objLocation.Number);
+            }
+        }
+
+        [Fact]
         public void AssociatesAndDissociatesUserTags()
         {
             IPRODUCT objProduct = _objFx.Manager.ProductServices.GetProduct("P2", _objFx.Library);
