@@ -173,8 +173,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
         public override int GetHashCode()
         {
-            // Reference-based hash that does not follow the part-number equality above.
-            return base.GetHashCode();
+            // Part-number hash, ignoring case, matching the equality above.
+            return _sPartNumber == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(_sPartNumber);
         }
         #endregion
 
