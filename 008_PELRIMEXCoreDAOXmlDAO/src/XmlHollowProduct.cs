@@ -156,9 +156,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
         public override int GetHashCode()
         {
-            // Reference-based hash, consistent with XmlProduct, so it is not aligned with the
-            // part-number Equals.
-            return base.GetHashCode();
+            // Part-number hash, aligned with the case-insensitive part-number Equals.
+            return PartNumber == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(PartNumber);
         }
 #endregion
 
