@@ -199,9 +199,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
         public override int GetHashCode()
         {
-            // The hash stays per reference while Equals compares part numbers, so two equal
-            // products can hash differently in a dictionary or set.
-            return base.GetHashCode();
+            // The hash follows the part number ignoring case, matching Equals.
+            return PartNumber == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(PartNumber);
         }
 #endregion
     }
