@@ -28,7 +28,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return _sTag == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(_sTag);
         }
 
         /// <summary>
