@@ -135,15 +135,16 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 										marqueeForm.SetMessage( Properties.Resources.msgMarqueeUpdateFamily, 3 );
 
 										// Reloading from the family document pushes the added
-										// parameters back into the project; it runs inside ftrans
-										// because that transaction is still open on famdoc.
+										// parameters back into the project; ftrans is committed
+										// first because famdoc must not be modifiable here.
+										ftrans.Commit();
 										newFamily = famdoc.LoadFamily( curDoc, loadOptions );
 									}
 									catch ( Exception objException )
 									{
 										marqueeForm.Close();
 
-										if ( ftrans.HasStarted() )
+										if ( ftrans.GetStatus() == TransactionStatus.Started )
 											ftrans.RollBack();
 
 										ServiceLogger.LogMessage( string.Format( "***ERROR trying to load the edited family [{0}] into the current project. See details below.", sDocPath ) );
@@ -155,8 +156,6 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 										return Result.Failed;
 									}
 
-									//third, End transation
-									ftrans.Commit();
 								}
 								finally
 								{
@@ -378,13 +377,14 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 								{
 									marqueeForm.SetMessage( Properties.Resources.msgMarqueeUpdateFamily, 3 );
 
+									ftrans.Commit();
 									objFamily = famdoc.LoadFamily( curDoc, loadOptions );
 								}
 								catch ( Exception obje )
 								{
 									marqueeForm.Close();
 
-									if ( ftrans.HasStarted() )
+									if ( ftrans.GetStatus() == TransactionStatus.Started )
 										ftrans.RollBack();
 
 									ServiceLogger.LogMessage( string.Format( "***ERROR trying to load the edited family [{0}] into the current project. See details below.", sDocPath ) );
@@ -396,8 +396,6 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 									return Result.Failed;
 								}
 
-								//third, End transation
-								ftrans.Commit();
 							}
 							finally
 							{
@@ -494,9 +492,10 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 			{
 				// One try wraps the whole loop, so the first failing parameter ends the loop;
 				// parameters already added stay in the family and in lstParametersPelrimex, and
-				// the caller's catch never sees the exception.
+				// the exception is passed on to the caller's catch.
 				ServiceLogger.LogMessage( "*** ERROR trying to add parameters to the family instance. The system will try to go to the next parameter." );
 				ServiceLogger.LogError( obje );
+				throw;
 			}
 		}
 
@@ -555,9 +554,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 				originalFileText = string.Format( Properties.Resources.tbNoSharedParamFile, app.Application.SharedParametersFilename );
 				MessageBox.Show( originalFileText, "Shared Parameter", MessageBoxButton.OK, MessageBoxImage.Information );
 
-				// Throwing after the message lets the add loop stop; the user sees both this
-				// information box and, only if the exception reaches the caller, no second box,
-				// since AddSharedParameterToFamily swallows it.
+				// Throwing after the message lets the add loop stop; the exception then passes
+				// through AddSharedParameterToFamily to its caller, which shows its own box.
 				throw new System.Exception( originalFileText );
 			}
 
