@@ -75,7 +75,14 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 while (objSelectedElementSet.Size == 0)
                 {
                     System.Windows.Forms.MessageBox.Show(Properties.Resources.Revit_InvalidSelectionSet, Properties.Resources.Revit_MessageBox_InfoTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
-                    lstSelection = objCurSelection.PickElementsByRectangle(Properties.Resources.Revit_SelectProducts);
+                    try
+                    {
+                        lstSelection = objCurSelection.PickElementsByRectangle(Properties.Resources.Revit_SelectProducts);
+                    }
+                    catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                    {
+                        return Result.Cancelled;
+                    }
                     if (lstSelection == null || lstSelection.Count == 0)
                     {
                         return Result.Cancelled;
