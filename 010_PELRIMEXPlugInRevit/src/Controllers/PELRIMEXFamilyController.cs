@@ -396,10 +396,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                             objFamilyParam = objFamilyManager.get_Parameter(objProductParam.Name);
                             // A parameter flagged Remove is deleted only when the family already
                             // has it.
-                            if (objFamilyParam != null && objProductParam.Remove == true)
+                            if (objProductParam.Remove == true)
                             {
                                 // SHOULD REMOVE THIS PARAMETER AND CONTINUE TO THE NEXT
-                                objFamilyManager.RemoveParameter(objFamilyParam);
+                                if (objFamilyParam != null)
+                                    objFamilyManager.RemoveParameter(objFamilyParam);
                                 continue;
                             }
 
@@ -433,7 +434,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                                     }
                                     catch (Exception exceptionFormula)
                                     {
-                                        ServiceLogger.LogMessage(string.Format("*** ERROR trying to set the formula {4} to the family instance related to the product {0}, family {1}. type {2}, parameter {3}. The system will try to go to the next parameter. See details below.", objModelProductGraphic.PartNumber, (objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay, (objModelProductGraphic as ModelProductGraphicRFA).FamilyType, objProductParam.Name, objProductParam.Formula));
+                                        ServiceLogger.LogMessage(string.Format("*** ERROR trying to set the formula {4} to the family instance related to the product {0}, family {1}. type {2}, parameter {3}. The system will try to go to the next parameter. See details below.", objModelProductGraphic.PartNumber, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay : null, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FamilyType : null, objProductParam.Name, objProductParam.Formula));
                                         ServiceLogger.LogError(exceptionFormula);
                                     }
 
@@ -447,7 +448,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                                     }
                                     catch (Exception ex)
                                     {
-                                        ServiceLogger.LogMessage(string.Format("*** ERROR trying to set the lock state {4} to the family instance related to the product {0}, family {1}. type {2}, parameter {3}. The system will try to go to the next parameter. See details below.", objModelProductGraphic.PartNumber, (objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay, (objModelProductGraphic as ModelProductGraphicRFA).FamilyType, objProductParam.Name, objProductParam.Locked));
+                                        ServiceLogger.LogMessage(string.Format("*** ERROR trying to set the lock state {4} to the family instance related to the product {0}, family {1}. type {2}, parameter {3}. The system will try to go to the next parameter. See details below.", objModelProductGraphic.PartNumber, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay : null, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FamilyType : null, objProductParam.Name, objProductParam.Locked));
                                         ServiceLogger.LogError(ex);
                                     }
                                 }
@@ -580,7 +581,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                         }
                         catch (Exception ex)
                         {
-                            ServiceLogger.LogMessage(string.Format("*** ERROR trying to add parameters to the family instance related to the product {0}, family {1}. type {2}, parameter {3}. The system will try to go to the next parameter. See details below.", objModelProductGraphic.PartNumber, (objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay, (objModelProductGraphic as ModelProductGraphicRFA).FamilyType, objProductParam.Name));
+                            ServiceLogger.LogMessage(string.Format("*** ERROR trying to add parameters to the family instance related to the product {0}, family {1}. type {2}, parameter {3}. The system will try to go to the next parameter. See details below.", objModelProductGraphic.PartNumber, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay : null, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FamilyType : null, objProductParam != null ? objProductParam.Name : null));
                             ServiceLogger.LogError(ex);
 
                         }
@@ -589,7 +590,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             }
             catch (Exception ex)
             {
-                ServiceLogger.LogMessage(string.Format("*** ERROR trying to add parameters to the family instance related to the product {0}, family {1}. type {2}. The system will stop adding parameters. See details below.", objModelProductGraphic.PartNumber, (objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay, (objModelProductGraphic as ModelProductGraphicRFA).FamilyType));
+                ServiceLogger.LogMessage(string.Format("*** ERROR trying to add parameters to the family instance related to the product {0}, family {1}. type {2}. The system will stop adding parameters. See details below.", objModelProductGraphic.PartNumber, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FilenameDisplay : null, objModelProductGraphic is ModelProductGraphicRFA ? (object)(objModelProductGraphic as ModelProductGraphicRFA).FamilyType : null));
                 ServiceLogger.LogError(ex);
             }
         }
@@ -958,7 +959,7 @@ objCommandData.Application;
                                     if (objNewFamilyInstance != null)
                                     {
                                         RotateElement(ref objNewFamilyInstance, curApp, curDoc, objNewInsert, prod, bIsMirror);
-                                        UpdateInstanceParameters(ref objNewFamilyInstance, objPELRIMEXProduct);
+                                        UpdateInstanceParameters(ref objNewFamilyInstance, prod);
                                     }
 
                                     // The temporary sub-family file is deleted once it has been
