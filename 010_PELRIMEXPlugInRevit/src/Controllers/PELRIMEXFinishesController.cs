@@ -136,9 +136,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                     PELRIMEXExtensibleStorageController.SetField(ref objElement, StorageFields.OFCD_FinishesCodes, strLine);
                     PELRIMEXExtensibleStorageController.SetField(ref objElement, StorageFields.OFCD_FullPartNumber, strFullPartNumber);
                     Parameter objParam = objFamInst.LookupParameter("OFCD_Full_Part_Number");
-                    // Only fills the shared parameter when it is still empty, so a value already
-                    // on the element is never overwritten here.
-                    if (objParam != null && !objParam.HasValue)
+                    // Keeps the shared parameter in step with the full part number in storage.
+                    if (objParam != null)
                     {
                         objParam.Set(strFullPartNumber);
                     }
