@@ -31,9 +31,9 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
         public static void RefreshRevitWindow()
         {
-            // The handle is looked up only once. Because the field never becomes null afterwards,
-            // a zero handle captured early is kept for the rest of the session.
-            if (_hWndRevit == null)
+            // The handle is looked up until a non-zero handle has been captured; that handle is
+            // then kept for the rest of the session.
+            if (_hWndRevit == null || _hWndRevit.Handle == IntPtr.Zero)
             {
                 // Find Revit window and sets it as a main parent
                 System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
