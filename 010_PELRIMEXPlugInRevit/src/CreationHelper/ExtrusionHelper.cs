@@ -23,9 +23,9 @@ namespace PELRIMEX.PlugIn.Revit.CreationHelper
             // Only family documents accept FamilyCreate extrusions; any other document returns
             // null.
             if (!m_doc.IsFamilyDocument) return null;
-            // The sketch plane passes through the world origin, so only oo.Z is used and the box
+            // The sketch plane passes through (0, 0, oo.Z), so only oo.Z is used and the box
             // is never offset in X or Y.
-            DB.Plane p = m_doc.Application.Create.NewPlane(normal, DB.XYZ.Zero);
+            DB.Plane p = m_doc.Application.Create.NewPlane(normal, new DB.XYZ(0, 0, oo.Z));
             DB.SketchPlane sp = DB.SketchPlane.Create(m_doc, p);
 
             // bottom face
