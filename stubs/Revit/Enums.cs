@@ -283,6 +283,8 @@ namespace Autodesk.Revit.DB
 
     public enum ConnectorType { Invalid, End, Curve, Physical }
 
+    public enum Domain { DomainUndefined = 0, DomainHvac = 1, DomainElectrical = 2, DomainPiping = 3, DomainCableTrayConduit = 4 }
+
     public enum FlowDirectionType { Bidirectional, In, Out }
 
     public enum FamilySizeTableErrorType { Undefined, FileNotFound, InvalidFile, UnsupportedFileType, ImportFailed }

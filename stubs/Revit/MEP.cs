@@ -20,6 +20,8 @@ namespace Autodesk.Revit.DB
         public XYZ Origin { get; internal set; }
         public ConnectorType ConnectorType { get; }
         public FlowDirectionType Direction { get; }
+        /// <summary>The stand-in only makes pipe connectors.</summary>
+        public Domain Domain => Domain.DomainPiping;
         /// <summary>A pipe's connectors take the classification of the pipe's system type.</summary>
         public PipeSystemType PipeSystemType => ((Owner as Pipe)?.SystemType ?? null)?.SystemClassification ?? _systemType;
         public bool IsConnected => Refs.Count > 0;

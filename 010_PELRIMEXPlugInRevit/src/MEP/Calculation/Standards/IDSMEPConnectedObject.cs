@@ -134,7 +134,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
                     ConnectorSet pConnectorSet = objInstance.MEPModel.ConnectorManager.Connectors;
                     foreach (Connector pConnector in pConnectorSet)
                     {
-                        if (pConnector.PipeSystemType == PipeSystemType.DomesticColdWater || pConnector.PipeSystemType == PipeSystemType.DomesticHotWater)
+                        if (pConnector.Domain == Domain.DomainPiping && (pConnector.PipeSystemType == PipeSystemType.DomesticColdWater || pConnector.PipeSystemType == PipeSystemType.DomesticHotWater))
                         {
                             _ptElevation = pConnector.Origin;
                             break;
