@@ -116,6 +116,21 @@ namespace PELRIMEX.Tests.Revit
         }
 
         [Fact]
+        public void SewerCheck_WarnsOfAFixtureWithNoPipingSystemTypeAndGoesOn()
+        {
+            UIApplication uiApp;
+            FamilyInstance fixture = TaggedInstance(out uiApp);
+            Pipe collector = SewerNetwork(fixture, 100, 100);
+            fixture.get_Parameter(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM).Set(ElementId.InvalidElementId);
+            uiApp.ActiveUIDocument.Selection.Picks.AddRange(new Element[] { collector, collector });
+            TaskDialog.Replies.Enqueue(TaskDialogResult.CommandLink2);
+            string[] messages = RunStandard("IDSMEPStandardSewer", "RunSewer", uiApp);
+            Assert.Equal(4, messages.Length);
+            Assert.StartsWith("Elementos foram conectados usando sockets de sistemas diferentes.", messages[0]);
+            Assert.EndsWith("O projeto do coletor predial está de acordo com o critério da somatória das UHC.", messages[3]);
+        }
+
+        [Fact]
         public void ExplodeTypical_UngroupsThePickedTypical()
         {
             UIApplication uiApp;

@@ -240,7 +240,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
         private bool IsSameSystemType(ElementId objElementId)
         {
             string systemType = this.getSystemType(objElementId);
-            if (systemType.Contains(this._systemType))
+            if (systemType != null && systemType.Contains(this._systemType))
             {
                 return true;
             }
