@@ -12,8 +12,8 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
             Autodesk.Revit.UI.Selection.Selection pSel = revit.Application.ActiveUIDocument.Selection;
             Autodesk.Revit.DB.Document pDoc = revit.Application.ActiveUIDocument.Document;
 
-            // Commit is reached only if the pick path finishes; every early return leaves the
-            // using block without committing, which discards the transaction.
+            // Commit is reached when the pick path finishes or a valid element is preselected; every
+            // other early return leaves the using block without committing, which discards the transaction.
             using (Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(pDoc, "Cálculo de Esgoto"))
             {
                 t.Start();
@@ -54,6 +54,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
                             IDSMEPConnectedObjectSystem pSystem = new IDSMEPConnectedObjectSystem(revit, IDElementoPickado, kSocketSystemType);
                             pSystem.CreateSystemFromObject(MEPValidation);
                             pSystem.ValidateSystem(MEPValidation);
+                            t.Commit();
                             return;
                         }
                         else
