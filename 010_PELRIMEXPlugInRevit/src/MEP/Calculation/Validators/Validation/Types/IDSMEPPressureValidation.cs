@@ -118,6 +118,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             _curDoc = _revit.Application.ActiveUIDocument.Document;
             _system = system;
             _elementIDStart = elementIDStart;
+            _lstSegmentObjectsPelrimex.Clear();
 
             if (!GetPressureExtraInput(MEPValidation))
             {
@@ -224,8 +225,8 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         /// <summary>
         /// Depth-first walk of the network. It sets DiffHeight, segment numbers and flow weights.
         /// Flows are summed bottom-up: a node's FlowWeight is computed only after all its children
-        /// have returned. Only the direct parent is excluded when recursing, so a loop in the
-        /// network is not stopped by this check. The return value is the result of the last child
+        /// have returned. Nodes already visited are skipped when recursing, so a loop in the
+        /// network is cut where it closes. The return value is the result of the last child
         /// visited; a failure in an earlier child is overwritten.
         /// </summary>
         private bool DefineFlowBySegment(ref int iSegment, ref Dictionary<int, IList<IDSMEPConnectedObject>> dictSegments, IDSMEPConnectedObject objCurrentNode, int iCountLevel, IDSMEPConnectedObject objLastNode)
@@ -296,7 +297,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
                 if (_system.ContainsKey(eid))
                 {
                     IDSMEPConnectedObject objNextNode = (IDSMEPConnectedObject)_system[eid];
-                    if (objNextNode != null && objNextNode != objLastNode)
+                    if (objNextNode != null && objNextNode != objLastNode && !_lstSegmentObjectsPelrimex.Contains(eid))
                     {
                         bFlag = DefineFlowBySegment(ref iSegment, ref dictSegments, objNextNode, iCountLevel, objCurrentNode);
                     }
@@ -310,12 +311,16 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             {
                 double dSumFlowWeight = SumFlowWeightConnectedObjects(objCurrentNode);
                 objCurrentNode.FlowWeight = dSumFlowWeight;
+                if (_bEquipmentWithUseSimultaneous)
+                {
+                    objCurrentNode.Flow = SumFlowConnectedObjects(objCurrentNode);
+                }
 
                 if (objCurrentNode.DefinesSegment())
                 {
-                    // In the simultaneous case the summed weight itself is used as the flow, not a
-                    // flow parameter.
-                    double dFlow = _bEquipmentWithUseSimultaneous ? dSumFlowWeight : 0.3 * Math.Sqrt(dSumFlowWeight);
+                    // In the simultaneous case the summed design flows of the neighbours are used
+                    // as the flow.
+                    double dFlow = _bEquipmentWithUseSimultaneous ? objCurrentNode.Flow : 0.3 * Math.Sqrt(dSumFlowWeight);
                     objCurrentNode.Flow = dFlow;
                 }
             }
@@ -341,6 +346,25 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
                 }
             }
             return dSumFlowWeights;
+        }
+        /// <summary>
+        /// Adds Flow over every connected node in the system. Nodes not in the system add nothing.
+        /// </summary>
+        private double SumFlowConnectedObjects(IDSMEPConnectedObject objCurrentNode)
+        {
+            double dSumFlows = 0.0;
+            foreach (ElementId eid in objCurrentNode.PelriMexConnected)
+            {
+                if (_system.ContainsKey(eid))
+                {
+                    IDSMEPConnectedObject objNextNode = (IDSMEPConnectedObject)_system[eid];
+                    if (objNextNode != null)
+                    {
+                        dSumFlows += objNextNode.Flow;
+                    }
+                }
+            }
+            return dSumFlows;
         }
         /// <summary>
         /// Returns false if any of the three prompts is cancelled. The head value is read before
@@ -402,12 +426,12 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
 
                 IList<IDSMEPConnectedObject> lstSegmentObj = dictSegments[i];
                 // The naming is reversed here: "first" is the node that closed the segment (the
-                // last entry), and "last" is the element just before it. That element supplies the
-                // diameter.
+                // last entry), and "last" is the element just before it, or the closing node itself
+                // when the list holds nothing else. That element supplies the diameter.
                 IDSMEPConnectedObject firstSegmentObject = lstSegmentObj[lstSegmentObj.Count - 1];
                 if (firstSegmentObject != null)
                 {
-                    IDSMEPConnectedObject lastSegmentObject = null;
+                    IDSMEPConnectedObject lastSegmentObject = firstSegmentObject;
                     if (lstSegmentObj.Count >= 2)
                     {
                         lastSegmentObject = lstSegmentObj[lstSegmentObj.Count - 2];
@@ -685,8 +709,8 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             return bSearch;
         }
         /// <summary>
-        /// Returns the "Coeficiente K" of the last element in the list that has that parameter, not
-        /// a sum. If no element has it, the result is 0.
+        /// Returns the sum of "Coeficiente K" over the elements in the list that have that
+        /// parameter. If no element has it, the result is 0.
         /// </summary>
         private double GetRegisterHeadLoss(IList<IDSMEPConnectedObject> lstSegment)
         {
@@ -699,7 +723,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
                 Parameter pWeight = pElem.get_Parameter("Coeficiente K");
                 if (pWeight != null)
                 {
-                    dRegisterHeadLoss = pWeight.AsDouble();
+                    dRegisterHeadLoss += pWeight.AsDouble();
                 }
             }
 
