@@ -102,6 +102,18 @@ namespace PELRIMEX.Tests.Revit
         }
 
         [Fact]
+        public void SewerCheck_FindsA250mmCollectorInTheTable()
+        {
+            UIApplication uiApp;
+            Pipe collector = SewerNetwork(TaggedInstance(out uiApp), 100, 250);  // 250 mm comes back from feet as 250.00000000000003
+            uiApp.ActiveUIDocument.Selection.Picks.AddRange(new Element[] { collector, collector });
+            TaskDialog.Replies.Enqueue(TaskDialogResult.CommandLink2);  // 1 %
+            string[] ok = RunStandard("IDSMEPStandardSewer", "RunSewer", uiApp);
+            Assert.Equal(3, ok.Length);
+            Assert.EndsWith("O projeto do coletor predial está de acordo com o critério da somatória das UHC.", ok[2]);
+        }
+
+        [Fact]
         public void SewerAndWaterChecks_ReportAnUndersizedBranchAndRefuseAnotherSystemKind()
         {
             UIApplication uiApp;

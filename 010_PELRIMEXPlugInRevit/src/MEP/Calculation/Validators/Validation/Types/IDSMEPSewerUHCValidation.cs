@@ -385,10 +385,10 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
                 {
                     PELRIMEXLengthUnit unit = new PELRIMEXLengthUnit();
                     unit.Type = PELRIMEX.Core.Entities.ScaleUnitType.Millimeter;
-                    // Converts the internal length to millimetres so the diameter can match the
+                    // Converts the internal length to whole millimetres so the diameter can match the
                     // table keys exactly.
                     double dExpFactor = PELRIMEXRevitDocumentUtils.GetLengthExportFactor(unit);
-                    double dPipeSize = objCurrentNode.GetDiameter() * dExpFactor;
+                    double dPipeSize = System.Math.Round(objCurrentNode.GetDiameter() * dExpFactor);
 
                     // Stack choice outranks the collector marker, so a picked stack next to the
                     // start element uses the stack table.
