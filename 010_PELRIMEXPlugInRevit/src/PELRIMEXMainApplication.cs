@@ -416,8 +416,8 @@ namespace PELRIMEX.PlugIn.Revit
             // Checking what we are doing
             switch (_enumIdleAction)
             {
-                // Inserts one queued item per pass. The task is then removed, so items left in the
-                // queue wait for the next request to add the idle task again.
+                // Inserts one queued item per pass. The task stays while items remain in the
+                // queue, and is removed once the queue is empty.
                 case RevitIdleAction.InsertItem:
                     {
                         // Hiding the preparing message
@@ -439,6 +439,13 @@ namespace PELRIMEX.PlugIn.Revit
                             objUIApplication,
                             ItemQueueContainer.DequeueItem()
                             );
+
+                        // Keeping the task while there are more items to insert
+                        if (ItemQueueContainer.HasItemsToInsert)
+                        {
+                            e.SetRaiseWithoutDelay();
+                            return;
+                        }
                     }
                     break;
 

@@ -37,5 +37,10 @@ namespace Autodesk.Revit.DB.Events
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class IdlingEventArgs : DB.Events.RevitAPIEventArgs { }
+    public class IdlingEventArgs : DB.Events.RevitAPIEventArgs
+    {
+        /// <summary>Set when the handler asks to be raised again at once.</summary>
+        public bool RaiseWithoutDelay { get; private set; }
+        public void SetRaiseWithoutDelay() { RaiseWithoutDelay = true; }
+    }
 }
