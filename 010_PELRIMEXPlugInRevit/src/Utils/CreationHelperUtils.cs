@@ -65,8 +65,12 @@ namespace PELRIMEX.PlugIn.Revit.Utils
             string runFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string insertScheduleFamilyFileName = runFolder + @"\" + Properties.Resources.InsertScheduleFamilyFileName;
             // Insert one generic annotation family to hold the prompt window with the parameters.
-            InsertFamily(_objRevit.Application, insertScheduleFamilyFileName, Properties.Resources.InsertScheduleTypeName,
-                lstParameters, ref lstParametersPelrimex, ref oFamilyInstanceId);
+            if (InsertFamily(_objRevit.Application, insertScheduleFamilyFileName, Properties.Resources.InsertScheduleTypeName,
+                lstParameters, ref lstParametersPelrimex, ref oFamilyInstanceId) != Result.Succeeded)
+            {
+                ret = false;
+                return;
+            }
 
             ScheduleCreationUtility objCreationScheduleUtility = new ScheduleCreationUtility();
             ret = objCreationScheduleUtility.CreateAndAddSchedule(_objRevit.Application.ActiveUIDocument, lstParameters, ref oTableId);
@@ -129,7 +133,10 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                             }
                         }
 
-                        oFamilyInstanceId = objInitialInstance.Id;
+                        if (objInitialInstance != null)
+                        {
+                            oFamilyInstanceId = objInitialInstance.Id;
+                        }
                     }
 
                     objTransGroup.Assimilate();
