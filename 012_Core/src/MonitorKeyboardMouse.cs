@@ -24,25 +24,43 @@ public class MonitorKeyboardMouse
 
     //handle para controlar o uso do teclado
     static IntPtr keyBoardHandle;
+
+    //instancias que usam o hook compartilhado
+    static readonly object _hookLock = new object();
+    static int _hookUsers;
     
 
     public MonitorKeyboardMouse()
     {
         _timeLastIterationUser = DateTime.Now;
         //habilita o monitoramento do teclado
-        keyboardDelegate = new WindowsHookHelper.HookDelegate(KeyboardHookDelegate);
+        lock (_hookLock)
+        {
+            _hookUsers++;
+            if (keyBoardHandle == IntPtr.Zero)
+            {
+                keyboardDelegate = new WindowsHookHelper.HookDelegate(KeyboardHookDelegate);
 
-        // A global low-level keyboard hook (thread id 0). The delegate is held in a static field
-        // so the garbage collector cannot collect it while Windows still calls it.
-        keyBoardHandle = WindowsHookHelper.SetWindowsHookEx(WH_KEYBOARD_LL, keyboardDelegate, IntPtr.Zero, 0);
+                // A global low-level keyboard hook (thread id 0). The delegate is held in a static field
+                // so the garbage collector cannot collect it while Windows still calls it.
+                keyBoardHandle = WindowsHookHelper.SetWindowsHookEx(WH_KEYBOARD_LL, keyboardDelegate, IntPtr.Zero, 0);
+            }
+        }
 
 
     }
     ~MonitorKeyboardMouse()
     {
         //remove o uso do teclado
-        if (keyBoardHandle != IntPtr.Zero)
-            WindowsHookHelper.UnhookWindowsHookEx(keyBoardHandle);
+        lock (_hookLock)
+        {
+            _hookUsers--;
+            if (_hookUsers == 0 && keyBoardHandle != IntPtr.Zero)
+            {
+                WindowsHookHelper.UnhookWindowsHookEx(keyBoardHandle);
+                keyBoardHandle = IntPtr.Zero;
+            }
+        }
     }
     
     /// <summary>
