@@ -358,8 +358,8 @@ namespace OblaDex.Core.Controller
 
         /// <summary>
         /// The counter is incremented before the test. A login is attempted only when the result is
-        /// still 0 or less, which from the initial -1 happens only on the first event when DoLogin
-        /// has not already counted a failure.
+        /// still 0 or less. Once the counter reaches 5 it goes back to -1, so a later event tries
+        /// again.
         /// </summary>
         private void InternetConnectivityListener_NetworkOnline()
         {
@@ -367,6 +367,10 @@ namespace OblaDex.Core.Controller
             _iTryLogginCount++;
             if (_iTryLogginCount > 0)
             {
+                if (_iTryLogginCount >= 5)
+                {
+                    _iTryLogginCount = -1;
+                }
                 return;
             }
 
