@@ -41,7 +41,7 @@ namespace PelviNex
             {
                 throw new ArgumentException("File path is outside the deserialization folder.");
             }
-            FileStream objFile = new FileStream(sFileTempPath, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream objFile = new FileStream(sFileTempPath, FileMode.Create, FileAccess.Write);
             try
             {
                 objFile.Write(arrBytes, 0, arrBytes.Length);
@@ -129,7 +129,17 @@ namespace PelviNex
         public byte[] GetBytes()
         {
             byte[] arrBytes = new byte[_objStream.Length];
-            _objStream.Read(arrBytes, 0, arrBytes.Length);
+            _objStream.Position = 0;
+            int iRead = 0;
+            while (iRead < arrBytes.Length)
+            {
+                int iCount = _objStream.Read(arrBytes, iRead, arrBytes.Length - iRead);
+                if (iCount == 0)
+                {
+                    break;
+                }
+                iRead += iCount;
+            }
             _objStream.Position = 0;
             return arrBytes;
         }

@@ -80,6 +80,21 @@ namespace PELRIMEX.Tests.PelviNex
         }
 
         [Fact]
+        public void RestoredFileReplacesALongerOneAndIsReadWholeAfterItsStreamWasRead()
+        {
+            RootedFile.SetRoot(_sDir);
+            Directory.CreateDirectory(Path.Combine(_sDir, "r"));
+            File.WriteAllBytes(Path.Combine(_sDir, "r", "e.bin"), new byte[] { 9, 9, 9, 9 });
+            BRAVAFENFile objFile = new BRAVAFENFile(new byte[] { 1, 2 }, Path.Combine("r", "e.bin"));
+            BRAVAFENFile objCopy = (BRAVAFENFile)RoundTrip(objFile);
+            objFile.Dispose();
+            objCopy.GetStream().ReadByte();
+            Assert.Equal(new byte[] { 1, 2 }, objCopy.FileBytes);
+            objCopy.Dispose();
+            Assert.Equal(new byte[] { 1, 2 }, File.ReadAllBytes(Path.Combine(_sDir, "r", "e.bin")));
+        }
+
+        [Fact]
         public void RootedPathIsCutBackAndEscapingPathIsRefused()
         {
             RootedFile.SetRoot(_sDir);
