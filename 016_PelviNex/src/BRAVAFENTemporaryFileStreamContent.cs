@@ -100,7 +100,17 @@ namespace PelviNex
             // The buffer is sized from the stream length, so content above about 2 GB can't fit in
             // one array.
             byte[] arrBytes = new byte[_objStream.Length];
-            _objStream.Read(arrBytes, 0, arrBytes.Length);
+            _objStream.Position = 0;
+            int iRead = 0;
+            while (iRead < arrBytes.Length)
+            {
+                int iCount = _objStream.Read(arrBytes, iRead, arrBytes.Length - iRead);
+                if (iCount == 0)
+                {
+                    break;
+                }
+                iRead += iCount;
+            }
             // The position is reset so later calls and GetStream readers start at offset 0 again.
             _objStream.Position = 0;
             return arrBytes;

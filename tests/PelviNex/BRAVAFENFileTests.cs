@@ -66,6 +66,15 @@ namespace PELRIMEX.Tests.PelviNex
         }
 
         [Fact]
+        public void FileFromBytesIsReadWholeAfterItsStreamWasRead()
+        {
+            BRAVAFENFile objFile = new BRAVAFENFile(new byte[] { 1, 2, 3 }, Path.Combine("x", "f.bin"));
+            objFile.GetStream().ReadByte();
+            Assert.Equal(new byte[] { 1, 2, 3 }, objFile.FileBytes);
+            objFile.Dispose();
+        }
+
+        [Fact]
         public void SerializedFileIsRestoredUnderRootFolder()
         {
             RootedFile.SetRoot(_sDir);
