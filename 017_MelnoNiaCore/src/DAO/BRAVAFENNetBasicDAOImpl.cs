@@ -43,6 +43,7 @@ namespace MelnoNia.Core.DAO
         /// <param name="iID">Item ID.</param>
         public void Load(OFCNETBasicEntity objItem, int iID)
         {
+            objItem.ID = iID;
             GSDatabaseManager.Load(objItem,
               _objDatabase, XmlManager.Current.GetXMLNamespace(),
               objItem.GetType().Assembly);
