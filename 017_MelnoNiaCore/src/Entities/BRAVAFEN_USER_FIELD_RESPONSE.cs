@@ -42,7 +42,7 @@ namespace MelnoNia.Core.Entities
             GSIDatabaseCommand objCommand = GetDatabase().GetCommand();
 
             objCommand.StartCommand(objConfig.CommandGetResponseByOwnerAndField);
-            objCommand.AddParameter(objConfig.ParamUserOwnerID, objKey.GetIDOwner());
+            objCommand.AddParameter(objConfig.ParamUserOwnerID, iUserOwnerID);
             objCommand.AddParameter(objConfig.ParamFieldID, iFieldID);
 
             ID = GetIDFromCommand(objCommand);
