@@ -56,6 +56,15 @@ namespace JaldeFen.NET.Client.Interface
                 return;
             }
 
+            while ((_frmLoadForm == null) || (!_frmLoadForm.IsHandleCreated))
+            {
+                if (!objThread.IsAlive)
+                {
+                    return;
+                }
+                Thread.Sleep(1);
+            }
+
             FinalizeDialog objFinalizeDialog = new FinalizeDialog(CloseDialog);
             // The form was created and shown on the waiting thread, so closing it has to be
             // marshalled there through Invoke.
@@ -64,12 +73,9 @@ namespace JaldeFen.NET.Client.Interface
             {
                 // Dropping the reference lets the next StartThread build a new thread, since a
                 // Thread object cannot be started twice.
-                if (_objThread.IsAlive)
+                if (!_objThread.IsAlive || _objThread.IsBackground)
                 {
-                    if (_objThread.IsBackground)
-                    {
-                        _objThread = null;
-                    }
+                    _objThread = null;
                 }
             }
             catch (ThreadStateException)
