@@ -425,6 +425,8 @@ namespace JaldeFen.NET.Client
             // The service login runs before anything is written to the registry. If it throws, the
             // stored email and remember-me values keep their old state.
             _objSessionInfo = new MelnoNia().Login(G_S_SERVICE_KEY, sEmail, sPassword);
+            _arrAdresses = null;
+            _arrMyResponses = null;
             // The email is stored on every successful login, even when remember-me is off, so the
             // login screen can fill it in next time.
             SetDefaultLoginEmail(sEmail);
