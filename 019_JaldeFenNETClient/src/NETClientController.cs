@@ -455,6 +455,8 @@ namespace JaldeFen.NET.Client {
             // The session is replaced only if the service call returns. The registry writes come
             // after it, so a failed login leaves the stored data unchanged.
             _objSessionInfo = DefaultServiceConnector.GetDefaultClient().Login(G_S_SERVICE_KEY, sEmail, sPassword);
+            _arrAdresses = null;
+            _arrMyResponses = null;
             SetDefaultLoginEmail(sEmail);
             // Turning remember-me off also removes the stored Facebook values.
             if(bRememberMe) {
@@ -470,6 +472,8 @@ namespace JaldeFen.NET.Client {
         /// </summary>
         private void DoLoginWithFacebook(String sFBToken, String sFBExpiration, String sFBUID) {
             _objSessionInfo = DefaultServiceConnector.GetDefaultClient().LoginWithFacebook(G_S_SERVICE_KEY, sFBToken, sFBExpiration, sFBUID);
+            _arrAdresses = null;
+            _arrMyResponses = null;
             SetDefaultFbToken(sFBToken);
             SetDefaultFbExpiration(sFBExpiration);
             SetDefaultFbUID(sFBUID);
@@ -490,6 +494,8 @@ namespace JaldeFen.NET.Client {
         public void Logout() {
             ClearRememberMeInfo();
             _objSessionInfo = null;
+            _arrAdresses = null;
+            _arrMyResponses = null;
         }
 
         /// <summary>

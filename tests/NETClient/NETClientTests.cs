@@ -72,6 +72,17 @@ namespace PELRIMEX.Tests.NETClient
         }
 
         [Fact]
+        public void AnotherUserSigningInDoesNotGetTheFormerUsersAddresses()
+        {
+            NETClientController.SaveNewUser(new BRAVAFEN_USER { Name = "Bob", Email = "bob@example.com", Password = "pass22" });
+            NETClientController.Login("ann@example.com", "secret1", false);
+            NETClientController.Current.SaveAddress(new BRAVAFEN_USER_ADDRESS { CityName = "Recife" });
+            Assert.Equal("Recife", Assert.Single(NETClientController.Current.GetUserAddresses()).CityName);
+            NETClientController.Login("bob@example.com", "pass22", false);
+            Assert.Empty(NETClientController.Current.GetUserAddresses());
+        }
+
+        [Fact]
         public void RememberedLoginIsReadBackFromTheRegistry()
         {
             NETClientController.Login("ann@example.com", "secret1", true);
