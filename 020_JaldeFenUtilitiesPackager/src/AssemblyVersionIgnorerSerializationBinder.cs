@@ -32,7 +32,7 @@ namespace JaldeFen.Utilities.Packager
                     foreach (string sOldAssembly in this._mapReplacements.Keys)
                         if (sTypeName.Contains(sOldAssembly))
                             sTypeName = sTypeName.Replace(sOldAssembly, this._mapReplacements[sOldAssembly]);
-                    return Type.GetType(String.Format("{0}, {1}", sTypeName, assemblyName));
+                    return Type.GetType(String.Format("{0}, {1}", sTypeName, assemblyName), true);
                 }
             }
             catch
