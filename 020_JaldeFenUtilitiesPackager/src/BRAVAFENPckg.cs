@@ -80,6 +80,7 @@ namespace JaldeFen.Utilities.Packager
             {
                 int nPos = this._mapFilesPositionByName[this.GetKey(objFile.FileInfo)];
                 this._lstCurrentFiles[nPos] = objFile;
+                this.ReloadHeaderCurrentFiles();
             }
             catch (KeyNotFoundException)
             {

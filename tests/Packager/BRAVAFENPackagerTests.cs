@@ -98,6 +98,20 @@ namespace PELRIMEX.Tests.Packager
         }
 
         [Fact]
+        public void ReplacedFileIsShippedByTheChangesPackage()
+        {
+            DateTime dtOld = new DateTime(2015, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            string sSource = MakeFolder("src", dtOld, "a.txt", "old a", "b.txt", "b");
+            BRAVAFENPckgHeader objTargetHeader = BRAVAFENPackager.GenerateHeaderFromFolder(sSource);
+            BRAVAFENPckg objPackage = BRAVAFENPackager.GenerateFromFolder(sSource);
+            string sNewer = MakeFolder("newer", dtOld.AddDays(1), "a.txt", "new a");
+            objPackage.AddNewFile(new BRAVAFENPckgFile(sNewer, new FileStream(Path.Combine(sNewer, "a.txt"), FileMode.Open, FileAccess.Read)));
+            BRAVAFENPckg objChanges = objPackage.GetChangesPackage(objTargetHeader);
+            Assert.Equal("new a", System.Text.Encoding.ASCII.GetString(Assert.Single(objChanges.ArrayCurrentFiles).FileBytes));
+            objPackage.Dispose();
+        }
+
+        [Fact]
         public void UnchangedFolderGivesEmptyChangesAndMissingRootIsRefused()
         {
             string sSource = MakeFolder("src", DateTime.UtcNow, "a.txt", "a");
