@@ -250,8 +250,8 @@ namespace JaldeFen.Utilities.Packager
             {
                 BRAVAFENPckgFileInfo objReplaceInfo = lstReplaceInfo[i];
 
-                //Remove files neither newer than the compared version nor present on it
-                if (!objReplaceInfo.IsNewer(objComparedHeader.VersionDate) && !(objComparedHeader.Exists(objReplaceInfo)))
+                //Remove files not newer than the compared version and already present on it
+                if (!objReplaceInfo.IsNewer(objComparedHeader.VersionDate) && (objComparedHeader.Exists(objReplaceInfo)))
                 {
                     lstReplaceInfo.RemoveAt(i);
                     // Steps back so the element shifted into slot i is not skipped.

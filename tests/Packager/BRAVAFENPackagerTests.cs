@@ -80,6 +80,19 @@ namespace PELRIMEX.Tests.Packager
         }
 
         [Fact]
+        public void ChangesPackageShipsAFileTheOlderPackageLacksWhateverItsDate()
+        {
+            DateTime dtOld = new DateTime(2015, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            string sSource = MakeFolder("src", dtOld, "a.txt", "a", "n.txt", "added");
+            BRAVAFENPckgHeader objTargetHeader = BRAVAFENPackager.GenerateHeaderFromFolder(MakeFolder("dst", dtOld, "a.txt", "a"));
+            objTargetHeader.VersionDate = dtOld.AddDays(1);
+            BRAVAFENPckg objPackage = BRAVAFENPackager.GenerateFromFolder(sSource);
+            BRAVAFENPckg objChanges = objPackage.GetChangesPackage(objTargetHeader);
+            Assert.Equal("n.txt", Assert.Single(objChanges.ArrayCurrentFiles).FileInfo.Name);
+            objPackage.Dispose();
+        }
+
+        [Fact]
         public void HeaderMovesFilesBetweenCurrentAndRemovedLists()
         {
             BRAVAFENPckgHeader objHeader = BRAVAFENPackager.GenerateHeaderFromFolder(MakeFolder("src", DateTime.UtcNow, "a.txt", "a", "b.txt", "b"));
