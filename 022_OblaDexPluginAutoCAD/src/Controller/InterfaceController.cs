@@ -89,10 +89,10 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             }
             //Open Current Active Document
             var parameter = new AutoCADActivityParameter();
-            // Assumes a drawing is open at startup; with no active document this dereference
-            // throws.
+            // With no drawing open at startup there is no active document to register.
             var document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            OblaDexService.ActivityOpened(document.Name, parameter);
+            if (document != null)
+                OblaDexService.ActivityOpened(document.Name, parameter);
         }
 
         private static void ComponentManager_ItemInitialized(object sender, RibbonItemEventArgs e)
@@ -497,8 +497,9 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             public void Execute(object parameter)
             {
                 var ribbonButton = parameter as RibbonButton;
-                if (ribbonButton != null)
-                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute((string)ribbonButton.CommandParameter, true, false, true);
+                var activeDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+                if (ribbonButton != null && activeDocument != null)
+                    activeDocument.SendStringToExecute((string)ribbonButton.CommandParameter, true, false, true);
 
                 // Text boxes only show their value; no ribbon text box is built in this class.
                 var ribbonTextBox = parameter as RibbonTextBox;
