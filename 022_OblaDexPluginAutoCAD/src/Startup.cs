@@ -49,7 +49,7 @@ namespace OblaDex.Plugin.AutoCAD
         #region Public Function
         public void Initialize()
         {
-            // The flag is cleared here and set only after the first DocumentCreated event finishes
+            // The flag is cleared here and set only after the first tracked document finishes
             // service setup, so that work runs once per session.
             OblaDexService.Initialized = false;
             
@@ -79,10 +79,14 @@ namespace OblaDex.Plugin.AutoCAD
             //setup OblaDex window
             InterfaceController.RefreshAutoCADWindow();
 
-            // The active document here is a document that was already open at load time. It gets
-            // no open/save-close handlers and no ActivityOpened call; only documents created
-            // afterwards raise DocumentCreated.
+            // The active document here is a document that was already open at load time. It raises
+            // no DocumentCreated, so it is tracked here; documents created afterwards are tracked
+            // from DocumentCreated.
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            if (doc != null)
+            {
+                TrackDocument(doc);
+            }
                         
             Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentLockModeChanged += callback_DocumentManager_DocumentLockModeChanged;
             Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentCreated += ControlledApplication_DocumentCreated;
@@ -133,10 +137,14 @@ namespace OblaDex.Plugin.AutoCAD
 
         void ControlledApplication_DocumentCreated(object sender, DocumentCollectionEventArgs e)
         {
-            // The handlers are attached to the active document, assumed to be the newly created
-            // one; each creation adds another subscription to whichever document is active.
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database.DwgFileOpened += ControlledApplication_DocumentOpened;
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.BeginDocumentClose += ControlledApplication_DocumentClosed;            
+            TrackDocument(e.Document);
+        }
+
+        private void TrackDocument(Document doc)
+        {
+            // The handlers are attached to the given document only.
+            doc.Database.DwgFileOpened += ControlledApplication_DocumentOpened;
+            doc.BeginDocumentClose += ControlledApplication_DocumentClosed;
             // Service initialization waits until the first document exists, after the interface
             // window is set up, and is guarded so it runs only once.
             if (!OblaDexService.Initialized)
@@ -151,7 +159,7 @@ namespace OblaDex.Plugin.AutoCAD
                 OblaDexService.Initialized = true;
             }            
             AutoCADActivityParameter param = new AutoCADActivityParameter();
-            OblaDexService.ActivityOpened(e.Document.Name, param);
+            OblaDexService.ActivityOpened(doc.Name, param);
         }
 
         void ControlledApplication_DocumentDestroyed(object sender, DocumentDestroyedEventArgs e)
