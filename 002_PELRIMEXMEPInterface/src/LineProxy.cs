@@ -131,12 +131,11 @@ namespace PELRIMEX.MEP.Interface
         }
 
         /// <summary>
-        /// Keeps reference hashing, so two lines that are Equal can still hash differently;
-        /// hash-based collections will not treat them as the same key.
+        /// Hashes the GUID, so two lines that are Equal hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return GUID != null ? GUID.GetHashCode() : 0;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
