@@ -270,11 +270,14 @@ namespace PELRIMEX.MEP.Interface
         }
 
         /// <summary>
-        /// Reference hash, as in LineProxy, so hash-based lookups do not follow Equals.
+        /// Hashes the name and the parent line, so hash-based lookups follow Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((Name != null ? Name.GetHashCode() : 0) * 397) ^ (Parent != null ? Parent.GetHashCode() : 0);
+            }
         }
 
         #region Public Events
