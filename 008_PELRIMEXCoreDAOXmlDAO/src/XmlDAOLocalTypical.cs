@@ -724,8 +724,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                                 // Only the first matching item counts, so each project adds its
                                 // typical at most once, even if several of its items hold the same
                                 // part number.
-                                if (objItem.ProductPartNumber.Equals(objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase) &&
-                                    objItem.LibraryNumber.Equals(objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
+                                if (String.Equals(objItem.ProductPartNumber, objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase) &&
+                                    String.Equals(objItem.LibraryNumber, objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     String sProjectFilename = Path.GetFileName(sProjectPath);
                                     String sTypicalNumber = sProjectFilename.Remove(sProjectFilename.Length - iEndPartToRemoveIndex, iEndPartToRemoveIndex);
@@ -744,8 +744,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                         IList<IProjectItem> lstItems = objProject.GetItems();
                         foreach (IProjectItem objItem in lstItems)
                         {
-                            if (objItem.ProductPartNumber.Equals(objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase) &&
-                                objItem.LibraryNumber.Equals(objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
+                            if (String.Equals(objItem.ProductPartNumber, objProduct.PartNumber, StringComparison.InvariantCultureIgnoreCase) &&
+                                String.Equals(objItem.LibraryNumber, objProduct.Library.Number, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 String sProjectFilename = Path.GetFileName(sProjectPath);
                                 String sTypicalNumber = sProjectFilename.Remove(sProjectFilename.Length - iEndPartToRemoveIndex, iEndPartToRemoveIndex);
