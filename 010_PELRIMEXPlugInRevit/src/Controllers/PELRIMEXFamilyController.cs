@@ -1132,7 +1132,7 @@ objCommandData.Application;
                             {
                                 try
                                 {
-                                    famTransaction.Start("Editing Family"); // will close after loading the family at the original document
+                                    famTransaction.Start("Editing Family"); // will close before loading the family at the original document
 
                                     window.SetMessage("Checking Lookup Tables...", 2);
 
@@ -1219,7 +1219,10 @@ objCommandData.Application;
                                         // This reloads the edited family into the project with the
                                         // add-in's load options, so the project copy picks up the
                                         // new parameters. The family it returns replaces newFamily
-                                        // for the type update below.
+                                        // for the type update below. The family document's
+                                        // transaction is committed first, because the family
+                                        // document must not be modifiable here.
+                                        famTransaction.Commit();
                                         newFamily = famDoc.LoadFamily(curDoc, famOptions);
                                     }
                                     catch (Exception exLoadEdited)
@@ -1232,8 +1235,6 @@ objCommandData.Application;
                                         MessageBox.Show(string.Format(CONST_S_LOAD_EDITED_FAMILY_ERROR, sDocPath, exLoadEdited.Message), CONST_S_LOAD_EDITED_FAMILY_ERROR_CAPTION, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                         return Autodesk.Revit.UI.Result.Failed;
                                     }
-
-                                    famTransaction.Commit();
                                 }
                                 finally
                                 {
