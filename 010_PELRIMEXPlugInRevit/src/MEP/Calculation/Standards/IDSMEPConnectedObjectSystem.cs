@@ -249,11 +249,17 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
 
         /// <summary>
         /// Second depth-first walk over the model, not the cached map, returning the first element
-        /// with an open end. It relies on the loop check having passed, since it has no visited
-        /// set.
+        /// with an open end. Elements already visited are skipped, so a loop in the network is cut
+        /// where it closes.
         /// </summary>
-        private ElementId IsOpenSystem(ElementId objElementId, ElementId oldElementId = null)
+        private ElementId IsOpenSystem(ElementId objElementId, ElementId oldElementId = null, ArrayList arrVisited = null)
         {
+            if (arrVisited == null)
+            {
+                arrVisited = new ArrayList();
+            }
+            arrVisited.Add(objElementId);
+
             if (oldElementId == null)
             {
                 if (this.HasOpenConnectionSlot(objElementId, true))
@@ -272,9 +278,9 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
             System.Collections.ArrayList arrPelriMexConnected = IDSMEPUtils.GetElementPelriMexConnectedMEP(this._curDoc, objElementId);
             foreach (ElementId nElementId in arrPelriMexConnected)
             {
-                if (nElementId != oldElementId)
+                if (nElementId != oldElementId && !arrVisited.Contains(nElementId))
                 {
-                    ElementId openElementId = this.IsOpenSystem(nElementId, objElementId);
+                    ElementId openElementId = this.IsOpenSystem(nElementId, objElementId, arrVisited);
                     if (openElementId != null)
                     {
                         return openElementId;
