@@ -367,7 +367,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
                 ConnectorSet pConnectorSet = objMEPModel.ConnectorManager.UnusedConnectors;
                 foreach (Connector pConnector in pConnectorSet)
                 {
-                    if (this._pipeSystemType == pConnector.PipeSystemType)
+                    if (pConnector.Domain == Domain.DomainPiping && this._pipeSystemType == pConnector.PipeSystemType)
                     {
                         return true;
                     }
