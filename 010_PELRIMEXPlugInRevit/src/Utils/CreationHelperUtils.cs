@@ -251,8 +251,12 @@ namespace PELRIMEX.PlugIn.Revit.Utils
             string runFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string insertScheduleFamilyFileName = runFolder + @"\" + Properties.Resources.InsertScheduleFamilyFileName;
             // Edit one generic annotation family to hold the prompt window with the parameters.
-            EditFamily(_objRevit.Application, insertScheduleFamilyFileName, Properties.Resources.InsertScheduleTypeName,
-                lstParameters, oFamilyInstanceId, ref lstParametersPelrimex);
+            if (EditFamily(_objRevit.Application, insertScheduleFamilyFileName, Properties.Resources.InsertScheduleTypeName,
+                lstParameters, oFamilyInstanceId, ref lstParametersPelrimex) != Result.Succeeded)
+            {
+                ret = false;
+                return;
+            }
 
             // remove the old schedule
             ScheduleCreationUtility objCreationScheduleUtility = new ScheduleCreationUtility();
