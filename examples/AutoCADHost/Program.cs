@@ -28,7 +28,7 @@ namespace AutoCADHost
     public static class Program
     {
         public const string CONST_S_PRODUCT = "AutoCAD 2015";
-        public static readonly string DefaultAddIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"../../../../022_OblaDexPluginAutoCAD/bin/Debug/OblaDex.Plugin.AutoCAD.dll");
+        public static readonly string DefaultAddIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"../../../../OblaDex.Plugin.AutoCAD/bin/Debug/OblaDex.Plugin.AutoCAD.dll");
 
         public static int Main(string[] args)
         {

@@ -18,7 +18,7 @@ namespace RevitHost
 {
     public static class Program
     {
-        public static readonly string DefaultManifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"../../../../010_PELRIMEXPlugInRevit/bin/Debug/PELRIMEX.addin");
+        public static readonly string DefaultManifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"../../../../PELRIMEX.PlugIn.Revit/bin/Debug/PELRIMEX.addin");
 
         public static int Main(string[] args)
         {
