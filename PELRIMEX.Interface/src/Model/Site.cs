@@ -19,9 +19,9 @@ namespace PELRIMEX.Interface.Model
         String _sDescription;
 
         /// <summary>
-        /// List of elements Pelrimex that compound the selection
+        /// List of elements Ids that compound the selection
         /// </summary>
-        IList<object> _lstElementsPelrimex;     
+        IList<object> _lstElementsIds;     
 
         /// <summary>
         /// Construtor
@@ -31,7 +31,7 @@ namespace PELRIMEX.Interface.Model
             // The element list starts empty so ElementsPelrimexQtd never fails on a new site.
             _sName = sName;
             _sDescription = sDescription;
-            _lstElementsPelrimex = new List<Object>();
+            _lstElementsIds = new List<Object>();
         }
 
         /// <summary>
@@ -65,18 +65,18 @@ namespace PELRIMEX.Interface.Model
         }
 
         /// <summary>
-        /// List of elements Pelrimex that compound the selection
+        /// List of elements Ids that compound the selection
         /// </summary>
         public IList<object> ElementsPelrimex
         {
             get
             {
-                return _lstElementsPelrimex;
+                return _lstElementsIds;
             }
             // The setter accepts null, and ElementsPelrimexQtd would then throw.
             set
             {
-                _lstElementsPelrimex = value;
+                _lstElementsIds = value;
             }
         }
 
@@ -88,7 +88,7 @@ namespace PELRIMEX.Interface.Model
             get
             {
                 // This is a live count of the current list; it is not stored separately.
-                return _lstElementsPelrimex.Count;
+                return _lstElementsIds.Count;
             }
         }
 

@@ -22,8 +22,8 @@ namespace PELRIMEX.Interface.Services
         /// <param name="ret"></param>
         public static CreateTable OnCreateTable;
         /// <summary>
-        /// The table and family instance pelrimex are passed by ref so the host can return the
-        /// pelrimex it created; ret reports success.
+        /// The table and family instance ids are passed by ref so the host can return the
+        /// ids it created; ret reports success.
         /// </summary>
         public delegate void CreateTable(List<ParameterModel> lstParameters, ref Object oTableId, ref Object oFamilyInstanceId, out bool ret);
 
@@ -80,7 +80,7 @@ namespace PELRIMEX.Interface.Services
         public static LoadExtensibleStorage OnLoadExstensibleStorage;
         /// <summary>
         /// Every argument except ret is passed by ref so the host can fill in the stored
-        /// parameters, construction type index, compiler context and pelrimex.
+        /// parameters, construction type index, compiler context and ids.
         /// </summary>
         public delegate void LoadExtensibleStorage(
             ref IList<ParameterModel> lstParameters,

@@ -51,9 +51,9 @@ namespace PELRIMEX.Interface.Services
         /// <summary>
         /// Apply Site in the project
         /// </summary>
-        /// <param name="lstElementPelrimex"></param>
+        /// <param name="lstElementIds"></param>
         /// <returns></returns>
-        public delegate bool ApplySite(ref IList<object> lstElementPelrimex);
+        public delegate bool ApplySite(ref IList<object> lstElementIds);
     }
 
 
