@@ -98,21 +98,21 @@ namespace PELRIMEX.Interface.UserControls
 
             if (lstSourceConditions != null && lstSourceConditions.Count > 0)
             {
-                List<SearchCondition> objSearchCondition = new List<SearchCondition>(lstSourceConditions);
+                List<SearchCondition> lstSearchConditions = new List<SearchCondition>(lstSourceConditions);
 
                 // The first row is created with CanRemove false, so its "-" button stays disabled
                 // and at least one row survives removal.
                 _lstConditions.Add(
                         new ModelCondition(
                             objLocation, 
-                            objSearchCondition.First(), 
+                            lstSearchConditions.First(), 
                             false));
 
                 // The first condition is already added above; removing it from the copy keeps it
                 // from being added twice.
-                objSearchCondition.RemoveAt(0);
+                lstSearchConditions.RemoveAt(0);
 
-                foreach (SearchCondition objCondition in objSearchCondition)
+                foreach (SearchCondition objCondition in lstSearchConditions)
                 {
                     _lstConditions.Add(
                         new ModelCondition(

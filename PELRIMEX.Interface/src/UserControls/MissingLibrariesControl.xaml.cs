@@ -163,10 +163,10 @@ namespace PELRIMEX.Interface.UserControls
             if (libraryCache != null)
                 return;
 
-            PELRIMEXLibraryService.ContentCommunityLibrary exLibraryWeb = null;
+            PELRIMEXLibraryService.ContentCommunityLibrary objLibraryWeb = null;
             try
             {
-                exLibraryWeb = ServiceWeb.GetLibraryByNumber(sAuthorNumber, sLibraryNumber);
+                objLibraryWeb = ServiceWeb.GetLibraryByNumber(sAuthorNumber, sLibraryNumber);
             }
             catch (Exception ex)
             {
@@ -174,8 +174,8 @@ namespace PELRIMEX.Interface.UserControls
                 ServiceLogger.LogError(ex);
                 throw new LibraryNotFoundError();
             }
-            if (exLibraryWeb != null)
-                throw new LibraryNotDownloadedError(exLibraryWeb);
+            if (objLibraryWeb != null)
+                throw new LibraryNotDownloadedError(objLibraryWeb);
             else
                 throw new LibraryNotFoundError();
         }

@@ -117,26 +117,26 @@ namespace PELRIMEX.Interface.Model.FSR
         /// <summary>
         /// Copies from.
         /// </summary>
-        /// <param name="objDummy">The object dummy.</param>
-        public void CopyFrom(ParameterModel objDummy)
+        /// <param name="objSource">The parameter to copy from.</param>
+        public void CopyFrom(ParameterModel objSource)
         {
             this.LstObjectIdLinked.Clear();
-            foreach (var item in objDummy.LstObjectIdLinked)
+            foreach (var item in objSource.LstObjectIdLinked)
             {
                 this.LstObjectIdLinked.Add(item);
             }
 
             // The clone shares the source's context but is not added to its list, so positional
             // references cannot reach it.
-            this.Context = objDummy.Context;
-            this.Name = objDummy.Name;
-            this.Unit = objDummy.Unit;
-            this.Rule = objDummy.Rule;
-            this.SelectionType = objDummy.SelectionType;
+            this.Context = objSource.Context;
+            this.Name = objSource.Name;
+            this.Unit = objSource.Unit;
+            this.Rule = objSource.Rule;
+            this.SelectionType = objSource.SelectionType;
             // Copies through the display form: references are turned into positions and back into
             // GUIDs against the shared context.
-            this.Value = objDummy.Value;
-            this.ProjectValue = objDummy.ProjectValue;
+            this.Value = objSource.Value;
+            this.ProjectValue = objSource.ProjectValue;
         }
 
         /// <summary>

@@ -208,18 +208,18 @@ namespace PELRIMEX.Interface.UserControls.Metro
 
            // The binding is rebuilt on every DataContext change. Because ShowAll is read at that
            // moment, it has to be set before the DataContext arrives.
-           string objPropertyPath;
+           string sPropertyPath;
 
            if (ShowAll)
            {
-               objPropertyPath = ReflectOn<DoubleSource>.GetProperty(objItem => objItem.FullItems).Name;
+               sPropertyPath = ReflectOn<DoubleSource>.GetProperty(objItem => objItem.FullItems).Name;
            }
            else
            {
-               objPropertyPath = ReflectOn<DoubleSource>.GetProperty(objItem => objItem.Items).Name;
+               sPropertyPath = ReflectOn<DoubleSource>.GetProperty(objItem => objItem.Items).Name;
            }
 
-           var binding = new Binding(objPropertyPath);
+           var binding = new Binding(sPropertyPath);
            SetBinding(ItemsSourceProperty, binding);
         }
 

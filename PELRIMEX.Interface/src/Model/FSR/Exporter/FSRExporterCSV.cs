@@ -66,12 +66,12 @@ namespace PELRIMEX.Interface.Model.FSR.Exporter
 		private string CSVFormat(List<ParameterModel> lstParameters, string sFullPath)
 		{
 			MontStructure(lstParameters);
-			StringBuilder _stbOut = new StringBuilder();
+			StringBuilder stbOut = new StringBuilder();
 			foreach (FRSExportItemCSV oItem in _mapItems.Values)
 			{
-				_stbOut.AppendLine(oItem.ToStringExport());
+				stbOut.AppendLine(oItem.ToStringExport());
 			}
-			return _stbOut.ToString();
+			return stbOut.ToString();
 		}
 		private FRSExportItemCSV GetCSVItem(ParameterModel objParamItem)
 		{
@@ -91,13 +91,13 @@ namespace PELRIMEX.Interface.Model.FSR.Exporter
 		}
 		public string ToStringExport()
 		{
-			StringBuilder _stbOut = new StringBuilder();
+			StringBuilder stbOut = new StringBuilder();
 			// Fields are joined raw, with no quoting, so a separator inside a name or unit splits
 			// that row into extra columns.
-			_stbOut.Append(_objParamModel.Name + Properties.Resources.CommaOrSemiColon
+			stbOut.Append(_objParamModel.Name + Properties.Resources.CommaOrSemiColon
 				+ _objParamModel.ValueOut + Properties.Resources.CommaOrSemiColon + _objParamModel.Unit
 				+ Properties.Resources.CommaOrSemiColon + _objParamModel.ProjectValueOut);
-			return _stbOut.ToString();
+			return stbOut.ToString();
 		}
 	}
 }

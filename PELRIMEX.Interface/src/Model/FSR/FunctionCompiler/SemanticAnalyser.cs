@@ -201,18 +201,18 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
                 {
                     if (word.IsHightPriorityOperation())
                     {
-                        double? dDummyResult;
+                        double? dResult;
                         FunctionWord oWord1 = oMathFunctionOutput.Words[oMathFunctionOutput.Words.Count - 1];
                         FunctionWord oOperation = word;
                         // Consumes the right operand here, so the loop skips it; a trailing
                         // operator with no operand would index past the end.
                         FunctionWord oWord2 = oMathFunction.Words[++i];
 
-                        if (this.Calculate(oWord1, oWord2, oOperation, out dDummyResult))
+                        if (this.Calculate(oWord1, oWord2, oOperation, out dResult))
                         {
                             // The folded result replaces the left operand in place, so chains like
                             // 2 * 3 * 4 fold to 6 and then to 24.
-                            oMathFunctionOutput.Words[oMathFunctionOutput.Words.Count - 1] = FunctionWord.CreateNumber(dDummyResult);
+                            oMathFunctionOutput.Words[oMathFunctionOutput.Words.Count - 1] = FunctionWord.CreateNumber(dResult);
                         }
                         else
                         {

@@ -157,33 +157,33 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 			else
 			{
 				Compiling.Push(sResolving);
-				LexiconAnalyser oAnalyser = new LexiconAnalyser(sFunction, lstDependencies, ParameterModels);
-				if (oAnalyser.Run())
+				LexiconAnalyser oLexiconAnalyser = new LexiconAnalyser(sFunction, lstDependencies, ParameterModels);
+				if (oLexiconAnalyser.Run())
 				{
-					SyntaxAnalyser sAnalyser = new SyntaxAnalyser(oAnalyser.FunctionWordList);
-					if (sAnalyser.Run())
+					SyntaxAnalyser oSyntaxAnalyser = new SyntaxAnalyser(oLexiconAnalyser.FunctionWordList);
+					if (oSyntaxAnalyser.Run())
 					{
-						SemanticAnalyser mAnalyser = new SemanticAnalyser(sAnalyser.MathFunctions, this);
-						if (mAnalyser.Run() == false)
+						SemanticAnalyser oSemanticAnalyser = new SemanticAnalyser(oSyntaxAnalyser.MathFunctions, this);
+						if (oSemanticAnalyser.Run() == false)
 						{
 							dReturn = Double.NaN;
 							sErrorMessage = Properties.Resources.txtInvalidSemanticExceptionMsg;
 						}
 						else
-							dReturn = mAnalyser.LastRunOutput;
+							dReturn = oSemanticAnalyser.LastRunOutput;
 					}
 					else
 					{
 						dReturn = Double.NaN;
 						EnumResourceNameConverter oEnumNameConverter = new EnumResourceNameConverter();
 						sErrorMessage = Properties.Resources.txtInvalidSyntaxExceptionHeader + " - "
-							+ oEnumNameConverter.Convert(sAnalyser.LastRunError, typeof(SyntaxErrorCode), null, CultureInfo.CurrentUICulture);
+							+ oEnumNameConverter.Convert(oSyntaxAnalyser.LastRunError, typeof(SyntaxErrorCode), null, CultureInfo.CurrentUICulture);
 					}
 				}
 				else
 				{
 					dReturn = Double.NaN;
-					sErrorMessage = Properties.Resources.txtInvalidWordExceptionHeader + " - " + oAnalyser.LastRunError;
+					sErrorMessage = Properties.Resources.txtInvalidWordExceptionHeader + " - " + oLexiconAnalyser.LastRunError;
 				}
 				// The pop matches the push on every path except an exception, which would leave
 				// the symbol marked as compiling.
@@ -194,7 +194,7 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 		}
 		internal static List<FunctionWord> FindPatterns(FunctionWordType eTypes, string sFunction)
 		{
-			List<FunctionWord> _lstOut = new List<FunctionWord>();
+			List<FunctionWord> lstOut = new List<FunctionWord>();
 			Array aFunctionWordTypes = Enum.GetValues(typeof(FunctionWordType));
 			foreach (FunctionWordType eType in aFunctionWordTypes)
 			{
@@ -209,16 +209,16 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 					{
 						// Matches are deduplicated case-insensitively, so each distinct token
 						// appears once whatever its case.
-						if (_lstOut.Find(x => x.Token.ToUpperInvariant().Equals(oCurrentMatch.Value.ToUpperInvariant())) == null)
+						if (lstOut.Find(x => x.Token.ToUpperInvariant().Equals(oCurrentMatch.Value.ToUpperInvariant())) == null)
 						{
 							FunctionWord oFuncWord = new FunctionWord();
 							oFuncWord.Append(oCurrentMatch.Value);
-							_lstOut.Add(oFuncWord);
+							lstOut.Add(oFuncWord);
 						}
 					}
 				}
 			}
-			return _lstOut;
+			return lstOut;
 		}
 		#endregion
 	}
