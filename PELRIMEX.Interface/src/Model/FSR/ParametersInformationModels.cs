@@ -352,8 +352,7 @@ namespace PELRIMEX.Interface.Model.FSR
             get
             {
                 EnumResourceNameConverter converter = new EnumResourceNameConverter();
-                var value = converter.Convert(this.SelectionType, typeof(FSRSelection), null, CultureInfo.CurrentUICulture);
-                return value.ToString();
+                return converter.Convert(this.SelectionType, typeof(FSRSelection), null, CultureInfo.CurrentUICulture).ToString();
             }
         }
 

@@ -75,8 +75,7 @@ namespace PELRIMEX.Interface.Model.FSR.Exporter
 		}
 		private FRSExportItemCSV GetCSVItem(ParameterModel objParamItem)
 		{
-			FRSExportItemCSV oOut = new FRSExportItemCSV(objParamItem);
-			return oOut;
+			return new FRSExportItemCSV(objParamItem);
 		} 
 		#endregion
 	}

@@ -309,8 +309,7 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 			// The parent records the index of the child in _lstMathFunctions before the child is
 			// added, so the reference points at the entry added two lines below.
 			oCurrStackableFunction.AddStackRef(_lstMathFunctions.Count);
-			StackableMathFunction oTmp = new StackableMathFunction(oCurrStackableFunction);
-			oCurrStackableFunction = oTmp;
+			oCurrStackableFunction = new StackableMathFunction(oCurrStackableFunction);
 			_lstMathFunctions.Add(oCurrStackableFunction);
 		}
 	}
