@@ -188,8 +188,8 @@ namespace OblaDex.Plugin.AutoCAD.Controller
         {
             RefreshAutoCADWindow();
             IntPtr hWnd = _hWndAutoCAD.Handle;
-            Assembly ass = Assembly.GetExecutingAssembly();
-            WindowController.RunAbout(hWnd, ActivationController.CONST_S_PRODUCT_NAME, ass.GetAssemblyVersion(), ActivationController.CONST_S_PRODUCT_SEED, ass.GetAssemblyCopyright(), string.Empty, Core.Properties.Resources.About);
+            Assembly objAssembly = Assembly.GetExecutingAssembly();
+            WindowController.RunAbout(hWnd, ActivationController.CONST_S_PRODUCT_NAME, objAssembly.GetAssemblyVersion(), ActivationController.CONST_S_PRODUCT_SEED, objAssembly.GetAssemblyCopyright(), string.Empty, Core.Properties.Resources.About);
 
         }
         #endregion
@@ -275,9 +275,9 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             SetToolTip(_btnPause, Core.Properties.Resources.btnStopText, Core.Properties.Resources.btnStopTooltip);
 
             //Panel
-            RibbonRowPanel dbParameters = new RibbonRowPanel();
-            dbParameters.Items.Add(_objViewDocumentTimer);
-            rsCurrentPanel.Items.Add(dbParameters);
+            RibbonRowPanel rbTimerRow = new RibbonRowPanel();
+            rbTimerRow.Items.Add(_objViewDocumentTimer);
+            rsCurrentPanel.Items.Add(rbTimerRow);
 
             RibbonRowPanel rbFunctionsRows = new RibbonRowPanel();
             rbFunctionsRows.Items.Add(new RibbonRowBreak());
@@ -297,12 +297,12 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             // The tick count is drawn into a bitmap once here; the button image does not refresh
             // when the count changes later.
             int iTickNumber = ServiceRegistry.GetNumberTicks();
-            System.Drawing.Image iImageAux = OblaDexService.DrawText(iTickNumber.ToString(), ColorTranslator.FromHtml("#358FEA"), System.Drawing.Color.White);
+            System.Drawing.Image objImageAux = OblaDexService.DrawText(iTickNumber.ToString(), ColorTranslator.FromHtml("#358FEA"), System.Drawing.Color.White);
             _objViewLevel = new RibbonButton
             {
                 Text = "Ticks",
-                LargeImage = OblaDexService.ConvertBitmapToBitmapImage((Bitmap)iImageAux),
-                Image = OblaDexService.ConvertBitmapToBitmapImage((Bitmap)iImageAux),
+                LargeImage = OblaDexService.ConvertBitmapToBitmapImage((Bitmap)objImageAux),
+                Image = OblaDexService.ConvertBitmapToBitmapImage((Bitmap)objImageAux),
                 CommandParameter = "ShowTicks ",
                 CommandHandler = new AdskCommandHandler(),
                 Size = RibbonItemSize.Large,
@@ -312,9 +312,9 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             };
             SetToolTip(_objViewLevel, "Ticks", "");
 
-            RibbonRowPanel dbLevel = new RibbonRowPanel();
-            dbLevel.Items.Add(_objViewLevel);
-            rsMainPanel.Items.Add(dbLevel);
+            RibbonRowPanel rbTicksRow = new RibbonRowPanel();
+            rbTicksRow.Items.Add(_objViewLevel);
+            rsMainPanel.Items.Add(rbTicksRow);
 
             #endregion
 
@@ -353,10 +353,10 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             SetToolTip(rbFriends, "Friends", Core.Properties.Resources.btnFriendsTooltip);
 
             //Panel
-            RibbonRowPanel dbOnline = new RibbonRowPanel();
-            dbOnline.Items.Add(rbProfile);
-            dbOnline.Items.Add(rbFriends);
-            rsNetworkPanel.Items.Add(dbOnline);
+            RibbonRowPanel rbOnlineRow = new RibbonRowPanel();
+            rbOnlineRow.Items.Add(rbProfile);
+            rbOnlineRow.Items.Add(rbFriends);
+            rsNetworkPanel.Items.Add(rbOnlineRow);
 
             #endregion
 
@@ -367,7 +367,7 @@ namespace OblaDex.Plugin.AutoCAD.Controller
             rtOblaDex.Panels.Add(rpSettingsPanel);
 
             //Button Preferences
-            RibbonButton _btnPreferences = new RibbonButton
+            RibbonButton rbPreferences = new RibbonButton
             {
                 Text = Core.Properties.Resources.btnPreferencesText,
                 LargeImage = OblaDexService.ConvertBitmapToBitmapImage(Core.Properties.Resources.Preferences),
@@ -377,7 +377,7 @@ namespace OblaDex.Plugin.AutoCAD.Controller
                 ShowImage = true,
                 ShowText = true
             };
-            SetToolTip(_btnPreferences, Core.Properties.Resources.btnPreferencesText, Core.Properties.Resources.btnPreferencesTooltip);
+            SetToolTip(rbPreferences, Core.Properties.Resources.btnPreferencesText, Core.Properties.Resources.btnPreferencesTooltip);
 
             //Button About
             RibbonButton rbVersionInfo = new RibbonButton
@@ -413,7 +413,7 @@ namespace OblaDex.Plugin.AutoCAD.Controller
                 rbFunctionsRow.Items.Add(rbCheckForUpdates);
                 rbFunctionsRow.Items.Add(new RibbonRowBreak());
             }
-            rbFunctionsRow.Items.Add(_btnPreferences);
+            rbFunctionsRow.Items.Add(rbPreferences);
             rbFunctionsRow.Items.Add(new RibbonRowBreak());
             rbFunctionsRow.Items.Add(rbVersionInfo);
             rsSettingsPanel.Items.Add(rbFunctionsRow);
@@ -432,10 +432,10 @@ namespace OblaDex.Plugin.AutoCAD.Controller
         /// </summary>
         private static void UpdateActivityTimer(Object o)
         {
-            TimeSpan obj = OblaDexService.GetActivityPeriodDuration();
+            TimeSpan objDuration = OblaDexService.GetActivityPeriodDuration();
             // Only Hours is shown, not days, so 1 day 2 h 3 min 4 s (26:03:04) displays as
             // 02:03:04.
-            _objViewDocumentTimer.Text = obj.Hours.ToString("00") + ":" + obj.Minutes.ToString("00") + ":" + obj.Seconds.ToString("00");
+            _objViewDocumentTimer.Text = objDuration.Hours.ToString("00") + ":" + objDuration.Minutes.ToString("00") + ":" + objDuration.Seconds.ToString("00");
 
             // A manual pause wins: while it is set, focus and idle checks neither pause nor
             // resume.
