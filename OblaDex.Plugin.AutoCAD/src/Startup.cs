@@ -106,9 +106,7 @@ namespace OblaDex.Plugin.AutoCAD
             // non-string ProductName yields null.
             using (RegistryKey keyBareAcadRoot = Registry.LocalMachine.OpenSubKey(bareAcadProductRoot, false))
             {
-                string applicationName = keyBareAcadRoot.GetValue("ProductName") as string;
-
-                return applicationName;
+                return keyBareAcadRoot.GetValue("ProductName") as string;
             }
         }
         #endregion                        
