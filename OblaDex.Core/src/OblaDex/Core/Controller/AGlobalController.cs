@@ -249,9 +249,9 @@ namespace OblaDex.Core.Controller
                     _objWebServiceController.SaveUserPreferences(_sServiecKey, _sSessionKey, objUserPrerefences.GroupID);
                 }
             }
-            catch (Exception eveException)
+            catch (Exception excError)
             {
-                ServiceLogger.LogError(eveException);
+                ServiceLogger.LogError(excError);
             }
         }
 
@@ -294,9 +294,9 @@ namespace OblaDex.Core.Controller
             return _objWebServiceController.GetFacebookFriendsWithoutOblaDexFriendship(_sServiecKey, _sSessionKey);
         }
 
-        public INotification[] GetNewNotifications(DateTime dtLastCheck, int iImageWidth, int iHeightWidth)
+        public INotification[] GetNewNotifications(DateTime dtLastCheck, int iImageWidth, int iImageHeight)
         {
-            return _objWebServiceController.GetNewNotifications(_sServiecKey, _sSessionKey, dtLastCheck, iImageWidth, iHeightWidth);
+            return _objWebServiceController.GetNewNotifications(_sServiecKey, _sSessionKey, dtLastCheck, iImageWidth, iImageHeight);
         }
 
         public IRankingItem[] GetMinimalRankingItems()
@@ -706,12 +706,12 @@ namespace OblaDex.Core.Controller
         /// </summary>
         private void LoadAsyncWithServiceAndSession<T>(Func<string, string, T> evLoader, Action<T> evLoaded, Action<T> evSetNewValue) 
         {
-            Func<string, string, T> eveGetStats = new Func<string, string, T>(evLoader);
-            eveGetStats.BeginInvoke(_sServiecKey, _sSessionKey, delegate(IAsyncResult objResult)
+            Func<string, string, T> eveLoad = new Func<string, string, T>(evLoader);
+            eveLoad.BeginInvoke(_sServiecKey, _sSessionKey, delegate(IAsyncResult objResult)
             {
                 if (objResult.IsCompleted)
                 {
-                    T objNewData = eveGetStats.EndInvoke(objResult);
+                    T objNewData = eveLoad.EndInvoke(objResult);
                     if (objNewData != null)
                     {
                         evSetNewValue(objNewData);

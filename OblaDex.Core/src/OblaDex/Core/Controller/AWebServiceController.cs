@@ -308,7 +308,7 @@ namespace OblaDex.Core.Controller
             return null;
         }
 
-        public INotification[] GetNewNotifications(string sServiceKey, string sSessionKey, DateTime dtLastCheck, int iImageWidth, int iHeightWidth)
+        public INotification[] GetNewNotifications(string sServiceKey, string sSessionKey, DateTime dtLastCheck, int iImageWidth, int iImageHeight)
         {
             try
             {
@@ -318,7 +318,7 @@ namespace OblaDex.Core.Controller
                     string.Format(CONST_S_JSON_PARAM_FORMAT, CONST_S_JSON_LAST_CHECK_DATE_PARAM_NAME, ConvertToASPNetJSONDateValue(dtLastCheck)),
                     string.Format(CONST_S_JSON_PARAM_FORMAT, CONST_S_JSON_CULTURE_NAME_PARAM_NAME, Thread.CurrentThread.CurrentCulture.Name),
                     string.Format(CONST_S_JSON_PARAM_FORMAT, CONST_S_JSON_IMAGE_WIDTH_PARAM_NAME, iImageWidth),
-                    string.Format(CONST_S_JSON_PARAM_FORMAT, CONST_S_JSON_IMAGE_HEIGHT_PARAM_NAME, iHeightWidth)
+                    string.Format(CONST_S_JSON_PARAM_FORMAT, CONST_S_JSON_IMAGE_HEIGHT_PARAM_NAME, iImageHeight)
                 };
 
                 string sParams = string.Join(CONST_S_JSON_ARG_SEPARATOR, sJsonArgs);

@@ -137,8 +137,8 @@ namespace OblaDex.Core.Controller
         /// </summary>
         /// <param name="dtLastCheck">Check notification after this data and time.</param>
         /// <param name="iImageWidth">The width of each notification item image.</param>
-        /// <param name="iHeightWidth">The heigth of each notification item image.</param>
-        INotification[] GetNewNotifications(DateTime dtLastCheck, int iImageWidth, int iHeightWidth);
+        /// <param name="iImageHeight">The heigth of each notification item image.</param>
+        INotification[] GetNewNotifications(DateTime dtLastCheck, int iImageWidth, int iImageHeight);
 
         /// <summary>
         /// Get the first 10 rank items from ranking.

@@ -97,13 +97,13 @@ namespace OblaDex.Core.Controller
         /// <param name="sSessionKey">Keep the user authentication.</param>
         /// <param name="dtLastCheck">Check notification after this data and time.</param>
         /// <param name="iImageWidth">The width of each notification item image.</param>
-        /// <param name="iHeightWidth">The heigth of each notification item image.</param>
+        /// <param name="iImageHeight">The heigth of each notification item image.</param>
         INotification[] GetNewNotifications(
             string sServiceKey,
             string sSessionKey,
             DateTime dtLastCheck,
             int iImageWidth,
-            int iHeightWidth);
+            int iImageHeight);
 
         /// <summary>
         /// Return the first 10 rank items from ranking.

@@ -72,13 +72,13 @@ namespace OblaDex.Core.Utils
 		{
 			// The lock is named by _sAppId, so only loggers sharing that id exclude each other;
 			// WaitInfinite blocks until the holder releases.
-			using (SingleGlobalInstance json = new SingleGlobalInstance(_sAppId))
+			using (SingleGlobalInstance objLock = new SingleGlobalInstance(_sAppId))
 			{
-				json.WaitInfinite();
-				using (StreamWriter jsonWriter = new StreamWriter(_sFile, true))
+				objLock.WaitInfinite();
+				using (StreamWriter objStreamWriter = new StreamWriter(_sFile, true))
 				{
-					jsonWriter.WriteLine(sText);
-					jsonWriter.Close();
+					objStreamWriter.WriteLine(sText);
+					objStreamWriter.Close();
 				}
 			}
 		}
@@ -177,18 +177,18 @@ namespace OblaDex.Core.Utils
 		{
 			// The stream outlives this block, so the lock covers only opening; FileShare.ReadWrite
 			// lets writers append while the caller reads.
-			using (SingleGlobalInstance json = new SingleGlobalInstance(_sAppId))
+			using (SingleGlobalInstance objLock = new SingleGlobalInstance(_sAppId))
 			{
-				json.WaitInfinite();
+				objLock.WaitInfinite();
 				return new FileStream(_sFile, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite);
 			}
 		}
 
 		public void CleanLogFile()
 		{
-			using (SingleGlobalInstance json = new SingleGlobalInstance(_sAppId))
+			using (SingleGlobalInstance objLock = new SingleGlobalInstance(_sAppId))
 			{
-				json.WaitInfinite();
+				objLock.WaitInfinite();
 				File.Delete(_sFile);
 				// Recreating straight after deleting, while the lock is held, leaves an empty file
 				// rather than none for other processes.
@@ -198,9 +198,9 @@ namespace OblaDex.Core.Utils
 
 		public void DeleteLogFile()
 		{
-			using (SingleGlobalInstance json = new SingleGlobalInstance(_sAppId))
+			using (SingleGlobalInstance objLock = new SingleGlobalInstance(_sAppId))
 			{
-				json.WaitInfinite();
+				objLock.WaitInfinite();
 				File.Delete(_sFile);
 			}
 		}
