@@ -12,8 +12,8 @@ namespace OblaDex.Core.Model
         // Members
         private string _sNumber;
         private string _sName;
-        private IList<IPeriod> _lstSessionInfos;
-        private IPeriod _objCurrentSessionInfo;
+        private IList<IPeriod> _lstPeriods;
+        private IPeriod _objCurrentPeriod;
 
         // Properties
         public abstract ActivityType ActivityType { get; }
@@ -25,27 +25,27 @@ namespace OblaDex.Core.Model
             // A new session gets a fresh GUID number before any period exists.
             Save();
             _sName = sFileName;
-            _lstSessionInfos = new List<IPeriod>();
+            _lstPeriods = new List<IPeriod>();
 
             // Opens the first period, so a new session never has a null CurrentPeriod.
             AddNewPeriod();
         }
 
-        public AActivitySession(string sNumber, string sFileName, IList<IPeriod> lstSessionsInfo)
+        public AActivitySession(string sNumber, string sFileName, IList<IPeriod> lstPeriods)
         {
             // For a restored session no period is opened, so CurrentPeriod stays null until
             // AddNewPeriod runs.
             _sNumber = sNumber;
             _sName = sFileName;
-            _lstSessionInfos = lstSessionsInfo;
+            _lstPeriods = lstPeriods;
         }
 
         // Functions
         public void AddNewPeriod()
         {
             // Only the newest period is current. Earlier periods stay in Periods.
-            _objCurrentSessionInfo = new Period();
-            _lstSessionInfos.Add(_objCurrentSessionInfo);
+            _objCurrentPeriod = new Period();
+            _lstPeriods.Add(_objCurrentPeriod);
         }
 
         public void Save()
@@ -77,12 +77,12 @@ namespace OblaDex.Core.Model
 
         public IList<IPeriod> Periods
         {
-            get { return _lstSessionInfos; }
+            get { return _lstPeriods; }
         }
 
         public IPeriod CurrentPeriod
         {
-            get { return _objCurrentSessionInfo; }
+            get { return _objCurrentPeriod; }
         }
     }
 }

@@ -29,8 +29,8 @@ namespace OblaDex.Core.Model
             _objActivityParameter = objActivityParameter;
         }
 
-        public AutoCADActivitySession(string sNumber, string sFileName, IList<IPeriod> lstSessionsInfo, AutoCADActivityParameter objActivityParameter)
-            : base(sNumber, sFileName, lstSessionsInfo)
+        public AutoCADActivitySession(string sNumber, string sFileName, IList<IPeriod> lstPeriods, AutoCADActivityParameter objActivityParameter)
+            : base(sNumber, sFileName, lstPeriods)
         {
             _objActivityParameter = objActivityParameter;
         }

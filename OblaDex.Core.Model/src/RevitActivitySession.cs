@@ -18,8 +18,8 @@ namespace OblaDex.Core.Model
             _objActivityParameter = objActivityParameter;
         }
 
-        public RevitActivitySession(string sNumber, string sFileName, IList<IPeriod> lstSessionsInfo, RevitActivityParameter objActivityParameter)
-            : base(sNumber, sFileName, lstSessionsInfo)
+        public RevitActivitySession(string sNumber, string sFileName, IList<IPeriod> lstPeriods, RevitActivityParameter objActivityParameter)
+            : base(sNumber, sFileName, lstPeriods)
         {
             _objActivityParameter = objActivityParameter;
         }

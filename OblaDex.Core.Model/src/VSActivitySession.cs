@@ -18,8 +18,8 @@ namespace OblaDex.Core.Model
             _objActivityParameter = objActivityParameter;
         }
 
-        public VSActivitySession(string sNumber, string sFileName, IList<IPeriod> lstSessionsInfo, VSActivityParameter objActivityParameter)
-            : base(sNumber, sFileName, lstSessionsInfo)
+        public VSActivitySession(string sNumber, string sFileName, IList<IPeriod> lstPeriods, VSActivityParameter objActivityParameter)
+            : base(sNumber, sFileName, lstPeriods)
         {
             _objActivityParameter = objActivityParameter;
         }
