@@ -405,10 +405,10 @@ namespace OblaDex.Core.XmlDAO
             JavaScriptSerializer objSerializer = new JavaScriptSerializer();
 
             DateTime objUTCDate = DateTime.SpecifyKind(objDateTime, DateTimeKind.Utc);
-            string str1 = objSerializer.Serialize(objUTCDate);
+            string sJsonDate = objSerializer.Serialize(objUTCDate);
 
             return string.Format("{0}{1}{0}{2}{3}", CONST_S_JSON_ATTR_REF, sAttrName,
-                CONST_S_JSON_ATTR_VALUE, str1);
+                CONST_S_JSON_ATTR_VALUE, sJsonDate);
         }
 
         /// <summary>
@@ -421,10 +421,10 @@ namespace OblaDex.Core.XmlDAO
                 CONST_S_JSON_ATTR_VALUE, sValue);
         }
 
-        protected string GetJson(string sAttrName, int sValue)
+        protected string GetJson(string sAttrName, int iValue)
         {
             return string.Format("{0}{1}{0}{2}{3}", CONST_S_JSON_ATTR_REF, sAttrName,
-                CONST_S_JSON_ATTR_VALUE, sValue);
+                CONST_S_JSON_ATTR_VALUE, iValue);
         }
 
         /// <summary>
