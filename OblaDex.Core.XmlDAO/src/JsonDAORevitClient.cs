@@ -45,7 +45,7 @@ namespace OblaDex.Core.XmlDAO
 
             objActivityBuilder.Append(
                 GetJson(CONST_S_PARAM_ATTR_FAMILY, 
-                (objParam as RevitActivityParameter).IsFamily));
+                objParam.IsFamily));
             objActivityBuilder.Append(CONST_S_JSON_ATTR_SEPARATOR);
 
             objActivityBuilder.Append(

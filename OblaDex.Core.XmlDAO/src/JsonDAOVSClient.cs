@@ -49,7 +49,7 @@ namespace OblaDex.Core.XmlDAO
             objActivityBuilder.Append(CONST_S_JSON_ATTR_SEPARATOR);
 
             objActivityBuilder.Append(
-                GetJson(CONST_S_PARAM_ATTR_PROJECT, (objParam as VSActivityParameter).ProjectName));
+                GetJson(CONST_S_PARAM_ATTR_PROJECT, objParam.ProjectName));
 
             objActivityBuilder.Append(CONST_S_JSON_OBJETO_CLOSE);
             // Trailing comma is required because the base class appends Number next.
