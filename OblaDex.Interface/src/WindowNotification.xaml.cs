@@ -46,7 +46,7 @@ namespace OblaDex.Interface
         public void AddNotification(Notification notification)
         {
             this._sTicksUrl = notification.NavigateUrl;
-            // Pelrimex increase by one per window instance. A row's Tag holds this Id, which is
+            // Ids increase by one per window instance. A row's Tag holds this Id, which is
             // how its Grid is matched back to its item.
             notification.Id = _iCount++;
 
