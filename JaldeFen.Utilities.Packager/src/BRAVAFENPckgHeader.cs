@@ -117,8 +117,8 @@ namespace JaldeFen.Utilities.Packager
             Int32 iRetorno;
 
             iRetorno = 0;
-            foreach (BRAVAFENPckgFileInfo objToBeRemoved in _lstCurrentFiles)
-                iRetorno = iRetorno + objToBeRemoved.Length;
+            foreach (BRAVAFENPckgFileInfo objFileInfo in _lstCurrentFiles)
+                iRetorno = iRetorno + objFileInfo.Length;
 
             return (iRetorno);
         }
