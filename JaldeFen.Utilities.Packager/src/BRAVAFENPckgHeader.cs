@@ -95,7 +95,7 @@ namespace JaldeFen.Utilities.Packager
         /// <returns>Corresponding File Information of the found comparison; throws KeyNotFoundException otherwise.</returns>
         public BRAVAFENPckgFileInfo GetFileInfo(BRAVAFENPckgFileInfo objFileInfo)
         {
-            return (_lstCurrentFiles[(Int32)(_mapCurrentFiles[GetKey(objFileInfo)])]);
+            return (_lstCurrentFiles[_mapCurrentFiles[GetKey(objFileInfo)]]);
         }
 
         /// <summary>
