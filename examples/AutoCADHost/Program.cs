@@ -135,7 +135,7 @@ namespace AutoCADHost
             }
             if (ServiceLogger.Logger != null)
             {
-                using (StreamReader objReader = new StreamReader(((JaldeFen.Utilities.Logger.OFCILogger)ServiceLogger.Logger).GetLogFile()))
+                using (StreamReader objReader = new StreamReader(ServiceLogger.Logger.GetLogFile()))
                 {
                     objReader.BaseStream.Position = Math.Min(lLogStart, objReader.BaseStream.Length);
                     foreach (string sLine in objReader.ReadToEnd().Split('\n').Where(l => l.Trim().Length > 0).Take(6))
@@ -149,7 +149,7 @@ namespace AutoCADHost
         private static long LogLength()
         {
             if (ServiceLogger.Logger == null) return 0;
-            using (Stream objLog = ((JaldeFen.Utilities.Logger.OFCILogger)ServiceLogger.Logger).GetLogFile())
+            using (Stream objLog = ServiceLogger.Logger.GetLogFile())
             {
                 return objLog.Length;
             }
