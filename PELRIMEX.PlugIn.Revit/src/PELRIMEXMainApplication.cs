@@ -899,16 +899,16 @@ namespace PELRIMEX.PlugIn.Revit
             inserttypical.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "InsTypicals.png"), UriKind.Absolute));
 
             // Match Typical Item
-            var matchtypicalvocat = new PushButtonData(Interface.Properties.Resources.txtMatchTooltip, "Match", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.SelectTypical");
-            matchtypicalvocat.ToolTip = Interface.Properties.Resources.txtMatchTooltip;
-            matchtypicalvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "MatchTypicalLarge.png"), UriKind.Absolute));
-            matchtypicalvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "MatchTypical.png"), UriKind.Absolute));
+            var matchTypicalButton = new PushButtonData(Interface.Properties.Resources.txtMatchTooltip, "Match", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.SelectTypical");
+            matchTypicalButton.ToolTip = Interface.Properties.Resources.txtMatchTooltip;
+            matchTypicalButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "MatchTypicalLarge.png"), UriKind.Absolute));
+            matchTypicalButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "MatchTypical.png"), UriKind.Absolute));
 
             // Edit Typical Item
-            var edittiptypical = new PushButtonData(Interface.Properties.Resources.txtEditTooltip, "Edit", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.EditTypical");
-            edittiptypical.ToolTip = Interface.Properties.Resources.txtEditTooltip;
-            edittiptypical.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "EdtTypicalsLarge.png"), UriKind.Absolute));
-            edittiptypical.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "EdtTypicals.png"), UriKind.Absolute));
+            var editTypicalButton = new PushButtonData(Interface.Properties.Resources.txtEditTooltip, "Edit", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.EditTypical");
+            editTypicalButton.ToolTip = Interface.Properties.Resources.txtEditTooltip;
+            editTypicalButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "EdtTypicalsLarge.png"), UriKind.Absolute));
+            editTypicalButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "EdtTypicals.png"), UriKind.Absolute));
 
             // Explode Typical Item
             var explodetypical = new PushButtonData(Interface.Properties.Resources.txtExplodeTooltip, "Explode", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ExplodeTypical");
@@ -917,7 +917,7 @@ namespace PELRIMEX.PlugIn.Revit
             explodetypical.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "ExpTypicals.png"), UriKind.Absolute));
 
             // Stack Buttons
-            AddStackedButtons(repeatingDetailPanelPlace, matchtypicalvocat, edittiptypical, explodetypical);
+            AddStackedButtons(repeatingDetailPanelPlace, matchTypicalButton, editTypicalButton, explodetypical);
 
             // Bill of materials Panel
             var billOfMaterialsPanel = "Bill of Materials";
@@ -926,25 +926,25 @@ namespace PELRIMEX.PlugIn.Revit
             // Search in Project Button
             if (!IsAEC())
             {
-                var searchbomvocat = AddRibbonPushButton(billOfMaterialsPanelPlace, "Search in Project", "Search", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.SearchInProject");
-                searchbomvocat.ToolTip = "Search for items inserted in this project";
-                searchbomvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SearchInProjectLarge.png"), UriKind.Absolute));
-                searchbomvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SearchInProject.png"), UriKind.Absolute));
+                var searchInProjectButton = AddRibbonPushButton(billOfMaterialsPanelPlace, "Search in Project", "Search", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.SearchInProject");
+                searchInProjectButton.ToolTip = "Search for items inserted in this project";
+                searchInProjectButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SearchInProjectLarge.png"), UriKind.Absolute));
+                searchInProjectButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SearchInProject.png"), UriKind.Absolute));
             }
 
             // Quick Schedule Button
-            var quickschedulebomvocat = AddRibbonPushButton(billOfMaterialsPanelPlace, Interface.Properties.Resources.txtListTooltip, "List", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.QuickSchedule");
-            quickschedulebomvocat.ToolTip = Interface.Properties.Resources.txtListTooltip;
-            quickschedulebomvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "QuickScheduleLarge.png"), UriKind.Absolute));
-            quickschedulebomvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "QuickSchedule.png"), UriKind.Absolute));
+            var quickScheduleButton = AddRibbonPushButton(billOfMaterialsPanelPlace, Interface.Properties.Resources.txtListTooltip, "List", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.QuickSchedule");
+            quickScheduleButton.ToolTip = Interface.Properties.Resources.txtListTooltip;
+            quickScheduleButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "QuickScheduleLarge.png"), UriKind.Absolute));
+            quickScheduleButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "QuickSchedule.png"), UriKind.Absolute));
 
             // BOM Comparison Button
             if (!IsAEC())
             {
-                var bomComparisonvocat = AddRibbonPushButton(billOfMaterialsPanelPlace, "List Comparison", "Compare", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.BOMComparison");
-                bomComparisonvocat.ToolTip = "Compare lists from two different projects";
-                bomComparisonvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "BOMComparisonLarge.png"), UriKind.Absolute));
-                bomComparisonvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "BOMComparison.png"), UriKind.Absolute));
+                var bomComparisonButton = AddRibbonPushButton(billOfMaterialsPanelPlace, "List Comparison", "Compare", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.BOMComparison");
+                bomComparisonButton.ToolTip = "Compare lists from two different projects";
+                bomComparisonButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "BOMComparisonLarge.png"), UriKind.Absolute));
+                bomComparisonButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "BOMComparison.png"), UriKind.Absolute));
             }
 
             // Project Information Panel
@@ -952,24 +952,24 @@ namespace PELRIMEX.PlugIn.Revit
             var projectInformationPanelPlace = _objControlledApplication.CreateRibbonPanel(ribbonTabName, projectInformationPanel);
 
             // Export Project Button
-            var exportprojectbomvocat = AddRibbonPushButton(projectInformationPanelPlace, Interface.Properties.Resources.txtExportTooltip, "Export", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ExportPELRIMEX");
-            exportprojectbomvocat.ToolTip = Interface.Properties.Resources.txtExportTooltip;
-            exportprojectbomvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXExportLarge.png"), UriKind.Absolute));
-            exportprojectbomvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXExport.png"), UriKind.Absolute));
+            var exportProjectButton = AddRibbonPushButton(projectInformationPanelPlace, Interface.Properties.Resources.txtExportTooltip, "Export", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ExportPELRIMEX");
+            exportProjectButton.ToolTip = Interface.Properties.Resources.txtExportTooltip;
+            exportProjectButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXExportLarge.png"), UriKind.Absolute));
+            exportProjectButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXExport.png"), UriKind.Absolute));
 
             // Import Project Button
-            var importprojectbomvocat = AddRibbonPushButton(projectInformationPanelPlace, Interface.Properties.Resources.txtImportTooltip, "Import", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ImportPELRIMEX");
-            importprojectbomvocat.ToolTip = Interface.Properties.Resources.txtImportTooltip;
-            importprojectbomvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXImportLarge.png"), UriKind.Absolute));
-            importprojectbomvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXImport.png"), UriKind.Absolute));
+            var importProjectButton = AddRibbonPushButton(projectInformationPanelPlace, Interface.Properties.Resources.txtImportTooltip, "Import", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ImportPELRIMEX");
+            importProjectButton.ToolTip = Interface.Properties.Resources.txtImportTooltip;
+            importProjectButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXImportLarge.png"), UriKind.Absolute));
+            importProjectButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PELRIMEXImport.png"), UriKind.Absolute));
 
             // Go Box Button
             if (!IsMEP())
             {
-                var goboxbomvocat = AddRibbonPushButton(projectInformationPanelPlace, Interface.Properties.Resources.txtGoBoxTooltip, "Go Box", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.Gobox");
-                goboxbomvocat.ToolTip = Interface.Properties.Resources.txtGoBoxTooltip;
-                goboxbomvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "GoboxLarge.png"), UriKind.Absolute));
-                goboxbomvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Gobox.png"), UriKind.Absolute));
+                var goboxButton = AddRibbonPushButton(projectInformationPanelPlace, Interface.Properties.Resources.txtGoBoxTooltip, "Go Box", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.Gobox");
+                goboxButton.ToolTip = Interface.Properties.Resources.txtGoBoxTooltip;
+                goboxButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "GoboxLarge.png"), UriKind.Absolute));
+                goboxButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Gobox.png"), UriKind.Absolute));
             }
 
             // AEC Tool Panel
@@ -1001,35 +1001,35 @@ namespace PELRIMEX.PlugIn.Revit
                 var calculacaoPanel = "Calculation";
                 var calculacaoPanelPlace = _objControlledApplication.CreateRibbonPanel(ribbonTabName, calculacaoPanel);
                 // Cold / hot Water
-                var writertxtvocat = AddRibbonPushButton(calculacaoPanelPlace, "Cold / Hot Water", "Cold / Hot\nWater", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ColdHotWater");
-                writertxtvocat.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtColdHotWaterTooltip;
-                writertxtvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "WatersLarge.png"), UriKind.Absolute));
-                writertxtvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Waters.png"), UriKind.Absolute));
+                var coldHotWaterButton = AddRibbonPushButton(calculacaoPanelPlace, "Cold / Hot Water", "Cold / Hot\nWater", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ColdHotWater");
+                coldHotWaterButton.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtColdHotWaterTooltip;
+                coldHotWaterButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "WatersLarge.png"), UriKind.Absolute));
+                coldHotWaterButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Waters.png"), UriKind.Absolute));
                 // Sewer
-                var readfomtxtvocat = AddRibbonPushButton(calculacaoPanelPlace, "Sewer", "Sewer", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.Sewer");
-                readfomtxtvocat.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtSewerTooltip;
-                readfomtxtvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SewerLarge.png"), UriKind.Absolute));
-                readfomtxtvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Sewer.png"), UriKind.Absolute));
+                var sewerButton = AddRibbonPushButton(calculacaoPanelPlace, "Sewer", "Sewer", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.Sewer");
+                sewerButton.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtSewerTooltip;
+                sewerButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SewerLarge.png"), UriKind.Absolute));
+                sewerButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Sewer.png"), UriKind.Absolute));
                 // Cold Water Tank
-                var lookuptypestxtvocat = AddRibbonPushButton(calculacaoPanelPlace, "Water Tank", "Water\nTank", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.WaterTank");
-                lookuptypestxtvocat.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtColdWaterTankTooltip;
-                lookuptypestxtvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "AddColdWaterTankLarge.png"), UriKind.Absolute));
-                lookuptypestxtvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "AddColdWaterTank.png"), UriKind.Absolute));
+                var waterTankButton = AddRibbonPushButton(calculacaoPanelPlace, "Water Tank", "Water\nTank", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.WaterTank");
+                waterTankButton.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtColdWaterTankTooltip;
+                waterTankButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "AddColdWaterTankLarge.png"), UriKind.Absolute));
+                waterTankButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "AddColdWaterTank.png"), UriKind.Absolute));
                 // Rain Water
-                var exporttolookuptxtvocat = AddRibbonPushButton(calculacaoPanelPlace, "Rain Water", "Rain\nWater", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.RainWater");
-                exporttolookuptxtvocat.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtRainWaterTooltip;
-                exporttolookuptxtvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "RainWaterLarge.png"), UriKind.Absolute));
-                exporttolookuptxtvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "RainWater.png"), UriKind.Absolute));
+                var rainWaterButton = AddRibbonPushButton(calculacaoPanelPlace, "Rain Water", "Rain\nWater", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.RainWater");
+                rainWaterButton.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtRainWaterTooltip;
+                rainWaterButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "RainWaterLarge.png"), UriKind.Absolute));
+                rainWaterButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "RainWater.png"), UriKind.Absolute));
                 // Hydraulic Pump
-                var listbytagvocat = AddRibbonPushButton(calculacaoPanelPlace, "Hydraulic Pump", "Hydraulic\nPump", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.HydraulicPump");
-                listbytagvocat.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtHydraulicCalculationTooltip;
-                listbytagvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "HydraulicPumpLarge.png"), UriKind.Absolute));
-                listbytagvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "HydraulicPump.png"), UriKind.Absolute));
+                var hydraulicPumpButton = AddRibbonPushButton(calculacaoPanelPlace, "Hydraulic Pump", "Hydraulic\nPump", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.HydraulicPump");
+                hydraulicPumpButton.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtHydraulicCalculationTooltip;
+                hydraulicPumpButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "HydraulicPumpLarge.png"), UriKind.Absolute));
+                hydraulicPumpButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "HydraulicPump.png"), UriKind.Absolute));
                 // Sewage Disposal
-                var schedteamtxtvocat = AddRibbonPushButton(calculacaoPanelPlace, "Sewage Disposal", "Sewage\nDisposal", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.SewageDisposal");
-                schedteamtxtvocat.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtSewageDisposalTooltip;
-                schedteamtxtvocat.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SewageDisposalLarge.png"), UriKind.Absolute));
-                schedteamtxtvocat.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SewageDisposal.png"), UriKind.Absolute));
+                var sewageDisposalButton = AddRibbonPushButton(calculacaoPanelPlace, "Sewage Disposal", "Sewage\nDisposal", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.SewageDisposal");
+                sewageDisposalButton.ToolTip = PELRIMEX.MEP.Interface.Properties.Resources.txtSewageDisposalTooltip;
+                sewageDisposalButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SewageDisposalLarge.png"), UriKind.Absolute));
+                sewageDisposalButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "SewageDisposal.png"), UriKind.Absolute));
             }
 
             // Settings Panel
@@ -1037,16 +1037,16 @@ namespace PELRIMEX.PlugIn.Revit
             var settingPanelPlace = _objControlledApplication.CreateRibbonPanel(ribbonTabName, settingPanel);
 
             // Check For Update Button
-            PushButtonData buttonPreferences = new PushButtonData(Interface.Properties.Resources.txtUpdateTooltip, "Update", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.CheckForUpdates");
-            buttonPreferences.ToolTip = Interface.Properties.Resources.txtUpdateTooltip;
-            buttonPreferences.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "CheckForUpdatesLarge.png"), UriKind.Absolute));
-            buttonPreferences.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "CheckForUpdates.png"), UriKind.Absolute));
+            PushButtonData buttonCheckForUpdate = new PushButtonData(Interface.Properties.Resources.txtUpdateTooltip, "Update", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.CheckForUpdates");
+            buttonCheckForUpdate.ToolTip = Interface.Properties.Resources.txtUpdateTooltip;
+            buttonCheckForUpdate.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "CheckForUpdatesLarge.png"), UriKind.Absolute));
+            buttonCheckForUpdate.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "CheckForUpdates.png"), UriKind.Absolute));
 
             // Preferences Button
-            PushButtonData buttonCheckForUpdate = new PushButtonData(Interface.Properties.Resources.txtPreferencesTooltip, "Preferences", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.Preferences");
-            buttonCheckForUpdate.ToolTip = Interface.Properties.Resources.txtPreferencesTooltip;
-            buttonCheckForUpdate.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PreferencesLarge.png"), UriKind.Absolute));
-            buttonCheckForUpdate.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Preferences.png"), UriKind.Absolute));
+            PushButtonData buttonPreferences = new PushButtonData(Interface.Properties.Resources.txtPreferencesTooltip, "Preferences", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.Preferences");
+            buttonPreferences.ToolTip = Interface.Properties.Resources.txtPreferencesTooltip;
+            buttonPreferences.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "PreferencesLarge.png"), UriKind.Absolute));
+            buttonPreferences.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "Preferences.png"), UriKind.Absolute));
 
             // About Button
             PushButtonData aboutButton = new PushButtonData("About", "About", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.AboutPELRIMEX");
@@ -1056,7 +1056,7 @@ namespace PELRIMEX.PlugIn.Revit
             aboutButton.Image = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.Combine(ButtonIconsFolder, "About.png"), UriKind.Absolute));
 
             // Stack Buttons
-            AddStackedButtons(settingPanelPlace, buttonPreferences, buttonCheckForUpdate, aboutButton);
+            AddStackedButtons(settingPanelPlace, buttonCheckForUpdate, buttonPreferences, aboutButton);
 
             // Activate Button
             var activateButton = AddRibbonPushButton(settingPanelPlace, Interface.Properties.Resources.txtActivateTooltip, "Activate", AddInPath, "PELRIMEX.PlugIn.Revit.Commands.ActivatePELRIMEX");

@@ -52,13 +52,13 @@ namespace PELRIMEX.PlugIn.Revit.Commands
 
                         // The import runs before this transaction starts, so it must open and
                         // commit its own transactions.
-                        var objTransGroup = new Transaction(revit.Application.ActiveUIDocument.Document);
+                        var objTransaction = new Transaction(revit.Application.ActiveUIDocument.Document);
 
                         try
                         {
                             enumResutl = objController.DoImportProject(revit.Application, objTypical, true, ref objGroup);
 
-                            objTransGroup.Start(string.Format("Step 1 - Insert Favorite"));
+                            objTransaction.Start(string.Format("Step 1 - Insert Favorite"));
 
                             #region Set Name
 
@@ -76,7 +76,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                             // already made is kept.
                             if (enumResutl != Result.Succeeded)
                             {
-                                objTransGroup.Commit();
+                                objTransaction.Commit();
 
                                 return enumResutl;
                             }
@@ -88,13 +88,13 @@ namespace PELRIMEX.PlugIn.Revit.Commands
 
                             #endregion
 
-                            objTransGroup.Commit();
+                            objTransaction.Commit();
                         }
                         finally
                         {
                             // Dispose runs even when an exception is thrown; an uncommitted
                             // transaction is then discarded.
-                            objTransGroup?.Dispose();
+                            objTransaction?.Dispose();
                         }
                         
                         return enumResutl;

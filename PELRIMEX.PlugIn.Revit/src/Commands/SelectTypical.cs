@@ -72,7 +72,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                 var mapNewProducts = new Dictionary<string, FamilyInstance>(); //Tracks any new products
                 var mainTypListElements = new List<ModelFinishedProduct>();
                 var existingTypElements = new ElementSet();
-                var fileName = string.Empty;
+                var typicalName = string.Empty;
 
                 var groups = new List<string>();
                 var revitResult = Autodesk.Revit.UI.Result.Succeeded;
@@ -136,15 +136,15 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                         // The typical name stored on the first family instance member is
                         // preferred, and the group's own name is parsed only when that field is
                         // empty.
-                        PELRIMEXExtensibleStorageController.GetField(familyinstanceMember, StorageFields.OFCD_TypicalName, ref fileName);
+                        PELRIMEXExtensibleStorageController.GetField(familyinstanceMember, StorageFields.OFCD_TypicalName, ref typicalName);
 
-                        if (string.IsNullOrEmpty(fileName))
+                        if (string.IsNullOrEmpty(typicalName))
                         {
                             headers = regex.Matches(((Element)selGroup).Name);
                         }
                         else
                         {
-                            headers = regex.Matches(fileName);
+                            headers = regex.Matches(typicalName);
                         }
 
 
@@ -334,18 +334,18 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                             // regex above parses, so a replaced group can be matched again later.
                             if (string.IsNullOrEmpty(productItem.AuthorNumber))
                             {
-                                fileName = PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Name;
+                                typicalName = PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Name;
                                 // Apply the typical number
-                                fileName = fileName + PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Number;
-                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberIds(), fileName, StorageFields.OFCD_TypicalName);
+                                typicalName = typicalName + PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Number;
+                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberIds(), typicalName, StorageFields.OFCD_TypicalName);
                             }
                             else
                             {
-                                fileName = PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Name +
+                                typicalName = PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Name +
                                            PELRIMEXUtilities.GetGroupNameSplitter() + typInfo.Project.Number +
                                            PELRIMEXUtilities.GetGroupNameSplitter() + productItem.AuthorNumber + 
                                            PELRIMEXUtilities.GetGroupNameSplitter() + productItem.LibraryNumber;
-                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberIds(), fileName, StorageFields.OFCD_TypicalName);
+                                PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberIds(), typicalName, StorageFields.OFCD_TypicalName);
                             }
 
                             // A failed import is logged and the loop moves on to the next element
@@ -368,8 +368,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                 if (importedGroup != null)
                                 {
                                     // rename the group to match the typical name
-                                    var gGroupName = importedGroup.GroupType;
-                                    gGroupName.Name = typInfo.Project.Name;
+                                    var groupType = importedGroup.GroupType;
+                                    groupType.Name = typInfo.Project.Name;
                                 }
 
                                 #region Orientate

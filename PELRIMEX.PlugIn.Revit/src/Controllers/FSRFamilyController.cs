@@ -56,10 +56,10 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
 				#region Find Family Instance
 
-				FamilySymbol objFamilyInstanceTry = null;
+				FamilySymbol objFamilySymbolTry = null;
 
 				//first, try to find the instance already loaded in the Revit doc				
-				objFamilyInstanceTry = this.FindFamilySymbol( curDoc, sFamilyName, sType );
+				objFamilySymbolTry = this.FindFamilySymbol( curDoc, sFamilyName, sType );
 
 				#endregion
 
@@ -180,11 +180,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
 
 									//forth, now insert the family instance with the new parameters
-									objFamilyInstanceTry = this.FindFamilySymbol( curDoc, sFamilyName, sType );
+									objFamilySymbolTry = this.FindFamilySymbol( curDoc, sFamilyName, sType );
 
-									if ( objFamilyInstanceTry != null )
+									if ( objFamilySymbolTry != null )
 									{
-										objFamilySymbol = (FamilySymbol)objFamilyInstanceTry;
+										objFamilySymbol = (FamilySymbol)objFamilySymbolTry;
 
 										InsertInstance( ref structInsertPoint,
 														 ref objFamilyInstance,
@@ -197,20 +197,20 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 									else
 									{
 										//Family instance not found, verify the next one and set
-										FamilySymbol objFamilyInstanceLoad = null;
+										FamilySymbol objFamilySymbolLoad = null;
 										// When the type is still not found, only that type is
 										// loaded from the file; if that also fails, no instance is
 										// placed and the method still returns Succeeded.
-										if ( curDoc.LoadFamilySymbol( sDocPath, sType, loadOptions, out objFamilyInstanceLoad ) )
+										if ( curDoc.LoadFamilySymbol( sDocPath, sType, loadOptions, out objFamilySymbolLoad ) )
 										{
-											objFamilySymbol = (FamilySymbol)objFamilyInstanceLoad;
+											objFamilySymbol = (FamilySymbol)objFamilySymbolLoad;
 
 											InsertInstance( ref structInsertPoint,
 															 ref objFamilyInstance,
 															 ref iLstFamilyWrong,
 															 curDoc,
 															 curLevel,
-															 objFamilyInstanceLoad );
+															 objFamilySymbolLoad );
 										}
 									}
 
@@ -307,22 +307,22 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 				// so a refresh reloads with a different overwrite behaviour.
 				var loadOptions = new PELRIMEXLoadFamilyOptions( onlySaveCopy: true, saveInOriginal: true );
 
-				FamilySymbol objFamilyInstanceTry = null;
+				FamilySymbol objFamilySymbolTry = null;
 
 				//first, try to find the instance already loaded in the Revit doc				
-				objFamilyInstanceTry = this.FindFamilySymbol( curDoc, sFamilyName, sType );
+				objFamilySymbolTry = this.FindFamilySymbol( curDoc, sFamilyName, sType );
 
 				// When the family or type is not loaded, nothing is edited, ts is rolled back by
 				// its disposal, and the method still returns Succeeded.
-				if ( objFamilyInstanceTry != null )
+				if ( objFamilySymbolTry != null )
 				{
-					objFamilySymbol = objFamilyInstanceTry;
+					objFamilySymbol = objFamilySymbolTry;
 					#endregion
 
 					var marqueeForm = new MarqueeWindow( PELRIMEXRevitInterfaceController.RevitWindow.Handle, string.Format(Properties.Resources.msgMarqueeUpdatingTable, sFamilyName), Properties.Resources.msgMarqueePreparing );
 					marqueeForm.Show( 4, Properties.Resources.msgMarqueeLoadingFamily );
 
-					var objFamily = objFamilyInstanceTry.Family;
+					var objFamily = objFamilySymbolTry.Family;
 
 					//need allow Windows to update interface
 					System.Windows.Forms.Application.DoEvents();

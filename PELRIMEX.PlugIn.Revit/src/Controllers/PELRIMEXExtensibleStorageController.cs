@@ -774,7 +774,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             // The typical name is the one value kept from stored data. The rest come from the
             // product or default to empty, false and zero.
             GetField((objFamilyInstance as Autodesk.Revit.DB.Element), StorageFields.OFCD_TypicalName, ref sTypicalName);
-            double sTotalPrice = 0f;
+            double dTotalPrice = 0f;
             bool bIs3D = false;
             bool bIsMain = false;
 
@@ -797,7 +797,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             objEntityInstance.Set<string>(objInstanceSchema.GetField(StorageFields.OFCD_Finishes.ToString()), sFinishes);
             objEntityInstance.Set<string>(objInstanceSchema.GetField(StorageFields.OFCD_FinishesCodes.ToString()), sFinishesCodes);
             objEntityInstance.Set<string>(objInstanceSchema.GetField(StorageFields.OFCD_Group.ToString()), sGroup);
-            objEntityInstance.Set<double>(objInstanceSchema.GetField(StorageFields.OFCD_Price.ToString()), sTotalPrice, DisplayUnitType.DUT_CURRENCY);
+            objEntityInstance.Set<double>(objInstanceSchema.GetField(StorageFields.OFCD_Price.ToString()), dTotalPrice, DisplayUnitType.DUT_CURRENCY);
             objEntityInstance.Set<bool>(objInstanceSchema.GetField(StorageFields.OFCD_Is3D.ToString()), bIs3D);
             objEntityInstance.Set<bool>(objInstanceSchema.GetField(StorageFields.OFCD_IsMain.ToString()), bIsMain);
             objEntityInstance.Set<string>(objInstanceSchema.GetField(StorageFields.OFCD_TypicalName.ToString()), sTypicalName);

@@ -139,7 +139,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             {
                 // The line ID is the instance's element id as text, so it identifies the placed
                 // instance rather than the catalog line.
-                string sLineID = objFamilyInstance.Id.IntegerValue.ToString();
+                string sHandle = objFamilyInstance.Id.IntegerValue.ToString();
 
                 string sProductPartNumber = string.Empty;
                 string sDescription = string.Empty;
@@ -170,7 +170,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 PELRIMEXExtensibleStorageController.GetField(objFamilyInstance, StorageFields.OFCD_FinishesCodes, ref sOptions);
                 PELRIMEXExtensibleStorageController.GetGroup(objFamilyInstance, ref sParentCategory);
 
-                var objPELRIMEXProduct = new PELRIMEXProduct(sProductPartNumber, sLineID, sLineLib, sAuthorGUID) 
+                var objPELRIMEXProduct = new PELRIMEXProduct(sProductPartNumber, sHandle, sLineLib, sAuthorGUID) 
                                     { Description = sDescription, OptionsDescription = sOptionDescription, OptionsNumber = sOptions, GroupName = sParentCategory };
                 return objPELRIMEXProduct;
 

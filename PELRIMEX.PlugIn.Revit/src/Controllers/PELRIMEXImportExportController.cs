@@ -128,8 +128,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         private Result DoImport(UIApplication objRevit, PELRIMEXProject objProject, bool bAsGroup, ref Group objGroup, XYZ objOffset)
         {
             Document objDoc = objRevit.ActiveUIDocument.Document;
-            double dLength = PELRIMEXRevitDocumentUtils.GetLengthImportFactor(objProject.LengthUnit);
-            double dAngle = PELRIMEXRevitDocumentUtils.GetAngleImportFactor(objProject.AngleUnit);
+            double dLengthFactor = PELRIMEXRevitDocumentUtils.GetLengthImportFactor(objProject.LengthUnit);
+            double dAngleFactor = PELRIMEXRevitDocumentUtils.GetAngleImportFactor(objProject.AngleUnit);
             PELRIMEXFamilyController objFamilyController = new PELRIMEXFamilyController();
             List<ElementId> lstInserted = new List<ElementId>();
 
@@ -150,8 +150,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 t.BasisX = new XYZ(m[0], m[4], m[8]);
                 t.BasisY = new XYZ(m[1], m[5], m[9]);
                 t.BasisZ = new XYZ(m[2], m[6], m[10]);
-                t.Origin = new XYZ(m[3] * dLength, m[7] * dLength, m[11] * dLength) + objOffset;
-                PELRIMEXFamilyController.XYZInsert objInsert = new PELRIMEXFamilyController.XYZInsert(t.Origin, dLength, dAngle);
+                t.Origin = new XYZ(m[3] * dLengthFactor, m[7] * dLengthFactor, m[11] * dLengthFactor) + objOffset;
+                PELRIMEXFamilyController.XYZInsert objInsert = new PELRIMEXFamilyController.XYZInsert(t.Origin, dLengthFactor, dAngleFactor);
 
                 FamilyInstance objInstance = null;
                 FamilySymbol objSymbol = null;

@@ -10,7 +10,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
     /// </summary>
     public class ScheduleDataParser
     {
-        private static char[] _sTabs = new char[] { '\r', '\n' };
+        private static char[] _sLineBreaks = new char[] { '\r', '\n' };
         private static char[] _sComma = new char[] { ',' };
         private string _sName;
         private DataTable _objTable;
@@ -32,7 +32,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                 _sName = sScheduleName;
             }
 
-            string[] sRows = sCSV.Split(_sTabs, StringSplitOptions.RemoveEmptyEntries);
+            string[] sRows = sCSV.Split(_sLineBreaks, StringSplitOptions.RemoveEmptyEntries);
             foreach (string sRow in sRows)
             {
                 string[] sColumns = sRow.Split(_sComma);
