@@ -9,7 +9,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 {
     /// <summary>
     /// Stores one parameter requirement set on the project information, along with its construction
-    /// type index, table and family instance pelrimex, and the update flag.
+    /// type index, table and family instance ids, and the update flag.
     /// </summary>
     public class FSRExtensibleStorageController
     {
@@ -34,7 +34,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             IList<string> lstValue = new List<string>();
             IList<string> lstProjectValue = new List<string>();
             IList<int> lstElementsIndex = new List<int>();
-            IList<ElementId> lstElementsPelrimex = new List<ElementId>();
+            IList<ElementId> lstElementIds = new List<ElementId>();
 
             foreach (ParameterModel item in lstParameters)
             {
@@ -50,7 +50,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 // Records how many linked objects this parameter has. On load, this count is used
                 // to cut the flat id list back into one list per parameter.
                 lstElementsIndex.Add(item.LstObjectIdLinked.Count);
-                ConvertListObjectToListElementPelrimex(item.LstObjectIdLinked, lstElementsPelrimex);
+                ConvertListObjectToListElementIds(item.LstObjectIdLinked, lstElementIds);
             }
 
             objEntity.Set<int>(objSchema.GetField(FSRParamStorageFields.FSR_Construction_Type_Index.ToString()), iConstructionTypeIndex);
@@ -61,7 +61,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             objEntity.Set<IList<string>>(objSchema.GetField(FSRParamStorageFields.FSR_Param_Value.ToString()), lstValue);
             objEntity.Set<IList<string>>(objSchema.GetField(FSRParamStorageFields.FSR_Param_Project_Value.ToString()), lstProjectValue);
             objEntity.Set<IList<int>>(objSchema.GetField(FSRParamStorageFields.FSR_Param_ElementsIndex.ToString()), lstElementsIndex);
-            objEntity.Set<IList<ElementId>>(objSchema.GetField(FSRParamStorageFields.FSR_Param_ElementsPelrimex.ToString()), lstElementsPelrimex);
+            objEntity.Set<IList<ElementId>>(objSchema.GetField(FSRParamStorageFields.FSR_Param_ElementsPelrimex.ToString()), lstElementIds);
             // A null id is stored as InvalidElementId, because an ElementId field needs a value.
             // If the object is not an ElementId, the as cast passes null to Set.
             if (oTableId != null)
@@ -111,7 +111,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             IList<string> lstValue = new List<string>();
             IList<string> lstProjectValue = new List<string>();
             IList<int> lstElementsIndex = new List<int>();
-            IList<ElementId> lstElementsPelrimex = new List<ElementId>();
+            IList<ElementId> lstElementIds = new List<ElementId>();
 
             Field field = objSchema.GetField(FSRParamStorageFields.FSR_Construction_Type_Index.ToString());
             if (field != null)
@@ -164,7 +164,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             field = objSchema.GetField(FSRParamStorageFields.FSR_Param_ElementsPelrimex.ToString());
             if (field != null)
             {
-                lstElementsPelrimex = objEntity.Get<IList<ElementId>>(field);
+                lstElementIds = objEntity.Get<IList<ElementId>>(field);
             }
 
             field = objSchema.GetField(FSRParamStorageFields.FSR_TableId.ToString());
@@ -198,9 +198,9 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                     Rule = (FSRRule)lstRule[i],
                     Value = lstValue[i],
                     ProjectValue = lstProjectValue[i],
-                    LstObjectIdLinked = FSRExtensibleStorageController.ConvertListElementPelrimex(lstElementsPelrimex, lstElementsIndex, i)
+                    LstObjectIdLinked = FSRExtensibleStorageController.ConvertListElementIds(lstElementIds, lstElementsIndex, i)
                 };
-                // This runs once the linked pelrimex are attached, so the linked values can be
+                // This runs once the linked ids are attached, so the linked values can be
                 // refreshed from them.
                 item.UpdateValuesIfIsLinked();
                 lstParameters.Add(item);
@@ -246,11 +246,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         }
 
         /// <summary>
-        /// Returns the slice of lstPelrimex that belongs to parameter iIndex. Its offset is the sum of
+        /// Returns the slice of lstIds that belongs to parameter iIndex. Its offset is the sum of
         /// the earlier counts and its length is the count at iIndex. For example, counts {0,4} with
-        /// iIndex 1 return pelrimex 0 to 3.
+        /// iIndex 1 return ids 0 to 3.
         /// </summary>
-        private static List<object> ConvertListElementPelrimex(IList<ElementId> lstPelrimex, IList<int> lstEleIndex, int iIndex)
+        private static List<object> ConvertListElementIds(IList<ElementId> lstIds, IList<int> lstEleIndex, int iIndex)
         {
             List<object> lstObjects = new List<object>();
 
@@ -272,7 +272,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                     iEnd = iStart + lstEleIndex[index];
                     for (int y = iStart; y < iEnd; y++)
                     {
-                        lstObjects.Add(lstPelrimex[y]);
+                        lstObjects.Add(lstIds[y]);
                     }
                 }
             }
@@ -284,7 +284,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         /// Takes List rather than IList, unlike the Site version. Entries that are not ElementId
         /// are added as null.
         /// </summary>
-        private static void ConvertListObjectToListElementPelrimex(List<Object> lstObjects, IList<ElementId> lstElements)
+        private static void ConvertListObjectToListElementIds(List<Object> lstObjects, IList<ElementId> lstElements)
         {
             foreach (object objTmp in lstObjects)
             {

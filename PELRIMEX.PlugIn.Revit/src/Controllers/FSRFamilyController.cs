@@ -43,7 +43,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
 		#region Revit Methods
 
-		public Result InsertNativeFamily( UIApplication objCommandData, IList<ParameterModel> lstParameters, string sDocPath, string sType, XYZInsert structInsertPoint, ref FamilyInstance objFamilyInstance, ref FamilySymbol objFamilySymbol, ref int iLstFamilyWrong, ref IList<ElementId> lstParametersPelrimex )
+		public Result InsertNativeFamily( UIApplication objCommandData, IList<ParameterModel> lstParameters, string sDocPath, string sType, XYZInsert structInsertPoint, ref FamilyInstance objFamilyInstance, ref FamilySymbol objFamilySymbol, ref int iLstFamilyWrong, ref IList<ElementId> lstParameterIds )
 		{
 			var curLevel = objCommandData.ActiveUIDocument.Document.ActiveView.GenLevel;
 			var curDoc = objCommandData.ActiveUIDocument.Document;
@@ -111,7 +111,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 									//first, with new family template document, insert the parameters									
 									try
 									{
-										AddSharedParameterToFamily( famdoc.FamilyManager, objCommandData, lstParameters, ref lstParametersPelrimex );
+										AddSharedParameterToFamily( famdoc.FamilyManager, objCommandData, lstParameters, ref lstParameterIds );
 									}
 									catch ( Exception objException )
 									{
@@ -290,7 +290,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 			return Result.Succeeded;
 		}
 
-		public Result EditNativeFamily( UIApplication objCommandData, IList<ParameterModel> lstParameters, string sDocPath, string sType, XYZInsert structInsertPoint, ref FamilyInstance objFamilyInstance, ref FamilySymbol objFamilySymbol, ref int iLstFamilyWrong, ref IList<ElementId> lstParametersPelrimex )
+		public Result EditNativeFamily( UIApplication objCommandData, IList<ParameterModel> lstParameters, string sDocPath, string sType, XYZInsert structInsertPoint, ref FamilyInstance objFamilyInstance, ref FamilySymbol objFamilySymbol, ref int iLstFamilyWrong, ref IList<ElementId> lstParameterIds )
 		{
 			var curLevel = objCommandData.ActiveUIDocument.Document.ActiveView.GenLevel;
 			var curDoc = objCommandData.ActiveUIDocument.Document;
@@ -354,7 +354,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 									RemoveSharedParameterToFamily( famdoc, objCommandData, lstParameters, CONST_S_GROUP_SHARED_PARAMETER );
 
 									//after that, create the new parameters that will display/verify inside the table
-									AddSharedParameterToFamily( famdoc.FamilyManager, objCommandData, lstParameters, ref lstParametersPelrimex );
+									AddSharedParameterToFamily( famdoc.FamilyManager, objCommandData, lstParameters, ref lstParameterIds );
 								}
 								catch ( Exception obje )
 								{
@@ -460,7 +460,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 		/// <summary>
 		/// Add SharedParameter to family of parameters
 		/// </summary>
-		public void AddSharedParameterToFamily( FamilyManager objFamilyManager, UIApplication objCommandData, IList<ParameterModel> lstParameters, ref IList<ElementId> lstParametersPelrimex )
+		public void AddSharedParameterToFamily( FamilyManager objFamilyManager, UIApplication objCommandData, IList<ParameterModel> lstParameters, ref IList<ElementId> lstParameterIds )
 		{
 			FamilyParameter parameter = null;
 
@@ -483,15 +483,15 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 					// space, UnitFriendly), so it is never a numeric value in Revit.
 					objFamilyManager.Set( parameter, $"{param.ProjectValueOut} {param.UnitFriendly}" ); //set revit parameter value on this moment.
 
-					// Pelrimex are appended to the caller's list and never cleared here, so
-					// repeated calls accumulate pelrimex.
-					lstParametersPelrimex.Add( parameter.Id );
+					// Ids are appended to the caller's list and never cleared here, so
+					// repeated calls accumulate ids.
+					lstParameterIds.Add( parameter.Id );
 				}
 			}
 			catch ( Exception obje )
 			{
 				// One try wraps the whole loop, so the first failing parameter ends the loop;
-				// parameters already added stay in the family and in lstParametersPelrimex, and
+				// parameters already added stay in the family and in lstParameterIds, and
 				// the exception is passed on to the caller's catch.
 				ServiceLogger.LogMessage( "*** ERROR trying to add parameters to the family instance. The system will try to go to the next parameter." );
 				ServiceLogger.LogError( obje );

@@ -606,14 +606,14 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         /// Set Extensible Storage Instance by product.
         /// </summary>
         /// <param name="objRevit">Revit Application.</param>
-        /// <param name="lstElementPelrimex">Pelrimex of elements to set.</param>
+        /// <param name="lstElementIds">Ids of elements to set.</param>
         /// <param name="objProduct">Product</param>
-        public static void SetExtensibleStorage(UIApplication objRevit, List<ElementId> lstElementPelrimex, ModelProduct objProduct)
+        public static void SetExtensibleStorage(UIApplication objRevit, List<ElementId> lstElementIds, ModelProduct objProduct)
         {
             Autodesk.Revit.DB.FamilyInstance objFamilyInstance = null;
-            foreach (Autodesk.Revit.DB.ElementId objElementId in lstElementPelrimex)
+            foreach (Autodesk.Revit.DB.ElementId objElementId in lstElementIds)
             {
-                // Pelrimex that do not resolve to a FamilyInstance give null, which the called
+                // Ids that do not resolve to a FamilyInstance give null, which the called
                 // overload ignores.
                 objFamilyInstance = (objRevit.ActiveUIDocument.Document.GetElement(objElementId) as Autodesk.Revit.DB.FamilyInstance);
                 SetExtensibleStorage(objFamilyInstance, objProduct);
@@ -815,13 +815,13 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         /// Set Extensible Storage Instance by type of field.
         /// </summary>
         /// <param name="curDoc">Revit Document.</param>
-        /// <param name="lstElementsPelrimex">Pelrimex of elements to set.</param>
+        /// <param name="lstElementIds">Ids of elements to set.</param>
         /// <param name="sValue">String Value to set.</param>
         /// <param name="nStorageField">Storage field.</param>
-        public static void SetExtensibleStorageByType(Autodesk.Revit.DB.Document curDoc, IList<ElementId> lstElementsPelrimex, string sValue, StorageFields nStorageField)
+        public static void SetExtensibleStorageByType(Autodesk.Revit.DB.Document curDoc, IList<ElementId> lstElementIds, string sValue, StorageFields nStorageField)
         {
             Autodesk.Revit.DB.FamilyInstance objFamilyInstance = null;
-            foreach (Autodesk.Revit.DB.ElementId objElementId in lstElementsPelrimex)
+            foreach (Autodesk.Revit.DB.ElementId objElementId in lstElementIds)
             {
                 objFamilyInstance = (curDoc.GetElement(objElementId) as Autodesk.Revit.DB.FamilyInstance);
 

@@ -49,9 +49,9 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             }
         }
 
-        public static void LoadExistingProductList(Document curDoc, IList<ElementId> elArrPelrimex, List<ModelFinishedProduct> lstProductsToLoad, ElementSet lstElementsToLoad)
+        public static void LoadExistingProductList(Document curDoc, IList<ElementId> lstElementIds, List<ModelFinishedProduct> lstProductsToLoad, ElementSet lstElementsToLoad)
         {
-            foreach (ElementId objId in elArrPelrimex)
+            foreach (ElementId objId in lstElementIds)
             {
                 LoadExistingProductList(curDoc, curDoc.GetElement(objId), lstProductsToLoad, lstElementsToLoad);
             }

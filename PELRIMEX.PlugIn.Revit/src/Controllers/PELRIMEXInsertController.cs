@@ -267,9 +267,9 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                             // If no instance was placed yet, prompt the user to place the symbol
                             if (objFamilySymbol != null)
                             {
-                                // The static list is cleared before subscribing so that pelrimex from
+                                // The static list is cleared before subscribing so that ids from
                                 // an earlier insert are not tagged again.
-                                _lstElementPelrimexAdded.Clear();
+                                _lstElementIdsAdded.Clear();
                                 objRevit.Application.DocumentChanged += OnDocumentChanged;
 
                                 try
@@ -292,11 +292,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                                 finally
                                 {
                                     // The handler is always removed, even on error, so later
-                                    // document changes do not keep adding pelrimex to the static list.
+                                    // document changes do not keep adding ids to the static list.
                                     objRevit.Application.DocumentChanged -= OnDocumentChanged;
                                 }
 
-                                PELRIMEXExtensibleStorageController.SetExtensibleStorage(objRevit, _lstElementPelrimexAdded, objModelProductGraphic.ProductOwner);
+                                PELRIMEXExtensibleStorageController.SetExtensibleStorage(objRevit, _lstElementIdsAdded, objModelProductGraphic.ProductOwner);
                             }
                             else
                             {
@@ -331,7 +331,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         /// </summary>
         private static void OnDocumentChanged(object sender, Autodesk.Revit.DB.Events.DocumentChangedEventArgs e)
         {
-            _lstElementPelrimexAdded.AddRange(e.GetAddedElementIds());
+            _lstElementIdsAdded.AddRange(e.GetAddedElementIds());
         }
 
         #region Private Methods
@@ -380,7 +380,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
         private static Document _objCurrentDoc = null;
         private static UIApplication _objCurrentData = null;
-        private static List<ElementId> _lstElementPelrimexAdded = new List<ElementId>();
+        private static List<ElementId> _lstElementIdsAdded = new List<ElementId>();
 
         #endregion Private Members
 

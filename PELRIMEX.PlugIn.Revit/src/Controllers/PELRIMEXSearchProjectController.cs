@@ -110,7 +110,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         }
 
         /// <summary>
-        /// Handles are element pelrimex stored as text; a handle that does not parse, or that no
+        /// Handles are element ids stored as text; a handle that does not parse, or that no
         /// longer points to a family instance, fails the whole batch.
         /// </summary>
         private static bool ReplaceItem(PELRIMEXProduct objProductToReplace, AModelProductGraphic objReplaceWithProduct)
@@ -310,7 +310,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         }
 
         /// <summary>
-        /// Pelrimex are collected first so every element is deleted in one transaction; a handle
+        /// Ids are collected first so every element is deleted in one transaction; a handle
         /// that does not convert, or a failed delete, returns false and leaves the model unchanged.
         /// </summary>
         private static bool WindowController_OnWindowProjectItemFinderEraseClicked(IntPtr iParentHwnd, PELRIMEXProduct[] arrProductsToErase)

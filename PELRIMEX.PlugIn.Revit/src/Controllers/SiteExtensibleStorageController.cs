@@ -29,22 +29,22 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             IList<string> lstName = new List<string>();
             IList<string> lstDescription = new List<string>();
             IList<int> lstElementsIndex = new List<int>();
-            IList<ElementId> lstElementsPelrimex = new List<ElementId>();
+            IList<ElementId> lstElementIds = new List<ElementId>();
 
             foreach (Site objSite in lstSites)
             {
                 lstName.Add(objSite.Name);
                 lstDescription.Add(objSite.Description);
-                // The count of element pelrimex for each site goes into the index array. The pelrimex
+                // The count of element ids for each site goes into the index array. The ids
                 // themselves are appended flat to a single list, in the same order as the sites.
                 lstElementsIndex.Add(objSite.ElementsPelrimexQtd);
-                ConvertListObjectToListElementPelrimex(objSite.ElementsPelrimex, lstElementsPelrimex);
+                ConvertListObjectToListElementIds(objSite.ElementsPelrimex, lstElementIds);
             }
 
             objEntity.Set<IList<string>>(objSchema.GetField(SiteParamStorageFields.Site_Name.ToString()), lstName);
             objEntity.Set<IList<string>>(objSchema.GetField(SiteParamStorageFields.Site_Description.ToString()), lstDescription);
             objEntity.Set<IList<int>>(objSchema.GetField(SiteParamStorageFields.Site_ElementsIndex.ToString()), lstElementsIndex);
-            objEntity.Set<IList<ElementId>>(objSchema.GetField(SiteParamStorageFields.Site_ElementsPelrimex.ToString()), lstElementsPelrimex);
+            objEntity.Set<IList<ElementId>>(objSchema.GetField(SiteParamStorageFields.Site_ElementsPelrimex.ToString()), lstElementIds);
             objProjectInfo.SetEntity(objEntity);
 
             return true;
@@ -70,7 +70,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             IList<string> lstName = new List<string>();
             IList<string> lstDescription = new List<string>();
             IList<int> lstElementsIndex = new List<int>();
-            IList<ElementId> lstElementsPelrimex = new List<ElementId>();
+            IList<ElementId> lstElementIds = new List<ElementId>();
 
             Field field = objSchema.GetField(SiteParamStorageFields.Site_Name.ToString());
             if (field != null)
@@ -93,7 +93,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             field = objSchema.GetField(SiteParamStorageFields.Site_ElementsPelrimex.ToString());
             if (field != null)
             {
-                lstElementsPelrimex = objEntity.Get<IList<ElementId>>(field);
+                lstElementIds = objEntity.Get<IList<ElementId>>(field);
             }
 
             // The name array sets the site count, so the description and index arrays must be at
@@ -101,7 +101,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             for (int i = 0; i < lstName.Count; i++)
             {
                 Site objSite = new Site(lstName[i], lstDescription[i]);                
-                objSite.ElementsPelrimex = SiteExtensibleStorageController.ConvertListElementPelrimex(lstElementsPelrimex, lstElementsIndex, i);                
+                objSite.ElementsPelrimex = SiteExtensibleStorageController.ConvertListElementIds(lstElementIds, lstElementsIndex, i);                
                 lstSites.Add(objSite);
             }
 
@@ -132,11 +132,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         }
 
         /// <summary>
-        /// Rebuilds one site's pelrimex from the flat list by summing the counts of all sites before it.
-        /// For example, counts {2,3,1} with iIndex 1 give iStart 2 and iEnd 5, which selects pelrimex 2,
+        /// Rebuilds one site's ids from the flat list by summing the counts of all sites before it.
+        /// For example, counts {2,3,1} with iIndex 1 give iStart 2 and iEnd 5, which selects ids 2,
         /// 3 and 4.
         /// </summary>
-        private static List<object> ConvertListElementPelrimex(IList<ElementId> lstPelrimex, IList<int> lstEleIndex, int iIndex)
+        private static List<object> ConvertListElementIds(IList<ElementId> lstIds, IList<int> lstEleIndex, int iIndex)
         {
             List<object> lstObjects = new List<object>();
 
@@ -159,7 +159,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                     iEnd = iStart + lstEleIndex[index];
                     for (int y = iStart; y < iEnd; y++)
                     {
-                        lstObjects.Add(lstPelrimex[y]);
+                        lstObjects.Add(lstIds[y]);
                     }
                 }
             }
@@ -167,7 +167,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             return lstObjects;
         }
 
-        private static void ConvertListObjectToListElementPelrimex(IList<Object> lstObjects, IList<ElementId> lstElements)
+        private static void ConvertListObjectToListElementIds(IList<Object> lstObjects, IList<ElementId> lstElements)
         {
             foreach (object objTmp in lstObjects)
             {

@@ -61,12 +61,12 @@ namespace PELRIMEX.PlugIn.Revit.Utils
             }
 
             // node to create a new schedule
-            IList<ElementId> lstParametersPelrimex = new List<ElementId>();
+            IList<ElementId> lstParameterIds = new List<ElementId>();
             string runFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string insertScheduleFamilyFileName = runFolder + @"\" + Properties.Resources.InsertScheduleFamilyFileName;
             // Insert one generic annotation family to hold the prompt window with the parameters.
             if (InsertFamily(_objRevit.Application, insertScheduleFamilyFileName, Properties.Resources.InsertScheduleTypeName,
-                lstParameters, ref lstParametersPelrimex, ref oFamilyInstanceId) != Result.Succeeded)
+                lstParameters, ref lstParameterIds, ref oFamilyInstanceId) != Result.Succeeded)
             {
                 ret = false;
                 return;
@@ -78,7 +78,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
         }
 
         public static Result InsertFamily(UIApplication objRevit, string sNativeFamilyPath, string sFamilyType,
-                                      IList<ParameterModel> lstParameters, ref IList<ElementId> lstParametersPelrimex,
+                                      IList<ParameterModel> lstParameters, ref IList<ElementId> lstParameterIds,
                                       ref object oFamilyInstanceId)
         {
             using (TransactionGroup objTransGroup = new TransactionGroup(objRevit.ActiveUIDocument.Document))
@@ -104,7 +104,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                                                                                           objXyzInsert,
                                                                                           ref objInitialInstance,
                                                                                           ref objInitialSymbol,
-                                                                                          ref iSchedulableCategory, ref lstParametersPelrimex);
+                                                                                          ref iSchedulableCategory, ref lstParameterIds);
 
                         if (objResultRevit != Result.Succeeded)
                         {
@@ -156,7 +156,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
         }
 
         public static Result EditFamily(UIApplication objRevit, string sNativeFamilyPath, string sFamilyType,
-                                      IList<ParameterModel> lstParameters, object oFamilyInstanceId, ref IList<ElementId> lstParametersPelrimex)
+                                      IList<ParameterModel> lstParameters, object oFamilyInstanceId, ref IList<ElementId> lstParameterIds)
         {
             using (TransactionGroup objTransGroup = new TransactionGroup(objRevit.ActiveUIDocument.Document))
             {
@@ -181,7 +181,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                                                                                           objXyzInsert,
                                                                                           ref objInitialInstance,
                                                                                           ref objInitialSymbol,
-                                                                                          ref iSchedulableCategory, ref lstParametersPelrimex);
+                                                                                          ref iSchedulableCategory, ref lstParameterIds);
 
                         if (objResultRevit != Result.Succeeded)
                         {
@@ -247,12 +247,12 @@ namespace PELRIMEX.PlugIn.Revit.Utils
 
 
             // node to create a new schedule
-            IList<ElementId> lstParametersPelrimex = new List<ElementId>();
+            IList<ElementId> lstParameterIds = new List<ElementId>();
             string runFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string insertScheduleFamilyFileName = runFolder + @"\" + Properties.Resources.InsertScheduleFamilyFileName;
             // Edit one generic annotation family to hold the prompt window with the parameters.
             if (EditFamily(_objRevit.Application, insertScheduleFamilyFileName, Properties.Resources.InsertScheduleTypeName,
-                lstParameters, oFamilyInstanceId, ref lstParametersPelrimex) != Result.Succeeded)
+                lstParameters, oFamilyInstanceId, ref lstParameterIds) != Result.Succeeded)
             {
                 ret = false;
                 return;

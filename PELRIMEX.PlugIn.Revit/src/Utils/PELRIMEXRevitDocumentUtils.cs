@@ -34,7 +34,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
 
         /// <summary>
         /// Sums the areas of the Area elements linked to the parameter. If SelectObjects is true,
-        /// the user picks new areas first. Linked pelrimex whose elements no longer exist are
+        /// the user picks new areas first. Linked ids whose elements no longer exist are
         /// pruned from the model as a side effect.
         /// </summary>
         public static void GetAreaByLinkedObjects(ParameterModel paramModel, bool SelectObjects, out double ret)
@@ -66,7 +66,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                 // Get amount from Revit Areas linked.
                 double dAreaTotal = 0.0;
 
-                // Stale pelrimex are gathered first and removed after the loop, for the reason
+                // Stale ids are gathered first and removed after the loop, for the reason
                 // given at the removal step.
                 List<object> lstObjIdToRemove = new List<object>();
                 foreach (ElementId objElementId in paramModel.LstObjectIdLinked)
@@ -220,7 +220,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                         // Load Extensible Storage for Sites
                         IList<Site> lstSites = new List<Site>();
                         // Sites are reloaded for every area, so the storage is read once per area.
-                        // A site match comes from a site's stored element pelrimex containing this
+                        // A site match comes from a site's stored element ids containing this
                         // area's id. The first matching site wins, and "-" means no site.
                         LoadSiteExtensibleStorage(ref lstSites);
                         string site = "-";
@@ -903,11 +903,11 @@ namespace PELRIMEX.PlugIn.Revit.Utils
         /// Replaces the caller's list with the picked site elements. The list is cleared before the
         /// pick, so a cancel or error leaves it empty and returns false.
         /// </summary>
-        public static bool ApplySite(ref IList<object> lstElementPelrimex)
+        public static bool ApplySite(ref IList<object> lstElementIds)
         {
             try
             {
-                lstElementPelrimex.Clear();
+                lstElementIds.Clear();
 
                 UIApplication objApp = CreationHelperUtils.ObjRevit.Application;
 
@@ -918,7 +918,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
 
                 foreach (Reference r in selRefs)
                 {
-                    lstElementPelrimex.Add(r.ElementId);
+                    lstElementIds.Add(r.ElementId);
                 }
 
                 return true;

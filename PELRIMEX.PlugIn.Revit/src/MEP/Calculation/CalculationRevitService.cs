@@ -66,16 +66,16 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation
         }
 
         /// <summary>
-        /// Paints the given element pelrimex red, or restores the overrides saved for them, all
+        /// Paints the given element ids red, or restores the overrides saved for them, all
         /// inside one transaction.
         /// </summary>
-        public static void PaintElements(bool bIsColor, ArrayList arrIntegerPelrimex)
+        public static void PaintElements(bool bIsColor, ArrayList arrIntegerIds)
         {
             using (Transaction trans = new Transaction(_objCurrentUIDocument.Document, "ChangeColorElemsError"))
             {
                 trans.Start();
 
-                foreach (int iId in arrIntegerPelrimex)
+                foreach (int iId in arrIntegerIds)
                 {
                     ElementId ieId = new ElementId(iId);
 

@@ -177,7 +177,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Utils
         /// </summary>
         /// <param name="elem"></param>
         /// <returns></returns>
-        public static ArrayList GetElementPelriMexConnectedMEP(Document currentDoc, ElementId objElementId)
+        public static ArrayList GetElementIdsConnectedMEP(Document currentDoc, ElementId objElementId)
         {
             // get the element
             Element element = currentDoc.GetElement(objElementId);
@@ -191,13 +191,13 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Utils
                 if (mepModel != null && mepModel.ConnectorManager != null)
                 {
                     connectors = mepModel.ConnectorManager.Connectors;
-                    GetElementPelriMexOfConnectorSet(connectors, arrElementConnectedId);
+                    GetElementIdsOfConnectorSet(connectors, arrElementConnectedId);
                 }
             }
             else if (element is MEPCurve)
             {
                 connectors = ((MEPCurve)element).ConnectorManager.Connectors;
-                GetElementPelriMexOfConnectorSet(connectors, arrElementConnectedId);
+                GetElementIdsOfConnectorSet(connectors, arrElementConnectedId);
             }
 
             // A connector's AllRefs can include the element's own connector, so its id is removed
@@ -211,11 +211,11 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Utils
         }
 
         /// <summary>
-        /// Return the elementPelriMex from a connectorSet.
+        /// Return the elementIds from a connectorSet.
         /// </summary>
         /// <param name="connectors"></param>
         /// <returns></returns>
-        public static void GetElementPelriMexOfConnectorSet(ConnectorSet connectors, ArrayList arrElementId)
+        public static void GetElementIdsOfConnectorSet(ConnectorSet connectors, ArrayList arrElementId)
         {
             // Clears the list passed in, so anything already collected in it is lost.
             arrElementId.Clear();

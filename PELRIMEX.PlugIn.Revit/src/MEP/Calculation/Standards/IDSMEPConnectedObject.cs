@@ -9,7 +9,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
 {
     /// <summary>
     /// One node of a traversed plumbing network: caches geometry, sizes and pressure limits of a
-    /// single pipe, fitting or equipment element plus the pelrimex of its neighbours.
+    /// single pipe, fitting or equipment element plus the ids of its neighbours.
     /// </summary>
     class IDSMEPConnectedObject
     {
@@ -40,7 +40,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
         /// Shared with the caller: the constructor stores the passed list itself, so later changes
         /// to it show up in GetConnections and DefinesSegment.
         /// </summary>
-        ArrayList _arrPelriMexConnected;
+        ArrayList _arrIdsConnected;
         ElementId _elementId;
         Autodesk.Revit.DB.Document _curDoc;
         double _dDiameter;
@@ -57,7 +57,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
         double _dMinPressure;
         int _nPartType;
 
-        public IDSMEPConnectedObject(Autodesk.Revit.DB.Document currentDoc, ElementId ElemId, ArrayList listPelriMexConnected)
+        public IDSMEPConnectedObject(Autodesk.Revit.DB.Document currentDoc, ElementId ElemId, ArrayList listIdsConnected)
         {
             this._iSegment = 0;
             this._dFlow = 0.0;
@@ -68,10 +68,10 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
             this._ptElevation = new XYZ(0, 0, 0);
 
 
-            this._arrPelriMexConnected = new ArrayList();
-            this._arrPelriMexConnected.Clear();
+            this._arrIdsConnected = new ArrayList();
+            this._arrIdsConnected.Clear();
             // The new empty list is replaced at once; the node ends up holding the caller's list.
-            this._arrPelriMexConnected = listPelriMexConnected;
+            this._arrIdsConnected = listIdsConnected;
 
             this._dMinPressure = IDSMEPConnectedObject.MEP_MIN_PRESSURE;
             this._dMaxPressure = IDSMEPConnectedObject.MEP_MAX_PRESSURE;
@@ -211,11 +211,11 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
             }
         }
 
-        public ArrayList PelriMexConnected
+        public ArrayList IdsConnected
         {
             get
             {
-                return _arrPelriMexConnected;
+                return _arrIdsConnected;
             }
         }
 
@@ -346,7 +346,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
 
         public int GetConnections()
         {
-            return _arrPelriMexConnected.Count;
+            return _arrIdsConnected.Count;
         }
     }
 }

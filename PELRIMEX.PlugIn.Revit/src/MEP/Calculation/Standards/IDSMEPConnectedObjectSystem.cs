@@ -63,8 +63,8 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
 
             DefinePipeSystemType(this._elementIDStart);
 
-            ArrayList arrPelriMexConnected = IDSMEPUtils.GetElementPelriMexConnectedMEP(this._curDoc, this._elementIDStart);
-            if (arrPelriMexConnected.Count == 0)
+            ArrayList arrIdsConnected = IDSMEPUtils.GetElementIdsConnectedMEP(this._curDoc, this._elementIDStart);
+            if (arrIdsConnected.Count == 0)
             {
                 MEPValidation.AddMessageValidation(new IDSMEPValidationResult("O elemento selecionado não possui conexões.", ResultType.kMEPValidationResultError, this._elementIDStart));
                 return false;
@@ -125,8 +125,8 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
                 return false;
             }
 
-            System.Collections.ArrayList arrPelriMexConnected = IDSMEPUtils.GetElementPelriMexConnectedMEP(this._curDoc, objElementId);
-            IDSMEPConnectedObject pNode = new IDSMEPConnectedObject(this._curDoc, objElementId, arrPelriMexConnected);
+            System.Collections.ArrayList arrIdsConnected = IDSMEPUtils.GetElementIdsConnectedMEP(this._curDoc, objElementId);
+            IDSMEPConnectedObject pNode = new IDSMEPConnectedObject(this._curDoc, objElementId, arrIdsConnected);
             // Added before the neighbours are visited, so a later revisit finds it and is detected
             // as a loop.
             _system.Add(objElementId, pNode);
@@ -138,7 +138,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
                 MEPValidation.AddMessageValidation(new IDSMEPValidationResult("Elementos foram conectados usando sockets de sistemas diferentes.\nExemplo: tubo de esgoto conectado na entrada de água fria.", ResultType.kMEPValidationResultWarning, objElementId));
             }
 
-            foreach (ElementId nElementId in arrPelriMexConnected)
+            foreach (ElementId nElementId in arrIdsConnected)
             {
                 if (nElementId != oldElementId)
                 {
@@ -275,8 +275,8 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
                 }
             }
 
-            System.Collections.ArrayList arrPelriMexConnected = IDSMEPUtils.GetElementPelriMexConnectedMEP(this._curDoc, objElementId);
-            foreach (ElementId nElementId in arrPelriMexConnected)
+            System.Collections.ArrayList arrIdsConnected = IDSMEPUtils.GetElementIdsConnectedMEP(this._curDoc, objElementId);
+            foreach (ElementId nElementId in arrIdsConnected)
             {
                 if (nElementId != oldElementId && !arrVisited.Contains(nElementId))
                 {

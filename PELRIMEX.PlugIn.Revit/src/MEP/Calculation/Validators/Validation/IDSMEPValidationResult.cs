@@ -82,8 +82,8 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation
         }
 
         /// <summary>
-        /// The report code lists element pelrimex separated by ", ", for example pelrimex 12 and 34
-        /// give "12, 34"; no pelrimex give an empty code.
+        /// The report code lists element ids separated by ", ", for example ids 12 and 34
+        /// give "12, 34"; no ids give an empty code.
         /// </summary>
         public ReportMessageProxy CreateReportMessageProxy()
         {
@@ -92,21 +92,21 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation
             // The report receives the numeric value of the result type.
             reportMessage.Type = (int)_kType;
 
-            string stringPelrimex = "";
+            string stringIds = "";
             int iPos = 0;
 
             foreach (ElementId eId in _arrElementId)
             {
                 // The separator is left off after the last id.
                 if (_arrElementId.Count == (iPos + 1))
-                    stringPelrimex += eId.ToString();
+                    stringIds += eId.ToString();
                 else
-                    stringPelrimex += eId.ToString() + ", ";
+                    stringIds += eId.ToString() + ", ";
 
                 iPos++;
             }
 
-            reportMessage.Code = stringPelrimex;
+            reportMessage.Code = stringIds;
 
             return reportMessage;
         }

@@ -54,7 +54,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         private IDSMEPValidation _MEPValidation;
         /// <summary>
         /// Maps each ElementId to its IDSMEPConnectedObject. Lookups check ContainsKey first, so
-        /// pelrimex outside the system are skipped rather than failing.
+        /// ids outside the system are skipped rather than failing.
         /// </summary>
         private Hashtable _system;
         private Hashtable _errorStatus;
@@ -66,7 +66,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         /// Every element id visited by the walk, in visiting order. It is never cleared during a
         /// run.
         /// </summary>
-        private IList<ElementId> _lstSegmentObjectsPelrimex;
+        private IList<ElementId> _lstSegmentObjectIds;
         /// <summary>
         /// Elements gathered since the last segment boundary. When a node closes a segment, a copy
         /// goes into the segment dictionary and this list is cleared. The closing node is therefore
@@ -95,7 +95,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         {
             _errorStatus = new Hashtable();
             _LevelsID = new ArrayList();
-            _lstSegmentObjectsPelrimex = new List<ElementId>();
+            _lstSegmentObjectIds = new List<ElementId>();
             _lstSegmentObjects = new List<IDSMEPConnectedObject>();
             _dHydraulicHead = 0;
             _kElevationAxis = ElevationAxis.kNoneAxis;
@@ -118,7 +118,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             _curDoc = _revit.Application.ActiveUIDocument.Document;
             _system = system;
             _elementIDStart = elementIDStart;
-            _lstSegmentObjectsPelrimex.Clear();
+            _lstSegmentObjectIds.Clear();
 
             if (!GetPressureExtraInput(MEPValidation))
             {
@@ -236,7 +236,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             Element pElem = _curDoc.GetElement(objCurrentNode.GetElementID());
             double dCurrentElevation = 0;
             
-            _lstSegmentObjectsPelrimex.Add(objCurrentNode.GetElementID());
+            _lstSegmentObjectIds.Add(objCurrentNode.GetElementID());
             _lstSegmentObjects.Add(objCurrentNode);
 
             // Dividing by 3.28084 turns feet into metres. For example, a node 9.84 ft above its
@@ -292,12 +292,12 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
                 _lstSegmentObjects.Clear();
             }
 
-            foreach (ElementId eid in objCurrentNode.PelriMexConnected)
+            foreach (ElementId eid in objCurrentNode.IdsConnected)
             {
                 if (_system.ContainsKey(eid))
                 {
                     IDSMEPConnectedObject objNextNode = (IDSMEPConnectedObject)_system[eid];
-                    if (objNextNode != null && objNextNode != objLastNode && !_lstSegmentObjectsPelrimex.Contains(eid))
+                    if (objNextNode != null && objNextNode != objLastNode && !_lstSegmentObjectIds.Contains(eid))
                     {
                         bFlag = DefineFlowBySegment(ref iSegment, ref dictSegments, objNextNode, iCountLevel, objCurrentNode);
                     }
@@ -334,7 +334,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         private double SumFlowWeightConnectedObjects(IDSMEPConnectedObject objCurrentNode)
         {
             double dSumFlowWeights = 0.0;
-            foreach (ElementId eid in objCurrentNode.PelriMexConnected)
+            foreach (ElementId eid in objCurrentNode.IdsConnected)
             {
                 if (_system.ContainsKey(eid))
                 {
@@ -353,7 +353,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         private double SumFlowConnectedObjects(IDSMEPConnectedObject objCurrentNode)
         {
             double dSumFlows = 0.0;
-            foreach (ElementId eid in objCurrentNode.PelriMexConnected)
+            foreach (ElementId eid in objCurrentNode.IdsConnected)
             {
                 if (_system.ContainsKey(eid))
                 {
@@ -564,13 +564,13 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         /// <summary>
         /// Returns the number of the first neighbour of the segment start that belongs to an
         /// earlier, nonzero segment, or -1 if there is none. The result depends on the order of
-        /// PelriMexConnected.
+        /// IdsConnected.
         /// </summary>
         private int GetComplSegment(int iEntitySegment, IDSMEPConnectedObject pStartObject)
         {
             int iPriorSegment = -1;
             List<IDSMEPConnectedObject> lstSegment = new List<IDSMEPConnectedObject>();
-            foreach (ElementId eid in pStartObject.PelriMexConnected)
+            foreach (ElementId eid in pStartObject.IdsConnected)
             {
                 if (_system.ContainsKey(eid))
                 {

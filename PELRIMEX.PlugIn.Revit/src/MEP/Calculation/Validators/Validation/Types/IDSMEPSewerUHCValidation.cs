@@ -39,7 +39,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         private double _dDeclivityColletorPipe;
         private ExternalCommandData _revit;
         /// <summary>
-        /// Pelrimex the user picked as stacks; the start element is never stored here.
+        /// Ids the user picked as stacks; the start element is never stored here.
         /// </summary>
         private ArrayList _fallPipesID;
         /// <summary>
@@ -242,7 +242,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             }
             
             //  Gets the elementsID conected in the MEP element.
-            ArrayList arrListMepElementID = IDSMEPUtils.GetElementPelriMexConnectedMEP(_curDoc, objID);
+            ArrayList arrListMepElementID = IDSMEPUtils.GetElementIdsConnectedMEP(_curDoc, objID);
 
             // MEP Conected elements processing.
             foreach (ElementId objElementID in arrListMepElementID)
@@ -273,7 +273,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             }
             
             //  Gets the elementsID conected in the MEP element.
-            ArrayList arrListMepElementID = IDSMEPUtils.GetElementPelriMexConnectedMEP(_curDoc, objID);
+            ArrayList arrListMepElementID = IDSMEPUtils.GetElementIdsConnectedMEP(_curDoc, objID);
 
             // MEP Conected elements processing.
             foreach (ElementId objElementID in arrListMepElementID)
@@ -317,11 +317,11 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         /// Adds the stored UHC of neighbours already computed; zero and the -1 markers are ignored.
         /// With neighbours at 2, 3 and -1 the sum is 5.
         /// </summary>
-        private double SumUhcConnectedObjects(ElementId objID, ArrayList listPelriMexConnected)
+        private double SumUhcConnectedObjects(ElementId objID, ArrayList listIdsConnected)
         {
             double dValues = 0;
 
-            foreach (ElementId elementID in listPelriMexConnected)
+            foreach (ElementId elementID in listIdsConnected)
             {
                 if (_valuesUHC.Contains(elementID))
                 {
@@ -343,16 +343,16 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
         /// Method that calculates UHC 
         /// </summary>
         /// <param name="objIndex"> Element Object </param>
-        /// <param name="listPelriMexConnected"> The List of the Element Connected to a equipment</param>
+        /// <param name="listIdsConnected"> The List of the Element Connected to a equipment</param>
         /// <returns>Returns error validation (whether there is an error or not)</returns>
-        private bool CalculateUHC(IDSMEPValidation MEPValidation, IDSMEPConnectedObject objCurrentNode, ArrayList listPelriMexConnected)
+        private bool CalculateUHC(IDSMEPValidation MEPValidation, IDSMEPConnectedObject objCurrentNode, ArrayList listIdsConnected)
         {
             ElementId objID = objCurrentNode.GetElementID();
             Element element = _curDoc.GetElement(objID);
 
             if (objCurrentNode.IsEquipment())
             {
-                double dSum = SumUhcConnectedObjects(objID, listPelriMexConnected);
+                double dSum = SumUhcConnectedObjects(objID, listIdsConnected);
                 double dRefValue = GetReferenceValue(MEPValidation, element);
 
                 if (dRefValue < 0)
@@ -368,7 +368,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             }
             else if (objCurrentNode.IsPipe() || objCurrentNode.IsFitting())
             {
-                double dSum = SumUhcConnectedObjects(objID, listPelriMexConnected);
+                double dSum = SumUhcConnectedObjects(objID, listIdsConnected);
 
                 bool bDontReplaceKey = false;
                 // A -1 marker means this pipe is one of the first pipes leaving the start element,
@@ -460,7 +460,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             }
             else
             {
-                double dSum = SumUhcConnectedObjects(objID, listPelriMexConnected);
+                double dSum = SumUhcConnectedObjects(objID, listIdsConnected);
                 _valuesUHC.Add(objID, dSum);
             }
 
@@ -477,7 +477,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
             ElementId objID = objCurrentNode.GetElementID();
 
             //  Gets the elementsID conected in the MEP element.
-            ArrayList arrListMepElementID = IDSMEPUtils.GetElementPelriMexConnectedMEP(_curDoc, objID);
+            ArrayList arrListMepElementID = IDSMEPUtils.GetElementIdsConnectedMEP(_curDoc, objID);
 
             // MEP Conected elements processing.
             foreach (ElementId objElementID in arrListMepElementID)
@@ -497,7 +497,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Validators.Validation.Types
 
         /// <summary>
         /// Always adds three messages, one each for branches, stacks and collectors, as either
-        /// error with the failing pelrimex or success.
+        /// error with the failing ids or success.
         /// </summary>
         private void ResultOfValidation(IDSMEPValidation MEPValidation)
         {
