@@ -108,9 +108,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                         var objModelGraphic = PELRIMEXImportExportController.GetInsertableProduct(objProduct.Product.PartNumber,
                             objProduct.Product.Library.Number);
 
-                        var enumResult = PELRIMEXInsertController.DoInsert(revit.Application, objModelGraphic);
-
-                        return enumResult;
+                        return PELRIMEXInsertController.DoInsert(revit.Application, objModelGraphic);
                     }
                 }
 

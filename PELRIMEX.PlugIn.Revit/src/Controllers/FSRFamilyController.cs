@@ -184,7 +184,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
 									if ( objFamilySymbolTry != null )
 									{
-										objFamilySymbol = (FamilySymbol)objFamilySymbolTry;
+										objFamilySymbol = objFamilySymbolTry;
 
 										InsertInstance( ref structInsertPoint,
 														 ref objFamilyInstance,
@@ -203,7 +203,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 										// placed and the method still returns Succeeded.
 										if ( curDoc.LoadFamilySymbol( sDocPath, sType, loadOptions, out objFamilySymbolLoad ) )
 										{
-											objFamilySymbol = (FamilySymbol)objFamilySymbolLoad;
+											objFamilySymbol = objFamilySymbolLoad;
 
 											InsertInstance( ref structInsertPoint,
 															 ref objFamilyInstance,
@@ -578,9 +578,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
 		public static List<T> ConvertSetToList<T>( System.Collections.IEnumerable set )
 		{
-			var data = set.Cast<T>().Select( p => p ).ToList();
-
-			return data;
+			return set.Cast<T>().Select( p => p ).ToList();
 		}
 
 		#endregion

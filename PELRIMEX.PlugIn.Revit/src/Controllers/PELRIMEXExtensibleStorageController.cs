@@ -535,8 +535,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         /// <returns>Schema object</returns>
         private static Schema GetInstanceSchema(System.Guid sGuid)
         {
-            Schema schema = Schema.Lookup(sGuid);
-            return schema;
+            return Schema.Lookup(sGuid);
         }
 
         /// <summary>

@@ -170,9 +170,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 PELRIMEXExtensibleStorageController.GetField(objFamilyInstance, StorageFields.OFCD_FinishesCodes, ref sOptions);
                 PELRIMEXExtensibleStorageController.GetGroup(objFamilyInstance, ref sParentCategory);
 
-                var objPELRIMEXProduct = new PELRIMEXProduct(sProductPartNumber, sHandle, sLineLib, sAuthorGUID) 
+                return new PELRIMEXProduct(sProductPartNumber, sHandle, sLineLib, sAuthorGUID) 
                                     { Description = sDescription, OptionsDescription = sOptionDescription, OptionsNumber = sOptions, GroupName = sParentCategory };
-                return objPELRIMEXProduct;
 
             }
             catch (Exception ex)
@@ -1481,9 +1480,7 @@ objCommandData.Application;
             if (PELRIMEX.Core.Utils.IOLongPaths.ZlpIOHelper.FileExists(sIniPath))
             {
                 // Revit >= 2015
-                string sResult = GetRevitLookupTablePathFromINI(sIniPath);
-
-                return sResult;
+                return GetRevitLookupTablePathFromINI(sIniPath);
             }
 
             return null;

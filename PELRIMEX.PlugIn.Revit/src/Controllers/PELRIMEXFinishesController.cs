@@ -36,9 +36,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 
             PELRIMEXExtensibleStorageController.GetField(objFamilyInstance, StorageFields.OFCD_FinishesCodes, ref strPELRIMEXFinish);
 
-            ModelFinishedProduct objProduct = ModelFinishedProduct.GetFinishedProduct(strElementId, strPELRIMEXPartNumber, strPELRIMEXLine, strPELRIMEXFinish);
-
-            return objProduct;
+            return ModelFinishedProduct.GetFinishedProduct(strElementId, strPELRIMEXPartNumber, strPELRIMEXLine, strPELRIMEXFinish);
         }
 
         public static void LoadExistingProductList(Document curDoc, ElementArray elArr, List<ModelFinishedProduct> lstProductsToLoad, ElementSet lstElementsToLoad)

@@ -72,9 +72,7 @@ namespace PELRIMEX.PlugIn.Revit.CreationHelper
             DB.CurveArrArray curve_arrarray = new DB.CurveArrArray();
             curve_arrarray.Append(curve_array);
 
-            DB.Extrusion e = m_doc.FamilyCreate.NewExtrusion(bIsSolid, curve_arrarray, sp, dHeight);
-
-            return e;
+            return m_doc.FamilyCreate.NewExtrusion(bIsSolid, curve_arrarray, sp, dHeight);
         }
 
         /// <summary>
@@ -107,9 +105,7 @@ namespace PELRIMEX.PlugIn.Revit.CreationHelper
             DB.CurveArrArray cs = new DB.CurveArrArray();
             cs.Append(ca);
 
-            DB.Extrusion e = m_doc.FamilyCreate.NewExtrusion(bIsSolid, cs, sp, dHeight);
-
-            return e;
+            return m_doc.FamilyCreate.NewExtrusion(bIsSolid, cs, sp, dHeight);
 
         }
 
@@ -135,9 +131,7 @@ namespace PELRIMEX.PlugIn.Revit.CreationHelper
             DB.CurveArrArray cs = new DB.CurveArrArray();
             cs.Append(ca);
 
-            DB.Extrusion ec = m_doc.FamilyCreate.NewExtrusion(bIsSolid, cs, sp, dHeight);
-
-            return ec;
+            return m_doc.FamilyCreate.NewExtrusion(bIsSolid, cs, sp, dHeight);
 
         }
 

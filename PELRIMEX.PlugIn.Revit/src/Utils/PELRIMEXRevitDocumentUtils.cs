@@ -254,8 +254,8 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                     WindowInteropHelper objHelper = new WindowInteropHelper(objSelector);
                     // The dialog is owned by the Revit main window so it stays modal and on top of
                     // Revit.
-                    objHelper.Owner = (IntPtr)PELRIMEXRevitInterfaceController.RevitHandle;
-                    dialogVM.WinOwner = (IntPtr)PELRIMEXRevitInterfaceController.RevitHandle;
+                    objHelper.Owner = PELRIMEXRevitInterfaceController.RevitHandle;
+                    dialogVM.WinOwner = PELRIMEXRevitInterfaceController.RevitHandle;
 
                     objSelector.ShowDialog();
 

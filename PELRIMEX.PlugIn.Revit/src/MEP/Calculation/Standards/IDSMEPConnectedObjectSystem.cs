@@ -101,8 +101,7 @@ namespace PELRIMEX.PlugIn.Revit.MEP.Calculation.Standards
                 return false;
             }
 
-            bool bRet = this.AppendChildrenOfNodeToSystem(this._elementIDStart, MEPValidation);
-            return bRet;
+            return this.AppendChildrenOfNodeToSystem(this._elementIDStart, MEPValidation);
         }
 
         /// <summary>
