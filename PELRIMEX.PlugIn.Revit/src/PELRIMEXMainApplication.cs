@@ -73,7 +73,7 @@ namespace PELRIMEX.PlugIn.Revit
             // The product type comes from the registry. Zero means the product type could not be
             // read, and the add-in stops before any event or service is hooked.
             _enumTypeProduct = PELRIMEX.PlugIn.Revit.Utils.ServiceRegistryPELRIMEXPluginRevit.GetTypeProduct();
-            if (_enumTypeProduct == 0)
+            if (_enumTypeProduct == TypeProduct.None)
             {
                 MessageBox.Show(
                     PELRIMEXPluginWin32Window.GetActiveWindow(),
