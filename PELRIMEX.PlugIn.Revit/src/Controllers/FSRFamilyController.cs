@@ -526,7 +526,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
 																	   ParameterType type,
 																	   bool visible )
 		{
-			//BSS5 - PLU-15 - Shared parameter path
+			//Shared parameter path
 			string tempPath = System.IO.Path.GetTempPath();
 			// The shared parameter file is redirected to the temp folder on every call, replacing
 			// whatever file the Revit session had set.
