@@ -65,21 +65,21 @@ namespace PELRIMEX.Common.Interface
         /// </summary>
         public override object GetCurrentValue(object defaultOriginValue, object defaultDestinationValue, AnimationClock animationClock)
         {
-            double iFrom, iTo;
+            double dFrom, dTo;
 
             GridLength objFrom = (GridLength)GetValue(FromProperty);
-            iFrom = objFrom.Value;
-            iTo = ((GridLength)GetValue(ToProperty)).Value;
+            dFrom = objFrom.Value;
+            dTo = ((GridLength)GetValue(ToProperty)).Value;
 
             // Both branches give the same linear value from From toward To; the split only orders
             // the subtraction so the span stays positive.
-            if (iFrom > iTo)
+            if (dFrom > dTo)
             {
-                return new GridLength((1 - animationClock.CurrentProgress.Value) * (iFrom - iTo) + iTo, GridUnitType.Star);
+                return new GridLength((1 - animationClock.CurrentProgress.Value) * (dFrom - dTo) + dTo, GridUnitType.Star);
             }
             else
             {
-                return new GridLength(animationClock.CurrentProgress.Value * (iTo - iFrom) + iFrom, GridUnitType.Star);
+                return new GridLength(animationClock.CurrentProgress.Value * (dTo - dFrom) + dFrom, GridUnitType.Star);
             }
         }
     }

@@ -153,8 +153,8 @@ namespace PELRIMEX.Common.Interface
                 memLogViewer.AppendText("\n\n********LOG START*******\n");
                 memLogViewer.AppendText(string.Format("Log name: {0}\n", kvp.Key));
                 // The stream is read to its end from its current position.
-                Stream sLog = logger.GetLogFile();
-                StreamReader sr = new StreamReader(sLog);
+                Stream objLogStream = logger.GetLogFile();
+                StreamReader sr = new StreamReader(objLogStream);
                 memLogViewer.AppendText(sr.ReadToEnd());
                 memLogViewer.AppendText("\n\n********LOG END*******\n");
             }

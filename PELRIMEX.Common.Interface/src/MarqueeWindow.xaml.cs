@@ -52,17 +52,17 @@ namespace PELRIMEX.Common.Interface
         /// </summary>
         public static void ShowIndeterminate(IntPtr iParentHwnd, string sMessage)
         {
-            VoidDelegate go = null;
+            VoidDelegate evShowIndeterminate = null;
 
             if (!ServiceMain.CheckDispatcherAccess())
             {
-                // go is always null at this point, so the lambda is always built.
-                if (go == null)
+                // evShowIndeterminate is always null at this point, so the lambda is always built.
+                if (evShowIndeterminate == null)
                 {
-                    go = new VoidDelegate(() => ShowIndeterminate(iParentHwnd, sMessage));
+                    evShowIndeterminate = new VoidDelegate(() => ShowIndeterminate(iParentHwnd, sMessage));
                 }
 
-                ServiceMain.Invoke(go);
+                ServiceMain.Invoke(evShowIndeterminate);
                 return;
             }
 
@@ -74,7 +74,7 @@ namespace PELRIMEX.Common.Interface
             _objIndeterminate.ShowClose();
             _objIndeterminate.SetAsIndeterminateProgressBar();
 
-            var umbraco = new WindowInteropHelper(_objIndeterminate) { Owner = iParentHwnd };
+            var objInteropHelper = new WindowInteropHelper(_objIndeterminate) { Owner = iParentHwnd };
 
             // If the window is already visible, only the message changes, so repeated calls don't
             // show the window again.
@@ -162,7 +162,7 @@ namespace PELRIMEX.Common.Interface
             _objCloseButtonHider.Hide();
             SetAsIndeterminateProgressBar();
 
-             var SpecializedHelper = new WindowInteropHelper(this) { Owner = iWindowHandle };
+             var objInteropHelper = new WindowInteropHelper(this) { Owner = iWindowHandle };
 
             if (!string.IsNullOrEmpty(sWindowTitle))
             {
@@ -303,23 +303,23 @@ namespace PELRIMEX.Common.Interface
             // Disabled on the first click, so subscribers are called once for each window.
             btnCancel.IsEnabled = false;
 
-            if (go != null)
-                go();
+            if (_evCancelClicked != null)
+                _evCancelClicked();
 
         }
 
         public bool IsClosed { get; set; }
 
-        private VoidDelegate go;
+        private VoidDelegate _evCancelClicked;
         public event VoidDelegate OnCancelClicked
         {
             add
             {
-                go += value;
+                _evCancelClicked += value;
             }
             remove
             {
-                go -= value;
+                _evCancelClicked -= value;
             }
         }
     }

@@ -276,14 +276,14 @@ namespace PELRIMEX.Common.Interface.Dialogs
             var container = (sender as DependencyObject).FindAncestor<ListViewItem>();
             if (null == container) return;
 
-            var objAuthor = container.Content as ModelOnlineLibrary;
-            if (null == objAuthor) return;
+            var objLibrary = container.Content as ModelOnlineLibrary;
+            if (null == objLibrary) return;
 
             var element = (sender as Image);
 
             var defaultImageSource = new BitmapImage();
             defaultImageSource.BeginInit();
-            defaultImageSource.UriSource = new Uri(objAuthor.AuthorThumbnailUrl, UriKind.Absolute);
+            defaultImageSource.UriSource = new Uri(objLibrary.AuthorThumbnailUrl, UriKind.Absolute);
             defaultImageSource.CacheOption = BitmapCacheOption.Default;
             defaultImageSource.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
             defaultImageSource.EndInit();

@@ -50,11 +50,11 @@ namespace PELRIMEX.Common.Interface.Models
         }
         private IEnumerable<IModelThumbnailAncestor> _lstModelThumbnailAncestor;
         private BackgroundWorker _objMainWorker;
-        private Queue<IModelThumbnailAncestor> _lstSubWorkers;
+        private Queue<IModelThumbnailAncestor> _queueItemsToDownload;
         private int _iProcessingQuantity;
         private ModelOnlineThumbnailManager()
         {
-            _lstSubWorkers = new Queue<IModelThumbnailAncestor>();
+            _queueItemsToDownload = new Queue<IModelThumbnailAncestor>();
         }
 
         ~ModelOnlineThumbnailManager()
@@ -74,9 +74,9 @@ namespace PELRIMEX.Common.Interface.Models
                 if (IsActive())
                 {
                     _objMainWorker.CancelAsync();
-                    lock (_lstSubWorkers)
+                    lock (_queueItemsToDownload)
                     {
-                        _lstSubWorkers.Clear();
+                        _queueItemsToDownload.Clear();
                     }
                     // Handlers are detached so a cancelled worker's completion does not touch the
                     // manager's state once a new worker has been created.
@@ -132,7 +132,7 @@ namespace PELRIMEX.Common.Interface.Models
         {
             var objWorker = sender as BackgroundWorker;
             
-            lock (_lstSubWorkers)
+            lock (_queueItemsToDownload)
             {
                 if (objWorker.CancellationPending)
                 {
@@ -142,7 +142,7 @@ namespace PELRIMEX.Common.Interface.Models
                 {
                     if (!objItem.Thumbnail.IsValid())
                     {
-                        _lstSubWorkers.Enqueue(objItem);
+                        _queueItemsToDownload.Enqueue(objItem);
                     }
                 }
             }
@@ -154,18 +154,18 @@ namespace PELRIMEX.Common.Interface.Models
 
             // Busy-waits with 10 ms sleeps instead of blocking, checking for cancellation on each
             // pause.
-            while (_lstSubWorkers.Count > 0)
+            while (_queueItemsToDownload.Count > 0)
             {
                 if (_iProcessingQuantity < CONST_I_MAX_PROCESSOR)
                 {
                     IModelThumbnailAncestor objTarget;
-                    lock (_lstSubWorkers)
+                    lock (_queueItemsToDownload)
                     {
-                        if (objWorker.CancellationPending || _lstSubWorkers.Count == 0)
+                        if (objWorker.CancellationPending || _queueItemsToDownload.Count == 0)
                         {
                             return;
                         }
-                        objTarget = _lstSubWorkers.Dequeue();
+                        objTarget = _queueItemsToDownload.Dequeue();
                     }
                     System.Threading.Interlocked.Increment(ref _iProcessingQuantity);
                     var subWorker = new BackgroundWorker();

@@ -194,7 +194,7 @@ namespace PELRIMEX.Common.Interface.DataSources.Local
         /// Loads the original library items of the location, starting at the given offset.
         /// </summary>
         /// <returns></returns>
-        protected abstract void DoLoadOriginalItems(ModelLocation objLocation, IList<ILIBRARY_ITEM> lstLibraryItems, int iOffset, int iPage);
+        protected abstract void DoLoadOriginalItems(ModelLocation objLocation, IList<ILIBRARY_ITEM> lstLibraryItems, int iOffset, int iPageSize);
         #endregion    
     }
 }

@@ -182,15 +182,15 @@ namespace PELRIMEX.Common.Interface.UserControls.Metro
             Storyboard.SetTarget(objNavigateAnimation, pnlContent);
             Storyboard.SetTargetProperty(objNavigateAnimation, new PropertyPath(FrameworkElement.MarginProperty));
 
-            var dFrom = (pnlContent.Children.Count - 1)*dWidth;
-            var dToValueSource = pnlContent.Margin.Left;
+            var dTo = (pnlContent.Children.Count - 1)*dWidth;
+            var dFromValueSource = pnlContent.Margin.Left;
 
-            var dFromValue = dFrom*-1;
-            var dToValue = dToValueSource;
+            var dToValue = dTo*-1;
+            var dFromValue = dFromValueSource;
 
             // Arguments are passed as (current, target), so the slide goes from the current margin
             // to the new page.
-            SetEaseOutValues(objNavigateAnimation, dToValue, dFromValue);
+            SetEaseOutValues(objNavigateAnimation, dFromValue, dToValue);
 
             BeginStoryboard(_objForwardStory);
         }
