@@ -927,8 +927,7 @@ namespace PELRIMEX.Common.Interface.Services
             // The key joins author, library and part number with underscores, e.g. "1", "2", "P"
             // give "1_2_P"; it matches the string overload below, so both overload sets share one
             // entry per product.
-            var sKey = string.Format("{0}_{1}_{2}", objProduct.Library.Author.Number, objProduct.Library.Number, objProduct.PartNumber);
-            return sKey;
+            return string.Format("{0}_{1}_{2}", objProduct.Library.Author.Number, objProduct.Library.Number, objProduct.PartNumber);
         }
 
         /// <summary>
@@ -966,8 +965,7 @@ namespace PELRIMEX.Common.Interface.Services
 
         private static string GetThumbnailKey(string sAuthorNumber, string sLibraryNumber, string sNumber)
         {
-            var sKey = string.Format("{0}_{1}_{2}", sAuthorNumber, sLibraryNumber, sNumber);
-            return sKey;
+            return string.Format("{0}_{1}_{2}", sAuthorNumber, sLibraryNumber, sNumber);
         }
 
         /// <summary>

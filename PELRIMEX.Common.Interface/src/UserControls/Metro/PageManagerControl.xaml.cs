@@ -327,7 +327,6 @@ namespace PELRIMEX.Common.Interface.UserControls.Metro
         {
             if (pnlContent.Children.Count > 1)
             {
-                var dTotalChildren = pnlContent.Children.Count;
                 // Pages above home are cached in order before they are removed, so with more than
                 // ten only the most recent ten remain retrievable.
                 for (int i = 1; i < pnlContent.Children.Count; i++)
