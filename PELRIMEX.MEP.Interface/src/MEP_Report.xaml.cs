@@ -11,13 +11,13 @@ namespace PELRIMEX.MEP.Interface
 	/// </summary>
 	public partial class MEP_Report : Window
 	{
-		private ArrayList _arrPelrimexInMessages;
+		private ArrayList _arrIdsInMessages;
 		/// <summary>
-		/// Raised with the element pelrimex taken from the report codes; true paints them and false
+		/// Raised with the element ids taken from the report codes; true paints them and false
 		/// removes the paint.
 		/// </summary>
 		public static event PaintElementsError OnPaintClicked;
-		public delegate void PaintElementsError(bool bPaint, ArrayList arrIntPelrimex);
+		public delegate void PaintElementsError(bool bPaint, ArrayList arrIntIds);
 		public MEP_Report(bool bIsFreeMode, ReportType type, bool bColorRed = false)
 		{
 			InitializeComponent();
@@ -34,10 +34,10 @@ namespace PELRIMEX.MEP.Interface
 			this.chboxRed.Visibility = System.Windows.Visibility.Hidden;
 			if (bColorRed)
 			{
-				_arrPelrimexInMessages = new ArrayList();
-				GetPelrimexInMessages();
+				_arrIdsInMessages = new ArrayList();
+				GetIdsInMessages();
 
-				if (_arrPelrimexInMessages != null && _arrPelrimexInMessages.Count > 0)
+				if (_arrIdsInMessages != null && _arrIdsInMessages.Count > 0)
 				{
 					this.chboxRed.Visibility = System.Windows.Visibility.Visible;
 				}
@@ -62,22 +62,22 @@ namespace PELRIMEX.MEP.Interface
 
 		private void chboxRed_Click(object sender, RoutedEventArgs e)
 		{
-			if (_arrPelrimexInMessages != null && _arrPelrimexInMessages.Count > 0)
+			if (_arrIdsInMessages != null && _arrIdsInMessages.Count > 0)
 			{
 				if (this.chboxRed.IsChecked == true)
 				{
-					OnPaintClicked(true, _arrPelrimexInMessages);
+					OnPaintClicked(true, _arrIdsInMessages);
 				}
 				else
 				{
-					OnPaintClicked(false, _arrPelrimexInMessages);
+					OnPaintClicked(false, _arrIdsInMessages);
 				}
 			}
 		}
 
-		private void GetPelrimexInMessages()
+		private void GetIdsInMessages()
 		{
-			if (_arrPelrimexInMessages != null)
+			if (_arrIdsInMessages != null)
 			{
 				ReportView oReportView = ReportService.CurrentReportView;
 
@@ -86,14 +86,14 @@ namespace PELRIMEX.MEP.Interface
 					string sCodeId = oReport.Code;
 					if(sCodeId !="")
 					{
-						// A code is a comma-separated list of integer pelrimex, e.g. "12,40" adds
+						// A code is a comma-separated list of integer ids, e.g. "12,40" adds
 						// 12 and 40; a part that is not an integer, such as a space after a comma,
 						// throws.
-						string[] arrPelrimex = sCodeId.Split(',');
-						foreach(string sId in arrPelrimex)
+						string[] arrIds = sCodeId.Split(',');
+						foreach(string sId in arrIds)
 						{
 							int iId = Convert.ToInt32(sId);
-							_arrPelrimexInMessages.Add(iId);
+							_arrIdsInMessages.Add(iId);
 						}
 					}
 				}

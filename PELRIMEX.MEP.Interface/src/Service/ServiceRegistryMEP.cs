@@ -57,15 +57,12 @@ namespace PELRIMEX.MEP.Interface.Service
             return bSucessReadValue;
         }
 
-        /// <summary>
-        /// Stores the line name, even though the parameter is named sScheduleName.
-        /// </summary>
-        public static void setLastLineNameSelectedStyle(string sScheduleName)
+        public static void setLastLineNameSelectedStyle(string sLineName)
         {
             RegistryKey regRootCAD = Registry.CurrentUser.CreateSubKey(ServiceRegistryMEP.CONST_S_REGISTRY_ROOT_MEP);
             RegistryKey regCategory = regRootCAD.CreateSubKey(ServiceRegistryMEP.CONST_S_REGISTRY_SHARED_MEP);
 
-            regCategory.SetValue(CONST_S_LAST_LINE_SELECTED_STYLE_MEP, sScheduleName);
+            regCategory.SetValue(CONST_S_LAST_LINE_SELECTED_STYLE_MEP, sLineName);
         }
 
         public static bool getLastDiameterSelectedStyle(ref string sDiameter)
