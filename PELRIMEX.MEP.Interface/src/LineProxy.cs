@@ -161,9 +161,7 @@ namespace PELRIMEX.MEP.Interface
 
         public int Compare(LineProxy x, LineProxy y)
         {
-            var objLineProxyX = x;
-            var objLineProxyY = y;
-            return objLineProxyX.Name.CompareTo(objLineProxyY.Name);
+            return x.Name.CompareTo(y.Name);
         }
 
         #endregion

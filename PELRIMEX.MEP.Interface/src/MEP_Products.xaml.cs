@@ -93,7 +93,7 @@ namespace PELRIMEX.MEP.Interface
 				// Fetches the drawing for the chosen product before closing, using the current
 				// style's parent and the supplier of StyleService's current style.
 				ProductService.SelectedProduct.GetDWG(ProductService.CurrentProductView.CurrentStyle.Parent.GUID, StyleService.CurrentStyleView.CurrentStyle.Parent.Supplier.GUID);
-				var objSelectedProduct = ProductService.SelectedProduct as ProductProxy;
+				var objSelectedProduct = ProductService.SelectedProduct;
 				if (objSelectedProduct != null)
 				{
 					this.Close();

@@ -245,9 +245,7 @@ namespace PELRIMEX.MEP.Interface
                                                     where p.PartNumber.Equals(sPartNumber, StringComparison.CurrentCultureIgnoreCase)
                                                     select p;
 
-            ProductProxy oProduct = oCollection.ToList().Count > 0 ? oCollection.ToList().ElementAt<ProductProxy>(0) : null;
-
-            return oProduct;
+            return oCollection.ToList().Count > 0 ? oCollection.ToList().ElementAt<ProductProxy>(0) : null;
         }
 
         /// <summary>

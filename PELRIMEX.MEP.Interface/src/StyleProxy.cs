@@ -196,8 +196,7 @@ namespace PELRIMEX.MEP.Interface
         {
             get
             {
-                string sDiameter = GetPropMaskByID("nominal_Diameter");
-                return sDiameter;
+                return GetPropMaskByID("nominal_Diameter");
             }
         }
 

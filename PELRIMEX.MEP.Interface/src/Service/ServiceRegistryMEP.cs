@@ -137,8 +137,7 @@ namespace PELRIMEX.MEP.Interface.Service
         public static string getPropertyData(string sLineGUID, string sNominalDiameter, string sPropName)
         {
             RegistryKey regHistory = Registry.CurrentUser.CreateSubKey(CONST_S_REGISTRY_ROOT_MEP + @"\" + CONST_S_REGISTRY_SHARED_MEP_STYLE_DIALOG + @"\" + sLineGUID + @"\" + sNominalDiameter);
-            string sPropData = (string)regHistory.GetValue(sPropName);
-            return sPropData;
+            return (string)regHistory.GetValue(sPropName);
         }
     }
 }

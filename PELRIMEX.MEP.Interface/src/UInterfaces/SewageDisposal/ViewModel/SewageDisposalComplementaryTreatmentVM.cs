@@ -117,8 +117,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
                 // stored height keeps its old value. The notifications below still fire, so the
                 // box shows the last valid value again.
                 Double dValue = 0.0;
-                string sValue = value;
-                if (Double.TryParse(sValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
+                if (Double.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
                 {
                     _objCalc.FilterBedTotalHeight = dValue;
                 }
@@ -169,8 +168,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
             set
             {
                 Double dValue = 0.0;
-                string sValue = value;
-                if (Double.TryParse(sValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
+                if (Double.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
                 {
                     // The total anaerobic filter height is raised after this, so its display
                     // follows the new gutter height.
@@ -192,8 +190,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
             set
             {
                 Double dValue = 0.0;
-                string sValue = value;
-                if (Double.TryParse(sValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
+                if (Double.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentUICulture, out dValue))
                 {
                     // The total height is re-read after this change as well.
                     _objCalc.SpareHeight = dValue;
