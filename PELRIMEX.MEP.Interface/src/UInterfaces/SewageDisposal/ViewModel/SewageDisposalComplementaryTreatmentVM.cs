@@ -254,7 +254,7 @@ namespace PELRIMEX.MEP.Interface.UInterfaces.SewageDisposal.ViewModel
                 }
                 else
                 {
-                    if (_objCalc.FilterArea>3)
+                    if (_objCalc.FilterArea>SewageDisposalCalc.AREA_PER_NOZZLE)
                     {
                         return Visibility.Visible;
                     }
