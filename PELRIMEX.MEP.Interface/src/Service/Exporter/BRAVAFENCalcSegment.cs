@@ -44,7 +44,7 @@ namespace PELRIMEX.MEP.Interface.Service.Exporter
             set { this.dicSegmentResult = value; }
         }
 
-        #region Export province
+        #region Export
 
         /// <summary>
         /// Every key listed below must be present, or a KeyNotFoundException is thrown. Values are
@@ -73,6 +73,6 @@ namespace PELRIMEX.MEP.Interface.Service.Exporter
             return sbResult.ToString();
         }
 
-        #endregion Export province
+        #endregion Export
     }
 }
