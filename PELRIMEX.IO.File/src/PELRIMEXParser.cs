@@ -552,9 +552,9 @@ namespace PELRIMEX.IO.File.Parser
                             if (arrTypical != null)
                                 throw new Exception("Typicals already set for project '" + objProject.ToString() + "'");
                             arrTypical = ReadTypicals(objReader);
-                            foreach (PELRIMEXTypical objView in arrTypical)
-                                if (!objProject.AddTypical(objView))
-                                    throw new Exception("Cannot add typical '" + objView.ToString() + "' to project '" + objProject.ToString() + "'");
+                            foreach (PELRIMEXTypical objTypical in arrTypical)
+                                if (!objProject.AddTypical(objTypical))
+                                    throw new Exception("Cannot add typical '" + objTypical.ToString() + "' to project '" + objProject.ToString() + "'");
                             break;
                         case CONST_S_NODE_PRODUCTS:
                             if (arrProducts != null)
@@ -632,8 +632,8 @@ namespace PELRIMEX.IO.File.Parser
         {
             objWriter.WriteStartElement(CONST_S_NODE_TYPICALS);
 
-            foreach (PELRIMEXTypical objLayer in objTypicals)
-                WriteTypical(objLayer, objWriter);
+            foreach (PELRIMEXTypical objTypical in objTypicals)
+                WriteTypical(objTypical, objWriter);
 
             objWriter.WriteEndElement();
         }
@@ -868,7 +868,7 @@ namespace PELRIMEX.IO.File.Parser
 
         private static PELRIMEXProjectPhase[] ReadProjectPhases(XmlReader objReader)
         {
-            List<PELRIMEXProjectPhase> arrLayers = new List<PELRIMEXProjectPhase>();
+            List<PELRIMEXProjectPhase> arrPhases = new List<PELRIMEXProjectPhase>();
 
             if (!objReader.IsEmptyElement)
             {
@@ -884,13 +884,13 @@ namespace PELRIMEX.IO.File.Parser
                     switch (sNodeName)
                     {
                         case CONST_S_NODE_PROJECT_PHASE:
-                            arrLayers.Add(ReadProjectPhase(objReader));
+                            arrPhases.Add(ReadProjectPhase(objReader));
                             break;
                     }
                 }
             }
 
-            return arrLayers.ToArray();
+            return arrPhases.ToArray();
         }
 
         private static void WriteProjectPhases(PELRIMEXProjectPhase[] objPhases, XmlWriter objWriter)
@@ -940,7 +940,7 @@ namespace PELRIMEX.IO.File.Parser
 
         private static PELRIMEXProjectGroup[] ReadProjectGroups(XmlReader objReader)
         {
-            List<PELRIMEXProjectGroup> arrLayers = new List<PELRIMEXProjectGroup>();
+            List<PELRIMEXProjectGroup> arrGroups = new List<PELRIMEXProjectGroup>();
 
             if (!objReader.IsEmptyElement)
             {
@@ -956,13 +956,13 @@ namespace PELRIMEX.IO.File.Parser
                     switch (sNodeName)
                     {
                         case CONST_S_NODE_PROJECT_GROUP:
-                            arrLayers.Add(ReadProjectGroup(objReader));
+                            arrGroups.Add(ReadProjectGroup(objReader));
                             break;
                     }
                 }
             }
 
-            return arrLayers.ToArray();
+            return arrGroups.ToArray();
         }
 
         private static void WriteProjectGroups(PELRIMEXProjectGroup[] objGroups, XmlWriter objWriter)
@@ -1012,7 +1012,7 @@ namespace PELRIMEX.IO.File.Parser
 
         private static PELRIMEXProjectView[] ReadProjectViews(XmlReader objReader)
         {
-            List<PELRIMEXProjectView> arrLayers = new List<PELRIMEXProjectView>();
+            List<PELRIMEXProjectView> arrViews = new List<PELRIMEXProjectView>();
 
             if (!objReader.IsEmptyElement)
             {
@@ -1028,13 +1028,13 @@ namespace PELRIMEX.IO.File.Parser
                     switch (sNodeName)
                     {
                         case CONST_S_NODE_PROJECT_VIEW:
-                            arrLayers.Add(ReadProjectView(objReader));
+                            arrViews.Add(ReadProjectView(objReader));
                             break;
                     }
                 }
             }
 
-            return arrLayers.ToArray();
+            return arrViews.ToArray();
         }
 
         private static void WriteProjectViews(PELRIMEXProjectView[] objViews, XmlWriter objWriter)
