@@ -1422,7 +1422,7 @@ namespace PELRIMEX.IO.File.Parser
                     switch (sNodeName)
                     {
                         case CONST_S_NODE_DRAWING_POINT:
-                            // Polygon point pelrimex are read but not used. A polygon keeps points
+                            // Polygon point ids are read but not used. A polygon keeps points
                             // in file order.
                             objPolygon.AddPoint(ReadDrawingPoint(ref sId, objReader));
                             break;
@@ -1471,7 +1471,7 @@ namespace PELRIMEX.IO.File.Parser
                         case CONST_S_NODE_DRAWING_POINT:
                             PELRIMEXPoint objPoint = ReadDrawingPoint(ref sId, objReader);
 
-                            // The pelrimex "vertex" and "center" match case-sensitively. A point
+                            // The ids "vertex" and "center" match case-sensitively. A point
                             // with no id, another id, or a repeat of either id throws. A missing
                             // vertex or center does not throw; that property is just left unset.
                             if (sId != null && sId.Equals(CONST_S_ATTR_DRAWING_ARC_POINT_VERTEX))
@@ -1501,7 +1501,7 @@ namespace PELRIMEX.IO.File.Parser
             objWriter.WriteStartElement(CONST_S_NODE_DRAWING_ARC);
 
             WriteXmlAttribute(CONST_S_ATTR_DRAWING_ARC_ANGLE, ToString(objArc.Angle), true, objWriter, CONST_S_NODE_DRAWING_ARC);
-            // This writes the pelrimex the reader expects, so arcs round-trip.
+            // This writes the ids the reader expects, so arcs round-trip.
             WriteDrawingPoint(objArc.Vertex, CONST_S_ATTR_DRAWING_ARC_POINT_VERTEX, objWriter);
             WriteDrawingPoint(objArc.Center, CONST_S_ATTR_DRAWING_ARC_POINT_CENTER, objWriter);
 
@@ -1821,7 +1821,7 @@ namespace PELRIMEX.IO.File.Parser
                         case CONST_S_NODE_DRAWING_POINT:
                             PELRIMEXPoint objPoint = ReadDrawingPoint(ref sId, objReader);
 
-                            // The pelrimex p1, p2 and p3 match case-sensitively. An unknown or
+                            // The ids p1, p2 and p3 match case-sensitively. An unknown or
                             // missing id, or a repeated one, throws.
                             if (sId != null && sId.Equals(CONST_S_ATTR_DRAWING_PLAN_P1))
                             {
@@ -1855,7 +1855,7 @@ namespace PELRIMEX.IO.File.Parser
         {
             objWriter.WriteStartElement(CONST_S_NODE_DRAWING_PLAN);
 
-            // Written with the pelrimex ReadDrawingPlan expects. All three points must be
+            // Written with the ids ReadDrawingPlan expects. All three points must be
             // non-null, because WriteDrawingPoint calls ToArray on each.
             WriteDrawingPoint(objPlan.P1, CONST_S_ATTR_DRAWING_PLAN_P1, objWriter);
             WriteDrawingPoint(objPlan.P2, CONST_S_ATTR_DRAWING_PLAN_P2, objWriter);
