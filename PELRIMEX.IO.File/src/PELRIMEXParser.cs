@@ -1674,9 +1674,7 @@ namespace PELRIMEX.IO.File.Parser
             // Knots take any count, because the expected length is -1. An empty knots element
             // still yields one empty token, and Double.Parse of "" throws, so at least one knot is
             // needed.
-            Double[] arrKnots = ToDoubleArray(objReader.ReadString(), -1, true, 0.0);
-
-            return arrKnots;
+            return ToDoubleArray(objReader.ReadString(), -1, true, 0.0);
         }
 
         private static void WriteDrawingSplineKnots(Double[] arrKnots, Double dTolerance, XmlWriter objWriter)
@@ -2039,19 +2037,19 @@ namespace PELRIMEX.IO.File.Parser
         {
             // Boolean ignores the format provider and always yields "True" or "False".
             // Boolean.Parse accepts either case, so the value round-trips through ToBoolean.
-            return ((Boolean)bValue).ToString(G_OBJ_NUMBER_FORMAT);
+            return bValue.ToString(G_OBJ_NUMBER_FORMAT);
         }
 
         // Converts an Integer into a String
         private static String ToString(int iValue)
         {
-            return ((Int32)iValue).ToString(G_OBJ_NUMBER_FORMAT);
+            return iValue.ToString(G_OBJ_NUMBER_FORMAT);
         }
 
         // Converts a Double into a String
         private static String ToString(Double dValue)
         {
-            return ((Double)dValue).ToString(G_OBJ_NUMBER_FORMAT);
+            return dValue.ToString(G_OBJ_NUMBER_FORMAT);
         }
 
         // Converts an array of integers into a String
