@@ -447,10 +447,10 @@ namespace PELRIMEX.Core.FinishedProduct
             FinishedOption objOption = ServiceManager.Current.EntitiesFactory.FinishedProductFactory.CreateOption(objLibrary, sOptionNumber);
             if (objOption.Number == null) return null;
 
-            FinishedSelectedOption iOption = ServiceManager.Current.EntitiesFactory.FinishedProductFactory.CreateSelectedOption(objOption);
-            if (iOption.Option == null) return null;
+            FinishedSelectedOption objSelectedOption = ServiceManager.Current.EntitiesFactory.FinishedProductFactory.CreateSelectedOption(objOption);
+            if (objSelectedOption.Option == null) return null;
 
-            return iOption;
+            return objSelectedOption;
         }
 
         private static FinishedSelectedOption GetNewSelectedOption(ILIBRARY objLibrary, IOPTION_GROUP objGroup, string sOptionDisplayNumber)
@@ -460,10 +460,10 @@ namespace PELRIMEX.Core.FinishedProduct
             FinishedOption objOption = ServiceManager.Current.EntitiesFactory.FinishedProductFactory.CreateOption(objLibrary, objGroup, sOptionDisplayNumber);
             if (objOption.Number == null) return null;
 
-            FinishedSelectedOption iOption = ServiceManager.Current.EntitiesFactory.FinishedProductFactory.CreateSelectedOption(objOption);
-            if (iOption.Option == null) return null;
+            FinishedSelectedOption objSelectedOption = ServiceManager.Current.EntitiesFactory.FinishedProductFactory.CreateSelectedOption(objOption);
+            if (objSelectedOption.Option == null) return null;
 
-            return iOption;
+            return objSelectedOption;
         }
 
         /// <summary>
@@ -483,22 +483,22 @@ namespace PELRIMEX.Core.FinishedProduct
                 string[] arrOptions = sPosition.Split(new string[] { FinishedItem.G_S_FINISH_KEY_SEPARATOR }, StringSplitOptions.None);
                 // Split always yields at least one element, so this never skips.
                 if (arrOptions.Length <= 0) continue;
-                FinishedSelectedOption iOption = GetNewSelectedOption(objLibrary, arrOptions[0]);
-                if (iOption == null) continue;
+                FinishedSelectedOption objSelectedOption = GetNewSelectedOption(objLibrary, arrOptions[0]);
+                if (objSelectedOption == null) continue;
 
-                FinishedSelectedOption iParentOption = iOption;
+                FinishedSelectedOption objParentOption = objSelectedOption;
                 for (int iOptionIdx = 1; iOptionIdx < arrOptions.Length; iOptionIdx++)
                 {
                     string sOption = arrOptions[iOptionIdx];
-                    FinishedSelectedOption iLastParentOption = iParentOption;
-                    iParentOption = GetNewSelectedOption(objLibrary, sOption);
-                    if (iParentOption == null) break;
-                    if (iLastParentOption != null)
+                    FinishedSelectedOption objLastParentOption = objParentOption;
+                    objParentOption = GetNewSelectedOption(objLibrary, sOption);
+                    if (objParentOption == null) break;
+                    if (objLastParentOption != null)
                     {
-                        iLastParentOption.SetSelectedSubOption(iParentOption);
+                        objLastParentOption.SetSelectedSubOption(objParentOption);
                     }
                 }
-                arrFinishedOption[idx] = iOption;
+                arrFinishedOption[idx] = objSelectedOption;
             }
             return arrFinishedOption;
         }
@@ -524,22 +524,22 @@ namespace PELRIMEX.Core.FinishedProduct
 
                 string[] arrOptions = sPosition.Split(new string[] {sOptionSeparator}, StringSplitOptions.None);
                 if (arrOptions.Length <= 0) continue;
-                FinishedSelectedOption iOption = GetNewSelectedOption(objLibrary, lstPositions[idx].Group, arrOptions[0]);
-                if (iOption == null) continue;
+                FinishedSelectedOption objSelectedOption = GetNewSelectedOption(objLibrary, lstPositions[idx].Group, arrOptions[0]);
+                if (objSelectedOption == null) continue;
 
-                FinishedSelectedOption iParentOption = iOption;
+                FinishedSelectedOption objParentOption = objSelectedOption;
                 for (int iOptionIdx = 1; iOptionIdx < arrOptions.Length; iOptionIdx++)
                 {
                     string sOption = arrOptions[iOptionIdx];
-                    FinishedSelectedOption iLastParentOption = iParentOption;
-                    iParentOption = GetNewSelectedOption(objLibrary, iLastParentOption.GetSubGroup(), sOption);
-                    if (iParentOption == null) break;
-                    if (iLastParentOption != null)
+                    FinishedSelectedOption objLastParentOption = objParentOption;
+                    objParentOption = GetNewSelectedOption(objLibrary, objLastParentOption.GetSubGroup(), sOption);
+                    if (objParentOption == null) break;
+                    if (objLastParentOption != null)
                     {
-                        iLastParentOption.SetSelectedSubOption(iParentOption);
+                        objLastParentOption.SetSelectedSubOption(objParentOption);
                     }
                 }
-                arrFinishedOption[idx] = iOption;
+                arrFinishedOption[idx] = objSelectedOption;
             }
             return arrFinishedOption;
         }
@@ -567,11 +567,11 @@ namespace PELRIMEX.Core.FinishedProduct
             for (int idx = 0; idx < positionsCount; idx++)
             {
                 IOPTION_GROUP objGroup = lstPositions[idx].Group;
-                FinishedSelectedOption iOption = ReadOptionByQueueDisplayCode(objLibrary, objGroup, queOptionChars);
-                if (iOption != null)
+                FinishedSelectedOption objSelectedOption = ReadOptionByQueueDisplayCode(objLibrary, objGroup, queOptionChars);
+                if (objSelectedOption != null)
                 {
-                    FinishedSelectedOption iParentOption = iOption;
-                    while (iParentOption != null && iParentOption.GetSubGroup() != null)
+                    FinishedSelectedOption objParentOption = objSelectedOption;
+                    while (objParentOption != null && objParentOption.GetSubGroup() != null)
                     {
                         if (queOptionChars.Count == 0)
                             return new FinishedSelectedOption[positionsCount];
@@ -580,11 +580,11 @@ namespace PELRIMEX.Core.FinishedProduct
                         // immediately, so the copy is not needed for rollback.
                         Queue<char> queOptionCharsBackup = new Queue<char>(queOptionChars.ToArray());
 
-                        FinishedSelectedOption iLastParentOption = iParentOption;
-                        iParentOption = ReadOptionByQueueDisplayCode(objLibrary, iLastParentOption.GetSubGroup(), queOptionCharsBackup);
-                        if (iParentOption != null)
+                        FinishedSelectedOption objLastParentOption = objParentOption;
+                        objParentOption = ReadOptionByQueueDisplayCode(objLibrary, objLastParentOption.GetSubGroup(), queOptionCharsBackup);
+                        if (objParentOption != null)
                         {
-                            iLastParentOption.SetSelectedSubOption(iParentOption);
+                            objLastParentOption.SetSelectedSubOption(objParentOption);
                         }
                         else
                         {
@@ -593,7 +593,7 @@ namespace PELRIMEX.Core.FinishedProduct
 
                         queOptionChars = queOptionCharsBackup;
                     }
-                    arrFinishedOption[idx] = iOption;
+                    arrFinishedOption[idx] = objSelectedOption;
                 }
                 else
                 {
@@ -629,22 +629,22 @@ namespace PELRIMEX.Core.FinishedProduct
             for (int idx = 0; idx < positionsCount; idx++)
             {
                 IOPTION_GROUP objGroup = lstPositions[idx].Group;
-                FinishedSelectedOption iOption = ReadOptionByQueueDisplayCode(objLibrary, objGroup, queOptionChars);
-                if (iOption != null)
+                FinishedSelectedOption objSelectedOption = ReadOptionByQueueDisplayCode(objLibrary, objGroup, queOptionChars);
+                if (objSelectedOption != null)
                 {
-                    FinishedSelectedOption iParentOption = iOption;
-                    while (iParentOption != null && iParentOption.GetSubGroup() != null)
+                    FinishedSelectedOption objParentOption = objSelectedOption;
+                    while (objParentOption != null && objParentOption.GetSubGroup() != null)
                     {
                         if (queOptionChars.Count == 0)
                             return new FinishedSelectedOption[positionsCount];
 
                         Queue<string> queOptionCharsBackup = new Queue<string>(queOptionChars.ToArray());
 
-                        FinishedSelectedOption iLastParentOption = iParentOption;
-                        iParentOption = ReadOptionByQueueDisplayCode(objLibrary, iLastParentOption.GetSubGroup(), queOptionCharsBackup);
-                        if (iParentOption != null)
+                        FinishedSelectedOption objLastParentOption = objParentOption;
+                        objParentOption = ReadOptionByQueueDisplayCode(objLibrary, objLastParentOption.GetSubGroup(), queOptionCharsBackup);
+                        if (objParentOption != null)
                         {
-                            iLastParentOption.SetSelectedSubOption(iParentOption);
+                            objLastParentOption.SetSelectedSubOption(objParentOption);
                         }
                         else
                         {
@@ -653,7 +653,7 @@ namespace PELRIMEX.Core.FinishedProduct
 
                         queOptionChars = queOptionCharsBackup;
                     }
-                    arrFinishedOption[idx] = iOption;
+                    arrFinishedOption[idx] = objSelectedOption;
                 }
                 else
                 {

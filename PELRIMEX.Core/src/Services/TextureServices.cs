@@ -412,17 +412,17 @@ namespace PELRIMEX.Core.Services
         /// Builds a layer whose texture comes from an option's main texture, not from the layer
         /// itself.
         /// </summary>
-        internal TextureAppliedLayer(ITEXTURE_LAYER objLayer, ITEXTURE objTopStackTextureNumber)
+        internal TextureAppliedLayer(ITEXTURE_LAYER objLayer, ITEXTURE objTexture)
         {
             _objAuthor = objLayer.Author;
             _sLayerNumber = objLayer.LayerNumber;
             _dLayerRotation = objLayer.Rotation;
-            _objTexture = objTopStackTextureNumber;
+            _objTexture = objTexture;
         }
 
-        internal void ChangeAppliedTexture(ITEXTURE objTopStackTextureNumber)
+        internal void ChangeAppliedTexture(ITEXTURE objTexture)
         {
-            _objTexture = objTopStackTextureNumber;
+            _objTexture = objTexture;
         }
 
         internal void ChangeMapType(TextureMapType objMapType)

@@ -372,18 +372,18 @@ namespace PELRIMEX.Core.Utils
             _mapTypeConvertersByTypeName = new Dictionary<string, IXmlTypeConverter>(
                 StringComparer.InvariantCultureIgnoreCase );
 
-            List<IXmlTypeConverter> lstASDF = new List<IXmlTypeConverter>();
-            lstASDF.Add( new IntXmlTypeConverter() );
-            lstASDF.Add( new DoubleXmlTypeConverter() );
-            lstASDF.Add( new DecimalXmlTypeConverter() );
-            lstASDF.Add( new FloatXmlTypeConverter() );
-            lstASDF.Add( new LongXmlTypeConverter() );
-            lstASDF.Add( new BoolXmlTypeConverter() );
-            lstASDF.Add( new DateTimeXmlTypeConverter() );
+            List<IXmlTypeConverter> lstConverters = new List<IXmlTypeConverter>();
+            lstConverters.Add( new IntXmlTypeConverter() );
+            lstConverters.Add( new DoubleXmlTypeConverter() );
+            lstConverters.Add( new DecimalXmlTypeConverter() );
+            lstConverters.Add( new FloatXmlTypeConverter() );
+            lstConverters.Add( new LongXmlTypeConverter() );
+            lstConverters.Add( new BoolXmlTypeConverter() );
+            lstConverters.Add( new DateTimeXmlTypeConverter() );
             _objStringConverter = new StringXmlTypeConverter();
-            lstASDF.Add( _objStringConverter );
+            lstConverters.Add( _objStringConverter );
 
-            foreach ( IXmlTypeConverter objConverter in lstASDF )
+            foreach ( IXmlTypeConverter objConverter in lstConverters )
             {
                 // Converters are keyed by the full type name, ignoring case; enum types never
                 // match here and are handled by the separate enum converter.
