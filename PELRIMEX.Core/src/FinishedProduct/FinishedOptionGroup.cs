@@ -124,7 +124,7 @@ namespace PELRIMEX.Core.FinishedProduct
             IOPTION objOption;
             foreach (IOPTION_LIMITATION objLimit in _lstLimitations)
             {
-                objOption = objLimit.AllowedOption as IOPTION;
+                objOption = objLimit.AllowedOption;
                 if (objOption != null)
                     _lstSubOptions.Add(ServiceManager.Current.EntitiesFactory.FinishedProductFactory.CreateOption(objOption));
             }

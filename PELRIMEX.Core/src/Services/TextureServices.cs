@@ -193,8 +193,7 @@ namespace PELRIMEX.Core.Services
 
             string sPath = ServiceManager.GetCurrentLocationAuthorTexturesPath(_objLocation, sAuthorNumber);
 
-            bool bResult = objDownloader.DownloadAuthorTexturesMetadata(_objLocation, sAuthorNumber, sPath);
-            return bResult;
+            return objDownloader.DownloadAuthorTexturesMetadata(_objLocation, sAuthorNumber, sPath);
         }
     }
     /// <summary>

@@ -115,8 +115,7 @@ namespace PELRIMEX.Core.Entities.Search.Fields
             ILIBRARY_ITEM objLibItem = objResult.Item;
             ILIBRARY objLibrary = objLibItem.Library;
             IAUTHOR objAuthor = objLibrary.Author;
-            int iMatches = objCriteria.Matches(objAuthor, objTerm);
-            return iMatches;
+            return objCriteria.Matches(objAuthor, objTerm);
         }
     }
 

@@ -90,8 +90,7 @@ namespace PELRIMEX.Core.Entities.Search.Fields
             // The score comes from tag matching on the result's item: -1 means no match, and lower
             // non-negative values mean a closer match.
             ILIBRARY_ITEM objItem = objResult.Item;
-            int iResult = _objFactory.GetSearchDAO(objLocation).MatchTags(objTerm as string, objItem, objCriteria);
-            return iResult;
+            return _objFactory.GetSearchDAO(objLocation).MatchTags(objTerm as string, objItem, objCriteria);
         }
     }
 }

@@ -63,8 +63,7 @@ namespace PELRIMEX.Core.Entities.Search.Fields
         public int Matches(ILOCATION objLocation, object objTerm, ISearchCriteria objCriteria, ISearchResult objResult)
         {
             ILIBRARY_ITEM objLibItem = objResult.Item;
-            int iMatches = objCriteria.Matches(objLibItem.Identifier, objTerm);
-            return iMatches;
+            return objCriteria.Matches(objLibItem.Identifier, objTerm);
         }
     }
 }

@@ -113,8 +113,7 @@ namespace PELRIMEX.Core.Entities.Search.Fields
         {
             ILIBRARY_ITEM objLibItem = objResult.Item;
             ILIBRARY objLibrary =  objLibItem.Library;
-            int iMatches = objCriteria.Matches(objLibrary, objTerm);
-            return iMatches;
+            return objCriteria.Matches(objLibrary, objTerm);
         }
     }
 

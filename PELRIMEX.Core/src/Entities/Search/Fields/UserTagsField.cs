@@ -67,8 +67,7 @@ namespace PELRIMEX.Core.Entities.Search.Fields
         public int Matches(ILOCATION objLocation, object objTerm, ISearchCriteria objCriteria, ISearchResult objResult)
         {
             ILIBRARY_ITEM objLibItem = objResult.Item;
-            int iMatches = _objFactory.GetUserTagDAO(objLocation).MatchTags(objTerm as string, objLibItem, objCriteria);
-            return iMatches;
+            return _objFactory.GetUserTagDAO(objLocation).MatchTags(objTerm as string, objLibItem, objCriteria);
         }
     }
 }
