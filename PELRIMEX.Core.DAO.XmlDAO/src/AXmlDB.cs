@@ -450,9 +450,9 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             Debug.Assert(sName != null, "sName specified is null or empty");
             Debug.Assert(objParentNode != null, "objParentNode specified is null");
 
-            XmlElement objPerson = _objDocument.CreateElement(sName);
-            objParentNode.AppendChild(objPerson);
-            return objPerson;
+            XmlElement objElement = _objDocument.CreateElement(sName);
+            objParentNode.AppendChild(objElement);
+            return objElement;
         }
 
         /// <summary>

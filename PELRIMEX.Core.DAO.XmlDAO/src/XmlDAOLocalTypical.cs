@@ -580,8 +580,8 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             {
                 // Searches every subfolder, so each package info file found anywhere below the
                 // source path yields one package.
-                String[] sFileToRead = Directory.GetFiles(sSourcePath, CONST_S_PACKAGE_INFO_DOCUMENT, SearchOption.AllDirectories);
-                foreach (String sPackageInfoPath in sFileToRead)
+                String[] arrPackageInfoPaths = Directory.GetFiles(sSourcePath, CONST_S_PACKAGE_INFO_DOCUMENT, SearchOption.AllDirectories);
+                foreach (String sPackageInfoPath in arrPackageInfoPaths)
                 {
                     ATypicalInboxPackage objPackage = ReadPackageInfo(sPackageInfoPath);
 

@@ -213,16 +213,16 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
             public override IEDITABLE_OPTION GetOption(ILIBRARY objLibrary, string sOptionNumber)
             {
-                string sAbstractOrOtherIdentifier = GetCacheIdentifier(objLibrary, sOptionNumber);
+                string sCacheIdentifier = GetCacheIdentifier(objLibrary, sOptionNumber);
                 // A cached null is indistinguishable from a miss, so an option that does not exist
                 // is reloaded from the database on every call.
-                IEDITABLE_OPTION objOption = _objOptionCacheManager.GetItem(sAbstractOrOtherIdentifier);
+                IEDITABLE_OPTION objOption = _objOptionCacheManager.GetItem(sCacheIdentifier);
                 if (objOption == null)
                 {
                     objOption = base.GetOption(objLibrary, sOptionNumber);
                     // Stores the loaded option even when it is null; the next lookup still treats
                     // that as a miss.
-                    _objOptionCacheManager.Update(sAbstractOrOtherIdentifier, objOption);
+                    _objOptionCacheManager.Update(sCacheIdentifier, objOption);
                 }
                 return objOption;
             }
@@ -235,12 +235,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 {
                     // Reads the number attribute directly; a node without it throws a
                     // NullReferenceException here rather than being skipped.
-                    string sAbstractOrOtherIdentifier = GetCacheIdentifier(objLibrary, objNode.Attributes.GetNamedItem(CONST_S_NUMBER_COLUMN).Value);
-                    IEDITABLE_OPTION objOption = _objOptionCacheManager.GetItem(sAbstractOrOtherIdentifier);
+                    string sCacheIdentifier = GetCacheIdentifier(objLibrary, objNode.Attributes.GetNamedItem(CONST_S_NUMBER_COLUMN).Value);
+                    IEDITABLE_OPTION objOption = _objOptionCacheManager.GetItem(sCacheIdentifier);
                     if (objOption == null)
                     {
                         objOption = _objOwnerDAO.DoGetOption(objNode, objLibrary);
-                        _objOptionCacheManager.Update(sAbstractOrOtherIdentifier, objOption);
+                        _objOptionCacheManager.Update(sCacheIdentifier, objOption);
                     }
                     lstOptions.Add(objOption);
                 }
@@ -249,12 +249,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
             public override IEDITABLE_OPTION_GROUP GetOptionGroup(ILIBRARY objLibrary, string sGroupNumber)
             {
-                string sAbstractOrOtherIdentifier = GetCacheIdentifier(objLibrary, sGroupNumber);
-                IEDITABLE_OPTION_GROUP objGroup = _objGroupCacheManager.GetItem(sAbstractOrOtherIdentifier);
+                string sCacheIdentifier = GetCacheIdentifier(objLibrary, sGroupNumber);
+                IEDITABLE_OPTION_GROUP objGroup = _objGroupCacheManager.GetItem(sCacheIdentifier);
                 if (objGroup == null)
                 {
                     objGroup = base.GetOptionGroup(objLibrary, sGroupNumber);
-                    _objGroupCacheManager.Update(sAbstractOrOtherIdentifier, objGroup);
+                    _objGroupCacheManager.Update(sCacheIdentifier, objGroup);
                 }
                 return objGroup;
             }
@@ -266,12 +266,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 {
                     // Same direct attribute read as for options; a group node without the number
                     // attribute throws here.
-                    string sAbstractOrOtherIdentifier = GetCacheIdentifier(objLibrary, objNode.Attributes.GetNamedItem(CONST_S_NUMBER_COLUMN).Value);
-                    IEDITABLE_OPTION_GROUP objGroup = _objGroupCacheManager.GetItem(sAbstractOrOtherIdentifier);
+                    string sCacheIdentifier = GetCacheIdentifier(objLibrary, objNode.Attributes.GetNamedItem(CONST_S_NUMBER_COLUMN).Value);
+                    IEDITABLE_OPTION_GROUP objGroup = _objGroupCacheManager.GetItem(sCacheIdentifier);
                     if (objGroup == null)
                     {
                         objGroup = _objOwnerDAO.DoGetOptionGroup(objNode, objLibrary);
-                        _objGroupCacheManager.Update(sAbstractOrOtherIdentifier, objGroup);
+                        _objGroupCacheManager.Update(sCacheIdentifier, objGroup);
                     }
                     lstGroups.Add(objGroup);
                 }

@@ -942,7 +942,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             List<IEDITABLE_TYPICAL> lstTypicals = new List<IEDITABLE_TYPICAL>();
             _objLibraryTypicalDAO.LoadAllTypicals(lstTypicals, objLibrary);
 
-            Dictionary<String, IEDITABLE_PRODUCT_FAMILY> idic = _objLibraryDAO.GetFamilyByProdPartNumber(objLibrary, lstProducts);
+            Dictionary<String, IEDITABLE_PRODUCT_FAMILY> mapFamilies = _objLibraryDAO.GetFamilyByProdPartNumber(objLibrary, lstProducts);
             foreach (IEDITABLE_PRODUCT objProduct in lstProducts)
             {
                 IList<IEDITABLE_PRODUCT_TAG> objTags = new List<IEDITABLE_PRODUCT_TAG>();
@@ -951,9 +951,9 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 IEnumerable<KeyValuePair<string, string>> attributes = null;
 
                 // Products without a family get no parameters on their last line.
-                if (idic.ContainsKey(objProduct.PartNumber))
+                if (mapFamilies.ContainsKey(objProduct.PartNumber))
                 {
-                    attributes = idic[objProduct.PartNumber].GetProductParameters(objProduct.PartNumber);
+                    attributes = mapFamilies[objProduct.PartNumber].GetProductParameters(objProduct.PartNumber);
                 }
 
                 sb.AppendLine(GenerateIndexLines(objProduct, objTags, attributes));

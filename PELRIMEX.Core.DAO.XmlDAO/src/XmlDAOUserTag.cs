@@ -94,15 +94,15 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         {
             lock (_objManagerLocker)
             {
-                var library = sAuthorNumber + '_' + sLibraryNumber;
-                if (_mapManagerByLine.ContainsKey(library))
+                var sKey = sAuthorNumber + '_' + sLibraryNumber;
+                if (_mapManagerByLine.ContainsKey(sKey))
                 {
-                    return _mapManagerByLine[library];
+                    return _mapManagerByLine[sKey];
                 }
                 // Building a manager creates the library's item folder on disk if it is missing.
-                var p = new RALMETECUserTagsXmlDBManager(GetLibraryItemFolderPath(sAuthorNumber, sLibraryNumber));
-                _mapManagerByLine[library] = p;
-                return p;
+                var objManager = new RALMETECUserTagsXmlDBManager(GetLibraryItemFolderPath(sAuthorNumber, sLibraryNumber));
+                _mapManagerByLine[sKey] = objManager;
+                return objManager;
             }
         }
 
