@@ -326,7 +326,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             }
             catch (UnauthorizedAccessException oAuthException)
             {
-                // RITM0247707-1: a library whose index is being updated (lock file present) is skipped
+                // A library whose index is being updated (lock file present) is skipped
                 if (!File.Exists(Path.ChangeExtension(sIndexFile, CONST_S_INDEX_LOCK_EXTENSION)))
                 {
                     // No update in progress: report the access problem
@@ -464,13 +464,13 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             }
             catch (FileNotFoundException )
             {
-                // RITM0109108: trying to read index file outside the loop that looks for local indexes
+                // Trying to read index file outside the loop that looks for local indexes
                 // this exception may happen to traps uxistence after test on loop. Just ignore this exception
                 return; 
             }
             catch (UnauthorizedAccessException oAuthException )
             {
-                // RITM0247707-1: a library whose index is being updated (lock file present) is skipped
+                // A library whose index is being updated (lock file present) is skipped
                 if(!File.Exists(Path.ChangeExtension(sIndexFile, CONST_S_INDEX_LOCK_EXTENSION)))
                 {
                     // No update in progress: report the access problem
