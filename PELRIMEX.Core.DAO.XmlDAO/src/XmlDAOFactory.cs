@@ -123,7 +123,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
             if (_bCacheDisabled)
             {
-                ((IIDSLocationAwareDAO)objTextureDAO).DisableCaching();
+                objTextureDAO.DisableCaching();
             }
 
             return objTextureDAO;
@@ -253,7 +253,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             
             foreach (ITextureDAO objTextureDAO in _mapTextureDAOs.Values)
             {
-                ((IIDSLocationAwareDAO)objTextureDAO).DisableCaching();
+                objTextureDAO.DisableCaching();
             }
 
             foreach (IPricingDAO objPricingDAO in _mapPricingDAOs.Values)
@@ -310,7 +310,7 @@ namespace PELRIMEX.Core.DAO.XmlDAO
 
             foreach (ITextureDAO objTextureDAO in _mapTextureDAOs.Values)
             {
-                ((IIDSLocationAwareDAO)objTextureDAO).EnableCaching();
+                objTextureDAO.EnableCaching();
             }
 
             foreach (IPricingDAO objPricingDAO in _mapPricingDAOs.Values)

@@ -446,14 +446,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         #region Tools
         String GetKey(IPRODUCT objProduct)
         {
-            String sTempKey = String.Format("{0}_{1}", objProduct.PartNumber, objProduct.Library == null ? null : objProduct.Library.Number);
-            return sTempKey;
+            return String.Format("{0}_{1}", objProduct.PartNumber, objProduct.Library == null ? null : objProduct.Library.Number);
         }
 
         String GetKey(String sPath, String sTypicalNumber)
         {
-            String sTempKey = String.Format("{0}_{1}", sPath, sTypicalNumber);
-            return sTempKey;
+            return String.Format("{0}_{1}", sPath, sTypicalNumber);
         }
         #endregion
 
