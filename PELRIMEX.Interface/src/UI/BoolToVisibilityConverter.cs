@@ -22,13 +22,13 @@ namespace PELRIMEX.Interface.UI
 		{
 			// The parameter must be the string "True" or "False" in any case; bool.Parse throws on
 			// any other text and on a missing parameter.
-			bool iParameter = bool.Parse(parameter as string);
+			bool bParameter = bool.Parse(parameter as string);
 
 			// The bound value must be a boxed bool; the cast throws for null or any other type.
 			bool bValue = (bool) value;
 
 			// A mismatch gives Hidden, not Collapsed, so the element keeps its layout space.
-			return bValue == iParameter ? Visibility.Visible : Visibility.Hidden;
+			return bValue == bParameter ? Visibility.Visible : Visibility.Hidden;
 		}
 
 		/// <summary>

@@ -70,16 +70,16 @@ namespace PELRIMEX.Interface.UI
 			// shown text.
 			for (int i = 0; i < items.Length / 2; i++)
 			{
-				var iCbo = new ComboBoxItem();
+				var objComboItem = new ComboBoxItem();
 
-				iCbo.Tag = items[i, 0].ToString();
-				iCbo.Content = items[i, 1].ToString();
+				objComboItem.Tag = items[i, 0].ToString();
+				objComboItem.Content = items[i, 1].ToString();
 				if (items[i, 1].ToString().Equals(itemDefault, System.StringComparison.InvariantCultureIgnoreCase))
 				{
-					iCbo.IsSelected = true;
+					objComboItem.IsSelected = true;
 				}
 
-				cmbItems.Items.Add(iCbo);
+				cmbItems.Items.Add(objComboItem);
 			}
 		}
 
@@ -95,20 +95,20 @@ namespace PELRIMEX.Interface.UI
 
 			for (int i = 0; i < lstItems.Count; i++)
 			{
-				var iCbo = new ComboBoxItem();
+				var objComboItem = new ComboBoxItem();
 
 				var sItem = lstItems[i].ToString();
 				// The Tag keeps the original object and the Content only its ToString text.
-				iCbo.Tag = lstItems[i];
-				iCbo.Content = sItem;
+				objComboItem.Tag = lstItems[i];
+				objComboItem.Content = sItem;
 				// The default is matched against the shown text, ignoring case, with invariant
 				// culture.
 				if (sItem.Equals(itemDefault, System.StringComparison.InvariantCultureIgnoreCase))
 				{
-					iCbo.IsSelected = true;
+					objComboItem.IsSelected = true;
 				}
 
-				cmbItems.Items.Add(iCbo);
+				cmbItems.Items.Add(objComboItem);
 			}
 		}
 

@@ -111,23 +111,23 @@ namespace PELRIMEX.Interface.UI
 
                     // Column headers are expected to be BimFilColumn objects, whose HeaderName is
                     // the property path used for sorting.
-                    var data = headerClicked.Column.Header as PELRIMEX.Interface.Model.BimFilColumn;
+                    var objColumn = headerClicked.Column.Header as PELRIMEX.Interface.Model.BimFilColumn;
 
-                        Sort(data.HeaderName, direction);
+                        Sort(objColumn.HeaderName, direction);
 
                         // IsAcsending tells the header which direction to show: true is ascending,
                         // false is descending.
                         if (direction == ListSortDirection.Ascending)
-                            data.IsAcsending = true;
+                            objColumn.IsAcsending = true;
                         else
-                            data.IsAcsending = false;
+                            objColumn.IsAcsending = false;
 
                     // The previously sorted column is set back to null so it no longer shows a
                     // sort direction.
                     if (this._lastHeaderClicked != null && this._lastHeaderClicked != headerClicked)
                     {
-                        var data1 = this._lastHeaderClicked.Column.Header as PELRIMEX.Interface.Model.BimFilColumn;
-                        data1.IsAcsending = null;
+                        var objLastColumn = this._lastHeaderClicked.Column.Header as PELRIMEX.Interface.Model.BimFilColumn;
+                        objLastColumn.IsAcsending = null;
                     }
 
                     // Both values are stored only after a sort, so the next click toggles from

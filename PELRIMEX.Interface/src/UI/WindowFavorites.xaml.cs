@@ -548,7 +548,7 @@ namespace PELRIMEX.Interface.UI
 		/// <param name="objSelected">The obj selected.</param>
 		private void ChangeSelectedGroup(FavoriteGroupProxy objSelected)
 		{
-			FavoriteGroupProxy objOldSelected = (FavoriteGroupProxy)lstGroupFavorites.SelectedItem;
+			FavoriteGroupProxy objCurrentSelected = (FavoriteGroupProxy)lstGroupFavorites.SelectedItem;
 
 			// The group named "Typical" can always be removed, whatever its lock; any other group
 			// can be removed only when IsLocked is false.
@@ -561,11 +561,11 @@ namespace PELRIMEX.Interface.UI
 				btnRemoveGroup.IsEnabled = objSelected.IsLocked == false;
 			}
 
-			// objOldSelected is read from the list's current SelectedItem, which is the group the
+			// objCurrentSelected is read from the list's current SelectedItem, which is the group the
 			// selection handler passed in.
-			btnRemoveFavorite.IsEnabled = ((objOldSelected.Favorites != null) && (objOldSelected.Favorites.Count > 0));
-			ChangeGroupChildren(objOldSelected);
-			SaveDefaultSelection(objOldSelected);
+			btnRemoveFavorite.IsEnabled = ((objCurrentSelected.Favorites != null) && (objCurrentSelected.Favorites.Count > 0));
+			ChangeGroupChildren(objCurrentSelected);
+			SaveDefaultSelection(objCurrentSelected);
 		}
 
 		/// <summary>

@@ -1292,12 +1292,12 @@ namespace PELRIMEX.Interface.UI
                     }
                 }
 
-                var objTypicalEditor = new WindowTypicalMissingLibraries();
-                objTypicalEditor.FillLibraryInfo(objLibraryList);
-                objTypicalEditor.Owner = this;
+                var dlgLibraries = new WindowTypicalMissingLibraries();
+                dlgLibraries.FillLibraryInfo(objLibraryList);
+                dlgLibraries.Owner = this;
                 // The missing-libraries dialog appears only when HasProblem is true. Cancelling it
                 // clears the insert guard so another insert can be tried.
-                if (objTypicalEditor.HasProblem && !objTypicalEditor.ShowDialog().Value)
+                if (dlgLibraries.HasProblem && !dlgLibraries.ShowDialog().Value)
                 {
                     _bAlreadyInserted = false;
                     return;
@@ -1502,10 +1502,10 @@ namespace PELRIMEX.Interface.UI
 
         private void AddNewSharedFolder()
         {
-            var objClassificationsModel = trvLocations.SelectedItem as ViewModelRootSharedFolder;
-            if (objClassificationsModel != null)
+            var objRootSharedFolderModel = trvLocations.SelectedItem as ViewModelRootSharedFolder;
+            if (objRootSharedFolderModel != null)
             {
-                objClassificationsModel.AddNewSharedFolder();
+                objRootSharedFolderModel.AddNewSharedFolder();
             }
             else
             {
@@ -2428,8 +2428,8 @@ namespace PELRIMEX.Interface.UI
         #region SearchResults
         private void btnProductBackSearchResultInfo_Click(object sender, RoutedEventArgs e)
         {
-            var sender2 = ControlHelper.FindLogicalAncestor<Popup>(sender as DependencyObject);
-            sender2.IsOpen = false;
+            var objPopup = ControlHelper.FindLogicalAncestor<Popup>(sender as DependencyObject);
+            objPopup.IsOpen = false;
         }
         #endregion
         #endregion
@@ -2911,17 +2911,17 @@ namespace PELRIMEX.Interface.UI
             // Insert a Items to the shared Folder
             if (objSenderData is IList<AModelProductGraphic>)
             {
-                var objTargetLocation = GetLocationTargetLocations(e.GetPosition(trvLocations));
-                AddItemSharedFolder(objTargetLocation, objSenderData as IList<AModelProductGraphic>);
+                var objTargetFolder = GetLocationTargetLocations(e.GetPosition(trvLocations));
+                AddItemSharedFolder(objTargetFolder, objSenderData as IList<AModelProductGraphic>);
             }
             // Insert a Smart Search a the shared folder, or move the shared smart search to another
             // shared folder.
             else if (objSenderData is ISmartSearch)
             {
-                var objTargetLocation = GetLocationTargetLocations(e.GetPosition(trvLocations));
-                if(objTargetLocation == null)
+                var objTargetFolder = GetLocationTargetLocations(e.GetPosition(trvLocations));
+                if(objTargetFolder == null)
                     return;
-                var objParent = (TreeViewItemViewModel)objTargetLocation;
+                var objParent = (TreeViewItemViewModel)objTargetFolder;
                 // Walks up to the node directly under the location. Drops are accepted only inside
                 // the location that is currently selected.
                 while (!(objParent.Parent is ViewModelLocation))
@@ -2937,11 +2937,11 @@ namespace PELRIMEX.Interface.UI
                 if ((e.KeyStates & DragDropKeyStates.ControlKey) == DragDropKeyStates.ControlKey
                     || !(objSenderData is ModelSharedSmartSearch))
                 {
-                    CopySmartSearchToSharedFolder(objTargetLocation, objSenderData as ISmartSearch);
+                    CopySmartSearchToSharedFolder(objTargetFolder, objSenderData as ISmartSearch);
                 }
                 else
                 {
-                    MoveSharedSmartSearch(objTargetLocation, objSenderData as ModelSharedSmartSearch);
+                    MoveSharedSmartSearch(objTargetFolder, objSenderData as ModelSharedSmartSearch);
                 }
             }
         }
@@ -2954,18 +2954,18 @@ namespace PELRIMEX.Interface.UI
         /// </summary>
         private ViewModelSharedFolder GetLocationTargetLocations(Point objDropPoint)
         {
-            ViewModelSharedFolder originalSource = null;
+            ViewModelSharedFolder sharedFolder = null;
             ViewModelSharedSmartSearch sharedSmartSearch = null;
             DependencyObject hitTestResult = trvLocations.InputHitTest(objDropPoint) as DependencyObject;
             do
             {
                 if (hitTestResult is ContentPresenter)
                 {
-                    originalSource = (hitTestResult as ContentPresenter).Content as ViewModelSharedFolder;
+                    sharedFolder = (hitTestResult as ContentPresenter).Content as ViewModelSharedFolder;
                     sharedSmartSearch = (hitTestResult as ContentPresenter).Content as ViewModelSharedSmartSearch;
-                    if (originalSource != null)
+                    if (sharedFolder != null)
                     {
-                        return originalSource;
+                        return sharedFolder;
                     }
                     if (sharedSmartSearch != null)
                     {
@@ -2974,7 +2974,7 @@ namespace PELRIMEX.Interface.UI
                 }
                 hitTestResult = VisualTreeHelper.GetParent(hitTestResult);
             } while (hitTestResult != null);
-            return originalSource;
+            return sharedFolder;
         }
         #endregion
 

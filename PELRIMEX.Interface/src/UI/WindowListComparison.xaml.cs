@@ -253,16 +253,16 @@ namespace PELRIMEX.Interface.UI
 
 		private void ChooseExportFile()
 		{
-			var openFileDialog = new SaveFileDialog
+			var saveFileDialog = new SaveFileDialog
 			                     	{
 			                     		DefaultExt = CONST_S_CSV_FILE_FILTER,
 			                     		Filter = CONST_S_EXP_FILE_FILTER
 			                     	};
 
-			if (openFileDialog.ShowDialog(this).Value == false)
+			if (saveFileDialog.ShowDialog(this).Value == false)
 				return;
 
-			txtFileToSave.Text = openFileDialog.FileName;
+			txtFileToSave.Text = saveFileDialog.FileName;
 		}
 
 		/// <summary>
@@ -438,13 +438,13 @@ namespace PELRIMEX.Interface.UI
 			string sKeyCurrent;
 
 			//primeiro loop para inserir produtos únicos na lista principal
-			foreach (PELRIMEXProduct iProposedProduct in ProposedProducts)
+			foreach (PELRIMEXProduct objProposedProduct in ProposedProducts)
 			{
 				// Identity key: author, library, part number, options number and group
 				// concatenated; items with equal keys count as the same product.
-				sKeyProposed = iProposedProduct.AuthorId + iProposedProduct.LibraryId +
-				               iProposedProduct.ProductPartNumber + iProposedProduct.OptionsNumber +
-				               iProposedProduct.GroupName;
+				sKeyProposed = objProposedProduct.AuthorId + objProposedProduct.LibraryId +
+				               objProposedProduct.ProductPartNumber + objProposedProduct.OptionsNumber +
+				               objProposedProduct.GroupName;
 				bFound = false;
 
 				for (j = 0; j < CurrentProducts.Count; j++)
@@ -474,7 +474,7 @@ namespace PELRIMEX.Interface.UI
 				if (!bFound)
 				{
 					//parte do incremental 
-					AddResultProposed(sKeyProposed, iProposedProduct);
+					AddResultProposed(sKeyProposed, objProposedProduct);
 				}
 			}
 		}
@@ -490,13 +490,13 @@ namespace PELRIMEX.Interface.UI
 			string sKeyProposed;
 
 			//primeiro loop para inserir produtos únicos na lista principal
-			foreach (PELRIMEXProduct iCurrentProduct in CurrentProducts)
+			foreach (PELRIMEXProduct objCurrentProduct in CurrentProducts)
 			{
 				// Mirror of SubtractCurrentFromProposed. Example: K three times in the current
 				// project and once in the selected list leaves QuantityCurrent 2; the reverse
 				// leaves no row.
-				sKeyCurrent = iCurrentProduct.AuthorId + iCurrentProduct.LibraryId + iCurrentProduct.ProductPartNumber +
-				              iCurrentProduct.OptionsNumber + iCurrentProduct.GroupName;
+				sKeyCurrent = objCurrentProduct.AuthorId + objCurrentProduct.LibraryId + objCurrentProduct.ProductPartNumber +
+				              objCurrentProduct.OptionsNumber + objCurrentProduct.GroupName;
 				bFound = false;
 
 				for (j = 0; j < ProposedProducts.Count; j++)
@@ -524,7 +524,7 @@ namespace PELRIMEX.Interface.UI
 				if (!bFound)
 				{
 					//parte do incremental 
-					AddResultCurrent(sKeyCurrent, iCurrentProduct);
+					AddResultCurrent(sKeyCurrent, objCurrentProduct);
 				}
 			}
 		}
@@ -540,13 +540,13 @@ namespace PELRIMEX.Interface.UI
 			string sKeyProposed;
 
 			//preenche lista com produtos comuns à ambos os projetos (tree união menos intersecção)
-			foreach (PELRIMEXProduct iCurrentProduct in CurrentProducts)
+			foreach (PELRIMEXProduct objCurrentProduct in CurrentProducts)
 			{
 				// Counts matched pairs. Example: K three times in the current project and twice in
 				// the selected list gives one row with quantity 2, holding the current project's
 				// items.
-				sKeyCurrent = iCurrentProduct.AuthorId + iCurrentProduct.LibraryId + iCurrentProduct.ProductPartNumber +
-				              iCurrentProduct.OptionsNumber + iCurrentProduct.GroupName;
+				sKeyCurrent = objCurrentProduct.AuthorId + objCurrentProduct.LibraryId + objCurrentProduct.ProductPartNumber +
+				              objCurrentProduct.OptionsNumber + objCurrentProduct.GroupName;
 				bFound = false;
 
 				for (j = 0; j < ProposedProducts.Count; j++)
@@ -576,7 +576,7 @@ namespace PELRIMEX.Interface.UI
 				if (bFound)
 				{
 					//parte do incremental 
-					AddResultProposed(sKeyCurrent, iCurrentProduct);
+					AddResultProposed(sKeyCurrent, objCurrentProduct);
 				}
 			}
 		}
@@ -591,22 +591,22 @@ namespace PELRIMEX.Interface.UI
 			//intenção é pegar uma tree união c/ intersecção apenas
 
 			//primeiro loop para inserir produtos da CURRENT na lista principal
-			foreach (PELRIMEXProduct iCurrentProduct in CurrentProducts)
+			foreach (PELRIMEXProduct objCurrentProduct in CurrentProducts)
 			{
 				// Nothing is removed here: each key keeps both counts. Example: K twice in the
 				// current project and five times in the selected list gives Current 2, Proposed 5
 				// and seven entries in Products.
-				sKey = iCurrentProduct.AuthorId + iCurrentProduct.LibraryId + iCurrentProduct.ProductPartNumber +
-				       iCurrentProduct.OptionsNumber + iCurrentProduct.GroupName;
-				AddResultCurrent(sKey, iCurrentProduct);
+				sKey = objCurrentProduct.AuthorId + objCurrentProduct.LibraryId + objCurrentProduct.ProductPartNumber +
+				       objCurrentProduct.OptionsNumber + objCurrentProduct.GroupName;
+				AddResultCurrent(sKey, objCurrentProduct);
 			}
 
 			//primeiro loop para inserir produtos unicos na lista principal
-			foreach (PELRIMEXProduct iProposedProduct in ProposedProducts)
+			foreach (PELRIMEXProduct objProposedProduct in ProposedProducts)
 			{
-				sKey = iProposedProduct.AuthorId + iProposedProduct.LibraryId + iProposedProduct.ProductPartNumber +
-				       iProposedProduct.OptionsNumber + iProposedProduct.GroupName;
-				AddResultProposed(sKey, iProposedProduct);
+				sKey = objProposedProduct.AuthorId + objProposedProduct.LibraryId + objProposedProduct.ProductPartNumber +
+				       objProposedProduct.OptionsNumber + objProposedProduct.GroupName;
+				AddResultProposed(sKey, objProposedProduct);
 			}
 
 			// Union is the only mode that shows both quantities, so it replaces the reset made in
@@ -718,40 +718,40 @@ namespace PELRIMEX.Interface.UI
 		private void DoExportPELRIMEX(string sPath)
 		{
 			//limpando tudo o que já estava na lista
-			PELRIMEXProject iExportProject = CurrentProject;
-			var lstOriginalProducts = new List<PELRIMEXProduct>(iExportProject.GetProducts());
-			var sOriginalFilename = iExportProject.Filename;
-			var sOriginalName = iExportProject.Name;
+			PELRIMEXProject objExportProject = CurrentProject;
+			var lstOriginalProducts = new List<PELRIMEXProduct>(objExportProject.GetProducts());
+			var sOriginalFilename = objExportProject.Filename;
+			var sOriginalName = objExportProject.Name;
 
 			// CurrentProject is the project object passed to the constructor, not a copy: its
 			// products, file name and name are replaced only while the file is written and are
 			// put back afterwards.
 			try
 			{
-				iExportProject.Products.Clear();
-				iExportProject.Filename = sPath;
+				objExportProject.Products.Clear();
+				objExportProject.Filename = sPath;
 				//adicionando apenas a primeira chave
 				//as demais, são apenas quantidades
 				if (ResultProducts != null)
-				foreach (ProductResult iProduct in ResultProducts)
+				foreach (ProductResult objProductResult in ResultProducts)
 				{
 					// Every grouped item is written, so quantities survive. Example: a union row with
 					// Current 2 and Proposed 5 writes seven products; a subtraction row writes only
 					// its unmatched items.
-					iExportProject.AddProducts(iProduct.Products);
+					objExportProject.AddProducts(objProductResult.Products);
 				}
 
 				// DateTime.Now is formatted with the current culture.
-				iExportProject.Name = string.Format(CONST_S_EXPORT_NAME, DateTime.Now);
+				objExportProject.Name = string.Format(CONST_S_EXPORT_NAME, DateTime.Now);
 
-				PELRIMEXParser.Write(iExportProject, iExportProject.Filename);
+				PELRIMEXParser.Write(objExportProject, objExportProject.Filename);
 			}
 			finally
 			{
-				iExportProject.Products.Clear();
-				iExportProject.AddProducts(lstOriginalProducts);
-				iExportProject.Filename = sOriginalFilename;
-				iExportProject.Name = sOriginalName;
+				objExportProject.Products.Clear();
+				objExportProject.AddProducts(lstOriginalProducts);
+				objExportProject.Filename = sOriginalFilename;
+				objExportProject.Name = sOriginalName;
 			}
 		}
 
@@ -770,11 +770,11 @@ namespace PELRIMEX.Interface.UI
 				return;
 			}
 
-			var iFileInfo = new FileInfo(txtFileToSave.Text);
+			var objFileInfo = new FileInfo(txtFileToSave.Text);
 
 			// Only a .csv extension, in any case, gives the semicolon file; any other extension,
 			// or none, is written as an PELRIMEX file.
-			if (iFileInfo.Extension.Equals(".csv", StringComparison.InvariantCultureIgnoreCase))
+			if (objFileInfo.Extension.Equals(".csv", StringComparison.InvariantCultureIgnoreCase))
 			{
 				DoExportExcel(txtFileToSave.Text);
 			}

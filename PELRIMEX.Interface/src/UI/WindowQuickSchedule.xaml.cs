@@ -60,7 +60,7 @@ namespace PELRIMEX.Interface.UI
 
         private void LoadGroupsData()
         {
-            List<PELRIMEXProduct> arrProducts = _objBaseProject.GetProducts().ToList();
+            List<PELRIMEXProduct> lstProducts = _objBaseProject.GetProducts().ToList();
             string sAuthorName = DialogQuickSchedule_Author_NotFound;
             string sLibraryName = DialogQuickSchedule_Library_NotFound;
 
@@ -68,7 +68,7 @@ namespace PELRIMEX.Interface.UI
             // the first product's spelling becomes the shown name.
             var dctGroups = new Dictionary<string, PELRIMEXGroupProxy>(StringComparer.InvariantCultureIgnoreCase);
 
-            foreach (PELRIMEXProduct objItem in arrProducts)
+            foreach (PELRIMEXProduct objItem in lstProducts)
             {
                 // try to find and assign library name, if empty
                 PELRIMEX.Core.Entities.ILIBRARY objLibrary = null;

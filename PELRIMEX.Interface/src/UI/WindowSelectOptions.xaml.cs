@@ -1139,14 +1139,14 @@ namespace PELRIMEX.Interface.UI {
         /// <param name="objParentGroup">the group of the option</param>
         /// <param name="objOption">the option</param>
         private void AddBreadcrumbTextItem(IOPTION_GROUP objParentGroup, IOPTION objOption) {
-            StackPanel StackPanel = new StackPanel();
-            StackPanel.Orientation = Orientation.Horizontal;
-            StackPanel.VerticalAlignment = VerticalAlignment.Center;
-            StackPanel.Tag = new ModelGroupOption(objParentGroup, objOption);
+            StackPanel pnlItem = new StackPanel();
+            pnlItem.Orientation = Orientation.Horizontal;
+            pnlItem.VerticalAlignment = VerticalAlignment.Center;
+            pnlItem.Tag = new ModelGroupOption(objParentGroup, objOption);
 
-            this.pnlBreadCrumb.Children.Add(StackPanel);
+            this.pnlBreadCrumb.Children.Add(pnlItem);
 
-            this.AddBreadcrumbTextureImages(objParentGroup, objOption, StackPanel);
+            this.AddBreadcrumbTextureImages(objParentGroup, objOption, pnlItem);
 
             TextBlock lblItem = new TextBlock();
             lblItem.Text = objOption.DisplayNumber;
@@ -1154,7 +1154,7 @@ namespace PELRIMEX.Interface.UI {
             lblItem.Tag = new ModelGroupOption(objParentGroup, objOption);
             lblItem.VerticalAlignment = VerticalAlignment.Center;
 
-            StackPanel.Children.Add(lblItem);
+            pnlItem.Children.Add(lblItem);
         }
 
         /// <summary>

@@ -276,8 +276,8 @@ namespace PELRIMEX.Interface.UI
 			if (barControl != null) return;
 
 			// verify if the mouse click was not over a GridViewColumnHeader
-			GridViewColumnHeader shContaiment = ControlHelper.FindAncestor<GridViewColumnHeader>(e.OriginalSource as DependencyObject);
-			if (shContaiment != null) return;
+			GridViewColumnHeader objColumnHeader = ControlHelper.FindAncestor<GridViewColumnHeader>(e.OriginalSource as DependencyObject);
+			if (objColumnHeader != null) return;
 
 			// process the typical drop at the selected typical
 			SetTypicalToProduct(sender as ListView);
@@ -325,13 +325,13 @@ namespace PELRIMEX.Interface.UI
 
 		private void btnShowText_Click(object sender, RoutedEventArgs e)
 		{
-			ToggleButton test = sender as ToggleButton;
+			ToggleButton objToggle = sender as ToggleButton;
 			// Clicking the toggle that is already checked would leave neither view chosen, so the
 			// check is put back and nothing else happens.
-			if (test.IsChecked == false) // to prevent user from "uncheck" 
+			if (objToggle.IsChecked == false) // to prevent user from "uncheck" 
 			{
 				e.Handled = true;
-				test.IsChecked = true;
+				objToggle.IsChecked = true;
 				return;
 			}
 			AlterToggleView(lstTypicalsGrid, lstAvailableTypicals, btnShowImages);
@@ -341,11 +341,11 @@ namespace PELRIMEX.Interface.UI
 
 		private void btnShowImages_Click(object sender, RoutedEventArgs e)
 		{
-			ToggleButton test = sender as ToggleButton;
-			if (test.IsChecked == false) // to prevent user from "uncheck" 
+			ToggleButton objToggle = sender as ToggleButton;
+			if (objToggle.IsChecked == false) // to prevent user from "uncheck" 
 			{
 				e.Handled = true;
-				test.IsChecked = true;
+				objToggle.IsChecked = true;
 				return;
 			}
 			AlterToggleView(lstAvailableTypicals, lstTypicalsGrid, btnShowText);

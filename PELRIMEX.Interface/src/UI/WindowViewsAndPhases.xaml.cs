@@ -194,14 +194,14 @@ namespace PELRIMEX.Interface.UI
         /// </summary>
         private void btnApply_Click(object sender, RoutedEventArgs e)
         {
-            var sViews = new List<string>();
-            var sPhases = new List<string>();
+            var lstViewNames = new List<string>();
+            var lstPhaseNames = new List<string>();
 
             foreach (var item in checkedListViews.SelectedItems)
             {
                 var objView = (ModelView)item;
 
-                sViews.Add(objView.Name);
+                lstViewNames.Add(objView.Name);
 
                 // Each Apply adds to the existing SelectedViews list instead of replacing it.
                 SelectedViews.Add(objView);
@@ -211,7 +211,7 @@ namespace PELRIMEX.Interface.UI
             {
                 var objPhase = (ModelPhase)item;
 
-                sPhases.Add(objPhase.Name);
+                lstPhaseNames.Add(objPhase.Name);
 
                 SelectedPhases.Add(objPhase);
             }
@@ -219,8 +219,8 @@ namespace PELRIMEX.Interface.UI
             // Names are joined with ';'. For example, "A" and "B" become "A;B", and an empty
             // selection saves "". Reading that back selects only items whose name is empty, so
             // most items start cleared.
-            string sViewsToSave = string.Join(";", sViews.ToArray());
-            string sPhasesToSave = string.Join(";", sPhases.ToArray());
+            string sViewsToSave = string.Join(";", lstViewNames.ToArray());
+            string sPhasesToSave = string.Join(";", lstPhaseNames.ToArray());
 
             ServiceRegistryCommon.SetRegProperty(CONST_S_VIEW_VALUES_KEY,sViewsToSave);
             ServiceRegistryCommon.SetRegProperty(CONST_S_PHASE_VALUES_KEY, sPhasesToSave);

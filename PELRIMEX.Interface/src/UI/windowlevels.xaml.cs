@@ -204,7 +204,7 @@ namespace PELRIMEX.Interface.UI
             if (txt != null)
             {
                 string sValue = txt.Text;
-                bool IsValidName = true;
+                bool bIsValidName = true;
                 if (!System.Text.RegularExpressions.Regex.IsMatch(sValue, CONST_S_REGEX_CHARS_AND_NUMBERS))
                 {
                     System.Windows.MessageBox.Show(CONST_S_MESSAGE_INVALID_NAME, CONST_S_MESSAGE_TITLE,
@@ -219,11 +219,11 @@ namespace PELRIMEX.Interface.UI
                     // are compared ignoring case, so "L1" clashes with "l1" in another row.
                     if (pView.Name.Equals(sValue,StringComparison.CurrentCultureIgnoreCase) && pView != lvLevels.SelectedItem as PELRIMEXProjectView)
                     {
-                        IsValidName = false;
+                        bIsValidName = false;
                         break;
                     }
                 }
-                if (!IsValidName)
+                if (!bIsValidName)
                 {
                     System.Windows.MessageBox.Show(CONST_S_MESSAGE_NAME_AlREADY_EXISTS, CONST_S_MESSAGE_TITLE,
                         MessageBoxButton.OK, MessageBoxImage.Asterisk);
@@ -389,8 +389,8 @@ namespace PELRIMEX.Interface.UI
         /// </summary>
         private void FillPELRIMEXProjectViews(PELRIMEXProjectView[] arrViews)
         {
-            List<PELRIMEXProjectView> arrPV = new List<PELRIMEXProjectView>(arrViews);
-            CurrentLevels = new ObservableCollection<PELRIMEXProjectView>(arrPV);
+            List<PELRIMEXProjectView> lstViews = new List<PELRIMEXProjectView>(arrViews);
+            CurrentLevels = new ObservableCollection<PELRIMEXProjectView>(lstViews);
         }
 
 
@@ -502,12 +502,12 @@ namespace PELRIMEX.Interface.UI
         /// </summary>
         private void DoSelectInverseItems()
         {
-            foreach (PELRIMEXProjectView context in lvLevels.Items)
+            foreach (PELRIMEXProjectView objView in lvLevels.Items)
             {
-                if (lvLevels.SelectedItems.Contains(context))
-                    lvLevels.SelectedItems.Remove(context);
+                if (lvLevels.SelectedItems.Contains(objView))
+                    lvLevels.SelectedItems.Remove(objView);
                 else
-                    lvLevels.SelectedItems.Add(context);
+                    lvLevels.SelectedItems.Add(objView);
             }
         }
         private void DoAdd()

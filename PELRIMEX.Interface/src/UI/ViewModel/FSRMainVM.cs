@@ -412,13 +412,13 @@ namespace PELRIMEX.Interface.UI.ViewModel
             {
                 // configure save file dialog box
 
-                string _filterCSV = "CSV Files|*.csv";
+                string sFilterCSV = "CSV Files|*.csv";
 
                 // The only filter is CSV, so the exporter is always the CSV one, whatever
                 // FilterIndex holds.
                 Microsoft.Win32.SaveFileDialog dlgSaveFile = new Microsoft.Win32.SaveFileDialog();
                 dlgSaveFile.FileName = GetCurrentDocumentName();
-                dlgSaveFile.Filter = _filterCSV;
+                dlgSaveFile.Filter = sFilterCSV;
                 dlgSaveFile.FilterIndex = 1;
 
                 // show save file dialog box

@@ -238,7 +238,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
                 if (SiteService.OnApplySite != null)
                 {
                     bool bApply = false;
-                    IList<object> lstObjectsPelrimex = new List<object>();
+                    IList<object> lstObjectIds = new List<object>();
                     // A site that already has elements asks before replacing them. A site with no
                     // elements is applied without asking.
                     if (this.SelectedSite.ElementsPelrimex.Count > 0)
@@ -258,10 +258,10 @@ namespace PELRIMEX.Interface.UI.ViewModel
 
                     if (bApply)
                     {
-                        SiteService.OnApplySite(ref lstObjectsPelrimex);
+                        SiteService.OnApplySite(ref lstObjectIds);
                         // The selected elements replace the site's whole list rather than being
                         // added to it.
-                        SelectedSite.ElementsPelrimex = lstObjectsPelrimex;
+                        SelectedSite.ElementsPelrimex = lstObjectIds;
 
                         if (SiteService.OnSaveExstensibleStorage != null)
                         {
