@@ -22,10 +22,9 @@ namespace PELRIMEX.Interface.UI
 	{
 		private const string CONST_S_PELRIMEX_FILE_FILTER = "PELRIMEX files (*.pelrimex)|*.pelrimex";
 		/// <summary>
-		/// Used as SaveFileDialog.DefaultExt rather than as a filter, so it holds a bare extension
-		/// without the dot.
+		/// Used as SaveFileDialog.DefaultExt, so it holds a bare extension without the dot.
 		/// </summary>
-		private const string CONST_S_CSV_FILE_FILTER = "csv";
+		private const string CONST_S_CSV_DEFAULT_EXT = "csv";
 		private const string CONST_S_EXP_FILE_FILTER = "CSV files(*.csv)|*.csv| PELRIMEX files (*.pelrimex)|*.pelrimex";
 		private const string CONST_S_FILE_EMPTY = "Please select a location to save the .csv or .pelrimex file.";
 		private const string CONST_S_PARSER_ERROR = "There was an parse error while saving your PELRIMEX file: {0}\nPlease try again or contact our support team at support@jaldefen.com.";
@@ -45,9 +44,9 @@ namespace PELRIMEX.Interface.UI
 		private const string CONST_S_INTERSECTION = "Intersection";
 		private const string CONST_S_UNION = "Union";
 		//Tooltips
-		private const string CONST_S_LIST1_LIST2_TIP =
-			"Show items modified in the current project, such as added items";
 		private const string CONST_S_LIST2_LIST1_TIP =
+			"Show items modified in the current project, such as added items";
+		private const string CONST_S_LIST1_LIST2_TIP =
 			"Show items that are not in the current project, such as items not used anymore";
 		private const string CONST_S_INTERSECTION_TIP =
 			"Show items that exist in your current project and in the selected list";
@@ -255,7 +254,7 @@ namespace PELRIMEX.Interface.UI
 		{
 			var saveFileDialog = new SaveFileDialog
 			                     	{
-			                     		DefaultExt = CONST_S_CSV_FILE_FILTER,
+			                     		DefaultExt = CONST_S_CSV_DEFAULT_EXT,
 			                     		Filter = CONST_S_EXP_FILE_FILTER
 			                     	};
 
@@ -798,13 +797,12 @@ namespace PELRIMEX.Interface.UI
 			switch (cboComparisonMode.SelectedIndex)
 			{
 				// Index 1 lists selected-list items missing from the current project, which is
-				// what LIST2_LIST1_TIP describes; the constant names are crossed relative to the
-				// mode labels, but the texts match the modes.
+				// what LIST1_LIST2_TIP describes.
 				case 1:
-					txtTooltip.Text = CONST_S_LIST2_LIST1_TIP;
+					txtTooltip.Text = CONST_S_LIST1_LIST2_TIP;
 					break;
 				case 2:
-					txtTooltip.Text = CONST_S_LIST1_LIST2_TIP;
+					txtTooltip.Text = CONST_S_LIST2_LIST1_TIP;
 					break;
 				case 3:
 					txtTooltip.Text = CONST_S_INTERSECTION_TIP;
