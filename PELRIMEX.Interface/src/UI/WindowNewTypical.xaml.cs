@@ -383,7 +383,7 @@ namespace PELRIMEX.Interface.UI
             double dCurrentRotationValue = 0;
 
             // Only Degree and Radian are converted; any other pairing leaves rotations untouched.
-            if (_objProject.AngleUnit.Type == (AngleUnitType)AngleUnitType.Degrees)
+            if (_objProject.AngleUnit.Type == AngleUnitType.Degrees)
             {
                 foreach (PELRIMEXProduct item in _objProject.Products)
                 {
@@ -403,7 +403,7 @@ namespace PELRIMEX.Interface.UI
                     }
                 }
             }
-            else if (_objProject.AngleUnit.Type == (AngleUnitType)AngleUnitType.Radians)
+            else if (_objProject.AngleUnit.Type == AngleUnitType.Radians)
             {
                 foreach (PELRIMEXProduct item in _objProject.Products)
                 {

@@ -366,26 +366,26 @@ namespace PELRIMEX.Interface.UI
                             // number, author number and library number, all compared
                             // case-insensitively. Every product that matches all four gets the new
                             // options. The same test is repeated for the full project below.
-                            if (((FinishedItem)objFinishedProduct).Handle.Equals(objProduct.Handle, StringComparison.CurrentCultureIgnoreCase) &&
-                                ((FinishedItem)objFinishedProduct).Product.PartNumber.Equals(objProduct.ProductPartNumber, StringComparison.CurrentCultureIgnoreCase) &&
+                            if (objFinishedProduct.Handle.Equals(objProduct.Handle, StringComparison.CurrentCultureIgnoreCase) &&
+                                objFinishedProduct.Product.PartNumber.Equals(objProduct.ProductPartNumber, StringComparison.CurrentCultureIgnoreCase) &&
                                 objFinishedProduct.ProductModel.Author.Number.Equals(objProduct.AuthorNumber, StringComparison.CurrentCultureIgnoreCase) &&
                                 objFinishedProduct.ProductModel.Library.Number.Equals(objProduct.LibraryNumber, StringComparison.CurrentCultureIgnoreCase))
                             {
-                                objProduct.OptionsDescription = ((FinishedItem)objFinishedProduct).SelectedOptionsDisplayNumber;
-                                objProduct.OptionsNumber = ((FinishedItem)objFinishedProduct).GenerateStringIdentifier(false);
+                                objProduct.OptionsDescription = objFinishedProduct.SelectedOptionsDisplayNumber;
+                                objProduct.OptionsNumber = objFinishedProduct.GenerateStringIdentifier(false);
                             }
                         }
                     }
 
                     foreach (PELRIMEXProduct objProduct in this.Project.Products)
                     {
-                        if (((FinishedItem)objFinishedProduct).Handle.Equals(objProduct.Handle, StringComparison.CurrentCultureIgnoreCase) &&
-                            ((FinishedItem)objFinishedProduct).Product.PartNumber.Equals(objProduct.ProductPartNumber, StringComparison.CurrentCultureIgnoreCase) &&
+                        if (objFinishedProduct.Handle.Equals(objProduct.Handle, StringComparison.CurrentCultureIgnoreCase) &&
+                            objFinishedProduct.Product.PartNumber.Equals(objProduct.ProductPartNumber, StringComparison.CurrentCultureIgnoreCase) &&
                             objFinishedProduct.ProductModel.Author.Number.Equals(objProduct.AuthorNumber, StringComparison.CurrentCultureIgnoreCase) &&
                             objFinishedProduct.ProductModel.Library.Number.Equals(objProduct.LibraryNumber, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            objProduct.OptionsDescription = ((FinishedItem)objFinishedProduct).SelectedOptionsDisplayNumber;
-                            objProduct.OptionsNumber = ((FinishedItem)objFinishedProduct).GenerateStringIdentifier(false);
+                            objProduct.OptionsDescription = objFinishedProduct.SelectedOptionsDisplayNumber;
+                            objProduct.OptionsNumber = objFinishedProduct.GenerateStringIdentifier(false);
                         }                        
                     }
                 }

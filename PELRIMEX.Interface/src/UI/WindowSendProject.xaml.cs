@@ -52,7 +52,7 @@ namespace PELRIMEX.Interface.UI
 
             // The positioner is attached before InitializeComponent, while no XAML content has
             // been built yet.
-            DialogAutoPositioner.AttachPositionerToWindow((Window)this, (PELRIMEX.Core.Utils.JaldeFenAppSettings)ServiceMain.UserSettings);
+            DialogAutoPositioner.AttachPositionerToWindow(this, ServiceMain.UserSettings);
 
             InitializeComponent();
 
