@@ -96,8 +96,7 @@ namespace PELRIMEX.Interface.UI
         {
             // The construction type is read again here, not handed over by the caller, so a
             // selection change after the click decides what is fetched.
-            PELRIMEX.Common.Interface.PELRIMEXCloudService.FSRParameter[] arrOutputFSRParameters = PELRIMEX.Common.Interface.Services.ServiceWeb.GetFSRParameters(GetConstructionType());
-            e.Result = arrOutputFSRParameters;
+            e.Result = PELRIMEX.Common.Interface.Services.ServiceWeb.GetFSRParameters(GetConstructionType());
         }
 
         private void objWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

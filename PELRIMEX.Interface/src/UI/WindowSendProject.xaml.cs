@@ -642,9 +642,7 @@ namespace PELRIMEX.Interface.UI
             // After a successful DoLogin the session is assumed present; the key and user are
             // wrapped for the warehouse client.
             var objUser = NETClientController.Current.SessionInfo.User;
-            var objResult = new LoginSession(NETClientController.Current.SessionInfo.Key, new WarehouseUser(objUser.ID, objUser.Email, objUser.Name));
-
-            return objResult;
+            return new LoginSession(NETClientController.Current.SessionInfo.Key, new WarehouseUser(objUser.ID, objUser.Email, objUser.Name));
         }
 
         #endregion

@@ -286,7 +286,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
         {
             // The enums are cast by number, so the service values and the FSR enums must share
             // numbering. An unknown number gives an undefined enum value, not an exception.
-            ParameterModel objParamModel = new ParameterModel()
+            return new ParameterModel()
             {
                 Name = objParameter.Name,
                 Rule = (FSRRule)objParameter.Rule,
@@ -295,8 +295,6 @@ namespace PELRIMEX.Interface.UI.ViewModel
                 Value = objParameter.DefaultValue,
                 ProjectValue = objParameter.DefaultProjectValue
             };
-
-            return objParamModel;
         }
         #endregion Download/Load Parameters
 
