@@ -195,7 +195,7 @@ namespace PELRIMEX.Interface.UI
 
         void ApplyChanges()
         {
-            #region Changes to fix Bug #6229: [Interface Kernel] Consider using Option Editor also for cabinet and Marine interfaces
+            #region Copy changed finishes back to the originals
 
 
             // The clones and the originals are matched by index. This relies on _lstProducts being
