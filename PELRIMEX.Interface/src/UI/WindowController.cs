@@ -1104,7 +1104,7 @@ namespace PELRIMEX.Interface.UI
                             dlgFSR.ShowDialog();
 
                             // Uma vez configurado o FSR para um Typical no projeto, podemos aqui, disparar um 
-                            // Select on the LinkedWithProductPelriMex Objects - SelectByHandle -, para identificar 
+                            // Select on the LinkedWithProductIds Objects - SelectByHandle -, para identificar 
                             // a quantidade de itens que foram selecionados.
 
                             if (FSRService.VmFSRMain.DoSelectAfterCloses)

@@ -17,7 +17,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
 {
     /// <summary>
     /// View model for the parameter dialog. It holds the parameter list and the table and
-    /// family-instance pelrimex, and reads and writes them through the FSRService hooks when the
+    /// family-instance ids, and reads and writes them through the FSRService hooks when the
     /// dialog loads and closes.
     /// </summary>
     public class FSRMainVM : NotifyPropertyChangedBase
@@ -307,7 +307,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
                 CompilerContextManager oContext = new CompilerContextManager();
 
                 bool bReview = false;
-                // The hook writes the construction type, the table pelrimex and the update flag
+                // The hook writes the construction type, the table ids and the update flag
                 // straight into the fields through ref.
                 FSRService.OnLoadExstensibleStorage(ref lstParameters, ref _iSelectedConstructionType, ref oContext, ref _oTableId, ref _oFamilyInstanceId, ref _bIsTableUdpate, out bReview);
 
