@@ -30,7 +30,7 @@ namespace PELRIMEX.Tests.FSR
                 vm.Description = "south";
                 vm.Insert.Execute(null);
                 Assert.Equal("Block B", vm.SelectedSite.Name);
-                Assert.Equal(0, vm.SelectedSite.ElementsPelrimexQtd);
+                Assert.Equal(0, vm.SelectedSite.ElementsIdsQtd);
 
                 vm.RequestClose += (s, e) => bClosed = true;
                 vm.Close.Execute(null);

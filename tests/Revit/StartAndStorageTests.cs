@@ -40,8 +40,8 @@ namespace PELRIMEX.Tests.Revit
         public void Sites_AreStoredOnTheProjectInformationAndReadBackWithTheirOwnElements()
         {
             Document doc = new Application().NewProjectDocument(string.Empty);
-            var siteA = new Site("A", "north") { ElementsPelrimex = new List<object> { new ElementId(11), new ElementId(12) } };
-            var siteB = new Site("B", "south") { ElementsPelrimex = new List<object> { new ElementId(13) } };
+            var siteA = new Site("A", "north") { ElementsIds = new List<object> { new ElementId(11), new ElementId(12) } };
+            var siteB = new Site("B", "south") { ElementsIds = new List<object> { new ElementId(13) } };
             using (var t = new Transaction(doc, "Sites"))
             {
                 t.Start();
@@ -51,7 +51,7 @@ namespace PELRIMEX.Tests.Revit
 
             IList<Site> lstSites = new List<Site>();
             Assert.True(SiteExtensibleStorageController.LoadExtensibleStorage(doc.ProjectInformation, ref lstSites));
-            Assert.Equal(new[] { "A:north:11,12", "B:south:13" }, lstSites.Select(s => s.Name + ":" + s.Description + ":" + string.Join(",", s.ElementsPelrimex.Cast<ElementId>().Select(i => i.IntegerValue))));
+            Assert.Equal(new[] { "A:north:11,12", "B:south:13" }, lstSites.Select(s => s.Name + ":" + s.Description + ":" + string.Join(",", s.ElementsIds.Cast<ElementId>().Select(i => i.IntegerValue))));
             Assert.False(SiteExtensibleStorageController.LoadExtensibleStorage(null, ref lstSites));
         }
     }

@@ -28,7 +28,7 @@ namespace PELRIMEX.Interface.Model
         /// </summary>
         public Site(string sName, string sDescription)
         {
-            // The element list starts empty so ElementsPelrimexQtd never fails on a new site.
+            // The element list starts empty so ElementsIdsQtd never fails on a new site.
             _sName = sName;
             _sDescription = sDescription;
             _lstElementsIds = new List<Object>();
@@ -67,13 +67,13 @@ namespace PELRIMEX.Interface.Model
         /// <summary>
         /// List of elements Ids that compound the selection
         /// </summary>
-        public IList<object> ElementsPelrimex
+        public IList<object> ElementsIds
         {
             get
             {
                 return _lstElementsIds;
             }
-            // The setter accepts null, and ElementsPelrimexQtd would then throw.
+            // The setter accepts null, and ElementsIdsQtd would then throw.
             set
             {
                 _lstElementsIds = value;
@@ -83,7 +83,7 @@ namespace PELRIMEX.Interface.Model
         /// <summary>
         /// Total of elements in this Site
         /// </summary>
-        public int ElementsPelrimexQtd
+        public int ElementsIdsQtd
         {
             get
             {

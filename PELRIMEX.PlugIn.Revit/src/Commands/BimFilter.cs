@@ -94,7 +94,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                     // several sites shows only that first site.
                     foreach (PELRIMEX.Interface.Model.Site item in sites)
                     {
-                        if (item.ElementsPelrimex.Contains(element.Id))
+                        if (item.ElementsIds.Contains(element.Id))
                         {
                             siteName = item.Name;
                             break;

@@ -37,8 +37,8 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 lstDescription.Add(objSite.Description);
                 // The count of element ids for each site goes into the index array. The ids
                 // themselves are appended flat to a single list, in the same order as the sites.
-                lstElementsIndex.Add(objSite.ElementsPelrimexQtd);
-                ConvertListObjectToListElementIds(objSite.ElementsPelrimex, lstElementIds);
+                lstElementsIndex.Add(objSite.ElementsIdsQtd);
+                ConvertListObjectToListElementIds(objSite.ElementsIds, lstElementIds);
             }
 
             objEntity.Set<IList<string>>(objSchema.GetField(SiteParamStorageFields.Site_Name.ToString()), lstName);
@@ -101,7 +101,7 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             for (int i = 0; i < lstName.Count; i++)
             {
                 Site objSite = new Site(lstName[i], lstDescription[i]);                
-                objSite.ElementsPelrimex = SiteExtensibleStorageController.ConvertListElementIds(lstElementIds, lstElementsIndex, i);                
+                objSite.ElementsIds = SiteExtensibleStorageController.ConvertListElementIds(lstElementIds, lstElementsIndex, i);                
                 lstSites.Add(objSite);
             }
 

@@ -226,7 +226,7 @@ namespace PELRIMEX.PlugIn.Revit.Utils
                         string site = "-";
                         foreach (Site s in lstSites)
                         {
-                            if (s.ElementsPelrimex.Contains(obj.Id))
+                            if (s.ElementsIds.Contains(obj.Id))
                             {
                                 site = s.Name;
                                 break;

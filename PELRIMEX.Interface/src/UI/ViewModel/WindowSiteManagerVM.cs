@@ -241,7 +241,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
                     IList<object> lstObjectIds = new List<object>();
                     // A site that already has elements asks before replacing them. A site with no
                     // elements is applied without asking.
-                    if (this.SelectedSite.ElementsPelrimex.Count > 0)
+                    if (this.SelectedSite.ElementsIds.Count > 0)
                     {
                         if (MessageBox.Show(PELRIMEX.Interface.Properties.Resources.msgReplaceSite,
                                             PELRIMEX.Interface.Properties.Resources.msgSiteManagerReplaceTitle,
@@ -261,7 +261,7 @@ namespace PELRIMEX.Interface.UI.ViewModel
                         SiteService.OnApplySite(ref lstObjectIds);
                         // The selected elements replace the site's whole list rather than being
                         // added to it.
-                        SelectedSite.ElementsPelrimex = lstObjectIds;
+                        SelectedSite.ElementsIds = lstObjectIds;
 
                         if (SiteService.OnSaveExstensibleStorage != null)
                         {
