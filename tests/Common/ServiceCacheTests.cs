@@ -52,6 +52,8 @@ namespace PELRIMEX.Tests.Common
             Assert.Same(objProduct, ServiceCache.SearchProduct("lib1", "p1"));
             Assert.Equal("O2", ServiceCache.GetFinishNumber("LIB1", "P1", 0, "02"));
             Assert.Null(ServiceCache.SearchProduct("LIB1", "NOPE"));
+            // A quick-schedule row of a project product without a description takes the catalogue's.
+            Assert.Equal("Red oak chair", new PELRIMEX.Interface.UI.PELRIMEXScheduleItem(null, new PELRIMEXProduct("P1", "h1", "LIB1", "A1")).ProductDescription);
             // Codes match whatever their letter case, as the cache keys do.
             Assert.Equal("CH", ServiceCache.SearchLibraryByCatalogCodeInAllLocations("acm", "ch").CatalogCode);
 

@@ -233,7 +233,7 @@ namespace PELRIMEX.Interface.UI
             // Search for the model in the library.
             if (_objProduct == null || string.IsNullOrEmpty(_objProduct.Description))
             {
-                ModelProduct objModel = ServiceCache.SearchProduct(objProduct.Id, objProduct.LibraryId);
+                ModelProduct objModel = ServiceCache.SearchProduct(objProduct.LibraryId, objProduct.Id);
                 if (objModel != null)
                     _sProductDescription = objModel.Description;
             }
