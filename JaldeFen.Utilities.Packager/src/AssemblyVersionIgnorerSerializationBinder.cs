@@ -11,6 +11,12 @@ namespace JaldeFen.Utilities.Packager
         private Dictionary<string, Type> _mapTypeReplacements = new Dictionary<string, Type>();
         public override Type BindToType(string assemblyName, string typeName)
         {
+            // A package holds only this assembly's types and the generic lists that hold them, so
+            // any other type is refused before an object of it is built.
+            string sAssemblyShortName = assemblyName.Split(',')[0];
+            if (sAssemblyShortName != Assembly.GetExecutingAssembly().GetName().Name
+                && !(sAssemblyShortName == "mscorlib" && typeName.StartsWith("System.Collections.Generic.")))
+                throw new SerializationException(typeName);
             if (_mapReplacements.ContainsKey(assemblyName))
                 assemblyName = _mapReplacements[assemblyName];
             if (_mapTypeReplacements.ContainsKey(typeName))

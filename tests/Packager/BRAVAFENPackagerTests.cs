@@ -138,5 +138,16 @@ namespace PELRIMEX.Tests.Packager
             objPackage.Dispose();
             Assert.False(File.Exists(Path.Combine(sSource, "a.txt")));
         }
+
+        [Fact]
+        public void FileHoldingAnotherTypeIsRefusedBeforeItIsBuilt()
+        {
+            string sFile = Path.Combine(_sDir, "other.pckg");
+            using (FileStream fs = new FileStream(sFile, FileMode.Create))
+            {
+                new BinaryFormatter().Serialize(fs, new Version(1, 2));
+            }
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => BRAVAFENPckgSerializerConfiguration.Deserialize(sFile, Path.Combine(_sDir, "temp")));
+        }
     }
 }
