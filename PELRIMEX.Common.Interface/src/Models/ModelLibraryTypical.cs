@@ -138,9 +138,10 @@ namespace PELRIMEX.Common.Interface.Models
             }
             set
             {
+                // The fields are loaded first, so the lazy load does not overwrite the new thumbnail.
+                InitializeAttributes();
                 // A thumbnail that is not a ModelTypicalThumbnail is stored as null.
                 _objThumbnail = value as ModelTypicalThumbnail;
-                // Reading Thumbnail here also triggers the lazy field load if it has not run yet.
                 _objPreviewImage = ServiceTypical.GetThumbnail(Thumbnail);
 
                 FirePropertyChanged("Thumbnail");
@@ -243,8 +244,9 @@ namespace PELRIMEX.Common.Interface.Models
             {
                 if (null == _lstProductsGroup)
                 {
-                    // Groups are built from Items, so Items is loaded first; also cached after the
-                    // first read.
+                    // The fields are loaded before the project is read. Groups are built from
+                    // Items and cached after the first read.
+                    InitializeAttributes();
                     _lstProductsGroup = new ObservableCollection<PELRIMEXProductGroup>(_objProject.GetProductsGroup(Items.ToArray()).ToList());
                 }
 
