@@ -599,8 +599,8 @@ namespace PELRIMEX.Interface.UI
 			//Create new worker
 			_objFavoritesLoaderWorker = new BackgroundWorker();
 			// Cancellation is only requested with CancelAsync. DoWork never checks
-			// CancellationPending, so an earlier run still completes and calls
-			// DoChangeGroupChildren.
+			// CancellationPending, so an earlier run still completes; its completion is dropped
+			// once this newer worker has replaced it.
 			_objFavoritesLoaderWorker.WorkerSupportsCancellation = true;
 			_objFavoritesLoaderWorker.DoWork += new DoWorkEventHandler(_objFavoritesLoaderWorker_DoWork);
 			_objFavoritesLoaderWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(_objFavoritesLoaderWorker_RunWorkerCompleted);
@@ -1062,6 +1062,11 @@ namespace PELRIMEX.Interface.UI
 		/// <param name="e">The <see cref="System.ComponentModel.RunWorkerCompletedEventArgs"/> instance containing the event data.</param>
 		private void _objFavoritesLoaderWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			// A worker replaced by a later group's worker leaves the list to that worker.
+			if (sender != _objFavoritesLoaderWorker)
+			{
+				return;
+			}
 			// RunWorkerCompleted is normally raised on the UI thread that started the worker; the
 			// check covers any other case.
 			if (Dispatcher.CheckAccess())
