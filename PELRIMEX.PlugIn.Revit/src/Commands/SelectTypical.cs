@@ -330,6 +330,17 @@ namespace PELRIMEX.PlugIn.Revit.Commands
 
                             #endregion
 
+                            // A failed import is logged and the loop moves on to the next element
+                            // instead of stopping the command.
+                            if (revitResult != Autodesk.Revit.UI.Result.Succeeded)
+                            {
+                                ServiceLogger.LogMessage(
+                                    string.Format(
+                                        @"*** ERROR trying to import the item {0} from the PELRIMEX Project {1} ({2}). The system will ignore this item and try to insert the next one.",
+                                        productItem.ProductPartNumber, typInfo.Project.Name, typInfo.Project.Filename));
+                                continue;
+                            }
+
                             // The stored name uses the same two-part or four-part layout that the
                             // regex above parses, so a replaced group can be matched again later.
                             if (string.IsNullOrEmpty(productItem.AuthorNumber))
@@ -346,17 +357,6 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                            PELRIMEXUtilities.GetGroupNameSplitter() + productItem.AuthorNumber + 
                                            PELRIMEXUtilities.GetGroupNameSplitter() + productItem.LibraryNumber;
                                 PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(revit.Application.ActiveUIDocument.Document, importedGroup.GetMemberIds(), typicalName, StorageFields.OFCD_TypicalName);
-                            }
-
-                            // A failed import is logged and the loop moves on to the next element
-                            // instead of stopping the command.
-                            if (revitResult != Autodesk.Revit.UI.Result.Succeeded)
-                            {
-                                ServiceLogger.LogMessage(
-                                    string.Format(
-                                        @"*** ERROR trying to import the item {0} from the PELRIMEX Project {1} ({2}). The system will ignore this item and try to insert the next one.",
-                                        productItem.ProductPartNumber, typInfo.Project.Name, typInfo.Project.Filename));
-                                continue;
                             }
                     
                             var transaction = new Transaction(revit.Application.ActiveUIDocument.Document);
