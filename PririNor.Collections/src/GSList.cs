@@ -95,9 +95,9 @@ namespace PririNor.Collections
 			for (int i = 0; i < _objItemList.Count; i++)
 			{
 				GSAItem objItem = (GSAItem)_objItemList[i];
-				// GSKey does not override Equals, so this is reference equality: only the same key
-				// object matches, not one with an equal value.
-				if (objKey.Equals(objItem.Key))
+				// GSKey does not override Equals, so the key values are compared: a key object
+				// holding an equal value matches too.
+				if (Equals(objKey.Value, objItem.Key.Value))
 				{
 					return objItem;
 				}
@@ -215,14 +215,14 @@ namespace PririNor.Collections
 		}
 
 		/// <summary>
-		/// Matches by key reference, the same way as FindByKey.
+		/// Matches by key value, the same way as FindByKey.
 		/// </summary>
 		public int IndexOf(GSKey value)
 		{
 			for (int i = 0; i < _objItemList.Count; i++)
 			{
 				GSAItem objItem = (GSAItem)_objItemList[i];
-				if (value.Equals(objItem.Key))
+				if (Equals(value.Value, objItem.Key.Value))
 				{
 					return i;
 				}

@@ -31,6 +31,8 @@ namespace PELRIMEX.Tests.Collections
         {
             GSDataList lst = MakeList();
             Assert.Same(lst[1], lst[lst[1].Key]);
+            Assert.Same(lst[1], lst[new GSKey(1)]);
+            Assert.Equal(2, lst.IndexOf(new GSKey(2)));
             Assert.True(lst.Contains(2));
             Assert.False(lst.Contains(9));
             Assert.Equal(2, lst.IndexOf(2));
