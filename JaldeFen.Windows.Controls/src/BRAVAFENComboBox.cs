@@ -109,6 +109,13 @@ namespace JaldeFen.Windows.Controls
 		
 		private void ChangeDataSource(IList lstItems)
 		{
+			// A null source clears the combo box, as it does on the base control.
+			if (lstItems == null)
+			{
+				base.DataSource = null;
+				return;
+			}
+			
 			// Keys are the display text, so the items end up in culture-independent ordinal order
 			// of what the user sees.
 			SortedList<string, object> lstSorted = new SortedList<string, object>();

@@ -36,11 +36,13 @@ namespace PELRIMEX.Tests.Controls
         }
 
         [Fact]
-        public void ComboWithoutDisplayMemberUsesToString()
+        public void ComboWithoutDisplayMemberUsesToStringAndANullSourceClearsIt()
         {
             var combo = new BRAVAFENComboBox();
             combo.DataSource = Items();
             Assert.Equal("item 1", combo.GetItemText(((System.Collections.IList)combo.DataSource)[0]));
+            combo.DataSource = null;
+            Assert.Null(combo.DataSource);
         }
 
         [Fact]
