@@ -47,6 +47,19 @@ namespace PELRIMEX.Tests.FSR
             Assert.Equal(24, oSecond.ValueOut);
         }
 
+        [Fact]
+        public void Parameters_given_in_any_list_are_taken_and_evaluated()
+        {
+            CompilerContextManager oContext = new CompilerContextManager();
+            ParameterModel[] arrParameters = { new ParameterModel { Name = "P1" }, new ParameterModel { Name = "P2" } };
+            oContext.SetParameters(arrParameters);
+            arrParameters[0].Value = "5";
+            arrParameters[1].Value = "V1*3";
+            oContext.RebuildAll();
+            Assert.Equal(2, oContext.ParameterItems.Count);
+            Assert.Equal(15, arrParameters[1].ValueOut);
+        }
+
         [Theory]
         [InlineData("2 +", "Invalid syntax")]
         [InlineData("V1 + x", "Invalid word")]

@@ -36,9 +36,8 @@ namespace PELRIMEX.Interface.Model.FSR.FunctionCompiler
 
         public void SetParameters(IList<ParameterModel> lstParameters)
         {
-            // The cast yields null for any IList that is not a List<ParameterModel>, and the loop
-            // below would then throw.
-            this._lstParameterModels = lstParameters as List<ParameterModel>;
+            // A List<ParameterModel> is kept as given; any other IList is copied into one.
+            this._lstParameterModels = lstParameters as List<ParameterModel> ?? new List<ParameterModel>(lstParameters);
             foreach (ParameterModel item in this._lstParameterModels)
             {
                 item.Context = this;
