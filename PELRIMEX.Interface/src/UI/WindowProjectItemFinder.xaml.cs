@@ -233,13 +233,13 @@ namespace PELRIMEX.Interface.UI
         {
             // The list shows the given products followed by each one's sub-products, so sub-items
             // appear as their own rows and can be selected on their own. Sub-products are added
-            // only one level deep.
+            // only one level deep, and one already listed is not added again.
             List<PELRIMEXProduct> lstAllProducts = new List<PELRIMEXProduct>(arrProducts);
 
             arrProducts.ToList().ForEach(delegate(PELRIMEXProduct objProduct)
             {
                 //Take care of sub products.
-                lstAllProducts.AddRange(objProduct.GetSubProducts());
+                lstAllProducts.AddRange(objProduct.GetSubProducts().Except(lstAllProducts));
             });
 
             // A new collection is assigned, not refilled, so the change notification rebinds the
