@@ -50,7 +50,7 @@ namespace PELRIMEX.Interface.UI
         #region PUBLIC DELEGATES
         public delegate bool BOMStarting(IntPtr iParentHwnd, PELRIMEXProject objSelectionProject);
         public delegate bool ADDStarting(IntPtr iParentHwnd, PELRIMEXProject objSelectionProject);
-        public delegate bool DELETEStarting(IntPtr iParentHwnd, out PELRIMEXProject objProjectWithSelViews);
+        public delegate bool DELETEStarting(IntPtr iParentHwnd, ref PELRIMEXProject objProjectWithSelViews);
         public delegate bool SELECTStarting(IntPtr iParentHwnd, string SNameView, out PELRIMEXProject objSelectionProject);
         public delegate bool ZOOMLEVELStarting(IntPtr iParentHwnd, PELRIMEXProject objProjectWithSelViews);
         /// <summary>
@@ -534,9 +534,9 @@ namespace PELRIMEX.Interface.UI
                 return;
             }
             PELRIMEXProject pWithSels = GetProjectWithViewsSelected();
-            // Whatever project the host hands back becomes the dialog's project and its listed
-            // levels.
-            OnDELETEClicked(_iParentHandle, out pWithSels);
+            // The host gets the selected levels, and whatever project it hands back becomes the
+            // dialog's project and its listed levels.
+            OnDELETEClicked(_iParentHandle, ref pWithSels);
             FillPELRIMEXProjectViews(pWithSels.GetViews());
             Project = pWithSels;
         }
