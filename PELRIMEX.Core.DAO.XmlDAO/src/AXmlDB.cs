@@ -377,10 +377,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         {
             Debug.Assert(objReader != null, "The given parameters are null.");
 
-            // Nodes are created on a shared static XmlDocument, so concurrent callers share one
-            // document that is not thread-safe. Returned nodes belong to that document, not to a
-            // caller's own.
-            return _objDocument.ReadNode(objReader);
+            // Nodes are created on a shared static XmlDocument, which is not thread-safe, so each
+            // use of it is locked. Returned nodes belong to that document, not to a caller's own.
+            lock (_objDocument)
+            {
+                return _objDocument.ReadNode(objReader);
+            }
         }
 
         /// <summary>
@@ -397,9 +399,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             for (Int32 iCount = 0; iCount < objReader.AttributeCount; iCount++)
             {
                 objReader.MoveToAttribute(iCount);
-                XmlAttribute objNewAttribute = _objDocument.CreateAttribute(objReader.Name);
-                objNewAttribute.Value = objReader.Value;
-                objNewElement.Attributes.Append(objNewAttribute);
+                lock (_objDocument)
+                {
+                    XmlAttribute objNewAttribute = _objDocument.CreateAttribute(objReader.Name);
+                    objNewAttribute.Value = objReader.Value;
+                    objNewElement.Attributes.Append(objNewAttribute);
+                }
             }
             // Go back to the element.
             objReader.MoveToElement();
@@ -434,7 +439,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         public static XmlElement CreateNewEmptyElement(String sName)
         {
             Debug.Assert(sName != null);
-            return _objDocument.CreateElement(sName);
+            lock (_objDocument)
+            {
+                return _objDocument.CreateElement(sName);
+            }
         }
 
         /// <summary>
@@ -450,9 +458,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
             Debug.Assert(sName != null, "sName specified is null or empty");
             Debug.Assert(objParentNode != null, "objParentNode specified is null");
 
-            XmlElement objElement = _objDocument.CreateElement(sName);
-            objParentNode.AppendChild(objElement);
-            return objElement;
+            lock (_objDocument)
+            {
+                XmlElement objElement = _objDocument.CreateElement(sName);
+                objParentNode.AppendChild(objElement);
+                return objElement;
+            }
         }
 
         /// <summary>
@@ -466,9 +477,12 @@ namespace PELRIMEX.Core.DAO.XmlDAO
         /// </returns>
         private static XmlAttribute CreateAttribute(String sName, String sValue)
         {
-            XmlAttribute objAttribute = _objDocument.CreateAttribute(sName);
-            objAttribute.Value = sValue;
-            return objAttribute;
+            lock (_objDocument)
+            {
+                XmlAttribute objAttribute = _objDocument.CreateAttribute(sName);
+                objAttribute.Value = sValue;
+                return objAttribute;
+            }
         }
 
         /// <summary>
@@ -1491,7 +1505,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                 // as the same node and the first one in document order wins.
                 if (sIdentifier.Equals(sItemIdentifier, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    objNode = _objDocument.ReadNode(objSubtreeReader);
+                    lock (_objDocument)
+                    {
+                        objNode = _objDocument.ReadNode(objSubtreeReader);
+                    }
                     break;
                 }
             }
@@ -1603,7 +1620,10 @@ namespace PELRIMEX.Core.DAO.XmlDAO
                             XmlReader objItemReader = objSubtreeReader.ReadSubtree();
                             objItemReader.Read();
 
-                            objMatchedNode = _objDocument.ReadNode(objItemReader);
+                            lock (_objDocument)
+                            {
+                                objMatchedNode = _objDocument.ReadNode(objItemReader);
+                            }
                             // LoadParentNodes uses this depth as the count of parent slots, which
                             // matches the relative indexing only when the starting element sits at
                             // depth 0. For example, an item at depth 2 is appended to slot 1, and
