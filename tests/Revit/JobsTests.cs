@@ -49,6 +49,13 @@ namespace PELRIMEX.Tests.Revit
             PELRIMEXProduct back = PELRIMEXFamilyController.FamilyInstanceToProduct(inst);
             Assert.Equal(new[] { "P-1", "L-7", "A-9", "Chair", "Oak", "02", "Room 1" }, new[] { back.Id, back.LibraryId, back.AuthorId, back.Description, back.OptionsDescription, back.OptionsNumber, back.GroupName });
 
+            // Tagging the instance again keeps the typical name it was given.
+            PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(inst.Document, new[] { inst.Id }, "|Room|T-1", StorageFields.OFCD_TypicalName);
+            PELRIMEXExtensibleStorageController.SetExtensibleStorage(inst, new ProductProxy(back), back);
+            string sTypical = null;
+            Assert.True(PELRIMEXExtensibleStorageController.GetField(inst, StorageFields.OFCD_TypicalName, ref sTypical));
+            Assert.Equal("|Room|T-1", sTypical);
+
             PELRIMEXProject project = new PELRIMEXImportExportController().ExportToProject(new ExternalCommandData(uiApp), new ElementSet());
             string sFile = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".pelrimex");
             PELRIMEX.IO.File.Parser.PELRIMEXParser.Write(project, sFile);  // what ExportToPELRIMEXFile writes once its window has named the file

@@ -408,9 +408,10 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                 objFamilyInstance = objElement as Autodesk.Revit.DB.FamilyInstance;
 
             if (objFamilyInstance == null) return null;
-            // Lookup only finds schemas loaded in this session. A null schema passed to GetEntity
-            // is not guarded here.
+            // Lookup only finds schemas loaded in this session; with none loaded, the item has no
+            // storage under it.
             Schema objSchema = GetInstanceSchema(sGuid);
+            if (objSchema == null) return null;
             Entity entity = objFamilyInstance.GetEntity(objSchema);
             if (entity == null || !entity.IsValid()) return null;
             return entity;
@@ -761,6 +762,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         public static void SetInstanceExtensibleStorage(Autodesk.Revit.DB.FamilyInstance objFamilyInstance, PELRIMEXProduct objPELRIMEXProduct)
         {
             if (objFamilyInstance == null) return;
+            string sTypicalName = string.Empty;
+            // The typical name is the one value kept from stored data, so it is read before the
+            // storage is deleted. The rest come from the product or default to empty, false and
+            // zero.
+            GetField((objFamilyInstance as Autodesk.Revit.DB.Element), StorageFields.OFCD_TypicalName, ref sTypicalName);
             // The call deletes the item's current instance storage and returns the version 2.0
             // schema. All instance fields are rewritten below.
             Schema objInstanceSchema = GetInstanceSchema(objFamilyInstance, true);
@@ -769,10 +775,6 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             string sFinishes = string.Empty;
             string sFinishesCodes = string.Empty;
             string sFullPartNumber = string.Empty;
-            string sTypicalName = string.Empty;
-            // The typical name is the one value kept from stored data. The rest come from the
-            // product or default to empty, false and zero.
-            GetField((objFamilyInstance as Autodesk.Revit.DB.Element), StorageFields.OFCD_TypicalName, ref sTypicalName);
             double dTotalPrice = 0f;
             bool bIs3D = false;
             bool bIsMain = false;
