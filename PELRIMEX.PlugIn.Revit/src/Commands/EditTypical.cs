@@ -51,6 +51,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
 
                 var result = Result.Succeeded;
                 var typicalName = string.Empty;
+                // Each group's typical name, by the same key as dicTypicals.
+                var dicTypicalNames = new Dictionary<string, string>();
                 var sNewGroupName = new List<string>();
                 // With nothing preselected, the user rubber-bands a selection; pressing Escape
                 // ends the command as Cancelled rather than Failed.
@@ -102,6 +104,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                                 }
                             }
 
+                            typicalName = string.Empty;
                             PELRIMEXExtensibleStorageController.GetField(tempElement, StorageFields.OFCD_TypicalName, ref typicalName);
                             
                             if (String.IsNullOrEmpty(typicalName))
@@ -159,6 +162,7 @@ namespace PELRIMEX.PlugIn.Revit.Commands
                             // Add throws on a duplicate key, which would only happen if the same
                             // group id were in the selection twice.
                             dicTypicals.Add(key, objPELRIMEXProject);
+                            dicTypicalNames.Add(key, typicalName);
                         }
                     }
 
@@ -268,8 +272,8 @@ namespace PELRIMEX.PlugIn.Revit.Commands
 
                                             // The typical name is written to each new member so a
                                             // later edit finds it in extensible storage; it is the
-                                            // name read last in the first pass, not one per group.
-                                            PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(doc, objGroup.GetMemberIds(), typicalName, StorageFields.OFCD_TypicalName);
+                                            // name this group's member had in the first pass.
+                                            PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(doc, objGroup.GetMemberIds(), dicTypicalNames[key], StorageFields.OFCD_TypicalName);
                                         }
                                     }
                                 }
