@@ -169,6 +169,8 @@ namespace PELRIMEX.Common.Interface.Models
             }
             set
             {
+                // The fields are loaded first, so the lazy load does not overwrite the new project.
+                InitializeAttributes();
                 _objProject = value as PELRIMEXProject;
 
                 FirePropertyChanged("Project");
@@ -286,6 +288,7 @@ namespace PELRIMEX.Common.Interface.Models
 
         public PELRIMEXProject GetPELRIMEXProject()
         {
+            InitializeAttributes();
             return _objProject;
         }
 
