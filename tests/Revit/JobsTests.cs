@@ -51,6 +51,15 @@ namespace PELRIMEX.Tests.Revit
 
             // Tagging the instance again keeps the typical name it was given.
             PELRIMEXExtensibleStorageController.SetExtensibleStorageByType(inst.Document, new[] { inst.Id }, "|Room|T-1", StorageFields.OFCD_TypicalName);
+            // Naming the typical keeps the instance's other fields.
+            Assert.True(PELRIMEXExtensibleStorageController.GetField(inst, StorageFields.OFCD_FullPartNumber, ref sFull));
+            Assert.Equal("P-1Oak", sFull);
+            // The price is stored and read back in currency.
+            Element element = inst;
+            Assert.True(PELRIMEXExtensibleStorageController.SetField(ref element, StorageFields.OFCD_Price, 12.5));
+            double dPrice = 0;
+            Assert.True(PELRIMEXExtensibleStorageController.GetField(inst, StorageFields.OFCD_Price, ref dPrice));
+            Assert.Equal(12.5, dPrice);
             PELRIMEXExtensibleStorageController.SetExtensibleStorage(inst, new ProductProxy(back), back);
             string sTypical = null;
             Assert.True(PELRIMEXExtensibleStorageController.GetField(inst, StorageFields.OFCD_TypicalName, ref sTypical));

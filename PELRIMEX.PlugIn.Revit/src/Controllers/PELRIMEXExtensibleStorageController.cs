@@ -312,9 +312,11 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
             if (objEntity == null || !objEntity.IsValid()) return false;
 
             Autodesk.Revit.DB.ExtensibleStorage.Field objField = objSchema.GetField(enField.ToString());
+            // Price was built with the currency unit type, so writes must pass a currency display
+            // unit.
             if (objField != null)
             {
-                objEntity.Set<double>(objField, dValue);
+                objEntity.Set<double>(objField, dValue, DisplayUnitType.DUT_CURRENCY);
                 objElement.DeleteEntity(objSchema);
                 objElement.SetEntity(objEntity);
             }
@@ -842,10 +844,10 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
         private static void SetInstanceExtensibleStorage(Autodesk.Revit.DB.FamilyInstance objFamilyInstance, string sValue, StorageFields nStorageField)
         {
             if (objFamilyInstance == null) return;
-            // A brand-new entity holds only the one field set below, with the others left at their
-            // defaults, and it replaces the item's whole instance entity.
+            // The item's instance entity, when it has one, takes the one field set below and keeps
+            // its other fields; an item without one gets a new entity.
             Schema objInstanceSchema = GetInstanceSchema();
-            Entity objEntityInstance = new Entity(objInstanceSchema);
+            Entity objEntityInstance = GetEntityFromInstance(objFamilyInstance, objInstanceSchema.GUID) ?? new Entity(objInstanceSchema);
 
             Transaction objTransaction = new Transaction(objFamilyInstance.Document);
             objTransaction.Start("jaldefen Instance Extensible Storage");
@@ -930,11 +932,12 @@ namespace PELRIMEX.PlugIn.Revit.Controllers
                     // true) starts and commits its own transaction to clear the old entity. A
                     // second transaction is then started for the write.
                     objTransaction.Commit();
+                    // The item's version 2.0 entity is read before it is cleared, so only the
+                    // typical name changes and its other fields are kept.
+                    Entity objEntityInstanceOld = GetEntityFromInstance(objFamilyInstance, CONST_GUID_INSTANCE_SCHEMA_v2_0);
                     Schema objInstanceSchemaNew = GetInstanceSchema(objFamilyInstance, true);
-                    Entity objEntityInstanceNew = new Entity(objInstanceSchemaNew);
+                    Entity objEntityInstanceNew = objEntityInstanceOld ?? new Entity(objInstanceSchemaNew);
 
-                    // Only the typical name is set here. The other version 2.0 fields stay at
-                    // their defaults after the old entity is deleted.
                     newField = objInstanceSchemaNew.GetField(StorageFields.OFCD_TypicalName.ToString());
 
                     objEntityInstanceNew.Set<string>(newField, sValue);
